@@ -1,0 +1,7 @@
+using UnityEngine;
+
+namespace Rendania.Buildings {
+public class ConstructionScaffolding : MonoBehaviour {
+
+}
+}

@@ -1,0 +1,9 @@
+namespace Rendania.Glades.Editor
+{
+    /// <summary>
+    /// Empty class with no members.
+    /// </summary>
+    internal class GetResource
+    {
+    }
+}

@@ -1,0 +1,54 @@
+using Service.Debug;
+using UnityEngine;
+using Rendania.Buildings;
+
+namespace Rendania.Model
+{
+    /// <summary>
+    /// Upgrade that raises a building's production rate.
+    /// </summary>
+    [CreateAssetMenu(menuName = "Rendania/Buildings Perks/Production Rate")]
+    public class ProductionRateBuildingPerkModel : BuildingPerkModel
+    {
+        public float amount;
+
+        public override bool IsPositive => amount > 0;
+
+        protected override string GetDescriptionInfo => "{0} - amount in %";
+
+        protected override string GetFormatedDescription(Building building)
+        {
+            return TryFormat(description.Text, GetRawAmountText());
+        }
+
+        protected override void OnApply(Building building)
+        {
+            // The bonus is additive and removal subtracts the same amount, so several perks stack
+            // and unwind cleanly.
+            building.UpgradableState.productionRateBonus += amount;
+        }
+
+        protected override void OnRemove(Building building)
+        {
+            building.UpgradableState.productionRateBonus -= amount;
+        }
+
+        /// <summary>
+        /// The signed percentage is for display; the raw one feeds the description template.
+        /// </summary>
+        public override string GetAmountText()
+        {
+            return GetPercentage(amount, true, true);
+        }
+
+        public override string GetRawAmountText()
+        {
+            return GetPercentage(amount, false, false);
+        }
+
+        public override float GetFloatAmount()
+        {
+            return amount;
+        }
+    }
+}

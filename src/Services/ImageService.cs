@@ -1,0 +1,105 @@
+using System.Collections.Generic;
+using Cysharp.Threading.Tasks;
+using Rendania.Model;
+using UnityEngine;
+using UnityEngine.Assertions;
+using UnityEngine.Networking;
+
+namespace Rendania.Services
+{
+	/// <summary>
+	/// Caches sprites by URL for the lifetime of the service. Entries are never removed.
+	/// </summary>
+	public class ImageService : Service, IImageService
+	{
+		readonly Dictionary<string, Sprite> cache = new();
+		readonly HashSet<string> inProgress = new();
+
+
+		#region Interface
+
+		public async UniTask<Sprite> GetImage(string url)
+		{
+			if (DebugModes.Assertions)
+				Assert.IsFalse(string.IsNullOrWhiteSpace(url));
+
+			try
+			{
+				// Any failure is logged and returns null, so callers must handle a null sprite.
+				return await GetSprite(url);
+			}
+			catch (System.Exception e)
+			{
+				Debug.LogError("Failed to load image from " + url);
+				Debug.LogException(e);
+				return null;
+			}
+		}
+
+		#endregion
+
+
+		#region Utils
+
+		async UniTask<Sprite> GetSprite(string url)
+		{
+			if (IsCachedInRuntime(url))
+				return GetFromRuntimeCache(url);
+
+			// A second request for a URL already downloading waits for the first one instead of
+			// starting another download.
+			if (IsInProgress(url))
+				return await GetFromCacheWhenReady(url);
+
+			return await GetFromWeb(url);
+		}
+
+		async UniTask<Sprite> GetFromWeb(string url)
+		{
+			MarkAsInProgress(url);
+
+			string urlCopy = url;
+			Sprite sprite = await GetTextureFromWeb(url);
+			AddToRuntimeCache(urlCopy, sprite);
+
+			// If the download throws, this line is never reached. The URL stays in progress with
+			// no cache entry, so later callers for it wait until the controller token cancels.
+			MarkAsFinished(url);
+
+			return GetFromRuntimeCache(url);
+		}
+
+		async UniTask<Sprite> GetTextureFromWeb(string url)
+		{
+			using UnityWebRequest request = UnityWebRequestTexture.GetTexture(url);
+
+			await request.SendWebRequest();
+			return CreateSprite(DownloadHandlerTexture.GetContent(request));
+		}
+
+		async UniTask<Sprite> GetFromCacheWhenReady(string url)
+		{
+			// Polls once per Update until the sprite is cached. Cancellation comes only from the
+			// controller token.
+			await UniTask.WaitUntil(() => IsCachedInRuntime(url), PlayerLoopTiming.Update, Controller.GetToken());
+			return GetFromRuntimeCache(url);
+		}
+
+		Sprite CreateSprite(Texture2D texture) =>
+			Sprite.Create(texture, new Rect(0, 0, texture.width, texture.height), new Vector2(0.5f, 0.5f), 100f);
+
+		bool IsCachedInRuntime(string url) => cache.ContainsKey(url);
+
+		void AddToRuntimeCache(string url, Sprite sprite) => cache[url] = sprite;
+
+		Sprite GetFromRuntimeCache(string url) => cache[url];
+
+		bool IsInProgress(string url) => inProgress.Contains(url);
+
+		void MarkAsInProgress(string url) => inProgress.Add(url);
+
+		void MarkAsFinished(string url) => inProgress.Remove(url);
+
+		#endregion
+	}
+}

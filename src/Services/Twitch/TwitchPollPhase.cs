@@ -1,0 +1,9 @@
+namespace Rendania.Services.Twitch {
+  public enum TwitchPollPhase {
+    None,
+    Creating,
+    InProgress,
+    ObtainingResults,
+    Done
+  }
+}

@@ -1,0 +1,16 @@
+using Rendania.WorldMap;
+using UnityEngine;
+
+namespace Rendania.Tutorial.Views
+{
+  /// <summary>
+  /// World map panel that starts after world loading and only during an active tutorial.
+  /// </summary>
+  public class WorldTutorialUI : TutorialUI, IWorldObject
+  {
+    protected override void Start() => this.GetWorldServices()
+      .AddLoadingCallback( SetUp );
+
+    protected override bool IsAnyTutorial() => TutorialService.IsActive();
+  }
+}

@@ -1,0 +1,20 @@
+using System;
+using UniRx;
+
+namespace Rendania.View.Options
+{
+    /// <summary>
+    /// Needs both a matching graphics level and the screen fog option switched on.
+    /// </summary>
+    public class ScreenFog : GraphicsLevelObject
+    {
+        protected override void PrepareForEvents()
+        {
+            // Only fog changes trigger an update; a graphics level change applies once the fog
+            // option changes too.
+            ClientPrefsService.ScreenFog.Subscribe(_ => Adjust()).AddTo(this);
+        }
+
+        protected override bool ShouldBeActive() => base.ShouldBeActive() && ClientPrefsService.ScreenFog.Value;
+    }
+}

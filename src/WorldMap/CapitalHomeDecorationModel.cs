@@ -1,0 +1,11 @@
+using UnityEngine;
+
+namespace Rendania.WorldMap
+{
+    [CreateAssetMenu(menuName = "Rendania/Capital/Home Decoration")]
+    public class CapitalHomeDecorationModel : SO
+    {
+        public LocaText displayName;
+        public LocaText description;
+    }
+}

@@ -86,7 +86,9 @@ namespace Rendania
         /// Keeps an already assigned value and only searches the hierarchy when the field is null.
         /// The path is relative to the ancestor parentsUp levels above.
         /// </summary>
-        protected void EnsureComponent<T>(T currentValue, out T result, string path = null, int parentsUp = 0) where T : Component
+        protected void EnsureComponent<T>(
+            T currentValue, out T result, string path = null, int parentsUp = 0, string name = null
+        ) where T : Component
         {
             if (currentValue != null)
             {
@@ -94,7 +96,7 @@ namespace Rendania
                 return;
             }
 
-            var component = FindComponent<T>(path, parentsUp);
+            var component = FindComponent<T>(path, parentsUp, name);
 
             if (component == null)
                 Debug.LogWarning("Can't ensure component for " + gameObject.name + " of type " + typeof(T).Name);
@@ -103,6 +105,14 @@ namespace Rendania
 
             SetAsDiry();
         }
+
+        /// <summary>
+        /// Forms for game objects: out always looks the object up, ref keeps one already set.
+        /// </summary>
+        protected void EnsureComponent(out GameObject result, string path) => EnsureComponent(null, out result, path);
+
+        protected void EnsureComponent(ref GameObject field, string path = null, int parentsUp = 0) =>
+            EnsureComponent(field, out field, path, parentsUp);
 
         protected void EnsureArray<T>(
             List<T> currentValue, out List<T> result, IList<T> toExclude, string path = null, int parentsUp = 0
@@ -149,7 +159,7 @@ namespace Rendania
         }
 
         protected void EnsureComponent(GameObject currentValue, out GameObject result, string path = null,
-            int parentsUp = 0)
+            int parentsUp = 0, string name = null)
         {
             if (currentValue != null)
             {
@@ -157,7 +167,7 @@ namespace Rendania
                 return;
             }
 
-            var child = FindGameObject(path, parentsUp);
+            var child = FindGameObject(path, parentsUp, name);
 
             if (child == null)
                 Debug.LogWarning("Can't ensure component for " + gameObject.name + " of type GameObject");
@@ -168,17 +178,19 @@ namespace Rendania
         }
 
         /// <summary>
-        /// A null path means the ancestor itself. Missing parents or paths are swallowed into
-        /// warnings and give null.
+        /// A null path means the ancestor itself; a name is looked for at any depth below it.
+        /// Missing parents or paths are swallowed into warnings and give null.
         /// </summary>
-        GameObject FindGameObject(string path, int parentsUp)
+        GameObject FindGameObject(string path, int parentsUp, string name = null)
         {
             GameObject go = null;
 
             try
             {
                 var parent = GetParent(parentsUp);
-                go = path == null ? parent.gameObject : parent.Find(path).gameObject;
+                go = name != null
+                    ? parent.GetComponentsInChildren<Transform>(true).First(t => t.name == name).gameObject
+                    : path == null ? parent.gameObject : parent.Find(path).gameObject;
             }
             catch (Exception e)
             {
@@ -189,9 +201,9 @@ namespace Rendania
             return go;
         }
 
-        T FindComponent<T>(string path, int parentsUp) where T : Component
+        T FindComponent<T>(string path, int parentsUp, string name) where T : Component
         {
-            var go = FindGameObject(path, parentsUp);
+            var go = FindGameObject(path, parentsUp, name);
 
             if (go == null)
                 return null;

@@ -1,5 +1,6 @@
 using System.Collections.Generic;
 using System.Linq;
+using Newtonsoft.Json;
 
 public static class DictionaryExtensions
 {
@@ -15,7 +16,7 @@ public static class DictionaryExtensions
         dict[key] += change;
     }
     
-    public static void Change<T>(this Dictionary<T, int> dict, T key, int change)
+    public static void Change<T>(this Dictionary<T, int> dict, T key, int change = 1)
     {
         if (!dict.ContainsKey(key))
             dict.Add(key, 0);
@@ -75,5 +76,10 @@ public static class DictionaryExtensions
     public static Dictionary<T, U> Copy<T, U>(this Dictionary<T, U> dict)
     {
         return dict.ToDictionary(pair => pair.Key, pair => pair.Value);
+    }
+
+    public static string ToJson<T, U>(this Dictionary<T, U> dict)
+    {
+        return JsonConvert.SerializeObject(dict);
     }
 }

@@ -1,4 +1,6 @@
 using System;
+using System.Collections.Generic;
+using System.Linq;
 using TMPro;
 using Sirenix.OdinInspector;
 using UniRx;
@@ -28,5 +30,108 @@ namespace Rendania
 		/// Use with string.Format. {0} takes the place where the prefab is missing.
 		/// </summary>
 		public const string MissingPrefabIn = MissingPrefab + " in {0}";
+	}
+
+	/// <summary>
+	/// Helpers on engine components, UI lists and reactive streams.
+	/// </summary>
+	public static class Extensions
+	{
+		/// <summary>
+		/// Switches the component's whole game object, as BaseMB.SetActive does for its own.
+		/// </summary>
+		public static void SetActive(this Component component, bool active)
+		{
+			if (component.gameObject.activeSelf != active)
+				component.gameObject.SetActive(active);
+		}
+
+		/// <summary>
+		/// Switches the object that holds the component, e.g. a counter's background.
+		/// </summary>
+		public static void SetParentActive(this Component component, bool active) =>
+			component.transform.parent.gameObject.SetActive(active);
+
+		/// <summary>
+		/// Null when the component does not sit on a UI object.
+		/// </summary>
+		public static RectTransform GetRectTransform(this Component component) => component.transform as RectTransform;
+		public static RectTransform GetRectTransform(this GameObject go) => go.transform as RectTransform;
+
+		public static bool IsActiveInHierarchy(this Component component) => component.gameObject.activeInHierarchy;
+
+		/// <summary>
+		/// Lets values through only while the object is active in the hierarchy, so hidden views
+		/// skip them.
+		/// </summary>
+		public static IObservable<T> WhenActive<T>(this IObservable<T> source, GameObject go) =>
+			source.Where(_ => go.activeInHierarchy);
+
+		public static IObservable<T> WhenActive<T>(this IObservable<T> source, Component component) =>
+			source.Where(_ => component.gameObject.activeInHierarchy);
+
+		/// <summary>
+		/// Subscribes a callback that does not need the value.
+		/// </summary>
+		public static IDisposable Subscribe<T>(this IObservable<T> source, Action onNext) =>
+			source.Subscribe(_ => onNext());
+
+		/// <summary>
+		/// Signals a stream whose values carry nothing.
+		/// </summary>
+		public static void OnNext(this IObserver<Unit> observer) => observer.OnNext(Unit.Default);
+
+		/// <summary>
+		/// Filters with a check that does not need the value.
+		/// </summary>
+		public static IObservable<T> Where<T>(this IObservable<T> source, Func<bool> predicate) =>
+			source.Where(_ => predicate());
+
+		public static IObservable<T> WhereNot<T>(this IObservable<T> source, Func<T, bool> predicate) =>
+			source.Where(value => !predicate(value));
+
+		/// <summary>
+		/// Plays the system again from its start, clearing the particles already shown.
+		/// </summary>
+		public static void Restart(this ParticleSystem particle, bool withChildren)
+		{
+			particle.Stop(withChildren);
+			particle.Clear(withChildren);
+			particle.Play(withChildren);
+		}
+
+		/// <summary>
+		/// Stops or resumes new particles; the ones already emitted live on.
+		/// </summary>
+		public static void SetEmissionEnabled(this ParticleSystem particle, bool enabled)
+		{
+			var emission = particle.emission;
+			emission.enabled = enabled;
+		}
+
+		/// <summary>
+		/// Slot at index, cloned from the last slot under the same parent when the list is too
+		/// short, as BaseMB.GetOrCreate does. Indices must be asked for in order.
+		/// </summary>
+		public static T GetOrCreate<T>(this List<T> list, int index) where T : Component
+		{
+			if (list.Count > index)
+				return list[index];
+
+			var last = list.Last();
+			var slot = UnityEngine.Object.Instantiate(last, last.transform.parent);
+			slot.name = last.name;
+			list.Add(slot);
+
+			return slot;
+		}
+
+		/// <summary>
+		/// Hides every slot from hideFrom to the end.
+		/// </summary>
+		public static void HideRest<T>(this IList<T> list, int hideFrom) where T : Component
+		{
+			for (var i = hideFrom; i < list.Count; i++) list[i].SetActive(false);
+		}
 	}
 }

@@ -75,12 +75,12 @@ public static class FloatExtensions
     /// <summary>
     /// The value is truncated to digits places without scaling: 12.345 with 1 gives 12.3.
     /// </summary>
-    public static string ToPercText(this float value, int digits, string percSign)
+    public static string ToPercText(this float value, int digits, string percSign = "%")
     {
         return $"{value.RoundTo(digits)}{percSign}";
     }
 
-    public static string RoundToPercText(this float value, string sign)
+    public static string RoundToPercText(this float value, string sign = "%")
     {
         return $"{value.RoundToInt()}{sign}";
     }

@@ -12,4 +12,18 @@ public static class LinqExtensions
     {
         return source.Where(e => !predicate(e));
     }
+
+    public static void ForEach<T>(this IEnumerable<T> source, Action<T> action)
+    {
+        foreach (var element in source)
+            action(element);
+    }
+
+    /// <summary>
+    /// First element with the id, or null when there is none.
+    /// </summary>
+    public static T GetById<T>(this IEnumerable<T> source, int id) where T : class, Rendania.IIdentifiable
+    {
+        return source.FirstOrDefault(e => e.Id == id);
+    }
 }

@@ -17,7 +17,7 @@ namespace Rendania {
     /// hooks that start only after loading has finished.
     /// </summary>
     public class GameMB : MB {
-        protected static IGameController GameController => Controller.GameController.Instance;
+        protected static IGameController GameController => Rendania.Controller.GameController.Instance;
         protected static IGameServices GameServices => GameController.GameServices;
         protected static BiomeModel Biome => BiomService.CurrentBiome;
         protected static GamePrefabs GamePrefabs => GameController.GamePrefabs;
@@ -93,7 +93,7 @@ namespace Rendania {
         protected static IPaymentsService PaymentsService => GameServices.PaymentsService;
         protected static IBackgroundEffectsService BackgroundEffectsService => GameServices.BackgroundEffectsService;
         protected static IStoragePrefsService StoragePrefsService => GameServices.StoragePrefsService;
-        protected static bool IsGameActive => Controller.GameController.IsGameActive;
+        protected static bool IsGameActive => Rendania.Controller.GameController.IsGameActive;
         protected static float GameTime => GameTimeService.Time;
 
         /// <summary>
@@ -130,12 +130,17 @@ namespace Rendania {
 
         /// <summary>
         /// Like SetUpUpdate, but on a timer. It always skips ticks while the object is disabled,
-        /// and ignoreTimeScale lets ticks continue when the game is paused or sped up.
+        /// and ignoreTimeScale lets ticks continue when the game is paused or sped up. With
+        /// slightDesync the timer starts after a random part of the interval, so objects set up
+        /// together don't all tick on the same frame.
         /// </summary>
-        public void SetUpSlowUpdate(Action updateMethod, bool ignoreTimeScale = false) {
+        public void SetUpSlowUpdate(Action updateMethod, bool ignoreTimeScale = false, bool slightDesync = false) {
             CallWhenGameReady(updateMethod);
             CallWhenGameReady(() => {
-                RXService.Interval(SlowUpdateInterval, ignoreTimeScale)
+                var interval = RXService.Interval(SlowUpdateInterval, ignoreTimeScale);
+                var ticks = !slightDesync ? interval
+                    : RXService.Timer(UnityEngine.Random.Range(0f, SlowUpdateInterval), ignoreTimeScale).SelectMany(_ => interval);
+                ticks
                     .Where(_ => !Destroyed && isActiveAndEnabled && IsGameActive)
                     .Subscribe(_ => updateMethod())
                     .AddTo(this);

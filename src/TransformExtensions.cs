@@ -24,4 +24,15 @@ public static class TransformExtensions
         transform.localScale = Vector3.one;
         transform.localRotation = Quaternion.identity;
     }
+
+    /// <summary>
+    /// Moves the transform to the end of its siblings, where it draws on top, or to the start.
+    /// </summary>
+    public static void MoveSibling(this Transform transform, bool toLast)
+    {
+        if (toLast)
+            transform.SetAsLastSibling();
+        else
+            transform.SetAsFirstSibling();
+    }
 }

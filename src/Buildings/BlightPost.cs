@@ -9,7 +9,6 @@ using Rendania.Services;
 using Rendania.WorldMap;
 using UnityEngine;
 using UnityEngine.Assertions;
-using static Rendania.Buildings.SpecialBuildingState;
 
 namespace Rendania.Buildings
 {

@@ -5,7 +5,6 @@ using Rendania.Services;
 using Newtonsoft.Json;
 using UnityEngine;
 using UnityEngine.Assertions;
-using Log = Rendania.Services.Log;
 
 namespace Rendania.Buildings {
 	/// <summary>

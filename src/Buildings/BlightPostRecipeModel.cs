@@ -1,7 +1,6 @@
 using Rendania.Model;
 using System.Linq;
 using UnityEngine;
-using Log = Rendania.Services.Log;
 
 namespace Rendania.Buildings {
 

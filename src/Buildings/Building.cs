@@ -4,7 +4,6 @@ using System.Linq;
 using System.Text;
 using Cysharp.Threading.Tasks;
 using Rendania.Characters.Villagers;
-using Rendania.Economy;
 using Rendania.MapObjects;
 using Rendania.MapObjects.Tooltips;
 using Rendania.Model;
@@ -74,6 +73,7 @@ namespace Rendania.Buildings
         protected virtual void OnSleepStart() { }
         protected virtual void OnSleepEnd() { }
         protected virtual void OnMoved() { }
+        protected virtual void OnReplaced(BuildingModel replacement) { }
         public virtual void OnMovedAsCopy(Building original) { }
 
         public virtual bool IsMovingBlocked() { return false; }

@@ -5,7 +5,6 @@ using System.Linq;
 using UniRx;
 using UnityEngine;
 using UnityEngine.Assertions;
-using Logger = Rendania.Services.Logger;
 
 namespace Rendania.Buildings {
     

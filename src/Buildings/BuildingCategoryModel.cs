@@ -8,7 +8,7 @@ namespace Rendania.Buildings
     /// appears.
     /// </summary>
     [CreateAssetMenu(menuName = "Rendania/Building Category")]
-    public class BuildingCategoryModel : LabelModel, IPreviewableModel
+    public class BuildingCategoryModel : LabelModel, IPreviewableModel, IModel
     {
         public int order;
         public bool isActive = true;

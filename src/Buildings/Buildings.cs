@@ -12,7 +12,6 @@ using Rendania.MapObjects;
 using Rendania.Model.Configs;
 using Rendania.Model.Effects;
 using Rendania.Services;
-using Rendania.Services.Characters;
 using Rendania.Services.World;
 using Rendania.Services.Analytics;
 using Rendania.WorldMap;
@@ -35,6 +34,7 @@ namespace Rendania.Buildings
 	public enum CampMode
 	{
 		None,
+		All = None,
 		OnlyMarked,
 		NoGlades,
 		OnlyMarkedGlades,
@@ -48,8 +48,11 @@ namespace Rendania.Buildings
 	public enum DangerLevel
 	{
 		None,
+		Regular = None, LowDanger = None,
 		Negative,
+		NegativeOrDangerousAttention = Negative,
 		Dangerous,
+		HighDanger = Dangerous, DangerousBuilding = Dangerous,
 		Forbidden
 	}
 

@@ -9,7 +9,6 @@ using Rendania.Services.Events;
 using Newtonsoft.Json;
 using UnityEngine;
 using UnityEngine.Assertions;
-using Log = Rendania.Services.Log;
 
 namespace Rendania.Buildings {
 

@@ -1,7 +1,6 @@
 using System.Linq;
 using Rendania.Model;
 using UnityEngine;
-using Log = Rendania.Services.Log;
 
 namespace Rendania.Buildings {
 

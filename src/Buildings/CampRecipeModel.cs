@@ -1,7 +1,6 @@
 using Rendania.Model;
 using Rendania.Services;
 using UnityEngine;
-using Log = Rendania.Services.Log;
 
 namespace Rendania.Buildings {
 	[CreateAssetMenu(menuName = "Rendania/Recipe/Camp Recipe")]

@@ -1,7 +1,6 @@
 using Rendania.MapTools;
 using Rendania.View.Utils;
 using UnityEngine;
-using Log = Rendania.Services.Log;
 
 namespace Rendania.Buildings {
 	public class CampView : ProductionBuildingView {

@@ -4,8 +4,6 @@ using Rendania.Model;
 using Rendania.Model.State;
 using Rendania.Services;
 using Rendania.Services.UI;
-using Rendania.Tween;
-using Rendania.Tween.States;
 using Rendania.View.Cameras;
 using Pathfinding;
 using System;

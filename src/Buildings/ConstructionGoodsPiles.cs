@@ -17,7 +17,7 @@ public class ConstructionGoodsPiles : Serviceable {
         // piles.
         if (IsFull(buildingSize)) { return;  }
         if (!piles.ContainsKey(goodName)) {
-            piles.Add(goodName, ItemsPoolService.GetPile(goodName));
+            piles.Add(goodName, ItemsPoolService.GetPile(goodName, null));
             piles[goodName].transform.position = CalculatePositionFor(buildingPos, buildingSize).ToWorld();
         }
         piles[goodName].Show(amount);

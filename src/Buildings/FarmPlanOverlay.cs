@@ -124,7 +124,7 @@ namespace Rendania.Buildings
     private bool IsFreeGrass(int x, int y) =>
       IsInsideGraph(x, y) && IsFreeGrass(GetField(x, y));
 
-    private bool IsFreeGrass(View.Field field) =>
+    private bool IsFreeGrass(Rendania.View.Field field) =>
       field.Type == initialHighlight && ConstructionService.IsGridEmpty(field.X, field.Y);
   }
 }

@@ -60,7 +60,7 @@ namespace Rendania.Buildings
     /// A tile counts as free when it has the configured type, nothing is on it, and it is not a
     /// glade.
     /// </summary>
-    private bool IsFreeGrass(View.Field field) =>
+    private bool IsFreeGrass(Rendania.View.Field field) =>
       field.Type == initialHighlight && MapService.IsFieldEmpty(field.X, field.Y) && !GladesService.IsGlade(field.Pos);
   }
 }

@@ -1,6 +1,7 @@
 using System;
 using Newtonsoft.Json;
 using UnityEngine;
+using Rendania.Model;
 
 namespace Rendania.Buildings
 {

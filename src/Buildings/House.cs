@@ -5,6 +5,7 @@ using Rendania.Services;
 using Newtonsoft.Json;
 using UnityEngine;
 using UnityEngine.Assertions;
+using Rendania.Model;
 
 namespace Rendania.Buildings
 {

@@ -4,6 +4,7 @@ using Rendania.Characters.Villagers;
 using Rendania.Services;
 using UnityEngine;
 using UnityEngine.Assertions;
+using Rendania.Model;
 
 namespace Rendania.Buildings
 {

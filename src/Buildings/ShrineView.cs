@@ -1,7 +1,6 @@
 using Rendania.Model.Effects;
 using UnityEngine;
 using UnityEngine.Assertions;
-using Logger = Rendania.Services.Logger;
 
 namespace Rendania.Buildings
 {

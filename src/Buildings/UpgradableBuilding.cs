@@ -2,7 +2,6 @@ using Rendania.Model;
 using System;
 using UnityEngine;
 using UnityEngine.Assertions;
-using Logger = Rendania.Services.Logger;
 using Object = UnityEngine.Object;
 using Profession = Rendania.Model.ProfessionModel;
 

@@ -61,7 +61,7 @@ namespace Rendania.Characters
         }
 
 
-        public void Show(string flagName, bool value)
+        public void Show(string flagName, bool value = true)
         {
             SetBool(flagName, value);
         }

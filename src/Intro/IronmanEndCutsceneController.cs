@@ -39,7 +39,7 @@ namespace Rendania.Intro
         {
             // Uses the male clip unless the picked hand is Female, including when no hand has been
             // picked yet.
-            screamSource.clip = MetaStateService.Narration.handType == Hand.Female ? femaleScreamClip : maleScreamClip;
+            screamSource.clip = (Hand)MetaStateService.Narration.handType == Hand.Female ? femaleScreamClip : maleScreamClip;
         }
 
         private void Finish()

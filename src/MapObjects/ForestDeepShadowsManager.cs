@@ -1,6 +1,6 @@
 using Rendania.Model;
 using Rendania.Model.State;
-using Rendania.Services.Serviceable;
+using static Rendania.Services.Serviceable;
 using Rendania.View.Utils;
 using System.Collections.Generic;
 using System.Linq;

@@ -3,7 +3,7 @@ using Rendania.Characters.Villagers;
 using Rendania.Model;
 using Rendania.Model.State;
 using Rendania.MapObjects.Tooltips;
-using Rendania.Services.Serviceable;
+using static Rendania.Services.Serviceable;
 using Rendania.View;
 using System.Collections.Generic;
 using UnityEngine;

@@ -1,4 +1,4 @@
-using Rendania.Services.Serviceable;
+using static Rendania.Services.Serviceable;
 using System.Collections.Generic;
 using UnityEngine;
 

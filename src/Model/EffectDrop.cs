@@ -8,7 +8,7 @@ namespace Rendania.Model
     /// Reward entry with a float percentage chance, used as weight after truncation.
     /// </summary>
     [System.Serializable]
-    public class EffectDrop : IDrop<EffectModel>
+    public class EffectDrop : IDrop<EffectModel>, IWeightable<EffectModel>
     {
         protected const string InspectorHorizontalGroup = "Horiozntal";
 

@@ -51,6 +51,7 @@ namespace Rendania.Model
 	public enum Season
 	{
 		Drizzle,
+		Spring = Drizzle, Bloom = Drizzle, Night = Drizzle,
 		Clearance,
 		Storm
 	}
@@ -58,7 +59,9 @@ namespace Rendania.Model
 	public enum SeasonEffectType
 	{
 		SimplePerk,
+		Perk = SimplePerk,
 		SimpleNonPerk,
+		Hex = SimpleNonPerk,
 		Conditional
 	}
 

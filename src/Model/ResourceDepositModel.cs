@@ -7,7 +7,7 @@ namespace Rendania.Model
     /// Deposit definition asset. Map objects are spawned from one of the prefabs listed below.
     /// </summary>
     [CreateAssetMenu(menuName = "ResourceDeposit")]
-    public class ResourceDepositModel : SO, IPreviewableModel
+    public class ResourceDepositModel : SO, IPreviewableModel, IModel
     {
         public bool isActive = true;
         public Vector2Int size;

@@ -582,5 +582,17 @@ namespace Rendania.Model
         {
 
         }
+
+        /// <summary>
+        /// For the editor helpers: there is no asset database here, so this is the settings asset
+        /// that the running controller holds, set up first when asked.
+        /// </summary>
+        public static Settings LoadEditorSettings(bool setUpContent = true)
+        {
+            var settings = MainController.Instance.Settings;
+            if (setUpContent)
+                settings.SetUpContent();
+            return settings;
+        }
     }
 }

@@ -8,7 +8,7 @@ namespace Rendania.Model
     /// assigned before either is used.
     /// </summary>
     [CreateAssetMenu(menuName = "Spring")]
-    public class SpringModel : SO, IPreviewableModel
+    public class SpringModel : SO, IPreviewableModel, IModel
     {
         public bool isActive = true;
         public WaterModel water;

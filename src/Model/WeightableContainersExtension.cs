@@ -9,6 +9,10 @@ namespace Rendania.Model {
 
 		public static T GetWeightedRandom<T>(this IWeightable<T>[] weights, Random rng = null) => GetWeightedRandom<T, IWeightable<T>>(weights, rng);
 
+		public static T GetWeightedRandomOrDefault<T>(this IWeightable<T>[] weights, Predicate<T> predicate, Random rng = null) => GetWeightedRandomOrDefault<T, IWeightable<T>>(weights, predicate, rng);
+
+		public static List<T> GetWeightedList<T>(this IWeightable<T>[] weights, int amount, Predicate<T> predicate, Random rng = null) => GetWeightedList<T, IWeightable<T>>(weights, amount, predicate, rng);
+
 		/// <summary>
 		/// Returns default on an empty list. All weights zero makes Next(0, 0) return 0, so nothing
 		/// matches and the call throws.

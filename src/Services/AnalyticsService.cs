@@ -23,8 +23,8 @@ namespace Rendania.Services
             // The sender is built before the modules because each module takes it in its
             // constructor.
             Sender = AnalyticsSenderFactory.CreateSender(
-                     disable: !ShouldAnalyticsBeEnabled(),
-                     log: Settings.analyticsConfig.logEvents
+                     useDebug: !ShouldAnalyticsBeEnabled(),
+                     logEvents: Settings.analyticsConfig.logEvents
                  );
 
             SwitchUnityAnalytics();

@@ -591,7 +591,7 @@ public class ClientPrefsService : Service, IClientPrefsService {
         public float uIScrollSensitivity = 40f;
         public float shadowsFadeDistance = 30f;
 
-        public GraphicsLevel graphicsLevel = GraphicsLevel.High;
+        public GraphicsLevel graphicsLevel = Rendania.Model.Options.GraphicsLevel.High;
         public int vSync = 1;
         public int maxFPS = 60;
 

@@ -1,5 +1,4 @@
 using Rendania.Model;
-using Rendania.View.Events;
 using UnityEngine;
 
 namespace Rendania.Services
@@ -12,7 +11,7 @@ namespace Rendania.Services
         /// <summary>
         /// Returns food the race is allowed to eat, for the given amount.
         /// </summary>
-        Good GetAnyPermitedFood(RaceModel race, int amount);
+        Good GetAnyPermitedFood(RaceModel race, int amount = 1);
         bool IsAnyFuelStored();
         bool IsAnyFoodStored();
         int CountStoredFood();

@@ -35,7 +35,7 @@ namespace Rendania.Services
         /// <summary>
         /// isNearby changes the currency result for the field.
         /// </summary>
-        MetaCurrency GetCurrencyFor(WorldFieldState field, bool isNearby, DifficultyModel difficulty);
+        MetaCurrency GetCurrencyFor(WorldFieldState field, bool isNearby, DifficultyModel difficulty = null);
         MetaCurrency GetCurrencyOnField(WorldFieldState field, MetaCurrencyRef currency, DifficultyModel difficulty);
         /// <summary>
         /// Takes a cube-coordinate position on the world map.

@@ -18,7 +18,7 @@ namespace Rendania.Services {
     /// The callback suggests the lock owner is informed about player speed input rather than the
     /// input being applied.
     /// </summary>
-    void Lock(object owner, Action playerInputCallback, bool disableLockSound = false);
+    void Lock(object owner, Action playerInputCallback = null, bool disableLockSound = false);
     void Release(object owner, bool autoUnpause = true);
     void SwitchLock(object owner, bool isLocked);
     void SaveGameSpeed();

@@ -8,6 +8,7 @@ using Rendania.Model.Meta;
 using Rendania.Model.Goals;
 using Rendania.Model.Trade;
 using Rendania.Tutorial;
+using Rendania.WorldMap;
 
 namespace Rendania.Services
 {

@@ -6,7 +6,6 @@ using Rendania.Model.Configs;
 using Rendania.Model.State;
 using Rendania.View;
 using Rendania.WorldMap;
-using Rendania.WorldMap.Events;
 using Rendania.WorldMap.Model;
 using UniRx;
 using UnityEngine;

@@ -18,15 +18,15 @@ namespace Rendania.Services
 
         protected override Cysharp.Threading.Tasks.UniTask OnLoading()
         {
-            SetUpSlowUpdate(SelfUpdate, 0.1f, connectToTimeScale: true);
+            SetUpSlowUpdate(SelfUpdate, 0.1f, ignoreTimeScale: false);
             AddServicesLoadingCallback(PrepareForSeason);
             return base.OnLoading();
         }
 
         private void PrepareForSeason()
         {
-            // A season change is handled one frame late, through Delay(1).
-            Serviceable.CalendarService.OnSeasonChanged.Delay(1)
+            // A season change is handled one frame late, through DelayFrame(1).
+            Serviceable.CalendarService.OnSeasonChanged.DelayFrame(1)
                 .Subscribe(OnSeasonChanged)
                 .AddTo(DestroyToken);
 

@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using Cysharp.Threading.Tasks;
 using UniRx;
 using UnityEngine.Assertions;
-using Log = Rendania.Services.Log;
 
 namespace Rendania.Services {
     using View = Rendania.View.Popups;

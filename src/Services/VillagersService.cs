@@ -292,7 +292,7 @@ namespace Rendania.Services
             var list = Villagers.Values.ToList().Shuffle();
             for (int i = 0; i < amount; i++)
             {
-                list[i].Die(type, reasonKey, destroy: true, 25f, null);
+                list[i].Die(type, reasonKey, showDying: true, 25f, null);
             }
         }
 
@@ -307,7 +307,7 @@ namespace Rendania.Services
             List<Villager> list = Races[race].ShuffleToNew();
             for (int i = 0; i < amount; i++)
             {
-                list[i].Die(type, reasonKey, destroy: true, 25f, null);
+                list[i].Die(type, reasonKey, showDying: true, 25f, null);
             }
         }
 

@@ -301,7 +301,7 @@ public class SoundsManager : MB, ISoundsManager {
     private async UniTaskVoid Disable(AudioSource source, float length) {
         // Yields one frame first, so even the shortest effect is disabled no earlier than the next
         // frame.
-        await cancellationToken.Token.Yield();
+        await UniTask.Yield(cancellationToken.Token);
 
         // Ignores time scale, so effects end on schedule while the game is paused.
         await UniTask.Delay(

@@ -105,7 +105,7 @@ public class HorizontalLayout : MB
                 children.Add(child);
         }
 
-        Rendania.Log.Info($"Rebuild {children.Count} elements");
+        Log.Info($"Rebuild {children.Count} elements");
         Rebuild(children);
     }
 

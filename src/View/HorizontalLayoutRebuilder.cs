@@ -1,6 +1,5 @@
 using Rendania.View;
 using UnityEngine;
-using Log = Rendania.Log;
 using System.Linq;
 
 namespace Rendania.View

@@ -1,6 +1,7 @@
 using System;
 using TMPro;
 using UnityEngine;
+using Rendania.Services;
 
 namespace Rendania.View
 {

@@ -1,7 +1,6 @@
 using Cysharp.Threading.Tasks;
 using TMPro;
 using UnityEngine;
-using Log = Rendania.Log;
 
 namespace Rendania.View
 {

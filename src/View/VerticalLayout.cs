@@ -151,7 +151,7 @@ public class VerticalLayout : MB
                 children.Add(child);
         }
 
-        Rendania.Log.Info($"Rebuild {children.Count} elements");
+        Log.Info($"Rebuild {children.Count} elements");
         Rebuild(children);
         RegisterForUndo(gameObject, "Rebuild");
     }

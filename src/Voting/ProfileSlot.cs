@@ -46,8 +46,8 @@ namespace Rendania.Voting
         {
             newButton.AddCallback(CreateProfile);
             pickButton.AddCallback(PickProfile);
-            removeButton.AddCallback(RemoveProfile);
-            clearButton.AddCallback(ClearProfile);
+            removeButton.AddCallback(() => RemoveProfile().Forget());
+            clearButton.AddCallback(() => ClearProfile().Forget());
         }
 
         private void StartInputField()

@@ -57,7 +57,7 @@ namespace Rendania.WorldMap
             OpenPopup();
         }
 
-        private bool GenderPicked() => MetaStateService.Narration.handType != Hand.Undefined;
+        private bool GenderPicked() => (Hand)MetaStateService.Narration.handType != Hand.Undefined;
 
         private void OpenGenderPickPopup()
         {

@@ -1,4 +1,5 @@
 using UnityEngine;
+using Rendania.Model;
 
 namespace Rendania.WorldMap
 {

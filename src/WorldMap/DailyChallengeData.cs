@@ -17,8 +17,8 @@ namespace Rendania.WorldMap {
     public List<string> earlyModifiers = new();
     public List<string> lateModifiers = new();
     public List<string> embarkEffects = new();
-    public List<Model.Good> embarkGoods = new();
-    public List<Model.MetaCurrency> baseRewards = new();
+    public List<Rendania.Model.Good> embarkGoods = new();
+    public List<Rendania.Model.MetaCurrency> baseRewards = new();
 
   }
 }

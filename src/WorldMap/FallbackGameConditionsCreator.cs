@@ -15,7 +15,7 @@ namespace Rendania.WorldMap {
   public class FallbackGameConditionsCreator : RegularGameConditionsCreator {
 
     public void CreateConditions() {
-      CreateConditions(GetRandomBiome(), GenerateRandomCaravan(), GetDifficulty(), GetRandomField());
+      CreateConditions(GetRandomBiome(), GenerateRandomCaravan(), GetDifficulty(), GetRandomField(), 0);
     }
 
     BiomeModel GetRandomBiome()

@@ -3,8 +3,8 @@ namespace Rendania.Buildings.UI
     using TMPro;
     using UnityEngine;
     using UnityEngine.UI;
-    using View;
-    using View.HUD;
+    using Rendania.View;
+    using Rendania.View.HUD;
 
     /// <summary>
     /// Shows a recipe's name and grade icon, with a tooltip for the grade.

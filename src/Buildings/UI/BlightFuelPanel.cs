@@ -26,7 +26,7 @@ namespace Rendania.Buildings.UI
         void Start()
         {
             // Refreshed on a slow update rather than every frame.
-            SetUpSlowUpdate(SlowUpdate, trueRandomFalseIndex: true);
+            SetUpSlowUpdate(SlowUpdate, slightDesync: true);
         }
 
         public void SetUp()

@@ -3,8 +3,8 @@ namespace Rendania.Buildings.UI
     using System.Collections.Generic;
     using TMPro;
     using UnityEngine;
-    using View;
-    using View.HUD;
+    using Rendania.View;
+    using Rendania.View.HUD;
 
     /// <summary>
     /// Shows a building's construction cost and time, and hides itself when the building needs

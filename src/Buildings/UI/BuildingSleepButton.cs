@@ -1,7 +1,6 @@
 using Rendania.Model;
 using Rendania.Model.Configs;
 using Rendania.Services;
-using Rendania.Services.Debug;
 using Rendania.Services.UI;
 using Rendania.View.HUD;
 using RedBlueGames.Tools.TextTyper;

@@ -125,8 +125,8 @@ namespace Rendania.Buildings.UI
         void SetUpTooltipTrigger()
         {
             plowedFieldsTooltipTrigger.SetUp(
-                header: GetPlownTooltipHeader,
-                desc: GetPlownTooltipDesc
+                headerSource: GetPlownTooltipHeader,
+                descSource: GetPlownTooltipDesc
             );
         }
 

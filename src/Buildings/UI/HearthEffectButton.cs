@@ -123,7 +123,7 @@ namespace Rendania.Buildings.UI
         {
             // The picker value is re-synced every frame, and the picker accepts input only while
             // the goods are available.
-            picker.SetInteractable(hearth.HaveGoodsFor(recipe));
+            picker.SetInteractable(hearth.HaveGoodsFor(recipe), hearth.HaveGoodsFor(recipe));
             picker.UpdateValue(hearth.GetEffectLevel(recipe));
         }
 

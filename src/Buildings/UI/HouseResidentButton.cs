@@ -121,7 +121,7 @@ namespace Rendania.Buildings.UI
         {
             // Reachable only when the workplace button is visible, which requires a villager with
             // a workplace.
-            GameMB.GameInputService.Focus(villager.GetWorkplace(), isAction: true);
+            GameMB.GameInputService.Focus(villager.GetWorkplace(), pick: true);
         }
 
         string GetMainButtonTooltipDesc()

@@ -4,7 +4,7 @@ namespace Rendania.Buildings.UI
     using TMPro;
     using UnityEngine;
     using UnityEngine.UI;
-    using View;
+    using Rendania.View;
 
     /// <summary>
     /// Shows one steam-engine upgrade level's perk as an icon, with a tooltip built for the given

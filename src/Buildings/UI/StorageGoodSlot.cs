@@ -4,6 +4,7 @@ using Rendania.View.HUD;
 using TMPro;
 using UnityEngine;
 using UnityEngine.Events;
+using Rendania.WorldMap.UI.CustomGames;
 
 namespace Rendania.Buildings.UI
 {

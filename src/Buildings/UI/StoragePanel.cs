@@ -5,6 +5,7 @@ using System.Collections.Generic;
 using System.Linq;
 using UnityEngine;
 using UnityEngine.UI;
+using Rendania.WorldMap.UI.CustomGames;
 
 namespace Rendania.Buildings.UI
 {
@@ -164,8 +165,8 @@ namespace Rendania.Buildings.UI
 			base.EditorSetUp();
 
 			this.EnsureComponent(ref searchBar, "Content/Storage/SearchBar");
-			EnsureComponent(listSlotsParent, ref listSlotsParent, "Content/Storage/Scroll");
-			EnsureComponent(gridSlotsParent, ref gridSlotsParent, "Content/Storage/SimpleScroll");
+			EnsureComponent(listSlotsParent, out listSlotsParent, "Content/Storage/Scroll");
+			EnsureComponent(gridSlotsParent, out gridSlotsParent, "Content/Storage/SimpleScroll");
 			this.EnsureComponent(ref gridButton, "Content/Storage/Buttons/Grid");
 			this.EnsureComponent(ref listButton, "Content/Storage/Buttons/List");
 			this.EnsureArray(ref productionSlots);

@@ -3,7 +3,7 @@ namespace Rendania.Buildings.UI
     using System.Collections.Generic;
     using Model;
     using UnityEngine;
-    using View;
+    using Rendania.View;
 
     /// <summary>
     /// Lists the goods held in the workshop's ingredient storage, one slot each, and lets the

@@ -2,11 +2,12 @@ namespace Rendania.Buildings.UI
 {
     using System;
     using System.Collections.Generic;
+    using Rendania.Model;
     using Rendania.View.HUD;
     using Rendania.View.Popups.Recipes;
     using UnityEngine;
     using UnityEngine.UI;
-    using View;
+    using Rendania.View;
     using UniRx;
 
     /// <summary>

@@ -3,7 +3,7 @@ using Rendania.Buildings;
 using Rendania.Model;
 using Rendania.Model.State;
 using Rendania.Services;
-using Rendania.Services.Serviceable;
+using static Rendania.Services.Serviceable;
 using System;
 using System.Linq;
 using UnityEngine;

@@ -32,7 +32,7 @@ public class RaceTargetResolveCounter : GameMB, IPointerEnterHandler, IPointerEx
 	void UpdateRaceImpactCounter()
 	{
 		counter.text = MB.RichTextService.GetColoredCounter(GameMB.ResolveService.GetTargetResolveFor(race.Name),
-			addPlus: true);
+			forceNoPlus: false);
 	}
 
 	void IPointerEnterHandler.OnPointerEnter(PointerEventData eventData)

@@ -39,8 +39,8 @@ public class RaceTargetResolveTooltip : Tooltip
 			return amount.ToString("00.0000");
 
 		if (!colored)
-			return MB.RichTextService.GetFormatedCounter(amount.RoundToIntMath(), addPlus: true);
-		return MB.RichTextService.GetColoredCounter(amount.RoundToIntMath(), addPlus: true);
+			return MB.RichTextService.GetFormatedCounter(amount.RoundToIntMath(), forceNoPlus: false);
+		return MB.RichTextService.GetColoredCounter(amount.RoundToIntMath(), forceNoPlus: false);
 	}
 
 	protected override void EditorSetUp()

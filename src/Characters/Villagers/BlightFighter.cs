@@ -21,6 +21,7 @@ namespace Rendania.Characters.Villagers
         public enum DeliveryPhase
         {
             None,
+            Idle = None,
             GoingToStorage,
             GoingToPost,
         }
@@ -28,6 +29,7 @@ namespace Rendania.Characters.Villagers
         public enum FightingPhase
         {
             None,
+            Idle = None,
             GoingForFuel,
             GoingToCyst,
             Waiting,
@@ -37,6 +39,7 @@ namespace Rendania.Characters.Villagers
         public enum ProducingPhase
         {
             None,
+            Idle = None,
             GoingToPost,
             Producing,
         }

@@ -34,7 +34,8 @@ namespace Rendania.Characters.Villagers
         {
             None,
             GoingToStorage,
-            GoingToInstitution
+            GoingToInstitution,
+            Delivering
         }
 
         /// <summary>

@@ -34,6 +34,7 @@ namespace Rendania.Characters.Villagers
         public enum ProducingPhase
         {
             None,
+            Idle = None,
             GoingToCollector,
             Producing
         }
@@ -51,6 +52,7 @@ namespace Rendania.Characters.Villagers
         public enum StoringPhase
         {
             None,
+            Idle = None,
             GoingToCollector,
             ReturningToStorage
         }

@@ -14,6 +14,7 @@ namespace Rendania.Characters.Villagers
         public enum PlantingPhase
         {
             None,
+            Idle = None,
             GoingToField,
             Planting
         }
@@ -21,6 +22,7 @@ namespace Rendania.Characters.Villagers
         public enum HarvestingPhase
         {
             None,
+            Idle = None,
             GoingToField,
             Harvesting,
             GoingToFarm
@@ -29,6 +31,7 @@ namespace Rendania.Characters.Villagers
         public enum StoringPhase
         {
             None,
+            Idle = None,
             GoingToFarm,
             ReturningToStorage
         }
@@ -36,6 +39,7 @@ namespace Rendania.Characters.Villagers
         public enum PlowingPhase
         {
             None,
+            Idle = None,
             GoingToField,
             Plowing
         }

@@ -18,8 +18,8 @@ namespace Rendania.Characters.Villagers
     /// Phases are compared with &lt; and &gt;, so their declaration order is the resume order;
     /// reordering breaks every skip check.
     /// </summary>
-    public enum GatheringPhase { None, GoingToResource, Gathering, ReturningToCamp, }
-    public enum StoringPhase { None, GoingToCamp, ReturningToStorage, }
+    public enum GatheringPhase { None, Idle = None, GoingToResource, Gathering, ReturningToCamp, }
+    public enum StoringPhase { None, Idle = None, GoingToCamp, ReturningToStorage, }
 
     /// <summary>
     /// The only copy of the phases and target; Restore reads it back after load.

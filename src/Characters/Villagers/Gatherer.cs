@@ -17,8 +17,8 @@ namespace Rendania.Characters.Villagers
     /// <summary>
     /// Phase order matters: the skip checks compare them with &lt; and &gt;.
     /// </summary>
-    public enum GatheringPhase { None, GoingToResource, Gathering, ReturningToHut, }
-    public enum StoringPhase { None, GoingToHut, ReturningToStorage, }
+    public enum GatheringPhase { None, Idle = None, GoingToResource, Gathering, ReturningToHut, }
+    public enum StoringPhase { None, Idle = None, GoingToHut, ReturningToStorage, }
 
     GathererState state;
     GathererHut gathererHut;

@@ -225,6 +225,7 @@ namespace Rendania.Characters.Villagers
         public enum ProducingPhase
         {
             None,
+            NotProducing = None,
             GoingToExtractor,
             Producing
         }

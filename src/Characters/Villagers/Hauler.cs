@@ -545,6 +545,7 @@ namespace Rendania.Characters.Villagers
         public enum DeliveryPhase
         {
             None,
+            Finished = None,
             GoingToStorage,
             GoingToServedBuilding
         }
@@ -552,6 +553,7 @@ namespace Rendania.Characters.Villagers
         public enum StoringPhase
         {
             None,
+            Finished = None,
             GoingToServedBuilding,
             ReturningToStorage
         }

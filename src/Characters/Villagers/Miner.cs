@@ -287,7 +287,8 @@ namespace Rendania.Characters.Villagers
         {
             None,
             GoingToMine,
-            Mining
+            Mining,
+            ReturningToStorage
         }
 
         public enum StoringPhase

@@ -2,7 +2,7 @@ using System;
 using Cysharp.Threading.Tasks;
 using Rendania.Buildings;
 using Rendania.Services;
-using Rendania.Services.Serviceable;
+using static Rendania.Services.Serviceable;
 using UnityEngine.Assertions;
 
 namespace Rendania.Characters.Villagers
@@ -217,6 +217,7 @@ namespace Rendania.Characters.Villagers
         public enum ProducingPhase
         {
             None,
+            Idling = None,
             GoingToRainCatcher,
             Producing
         }

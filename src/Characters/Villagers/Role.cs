@@ -1,6 +1,6 @@
 using Cysharp.Threading.Tasks;
 using Rendania.Model;
-using Rendania.Services.Serviceable;
+using static Rendania.Services.Serviceable;
 using DG.Tweening;
 using Rendania.Buildings;
 using Rendania.MapObjects;
@@ -71,7 +71,7 @@ namespace Rendania.Characters.Villagers
         protected void Release()
         {
             // Leaving a profession always sends the villager home.
-            VillagersService.ReleaseFromProfession(villager, returnHome: true);
+            VillagersService.ReleaseFromProfession(villager);
         }
 
         public virtual bool CanRest() => true;

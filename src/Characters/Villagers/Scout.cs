@@ -4,7 +4,7 @@ using Rendania.Buildings;
 using Rendania.MapObjects;
 using Rendania.Model;
 using Rendania.Services;
-using Rendania.Services.Serviceable;
+using static Rendania.Services.Serviceable;
 using UnityEngine;
 using UnityEngine.Assertions;
 
@@ -446,6 +446,7 @@ namespace Rendania.Characters.Villagers
         public enum DeliveryPhase
         {
             None,
+            Idling = None,
             GoingToStorage,
             GoingToRelic
         }
@@ -453,6 +454,7 @@ namespace Rendania.Characters.Villagers
         public enum StoringPhase
         {
             None,
+            Idling = None,
             GoingToRelic,
             ReturningToStorage
         }
@@ -460,6 +462,7 @@ namespace Rendania.Characters.Villagers
         public enum WorkingPhase
         {
             None,
+            Idling = None,
             GoingToRelic,
             Working
         }

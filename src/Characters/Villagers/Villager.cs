@@ -9,7 +9,6 @@ using Rendania.Model.Effects;
 using Rendania.Services;
 using Rendania.Services.UI;
 using Rendania.Services.World;
-using Rendania.Tween;
 using JetBrains.Annotations;
 using Pathfinding;
 using UniRx;

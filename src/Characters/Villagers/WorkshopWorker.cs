@@ -3,7 +3,6 @@ using Cysharp.Threading.Tasks;
 using Rendania.Buildings;
 using Rendania.Model;
 using Rendania.Services;
-using Rendania.Services.Save;
 using UniRx;
 using UnityEngine.Assertions;
 
@@ -33,9 +32,9 @@ namespace Rendania.Characters.Villagers
         /// Phase values are ordered; code compares them with &lt; and &gt; to skip steps already
         /// done before a save, so keep the declaration order.
         /// </summary>
-        public enum DeliveryPhase { None, GoingToStorage, GoingToWorkshop }
-        public enum ProducingPhase { None, GoingToWorkshop, Producing }
-        public enum StoringPhase { None, GoingToWorkshop, ReturningToStorage }
+        public enum DeliveryPhase { None, Idling = None, GoingToStorage, GoingToWorkshop }
+        public enum ProducingPhase { None, Idling = None, GoingToWorkshop, Producing }
+        public enum StoringPhase { None, Idling = None, GoingToWorkshop, ReturningToStorage }
 
 
         /// <summary>

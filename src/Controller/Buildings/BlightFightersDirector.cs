@@ -89,15 +89,15 @@ namespace Rendania.Controller.Buildings
         }
 
         /// <summary>
-        /// A commander must be alive, have the blight fighter profession, and have a fighting level
-        /// of High or above.
+        /// A commander must be alive, have the blight fighter profession, and be waiting at a cyst
+        /// or fighting.
         /// </summary>
         private bool IsValidCommander(Villager villager)
         {
             return villager != null
                    && villager.IsAlive()
                    && villager.professionModel.Logic == ProfessionLogic.BlightFighter
-                   && villager.GetRole<BlightFighter>().Fighting >= FightingLevel.High;
+                   && villager.GetRole<BlightFighter>().Fighting >= BlightFighter.FightingPhase.Waiting;
         }
     }
 }

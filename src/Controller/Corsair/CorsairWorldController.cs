@@ -1,7 +1,6 @@
 using Cysharp.Threading.Tasks;
 using UniRx;
 using UnityEngine;
-using Log = Rendania.View.Log;
 
 namespace Rendania.Controller.Corsair
 {

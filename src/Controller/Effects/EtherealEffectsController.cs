@@ -80,7 +80,7 @@ namespace Rendania.Controller.Effects {
 			// Must be read before the lock pauses time, or it would always be true.
 			wasPausedBeforePick = TimeScaleService.IsPaused();
 
-			TimeScaleService.Lock(this, OnPlayerInput, pause: true);
+			TimeScaleService.Lock(this, OnPlayerInput);
 		}
 
 		private void Release(bool autoUnpause)

@@ -64,17 +64,17 @@ namespace Rendania.Controller.Effects {
 		private void Release()
 		{
 			// Keeps the pause after an order is picked; only the decision popup path unpauses.
-			TimeScaleService.Release(this, autoUnpauseTimeScale: false);
+			TimeScaleService.Release(this, autoUnpause: false);
 		}
 
 		private void ReleaseAndUnpase()
 		{
-			TimeScaleService.Release(this, autoUnpauseTimeScale: true);
+			TimeScaleService.Release(this, autoUnpause: true);
 		}
 		
 		private void Lock()
 		{
-			TimeScaleService.Lock(this, OnPlayerInput, pause: true);
+			TimeScaleService.Lock(this, OnPlayerInput);
 		}
 		
 		private void OnPlayerInput()

@@ -1,7 +1,7 @@
 using Rendania.Characters.Villagers;
 using Rendania.Model.Effects;
 using Rendania.Services;
-using Rendania.Services.Serviceable;
+using static Rendania.Services.Serviceable;
 using UniRx;
 using UnityEngine;
 using UnityEngine.Assertions;

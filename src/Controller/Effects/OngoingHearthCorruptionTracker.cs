@@ -1,7 +1,7 @@
 using System.Linq;
 using Rendania.Model.Effects;
 using Rendania.Services;
-using Rendania.Services.Serviceable;
+using static Rendania.Services.Serviceable;
 using UnityEngine;
 using UnityEngine.Assertions;
 

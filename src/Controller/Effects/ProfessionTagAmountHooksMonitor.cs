@@ -3,7 +3,7 @@ using Rendania.Characters.Villagers;
 using Rendania.Model;
 using Rendania.Model.Effects;
 using Rendania.Services;
-using Rendania.Services.Serviceable;
+using static Rendania.Services.Serviceable;
 using UniRx;
 using UnityEngine;
 using UnityEngine.Assertions;

@@ -4,7 +4,7 @@ using Rendania.Model;
 using Rendania.Model.Effects;
 using Rendania.Model.State;
 using Rendania.Services;
-using Rendania.Services.Serviceable;
+using static Rendania.Services.Serviceable;
 using UniRx;
 using UnityEngine;
 using UnityEngine.Assertions;

@@ -2,7 +2,7 @@ using System.Linq;
 using Rendania.Buildings;
 using Rendania.Model.Effects;
 using Rendania.Services;
-using Rendania.Services.Serviceable;
+using static Rendania.Services.Serviceable;
 using UniRx;
 using UnityEngine;
 using UnityEngine.Assertions;

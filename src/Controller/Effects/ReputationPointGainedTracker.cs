@@ -1,5 +1,5 @@
 using Rendania.Model.Effects;
-using Rendania.Services.Serviceable;
+using static Rendania.Services.Serviceable;
 using UnityEngine.Assertions;
 
 namespace Rendania.Controller.Effects

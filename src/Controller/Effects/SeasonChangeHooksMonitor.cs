@@ -1,6 +1,6 @@
 using Rendania.Model;
 using Rendania.Model.Effects;
-using Rendania.Services.Serviceable;
+using static Rendania.Services.Serviceable;
 using UniRx;
 using UnityEngine;
 using UnityEngine.Assertions;

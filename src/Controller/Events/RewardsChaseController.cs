@@ -131,7 +131,7 @@ namespace Rendania.Controller.Events
         private List<GladeState> GetAllDangerousGlades(Vector2Int field)
         {
             return Glades
-                .Where(g => g.dangerLevel >= GladeDangerLevel.Dangerous
+                .Where(g => g.dangerLevel >= DangerLevel.Dangerous
                             && !g.hasRewardChase)
                 .OrderBy(g => Vector2Int.Distance(
                     GladesService.GetFieldInTheMiddle(g), field))

@@ -5,6 +5,7 @@ using UnityEngine;
 using System;
 using System.Linq;
 using System.Collections.Generic;
+using Rendania.View;
 
 namespace Rendania.Controller.Generator
 {

@@ -325,7 +325,7 @@ namespace Rendania.Controller.Generator
                 {
                     // Lists only cells whose resource is none.
                     if (!glade.resources[x, y].IsNone()) continue;
-                    fieldList.Add(new(x, y) + pos);
+                    fieldList.Add(new Vector2Int(x, y) + pos);
                 }
             }
 

@@ -4,7 +4,6 @@ using Rendania.MapObjects;
 using Rendania.Model;
 using Rendania.Model.State;
 using Rendania.Services;
-using Rendania.World.Regions;
 using Newtonsoft.Json;
 using Pathfinding;
 using System.Collections;

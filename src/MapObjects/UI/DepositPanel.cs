@@ -7,6 +7,7 @@ using Rendania.View.HUD;
 using TMPro;
 using UnityEngine;
 using UnityEngine.UI;
+using Rendania.Buildings;
 
 namespace Rendania.MapObjects.UI
 {

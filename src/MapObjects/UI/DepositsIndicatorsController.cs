@@ -12,7 +12,6 @@ using Sirenix.OdinInspector;
 using UnityEngine.Serialization;
 using Sirenix.Serialization;
 using Rendania;
-using Rendania.Camera;
 using Rendania.Buildings.Orders;
 using Rendania.Buildings.UI;
 using Rendania.Services;

@@ -1,6 +1,5 @@
 using Rendania.Buildings;
 using Rendania.Characters;
-using Rendania.Characters.Debug;
 using Rendania.Controller;
 using Rendania.Model.Effects;
 using Rendania.WorldMap;
@@ -26,6 +25,7 @@ namespace Rendania.Model.Configs
 	{
 		Development = 0,
 		InternalDevelopment = 1,
+		Dev = InternalDevelopment,
 		Release = 2
 	}
 }

@@ -21,7 +21,7 @@ namespace Rendania.Model.Effects
     public override string GetAmountText() => $"{amount:+0;-0}";
     public override int GetIntAmount() => amount;
     protected override Sprite GetDefaultIcon() => overrideIcon;
-    protected override Color GetTypeColor() => GetAmountColor(amount, invert: false);
+    protected override Color GetTypeColor() => GetAmountColor(amount, reversed: false);
 
   }
 }

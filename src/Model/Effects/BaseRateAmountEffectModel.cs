@@ -17,7 +17,7 @@ namespace Rendania.Model.Effects
     public override string GetAmountText() => GetPercentage(amount);
     public override float GetFloatAmount() => amount;
     protected override Sprite GetDefaultIcon() => overrideIcon;
-    protected override Color GetTypeColor() => GetAmountColor(amount, invert: false);
+    protected override Color GetTypeColor() => GetAmountColor(amount, reversed: false);
 
   }
 }

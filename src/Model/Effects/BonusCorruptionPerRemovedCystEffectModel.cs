@@ -34,7 +34,7 @@ namespace Rendania.Model.Effects
     public override string GetRawAmountText() => $"{amount:0;0}";
     public override int GetIntAmount() => amount;
     protected override Sprite GetDefaultIcon() => overrideIcon;
-    protected override Color GetTypeColor() => GetAmountColor(amount, invert: true);
+    protected override Color GetTypeColor() => GetAmountColor(amount, reversed: true);
     public override bool HasImpactOn(Buildings.BuildingModel building) => building is Buildings.BlightPostModel;
     /// <summary>
     /// Only offered while blight is active.

@@ -21,7 +21,7 @@ namespace Rendania.Model.Effects
     }
 
     public override bool HasImpactOn(Buildings.BuildingModel building) => false;
-    protected override Color GetTypeColor() => GetAmountColor(amount, invert: true);
+    protected override Color GetTypeColor() => GetAmountColor(amount, reversed: true);
 
   }
 }

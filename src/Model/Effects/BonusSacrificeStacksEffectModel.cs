@@ -35,7 +35,7 @@ namespace Rendania.Model.Effects
     public override string GetRawAmountText() => $"{amount:0;0}";
     public override int GetIntAmount() => amount;
     protected override Sprite GetDefaultIcon() => overrideIcon;
-    protected override Color GetTypeColor() => GetAmountColor(amount, invert: true);
+    protected override Color GetTypeColor() => GetAmountColor(amount, reversed: true);
     public override bool HasImpactOn(BuildingModel building) => building is HearthModel;
     /// <summary>
     /// Not offered while hearth sacrifice is blocked.

@@ -12,7 +12,7 @@ namespace Rendania.Model.Effects
     public override bool IsPerk => true;
     public override bool IsPositive => perk.IsPositive;
 
-    protected override string FormatedDescription => TryFormat(description.Text, perk.DisplayName, perk.GetDescription(), building.displayName);
+    protected override string FormatedDescription => TryFormat(description.Text, perk.DisplayName, perk.GetDescription(null), building.displayName);
 
     protected override string GetDescriptionInfo => "{0} - perk name, {1} - perk description, {2} - building display name";
 

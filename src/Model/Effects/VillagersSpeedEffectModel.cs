@@ -4,7 +4,6 @@ using Sirenix.OdinInspector;
 using Sirenix.Serialization;
 using System;
 using UnityEngine;
-using static Rendania.WorldConstants;
 
 namespace Rendania.Model.Effects {
   /// <summary>

@@ -3,7 +3,6 @@ using Sirenix.OdinInspector;
 using Sirenix.Serialization;
 using System.Collections.Generic;
 using UnityEngine;
-using static Rendania.WorldConstants;
 
 namespace Rendania.Model.Effects {
   /// <summary>

@@ -3,7 +3,6 @@ using Rendania.Characters.Villagers;
 using Sirenix.OdinInspector;
 using Sirenix.Serialization;
 using UnityEngine;
-using static Rendania.WorldConstants;
 
 namespace Rendania.Model.Effects {
   /// <summary>

@@ -36,7 +36,7 @@ namespace Rendania.Model.Goals
 
         public void ReputationGained(GoalState state, Services.ReputationChange change)
         {
-            if (change.source != Services.ReputationChangeSource.Resolve)
+            if (change.source != Rendania.Services.ReputationChangeSource.Resolve)
                 return;
 
             if (!IsSufficientDifficulty())

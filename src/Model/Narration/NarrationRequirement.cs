@@ -29,7 +29,7 @@ namespace Rendania.Model.Narration
     public class SealCompletedRequirement : NarrationRequirement
     {
         [SerializeField] WorldSealModel seal;
-        protected override bool IsRequirementMeet() => MetaStateService.Stats.highestWonSeal.IsSome() &&
+        protected override bool IsRequirementMeet() => MetaStateService.Stats.highestWonSeal.IsNotNone() &&
             Settings.GetWorldSeal(MetaStateService.Stats.highestWonSeal).difficulty.index >= seal.difficulty.index;
     }
 
@@ -40,7 +40,7 @@ namespace Rendania.Model.Narration
     public class SealNotCompletedRequirement : NarrationRequirement
     {
         [SerializeField] WorldSealModel seal;
-        protected override bool IsRequirementMeet() => MetaStateService.Stats.highestWonSeal.IsSome() &&
+        protected override bool IsRequirementMeet() => MetaStateService.Stats.highestWonSeal.IsNotNone() &&
             Settings.GetWorldSeal(MetaStateService.Stats.highestWonSeal).difficulty.index < seal.difficulty.index;
     }
     

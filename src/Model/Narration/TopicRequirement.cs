@@ -1,3 +1,4 @@
+using Rendania.Services;
 using UnityEngine;
 
 namespace Rendania.Model.Narration

@@ -1,3 +1,4 @@
+using Rendania.Services;
 using System;
 using UnityEngine;
 

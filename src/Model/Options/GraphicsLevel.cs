@@ -16,6 +16,7 @@ namespace Rendania.Model.Options
 	public enum GraphicsLevel
 	{
 		Custom = 0,
+		UltraLow = Custom,
 		High = 1 << 0,
 		Medium = 1 << 1,
 		Low = 1 << 2,

@@ -5,6 +5,7 @@ using Rendania.Model.Orders;
 using Rendania.Services;
 using Rendania.View;
 using UnityEngine;
+using Rendania.Buildings;
 
 namespace Rendania.Model.Orders
 {

@@ -1,7 +1,6 @@
 using Cysharp.Threading.Tasks;
 
 namespace Rendania.Model.SaveSupport {
-  public enum SaveCorruptionDecision { Restore, Delete }
 
   public class SaveCorruptionTask {
 

@@ -11,7 +11,7 @@ using Rendania.MapObjects;
 using Rendania.Model.Effects;
 using Rendania.Model.Goals;
 using Newtonsoft.Json;
-using OrdersState = Rendania.Controller.OrdersState;
+using OrdersState = Rendania.Model.State.OrdersState;
 
 namespace Rendania.Model.State
 {

@@ -9,7 +9,7 @@ namespace Rendania.Narration.UI {
 /// Lets the player pick a hand type for the narration; once one is picked, closing it opens the
 /// home popup.
 /// </summary>
-public class GenderPickPopup : Popup {
+public class GenderPickPopup : Popup, IWorldObject {
 
     [SerializeField]
     private Button hideButton;

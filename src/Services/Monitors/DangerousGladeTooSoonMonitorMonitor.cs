@@ -5,7 +5,7 @@ using UnityEngine;
 
 namespace Rendania.Services.Monitors {
 	/// <summary>
-	/// Alerts when trees next to a glade of Mixed danger or higher are marked for cutting before
+	/// Alerts when trees next to a Dangerous or Forbidden glade are marked for cutting before
 	/// enough orders are completed.
 	/// </summary>
 	public class DangerousGladeTooSoonMonitorMonitor : GameMonitor {
@@ -85,7 +85,7 @@ namespace Rendania.Services.Monitors {
 			// Only the first dangerous glade found is checked; other dangerous glades do not raise
 			// this alert.
 			var glade = GladesService.Glades
-				.FirstOrDefault(g => g.dangerLevel >= DangerLevels.Mixed);
+				.FirstOrDefault(g => g.dangerLevel >= Buildings.DangerLevel.Dangerous);
 
 			return glade != null && glade.fields.Any(AnyNeighbourTreeMarked);
 		}

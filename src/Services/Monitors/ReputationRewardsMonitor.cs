@@ -113,6 +113,6 @@ namespace Rendania.Services.Monitors
         /// Time counts only from this tutorial phase on, so rewards earned earlier do not start the
         /// delay.
         /// </summary>
-        bool ShouldCountTime() => Serviceable.TutorialService.Phase.Value >= Phase.BookOfLawAndTraderQuest;
+        bool ShouldCountTime() => Serviceable.TutorialService.Phase.Value >= Tutorial.Model.TutorialPhase.BookOfLawAndTraderQuest;
     }
 }

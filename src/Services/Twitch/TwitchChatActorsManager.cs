@@ -272,6 +272,22 @@ namespace Rendania.Services.Twitch {
                 : GladesService.Glades.Count(GladesService.IsDangerous)
             ) + removed - CountActors();
 
+        /// <summary>
+        /// Team members who are no actors yet, those never added first and then the ones added
+        /// longest ago, no more than the free slots and representations allow.
+        /// </summary>
+        List<string> FindNewActors(int amount, int removed) {
+            var count = Mathf.Min(amount, GetFreeRepresentations(removed));
+            if (count <= 0)
+                return null;
+
+            return GetEntireFaction()
+                .Where(IsNotActor)
+                .OrderBy(user => lastUsers.LastIndexOf(user))
+                .Take(count)
+                .ToList();
+        }
+
         List<ChatGameActorState> GetActorsToRemove() {
             actorsToRemoveCache.Clear();
             foreach (var actor in actors) {

@@ -45,7 +45,7 @@ namespace Rendania.Services.Twitch
         public bool CanStartPollFor(IPickState pick)
         {
             if (!IsPollSystemActive()) return false;
-            if (GetMode(pick) == TwitchPollMode.None) return false;
+            if (GetMode(pick) == TwitchPollMode.Inactive) return false;
             // A choice with one option or fewer needs no vote.
             if (pick.OptionsAmount <= 1) return false;
             return !HavePollFor(pick);
@@ -161,7 +161,7 @@ namespace Rendania.Services.Twitch
 
             var mode = GetMode(pick);
 
-            if (mode == TwitchPollMode.None) return false;
+            if (mode == TwitchPollMode.Inactive) return false;
             // Manual mode requires a vote only when a poll was actually started for this pick.
             return mode == TwitchPollMode.Automatic || HavePollFor(pick);
         }

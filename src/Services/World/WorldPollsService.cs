@@ -38,7 +38,7 @@ namespace Rendania.Services.World
         public bool HavePollForCaravan()
         {
             // A poll needs both the poll system active and the caravan poll mode switched on.
-            if (!Serviceable.TwitchPollService.IsPollSystemActive() || Serviceable.TwitchPrefsService.CaravanPollMode.Value == PollMode.Off)
+            if (!Serviceable.TwitchPollService.IsPollSystemActive() || Serviceable.TwitchPrefsService.CaravanPollMode.Value == Twitch.TwitchPollMode.Inactive)
                 return false;
             return Serviceable.TwitchPollService.HavePollFor(GetCaravanPickState());
         }

@@ -14,6 +14,6 @@ namespace Rendania.Tools.Runtime
 		/// <summary>
 		/// The penalty has its own service call and uses the Other source.
 		/// </summary>
-		public static void AddReputationPenalty(float amount) { ReputationService.AddReputationPenalty(amount, ReputationChangeSource.Other); }
+		public static void AddReputationPenalty(float amount) { ReputationService.AddReputationPenalty(amount, ReputationChangeSource.Other, false); }
 	}
 }

@@ -1,4 +1,3 @@
-using Rendania.Map;
 using Rendania.Model;
 using Rendania.Services;
 using UnityEngine;

@@ -2,7 +2,6 @@ using Rendania.Buildings.Orders;
 using Rendania.MVC.View;
 using Rendania.Orders;
 using Rendania.Services;
-using Rendania.View.HUD.Popups;
 using Rendania.WorldMap;
 using QFSW.QC;
 using UnityEngine;
@@ -25,7 +24,7 @@ namespace Rendania.Tools.Runtime
 			}
 		}
 
-		public static void Finish() { WorldCalendarService.ForceCycleEnd(instantly: true); }
+		public static void Finish() { WorldCalendarService.ForceCycleEnd(true); }
 
 		public static void RandomizeEmbark() { MetaStateService.RandomizeGameConditions(); }
 

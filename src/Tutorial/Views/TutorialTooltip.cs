@@ -95,6 +95,15 @@ namespace Rendania.Tutorial.Views
         .OnComplete( TryToDisable );
     }
 
+    /// <summary>
+    /// Hides at once, with no fade and no finished event.
+    /// </summary>
+    public void ForceHide()
+    {
+      isShown = false;
+      SetActive( false );
+    }
+
     async UniTask TypeAllTexts( string[] texts, float firstDelay )
     {
       // Skipping animation shows only the first text; later keys are ignored.

@@ -141,9 +141,9 @@ namespace Rendania.View.HUD {
             showingTooltip = true;
 
             GetTooltip()?.Show(RectTransform, model,
-                canExpand: true,
-                fullDescription: false,
-                settings: tooltipSettings?.settings);
+                showFootnote: true,
+                showRecipes: false,
+                tooltipSettings: tooltipSettings?.settings);
         }
 
         void HideTooltip() {

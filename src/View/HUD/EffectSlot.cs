@@ -268,7 +268,7 @@ namespace Rendania.View.HUD {
 
             void ShowBuilding(RectTransform rect, TooltipSettings settings, BuildingModel building) {
                 var next = TooltipsService.Get<BuildButtonTooltip>();
-                next.Show(rect, building, settings: settings);
+                next.Show(rect, building, false, true, settings);
                 current = next;
             }
 

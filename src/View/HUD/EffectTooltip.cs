@@ -31,7 +31,7 @@ namespace Rendania.View.HUD
             RectTransform target,
             TooltipSettings settings,
             EffectModel model,
-            bool frameColorByPositive,
+            bool frameColorByPositive = false,
             string footnote = null
         )
         {

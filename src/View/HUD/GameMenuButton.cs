@@ -1,6 +1,7 @@
 using UnityEngine;
 using UnityEngine.UI;
 using UnityEngine.Assertions;
+using UniRx;
 
 namespace Rendania.View.HUD
 {
@@ -12,6 +13,11 @@ namespace Rendania.View.HUD
         {
             // Wiring waits for the game to be ready.
             CallWhenGameReady(StartButton);
+        }
+
+        void StartButton()
+        {
+            button.AddCallback(() => GameBlackboardService.OnGameMenuRequested.OnNext(Unit.Default));
         }
 
         void EditorSetUp()

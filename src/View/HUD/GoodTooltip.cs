@@ -24,13 +24,13 @@ namespace Rendania.View.HUD
         private int amount;
         private GoodTooltipMode mode;
 
-        public void Show(RectTransform target, TooltipSettings settings, Model.Good good, GoodTooltipMode mode, string footnote = null)
+        public void Show(RectTransform target, TooltipSettings settings, Model.Good good, GoodTooltipMode mode = GoodTooltipMode.Default, string footnote = null)
         {
             // A Good carries its own amount, which the Sum modes multiply the unit value by.
             this.Show(target, settings, MB.Settings.GetGood(good), good.amount, mode, footnote);
         }
 
-        public void Show(RectTransform target, TooltipSettings settings, Model.GoodModel model, GoodTooltipMode mode, string footnote = null)
+        public void Show(RectTransform target, TooltipSettings settings, Model.GoodModel model, GoodTooltipMode mode = GoodTooltipMode.Default, string footnote = null)
         {
             // A bare model has no quantity, so the amount defaults to 1 and a Sum label shows unit
             // value twice.

@@ -56,7 +56,7 @@ namespace Rendania.View.HUD
         private void PrepareUpdate()
         {
             // Realtime interval, so trends keep refreshing while game time is paused.
-            MB.RXService.Interval(5, realtime: true)
+            MB.RXService.Interval(5, ignoreTimeScale: true)
             .Subscribe(_ => UpdateTrend())
             .AddTo(this);
         }
@@ -121,7 +121,7 @@ namespace Rendania.View.HUD
         {
             EnsureComponent(tooltipSettings, out tooltipSettings);
             EnsureComponent(icon, out icon);
-            EnsureComponent(trigger, out trigger, index: 1);
+            EnsureComponent(trigger, out trigger, parentsUp: 1);
         }
     }
 }

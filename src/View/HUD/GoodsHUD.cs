@@ -70,9 +70,9 @@ namespace Rendania.View.HUD
 
         private void SetUpHearthSacreficeMarker() => heartSacrificeMarker.SetUp(categoriesSlots);
 
-        private void SetUpTrackedCategory() => trackedSlot.SetUp(model: null,
+        private void SetUpTrackedCategory() => trackedSlot.SetUp(category: null,
             OnCategoryClicked,
-            onActivationChanged: RebuildLayout);
+            activationCallback: RebuildLayout);
 
         private void SetUpCategories()
         {

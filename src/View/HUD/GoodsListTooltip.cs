@@ -29,7 +29,7 @@ namespace Rendania.View.HUD
         /// <summary>
         /// The other Show overloads convert their input to a list and end here.
         /// </summary>
-        public void Show(RectTransform target, IList<Good> goods, Good picked)
+        public void Show(RectTransform target, IList<Good> goods, Good picked = default)
         {
             this.goods = goods;
             this.picked = picked;

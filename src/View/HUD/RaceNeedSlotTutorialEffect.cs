@@ -26,7 +26,7 @@ namespace Rendania.View.HUD
             // arrives.
             TutorialService.Phase
                 .Where(p => p == TutorialPhase.Needs)
-                .Delay(GetDelay())
+                .Delay(System.TimeSpan.FromSeconds(GetDelay()))
                 .Subscribe(_ => highlight.Highlight())
                 .AddTo(this);
             TutorialService.Phase

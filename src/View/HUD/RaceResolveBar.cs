@@ -45,7 +45,7 @@ public class RaceResolveBar : GameMB
         UpdateTresholdBars();
 
         SetUpTrigger();
-        SetUpUpdate(SelfUpdate, updateEveryFrame: true);
+        SetUpUpdate(SelfUpdate);
     }
 
     void SetUpTrigger()

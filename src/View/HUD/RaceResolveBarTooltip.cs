@@ -26,7 +26,7 @@ namespace Rendania.View.HUD
     {
         // Updating every frame calls the sources, so they must be set by Show before this first
         // runs, or the null delegates throw.
-        SetUpUpdate(UpdateStaticTexts, updateEveryFrame: true);
+        SetUpUpdate(UpdateStaticTexts);
     }
 
     public void Show(RectTransform target, RaceModel race, Func<string> headerSource, Func<string> descSource)

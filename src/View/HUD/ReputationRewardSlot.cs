@@ -138,7 +138,7 @@ namespace Rendania.View.HUD
     void ShowTooltip()
     {
       // The tooltip may not exist; the null-conditional makes both calls do nothing then.
-      MB.TooltipsService.Get<BuildButtonTooltip>()?.Show(RectTransform, model, false, showAllDetails: true, tooltipSettings.settings);
+      MB.TooltipsService.Get<BuildButtonTooltip>()?.Show(RectTransform, model, false, showRecipes: true, tooltipSettings.settings);
     }
 
     void HideTooltip()

@@ -72,7 +72,7 @@ namespace Rendania.View.Loading
             if(!MB.TextsService.Loaded)
                 return;
             
-            tipRoutine = MB.RXService.Interval(MB.Settings.tipsConfig.interval, isRealtime: true)
+            tipRoutine = MB.RXService.Interval(MB.Settings.tipsConfig.interval, ignoreTimeScale: true)
                 .Subscribe(_ => ShowTip())
                 .AddTo(this);
             

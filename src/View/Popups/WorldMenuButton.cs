@@ -1,5 +1,6 @@
 using Rendania.View.Popups;
 using Sirenix.OdinInspector;
+using UniRx;
 using UnityEngine;
 using UnityEngine.UI;
 
@@ -13,6 +14,11 @@ namespace Rendania.View.Popups
     {
       // The button is wired only after the map is ready.
       CallWhenMapReady( StartButton );
+    }
+
+    private void StartButton()
+    {
+      button.AddCallback( () => WorldBlackboardService.OnWorldMenuRequested.OnNext( Unit.Default ) );
     }
 
     private void EditorSetUp()

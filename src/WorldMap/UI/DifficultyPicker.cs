@@ -9,7 +9,6 @@ using UniRx;
 using UnityEngine;
 using UnityEngine.EventSystems;
 using UnityEngine.Events;
-using Tooltip = Rendania.View.Tooltips.Tooltip;
 
 namespace Rendania.WorldMap.UI {
 

@@ -146,7 +146,7 @@ public class DifficultyTooltipAscensionSlot : MB {
     /// settings ask for it.
     /// </summary>
     public void SetUp(AscensionModifierModel model, int index) {
-        label.text = GetText(Model.Texts.Ascension) + " " + (index + 1).ToRoman(TextsService.ShouldUseRoman());
+        label.text = GetText(Rendania.Texts.Ascension) + " " + (index + 1).ToRoman(TextsService.ShouldUseRoman());
         desc.text = model.shortDesc.Text;
         SetActive(true);
     }

@@ -76,7 +76,7 @@ public class EmbarkDifficultyPicker : DifficultyPicker, IEmbarkDifficultyPicker 
     /// </summary>
     protected override string GetDisplayNameFor(DifficultyModel model) {
         if (model.IsLockedByDemo()) {
-            return GetText(Model.Texts.LockedInDemo);
+            return GetText(Rendania.Texts.LockedInDemo);
         }
         if (model == GetMaxDifficulty()) {
             return model.GetDisplayName();

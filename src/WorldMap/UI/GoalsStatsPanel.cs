@@ -30,7 +30,7 @@ public class GoalsStatsPanel : MB {
 		gamesLost.text = Stats.gamesLost.ToString();
 		gamesWon.text = Stats.gamesWon.ToString();
 		winRatio.text = MB.TextsService.GetPercentage(GetWinRatio().RoundToPerc());
-		timeSpent.text = MB.RichTextService.FormatSpan(TimeSpan.FromSeconds(Stats.timeSpentInGame));
+		timeSpent.text = MB.RichTextService.FormatSpan(TimeSpan.FromSeconds(Stats.timeSpentInGame), @"d\.hh\:mm\:ss");
 	}
 
 	#endregion

@@ -1,4 +1,5 @@
 using Rendania.WorldMap;
+using Rendania.Narration.UI;
 
 namespace Rendania.WorldMap.UI
 {

@@ -4,6 +4,7 @@ using Rendania.WorldMap;
 using Rendania.View.Popups;
 using UniRx;
 using UnityEngine;
+using Rendania.Narration.UI;
 
 namespace Rendania.WorldMap.UI
 {
@@ -105,7 +106,7 @@ namespace Rendania.WorldMap.UI
             npcPanel.OnBranchRequested(branch);
         }
 
-        protected override Model.Sound.SoundModel GetShowSound()
+        protected override Rendania.Model.Sound.SoundModel GetShowSound()
         {
             return Sounds.HomePopupShow;
         }

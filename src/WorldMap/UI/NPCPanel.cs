@@ -5,6 +5,7 @@ using TMPro;
 using UnityEngine;
 using UnityEngine.UI;
 using UnityEngine.InputSystem;
+using Rendania.Narration.UI;
 
 namespace Rendania.WorldMap.UI
 {
@@ -95,7 +96,7 @@ namespace Rendania.WorldMap.UI
 			button.interactable = dialogue.HasTransition;
 		}
 
-		private Model.Sound.SoundModel GetSoundFor(DialogueModel dialogue)
+		private Rendania.Model.Sound.SoundModel GetSoundFor(DialogueModel dialogue)
 		{
 			if (dialogue.sound != null)
 			{
@@ -107,7 +108,7 @@ namespace Rendania.WorldMap.UI
 			return GetNPC().GetDefaultSoundFor(dialogue.pose)?.GetNext();
 		}
 
-		private void PlaySound(Model.Sound.SoundModel sound)
+		private void PlaySound(Rendania.Model.Sound.SoundModel sound)
 		{
 			SoundsManager.PlaySoundEffect(sound);
 		}

@@ -10,6 +10,7 @@ using Rendania.WorldMap.UI.FieldPanel;
 using Rendania.WorldMap.UI.Goals;
 using TMPro;
 using UnityEngine;
+using Rendania.View.World.HUD;
 
 namespace Rendania.WorldMap.UI {
 /// <summary>

@@ -5,6 +5,7 @@ using Rendania.View.HUD;
 using I2.Loc;
 using UnityEngine;
 using UnityEngine.UI;
+using Rendania.Model;
 
 namespace Rendania.Buildings.UI.Relics {
 /// <summary>

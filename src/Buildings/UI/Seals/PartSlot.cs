@@ -119,7 +119,7 @@ namespace Rendania.Buildings.UI.Seals
 		private void SetUpObjectives()
 		{
 			int num = 0;
-			foreach (OrderLogic logic in GetOrderModel().GetLogics())
+			foreach (OrderLogic logic in GetOrderModel().GetLogics(order))
 			{
 				// Objective states in order.objectives are matched to the order's logics by
 				// position.

@@ -97,7 +97,7 @@ namespace Rendania.Buildings.UI.Trade
          .AddTo(this);
     }
 
-    public void Show(TraderVisitState visit, bool playShowAnim)
+    public void Show(TraderVisitState visit, bool playShowAnim = true)
     {
       this.visit = visit;
 

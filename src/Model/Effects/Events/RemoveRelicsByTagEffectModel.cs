@@ -33,7 +33,7 @@ namespace Rendania.Model.Effects.Events
             var candidates = FindActiveRelicsToRemove();
             for (var i = 0; i < amount && i < candidates.Count; i++)
             {
-                candidates[i].Remove();
+                candidates[i].Remove(false);
                 removed++;
             }
 

@@ -33,7 +33,7 @@ namespace Rendania.Model.Effects.Events
                 return;
             }
 
-            SO.BuildingsService.GetBuilding(contextId).Remove();
+            SO.BuildingsService.GetBuilding(contextId).Remove(false);
         }
 
         public override string GetAmountText() => null;

@@ -1,8 +1,8 @@
+using Rendania.Services;
 using Rendania.Buildings;
 using Sirenix.OdinInspector;
 using Sirenix.Serialization;
 using UnityEngine;
-using static Rendania.WorldConstants;
 
 namespace Rendania.Model.Effects.Payment {
   /// <summary>

@@ -1,7 +1,6 @@
 using Sirenix.OdinInspector;
 using Sirenix.Serialization;
 using UnityEngine;
-using static Rendania.WorldConstants;
 
 namespace Rendania.Model.Effects.Recipes {
   /// <summary>

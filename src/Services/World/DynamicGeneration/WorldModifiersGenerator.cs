@@ -198,6 +198,22 @@ namespace Rendania.Services.World.DynamicGeneration
         }
 
 
+        private bool ExcludedByBiome(ModifierModel modifier)
+        {
+            return adjacentBiomesCache.Any(b => modifier.excludeNearBiomes.Contains(b));
+        }
+
+
+        /// <summary>
+        /// As on the pick slots: the same modifier nearby blocks itself, and so does one in its
+        /// toExclude list.
+        /// </summary>
+        private bool ExcludedByOverlappingModifiers(ModifierModel modifier)
+        {
+            return overlappingModifiersCache.Any(m => m == modifier || modifier.toExclude.Contains(m));
+        }
+
+
         private bool IsEffectUnlocked(ModifierModel modifier)
         {
             return modifier.effect.IsUnlocked();

@@ -102,6 +102,10 @@ public class BuildingsListTooltip : GameMB, IBackable, ITooltip {
 		Hide();
 	}
 
+	public void ForceHide() {
+		Hide();
+	}
+
 	public BuildingCategoryModel GetShownModel() {
 		if (!isShown) {
 			return null;

@@ -5,6 +5,7 @@ using Rendania.Buildings;
 using Rendania.Controller;
 using UniRx;
 using UnityEngine;
+using Rendania.Controller.Generator;
 
 namespace Rendania.View.HUD.Construction {
 

@@ -103,6 +103,10 @@ public class BuildingsSmallListTooltip : GameMB, IBackable, ITooltip {
 		Hide();
 	}
 
+	public void ForceHide() {
+		Hide();
+	}
+
 	private void RebuildLayout(int amount) {
 		// With the default of 8, the threshold is 48. So 48 buildings keep 8, and 49 switch to 24.
 		layout.SetAmount(amount > defaultLayoutRows * 6 ? wideLayoutRows : defaultLayoutRows);

@@ -11,7 +11,7 @@ namespace Rendania.View.HUD.Monitors
     /// and right click or the hide button to dismiss.
     /// </summary>
     public abstract class BaseAlertHUDSlot : GameMB,
-        IPointerEnterHandler, IPointerExitHandler
+        IPointerEnterHandler, IPointerExitHandler, ISlot
     {
         [Header("Animation")]
         [SerializeField] private bool animate = true;

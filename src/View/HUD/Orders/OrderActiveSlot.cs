@@ -169,7 +169,7 @@ namespace Rendania.View.HUD.Orders
             this.EnsureComponent("CompleteButton", out completeButton);
             this.EnsureComponent("RewardSlot", out reputationReward);
             this.EnsureComponent("TrackToggle", out trackToggle);
-            EnsureComponent(readyToCompleteContent, "ReadyToComplete");
+            EnsureComponent(readyToCompleteContent, out readyToCompleteContent, "ReadyToComplete");
             this.EnsureComponent("CompleteButton/Text", out buttonText);
             this.EnsureArray("Rewards", out rewards);
             this.EnsureArray("Objectives", out objectives);

@@ -62,8 +62,8 @@ namespace Rendania.View.HUD.Orders
         void EditorSetUp()
         {
             this.EnsureComponent("Timer", out timer);
-            EnsureComponent(timerContent, "TimerContent");
-            EnsureComponent(lockedContent, "LockedContent");
+            EnsureComponent(timerContent, out timerContent, "TimerContent");
+            EnsureComponent(lockedContent, out lockedContent, "LockedContent");
             this.EnsureComponent("ProgressBar", out progressBar);
         }
     }

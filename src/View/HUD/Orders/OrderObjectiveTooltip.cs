@@ -79,7 +79,7 @@ namespace Rendania.View.HUD.Orders
             // references point at one GameObject.
             this.EnsureComponent("Desc", out descResizer);
             this.EnsureComponent("IconParent/Icon", out icon);
-            EnsureComponent(storageParent, "StorageCounter");
+            EnsureComponent(storageParent, out storageParent, "StorageCounter");
             this.EnsureComponent("StorageCounter/Counter", out storageCoutner);
         }
     }

@@ -84,7 +84,7 @@ namespace Rendania.View.HUD.Orders
 
         void RebuildLayout()
         {
-            slots.RebuildLayout();
+            slots.RebuildLayout(0f);
         }
 
         /// <summary>

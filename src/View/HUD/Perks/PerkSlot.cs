@@ -74,7 +74,7 @@ namespace Rendania.View.HUD.Perks
     }
 
     PerkTooltip GetTooltip() => TooltipsService.Get<PerkTooltip>();
-    Services.UI.TooltipSettings GetTooltipSettings() => GetComponent<TooltipSettingsOverride>()?.settings;
+    TooltipSettings GetTooltipSettings() => GetComponent<TooltipSettingsOverride>()?.settings;
 
     void OnDisable()
     {

@@ -1,5 +1,6 @@
 using UnityEngine;
 using Rendania.Services;
+using Rendania.Model;
 
 namespace Rendania.View.HUD.Result
 {

@@ -119,7 +119,7 @@ namespace Rendania.View.HUD.Result
 
         void BlockGame()
         {
-            TimeScaleService.Lock(this, OnLockInput, allowCameraInput: false);
+            TimeScaleService.Lock(this, OnLockInput);
             BackableService.Register(this);
         }
 

@@ -35,7 +35,7 @@ namespace Rendania.View.HUD.Result
 		void EditorSetUp()
 		{
 			this.EnsureComponent(toResize, out toResize);
-			this.EnsureComponent(mainParent, out mainParent, index: 1);
+			this.EnsureComponent(mainParent, out mainParent, parentsUp: 1);
 
 			AdjustSize();
 		}

@@ -7,6 +7,7 @@ using Rendania.Services;
 using Rendania.Services.Twitch;
 using Rendania.View.HUD;
 using Rendania.WorldMap;
+using Rendania.Model;
 
 namespace Rendania.View.Menu.Pick
 {

@@ -6,6 +6,7 @@ using UniRx;
 using Rendania.Model.State;
 using Rendania.View.HUD;
 using Rendania.View.UI;
+using Rendania.Model;
 
 namespace Rendania.View.Menu.Pick
 {

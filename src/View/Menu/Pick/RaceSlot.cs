@@ -80,7 +80,7 @@ namespace Rendania.View.Menu.Pick
 
         string GetTooltipDesc()
         {
-            return $"{race.GetFullDescription(isEmbark: true, isUnique: true)}";
+            return $"{race.GetFullDescription(true, true)}";
         }
 
 

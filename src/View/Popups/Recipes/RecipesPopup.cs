@@ -334,9 +334,9 @@ namespace Rendania.View.Popups.Recipes {
         return;
       }
 
-      // requiresPopup is false so the reset key works while this popup is open; the IsShown check
+      // ignoreLock is true so the reset key works while this popup is open; the IsShown check
       // above keeps it from firing when the popup is closed.
-      if (MB.InputService.WasTriggered(MB.InputConfig.ResetRecipesPopup, requiresPopup: false)) {
+      if (MB.InputService.WasTriggered(MB.InputConfig.ResetRecipesPopup, ignoreLock: true)) {
         ResetPopup();
       }
     }

@@ -58,7 +58,7 @@ namespace Rendania.View.Popups.Recipes
 
         void SetUpRecipe()
         {
-            recipeSlot.SetUp(workshop, recipe, OnBackgroundButtonClicked);
+            recipeSlot.SetUp(workshop, recipe, OnBackgroundButtonClicked, _ => SetUpRecipe());
         }
 
         void OnBackgroundButtonClicked()

@@ -11,7 +11,6 @@ using System.Linq;
 using Rendania.Services;
 using UnityEngine;
 using UnityEngine.UI;
-using Rendania.Settings;
 using UniRx;
 
 namespace Rendania.WorldMap.UI.CustomGames {
@@ -19,7 +18,7 @@ namespace Rendania.WorldMap.UI.CustomGames {
     /// Popup that gathers a custom game setup from its panels, starts a new game with it, and saves
     /// or loads the same setup as a named layout.
     /// </summary>
-    public class CustomGamePopup : Popup {
+    public class CustomGamePopup : Popup, IWorldObject {
 
         [SerializeField] Button embarkButton;
         [SerializeField] Button closeButton;
@@ -212,7 +211,7 @@ namespace Rendania.WorldMap.UI.CustomGames {
         /// written.
         /// </summary>
         async UniTask Save() {
-            var save = await layoutsPopup.GetPickedLayout(save: true);
+            var save = await layoutsPopup.GetPickedLayout(isSave: true);
             if (save == null) {
                 return;
             }
@@ -252,7 +251,7 @@ namespace Rendania.WorldMap.UI.CustomGames {
         /// methods again.
         /// </summary>
         async UniTask Load() {
-            var layout = await layoutsPopup.GetPickedLayout(save: false);
+            var layout = await layoutsPopup.GetPickedLayout(isSave: false);
             if (layout == null) {
                 return;
             }

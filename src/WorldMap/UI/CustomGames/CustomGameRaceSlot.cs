@@ -67,7 +67,7 @@ namespace Rendania.WorldMap.UI.CustomGames {
                 .Show(
                     RectTransform,
                     model.displayName.Text,
-                    model.GetFullDescription(),
+                    model.GetFullDescription(true, false),
                     model.icon
                 );
         }

@@ -4,6 +4,7 @@ using Rendania.View.HUD;
 using TMPro;
 using UnityEngine;
 using UnityEngine.EventSystems;
+using Rendania.View.World.HUD;
 
 namespace Rendania.WorldMap.UI.Perks
 {

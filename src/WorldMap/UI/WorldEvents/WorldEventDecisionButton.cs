@@ -17,7 +17,7 @@ namespace Rendania.WorldMap.UI.WorldEvents
     [SerializeField] private Button button;
     [SerializeField] private TMP_Text text;
 
-    private Model.WorldEventModel model;
+    private Rendania.Model.WorldEventModel model;
     private int index;
     private System.Action<int> callback;
 
@@ -30,7 +30,7 @@ namespace Rendania.WorldMap.UI.WorldEvents
     private void StartButton() => button.AddCallback(OnClick);
     private void StartTriggers() => trigger.SetUp(GetTooltipDesc);
 
-    public void SetUp(Model.WorldEventModel model, int index, System.Action<int> callback)
+    public void SetUp(Rendania.Model.WorldEventModel model, int index, System.Action<int> callback)
     {
       this.model = model;
       this.index = index;

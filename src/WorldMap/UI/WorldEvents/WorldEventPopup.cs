@@ -28,7 +28,7 @@ namespace Rendania.WorldMap.UI.WorldEvents
     [SerializeField] private List<WorldEventDecisionButton> buttons;
 
     private Controllers.WorldEvent worldEvent;
-    private Model.WorldEventModel Model => worldEvent.model;
+    private Rendania.Model.WorldEventModel Model => worldEvent.model;
 
     protected override void Start()
     {

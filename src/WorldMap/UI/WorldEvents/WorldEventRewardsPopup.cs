@@ -4,7 +4,6 @@ using Rendania.Services.World;
 using Rendania.Tutorial.Model;
 using Rendania.View;
 using Rendania.View.Cameras;
-using Rendania.View.Debug;
 using Rendania.View.HUD;
 using Rendania.View.Popups;
 using Cysharp.Threading.Tasks;
@@ -14,6 +13,7 @@ using TMPro;
 using UniRx;
 using UnityEngine;
 using UnityEngine.UI;
+using Rendania.View.World.HUD;
 
 namespace Rendania.WorldMap.UI.WorldEvents
 {

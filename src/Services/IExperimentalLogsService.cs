@@ -1,0 +1,9 @@
+namespace Rendania.Services
+{
+	/// <summary>
+	/// Keeps the previous session's player log.
+	/// </summary>
+	public interface IExperimentalLogsService : IService
+	{
+	}
+}

@@ -1,0 +1,9 @@
+namespace Rendania.Services.World
+{
+    /// <summary>
+    /// Time spent on the world map.
+    /// </summary>
+    public interface IWorldTimeService : IService
+    {
+    }
+}

@@ -78,3 +78,7 @@ namespace Rendania.WorldMap.Services { }
 namespace Rendania.WorldMap.UI.Fluxy { }
 namespace Rendania.WorldMap.UI.Popups { }
 namespace Rendania.WorldNavigation { }
+namespace Service.Debug { }
+namespace Components { }
+namespace UI.Utils { }
+namespace eeTools { }

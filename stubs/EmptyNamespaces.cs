@@ -1,5 +1,5 @@
 // Stand-in for namespaces that the game's files import but take nothing from: outside packages (MyBox, I2 Localization,
-// visual scripting, a text typer, Quantum Console and Odin helpers, engine modules) and a few of no known package.
+// visual scripting, a text typer, Quantum Console and Odin helpers, engine modules).
 // Each holds one internal type only, because a namespace with no type does not reach the assemblies that import it.
 
 namespace I2.Loc
@@ -87,41 +87,6 @@ namespace UnityEngine.ParticleSystemJobs
 }
 
 namespace UnityEngine.ResourceManagement.ResourceProviders
-{
-    internal static class NamespaceHolder
-    {
-    }
-}
-
-namespace MB
-{
-    internal static class NamespaceHolder
-    {
-    }
-}
-
-namespace Service.Debug
-{
-    internal static class NamespaceHolder
-    {
-    }
-}
-
-namespace Components
-{
-    internal static class NamespaceHolder
-    {
-    }
-}
-
-namespace UI.Utils
-{
-    internal static class NamespaceHolder
-    {
-    }
-}
-
-namespace eeTools
 {
     internal static class NamespaceHolder
     {

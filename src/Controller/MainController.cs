@@ -200,8 +200,8 @@ namespace Rendania.Controller
 
         public async UniTask LoadTransition()
         {
-            // Loads the transition scene directly; passing false skips both scene loads inside
-            // LoadScene, so only the events and delays run.
+            // Loads the transition scene directly; passing false skips only the extra transition
+            // load inside LoadScene.
             await LoadScene(transitionSceneIndex, false);
         }
 
@@ -226,8 +226,7 @@ namespace Rendania.Controller
             sceneLoadingTransitionSubject.OnNext(index);
             await UniTask.Delay(100, true, PlayerLoopTiming.Update, GetToken());
 
-            if (useTransitionScene)
-                await SceneManager.LoadSceneAsync(index);
+            await SceneManager.LoadSceneAsync(index);
 
             sceneLoadingFinishedSubject.OnNext(index);
             await UniTask.Yield(GetToken());

@@ -55,18 +55,17 @@ namespace Rendania.Model {
 			rng ??= internalRng;
 			int totalSum = SumSlotsWeight<T, U>(weights, toExclude);
 
-			// The upper bound is total + 1 and the match is <= 0, so a roll of 0 always picks the
-			// first allowed entry. With weights 2,3, rolls 0-2 pick the first and 3-5 the second.
-			int randomRange = rng.Next(0, totalSum + 1);
+			// The roll is in [0, total) over the allowed entries, as in the plain overload.
+			int randomRange = rng.Next(0, totalSum);
 			for (int i = 0; i < weights.Count; i++) {
 				if (toExclude.Contains(weights[i].Value)) {
 					continue;
 				}
 
-				randomRange -= weights[i].Weight;
-				if (randomRange <= 0) {
+				if (randomRange < weights[i].Weight) {
 					return weights[i].Value;
 				}
+				randomRange -= weights[i].Weight;
 			}
 
 			throw new Exception("Can't find any object with those weights!");
@@ -97,18 +96,17 @@ namespace Rendania.Model {
 			rng ??= internalRng;
 			int totalSum = SumSlotsWeight(weights, predicate);
 
-			// This uses the same total + 1 and <= 0 scheme as the exclusion overload, and it
-			// returns default when nothing passes.
-			int randomRange = rng.Next(0, totalSum + 1);
+			// The same [0, total) roll as the exclusion overload; it returns default when nothing passes.
+			int randomRange = rng.Next(0, totalSum);
 			for (int i = 0; i < weights.Count; i++) {
 				if (!predicate(weights[i].Value)) {
 					continue;
 				}
 
-				randomRange -= weights[i].Weight;
-				if (randomRange <= 0) {
+				if (randomRange < weights[i].Weight) {
 					return weights[i].Value;
 				}
+				randomRange -= weights[i].Weight;
 			}
 
 			return default;

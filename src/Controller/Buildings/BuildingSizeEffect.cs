@@ -51,7 +51,7 @@ namespace Rendania.Controller.Buildings
 			: building.BuildingState.rotation;
 
 		private Vector2Int GetSizeFor(Building building, bool inverse) =>
-			inverse ? building.Size.Rotate() : building.BuildingModel.size;
+			inverse ? building.BuildingModel.size.Rotate() : building.BuildingModel.size;
 
 		#region editor
 

@@ -27,7 +27,7 @@ namespace Rendania.Controller.Buildings
 			else if (MB.InputService.WasTriggered(MB.InputConfig.CopyBuilding)) // Copy
 				TryToCopy(GetMouseoverBuilding());
 
-			else if (MB.InputService.WasTriggered(MB.InputConfig.MoveToNextBuilding)) // Show prev
+			else if (MB.InputService.WasTriggered(MB.InputConfig.MoveToPrevBuilding)) // Show prev
 				TryToShowPrev(GetMouseoverBuilding());
 
 			else if (MB.InputService.WasTriggered(MB.InputConfig.MoveToNextBuilding)) // Show next

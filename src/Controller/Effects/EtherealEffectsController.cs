@@ -46,7 +46,7 @@ namespace Rendania.Controller.Effects {
 			// After a pick, time is unpaused only if it was running before the lock; a reroll or a
 			// newly shown popup never unpauses on release.
 			CornerstonesService.OnRewardsPicked
-							   .Subscribe(_ => CheckForLock(wasPausedBeforePick))
+							   .Subscribe(_ => CheckForLock(!wasPausedBeforePick))
 							   .AddTo(this);
 
 			CornerstonesService.OnReroll

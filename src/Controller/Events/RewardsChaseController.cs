@@ -157,8 +157,8 @@ namespace Rendania.Controller.Events
                 RectInt rect = new RectInt(field, relicSize);
                 // Every tested rect must miss all glade objects and natural resources; with no
                 // objects, only resources matter.
-                if (rects.All(r => !r.Overlaps(rect)
-                                   && !OverlapsAnyNaturalResources(rect)))
+                if (rects.All(r => !r.Overlaps(rect))
+                    && !OverlapsAnyNaturalResources(rect))
                 {
                     // Shifts past the margin to the relic's own corner.
                     return field + Constants.Vector2IntOne;

@@ -1,6 +1,4 @@
 using System;
-using System.Collections.Generic;
-using System.Linq;
 using TMPro;
 using Sirenix.OdinInspector;
 using UniRx;
@@ -33,7 +31,7 @@ namespace Rendania
 	}
 
 	/// <summary>
-	/// Helpers on engine components, UI lists and reactive streams.
+	/// Helpers on engine components, particles and reactive streams.
 	/// </summary>
 	public static class Extensions
 	{
@@ -107,31 +105,6 @@ namespace Rendania
 		{
 			var emission = particle.emission;
 			emission.enabled = enabled;
-		}
-
-		/// <summary>
-		/// Slot at index, cloned from the last slot under the same parent when the list is too
-		/// short, as BaseMB.GetOrCreate does. Indices must be asked for in order.
-		/// </summary>
-		public static T GetOrCreate<T>(this List<T> list, int index) where T : Component
-		{
-			if (list.Count > index)
-				return list[index];
-
-			var last = list.Last();
-			var slot = UnityEngine.Object.Instantiate(last, last.transform.parent);
-			slot.name = last.name;
-			list.Add(slot);
-
-			return slot;
-		}
-
-		/// <summary>
-		/// Hides every slot from hideFrom to the end.
-		/// </summary>
-		public static void HideRest<T>(this IList<T> list, int hideFrom) where T : Component
-		{
-			for (var i = hideFrom; i < list.Count; i++) list[i].SetActive(false);
 		}
 	}
 }

@@ -99,16 +99,6 @@ public static class MonobehaviourExtensions
             : GetComponentsBelow<T>(go).Where(c => searchKey == null || c.name.Contains(searchKey)).ToArray();
     }
 
-    public static void EnsureArray<T>(
-        this MonoBehaviour owner, List<T> current, out List<T> result, string path = null, int parentsUp = 0,
-        string searchKey = null, int defaultSiblingIndex = -1
-    )
-        where T : Component
-    {
-        EnsureArray(owner, (T[])null, out var array, path, parentsUp, searchKey, defaultSiblingIndex);
-        result = array.ToList();
-    }
-
     public static void EnsureArray<T>(this MonoBehaviour owner, ref T[] field, string path = null, int parentsUp = 0)
         where T : Component
     {
@@ -118,7 +108,8 @@ public static class MonobehaviourExtensions
     public static void EnsureArray<T>(this MonoBehaviour owner, ref List<T> field, string path = null, int parentsUp = 0)
         where T : Component
     {
-        EnsureArray(owner, field, out field, path, parentsUp);
+        EnsureArray(owner, (T[])null, out var array, path, parentsUp);
+        field = array.ToList();
     }
 
     public static void EnsureArray<T>(this MonoBehaviour owner, out T[] result, string path = null)
@@ -130,7 +121,8 @@ public static class MonobehaviourExtensions
     public static void EnsureArray<T>(this MonoBehaviour owner, out List<T> result, string path = null)
         where T : Component
     {
-        EnsureArray(owner, (List<T>)null, out result, path);
+        EnsureArray(owner, (T[])null, out var array, path);
+        result = array.ToList();
     }
 
     static IEnumerable<T> GetComponentsBelow<T>(GameObject go) where T : Component

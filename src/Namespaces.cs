@@ -21,18 +21,23 @@ namespace Rendania.Characters.Villagers.States { }
 namespace Rendania.Controller.Editor { }
 namespace Rendania.Controller.Saver { }
 namespace Rendania.Controller.Utils { }
+namespace Rendania.Controller.VFX { }
+namespace Rendania.Economy { }
 namespace Rendania.Effects { }
 namespace Rendania.Entities { }
 namespace Rendania.Expedition { }
 namespace Rendania.Logic.Extractors { }
+namespace Rendania.Map { }
 namespace Rendania.MapEditor { }
 namespace Rendania.MapObjects.Controller { }
+namespace Rendania.Meta { }
 namespace Rendania.Model.Audio { }
 namespace Rendania.Model.Configs.Difficulty { }
 namespace Rendania.Model.Cornerstones { }
 namespace Rendania.Model.Enums { }
 namespace Rendania.Model.Flow { }
 namespace Rendania.Model.Generator { }
+namespace Rendania.Model.Goods { }
 namespace Rendania.Model.Meta.Newcomers { }
 namespace Rendania.Model.Optimization { }
 namespace Rendania.Model.State.Goals { }
@@ -50,6 +55,7 @@ namespace Rendania.Services.IO { }
 namespace Rendania.Services.Journal { }
 namespace Rendania.Services.Localization { }
 namespace Rendania.Services.Queries { }
+namespace Rendania.Services.Save { }
 namespace Rendania.Services.Saves { }
 namespace Rendania.Services.Saving { }
 namespace Rendania.Services.Trading { }
@@ -66,6 +72,7 @@ namespace Rendania.View.Cam.CameraControllers { }
 namespace Rendania.View.CityUI { }
 namespace Rendania.View.Collections { }
 namespace Rendania.View.Debugging { }
+namespace Rendania.View.Events { }
 namespace Rendania.View.Grid { }
 namespace Rendania.View.HUD.Tooltips.ContentProviders { }
 namespace Rendania.View.HUD.Tutorial { }
@@ -74,6 +81,8 @@ namespace Rendania.View.Tooltips { }
 namespace Rendania.View.UI.Popups { }
 namespace Rendania.View.Warnings { }
 namespace Rendania.View.Windows { }
+namespace Rendania.World.Regions { }
+namespace Rendania.WorldMap.Events { }
 namespace Rendania.WorldMap.Services { }
 namespace Rendania.WorldMap.UI.Fluxy { }
 namespace Rendania.WorldMap.UI.Popups { }
@@ -82,3 +91,10 @@ namespace Service.Debug { }
 namespace Components { }
 namespace UI.Utils { }
 namespace eeTools { }
+
+// Types that files import with `using static` but use nothing from; declared here, empty, for the
+// same reason.
+namespace Rendania { public static class WorldConstants { } }
+namespace Rendania.Buildings { public static class SpecialBuildingState { } }
+namespace Rendania.Model { public static class Descriptions { } }
+namespace Rendania.WorldMap { public static class WorldMapHostile { } }

@@ -9,6 +9,7 @@ using Rendania.Services;
 using Rendania.WorldMap;
 using UnityEngine;
 using UnityEngine.Assertions;
+using static Rendania.Buildings.SpecialBuildingState;
 
 namespace Rendania.Buildings
 {

@@ -4,6 +4,7 @@ using System.Linq;
 using System.Text;
 using Cysharp.Threading.Tasks;
 using Rendania.Characters.Villagers;
+using Rendania.Economy;
 using Rendania.MapObjects;
 using Rendania.MapObjects.Tooltips;
 using Rendania.Model;

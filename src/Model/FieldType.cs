@@ -6,6 +6,7 @@ using Rendania.Model.Effects;
 using Rendania.Services.Analytics;
 using Rendania.Controller.Generator;
 using WorldState = Rendania.WorldMap.WorldState;
+using static Rendania.WorldMap.WorldMapHostile;
 using Sirenix.OdinInspector;
 using Rendania.WorldMap;
 using Rendania.WorldMap.UI;

@@ -3,6 +3,8 @@ using System.Collections.Generic;
 using System.Linq;
 using Cysharp.Threading.Tasks;
 using Rendania.Buildings;
+using Rendania.Controller.VFX;
+using Rendania.Meta;
 using Rendania.Model;
 using Rendania.Tutorial;
 using Rendania.View.HUD;

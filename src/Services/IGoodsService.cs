@@ -1,4 +1,5 @@
 using Rendania.Model;
+using Rendania.View.Events;
 using UnityEngine;
 
 namespace Rendania.Services

@@ -6,6 +6,7 @@ using Rendania.Model.Configs;
 using Rendania.Model.State;
 using Rendania.View;
 using Rendania.WorldMap;
+using Rendania.WorldMap.Events;
 using Rendania.WorldMap.Model;
 using UniRx;
 using UnityEngine;

@@ -1,6 +1,7 @@
 using Cysharp.Threading.Tasks;
 using Rendania.Buildings;
 using Rendania.Model;
+using Rendania.World;
 using UniRx;
 
 namespace Rendania.Services

@@ -12,10 +12,8 @@ public interface ISoundsManager {
     void PlayFailedSound();
     void PlayButtonMouseoverSound();
     void PlaySoundEffect(SoundModel sound);
-    void PlayLoopedSoundEffect(SoundModel sound, float duration);
     void PlayLoopedSoundEffect(SoundModel sound, Func<bool> predicate);
     void Play3DSoundEffect(SoundModel sound, Vector3 position);
-    void Play3DLoopedSoundEffect(SoundModel sound, Vector3 position, float duration);
     void Play3DLoopedSoundEffect(SoundModel sound, Vector3 position, Func<bool> predicate);
 }
 }

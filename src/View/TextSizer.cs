@@ -63,13 +63,5 @@ public class TextSizer : BaseTextSizer
     }
 
     public override void ForceRebuild() => Refresh();
-
-    void EditorSetUp()
-    {
-        EnsureComponent(text, out text);
-        text.enableAutoSizing = false;
-
-        SetAsDirty();
-    }
 }
 }

@@ -60,11 +60,5 @@ namespace Rendania.View
         {
             checkmark.SetActive(isOn);
         }
-
-        void EditorSetUp()
-        {
-            EnsureComponent(button, out button);
-            EnsureComponent(checkmark, out checkmark, "Checkmark");
-        }
     }
 }

@@ -13,17 +13,6 @@ namespace UnityEngine.AddressableAssets
 
         Operation loading;
 
-        public AssetReference()
-        {
-        }
-
-        public AssetReference(string guid)
-        {
-            m_AssetGUID = guid ?? "";
-        }
-
-        public virtual object RuntimeKey => m_AssetGUID;
-
         public virtual bool RuntimeKeyIsValid() => !string.IsNullOrEmpty(m_AssetGUID);
 
         /// <summary>One load at a time: a second one before ReleaseAsset fails.</summary>

@@ -59,11 +59,6 @@ namespace UnityEngine.ResourceManagement.AsyncOperations
     {
         internal readonly LoadOperation op;
 
-        internal AsyncOperationHandle(LoadOperation op)
-        {
-            this.op = op;
-        }
-
         public bool IsValid() => op != null;
         public bool IsDone => op.IsDone;
         public AsyncOperationStatus Status => op.Status;
@@ -107,7 +102,5 @@ namespace UnityEngine.ResourceManagement.AsyncOperations
             }
             remove => op.RemoveCallback(value);
         }
-
-        public static implicit operator AsyncOperationHandle(AsyncOperationHandle<TObject> handle) => new AsyncOperationHandle(handle.op);
     }
 }

@@ -1,5 +1,5 @@
 // Stand-in for the engine's Input System package (UnityEngine.InputSystem): actions, maps and assets
-// (built in code or read from the package's .inputactions JSON), and bindings. An enabled action
+// (built in code), and bindings. An enabled action
 // watches the controls its bindings name: a press raises started and performed, a release
 // canceled, and `triggered` is true for the input update in which it was performed.
 using System;
@@ -8,7 +8,6 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Security.Cryptography;
 using System.Text;
-using Newtonsoft.Json.Linq;
 using UnityEngine.InputSystem.Controls;
 using UnityEngine.InputSystem.Utilities;
 
@@ -43,8 +42,6 @@ namespace UnityEngine.InputSystem
 
     public interface IInputActionCollection : IEnumerable<InputAction>
     {
-        void Enable();
-        void Disable();
     }
 
     public interface IInputActionCollection2 : IInputActionCollection { }
@@ -331,49 +328,12 @@ namespace UnityEngine.InputSystem
         }
     }
 
-    /// <summary>A set of action maps, built in code or read from an .inputactions JSON text.</summary>
+    /// <summary>A set of action maps, built in code.</summary>
     public class InputActionAsset : ScriptableObject, IInputActionCollection2
     {
         internal readonly List<InputActionMap> m_Maps = new List<InputActionMap>();
 
         public ReadOnlyArray<InputActionMap> actionMaps => new ReadOnlyArray<InputActionMap>(m_Maps.ToArray());
-
-        /// <summary>Reads "name" and "maps" (each with "actions" and "bindings"), as the package's .inputactions files hold them.</summary>
-        public static InputActionAsset FromJson(string json)
-        {
-            var asset = CreateInstance<InputActionAsset>();
-            var root = JObject.Parse(json);
-            asset.name = (string)root["name"] ?? asset.name;
-            foreach (var m in root["maps"] as JArray ?? new JArray())
-            {
-                var map = asset.AddActionMap((string)m["name"]);
-                if (Guid.TryParse((string)m["id"], out var mapId)) map.id = mapId;
-                foreach (var a in m["actions"] as JArray ?? new JArray())
-                {
-                    Enum.TryParse((string)a["type"] ?? "Value", true, out InputActionType type);
-                    var action = map.AddAction((string)a["name"], type);
-                    if (Guid.TryParse((string)a["id"], out var actionId)) action.id = actionId;
-                }
-                int index = 0;
-                foreach (var b in m["bindings"] as JArray ?? new JArray())
-                {
-                    var action = map.FindAction((string)b["action"]);
-                    index++;
-                    if (action == null) continue;
-                    string id = (string)b["id"];
-                    action.m_Bindings.Add(new InputBinding
-                    {
-                        name = (string)b["name"],
-                        id = string.IsNullOrEmpty(id) ? StableId(map.name + "/" + action.name + "/" + index) : id,
-                        path = (string)b["path"],
-                        action = action.name,
-                        isComposite = (bool?)b["isComposite"] ?? false,
-                        isPartOfComposite = (bool?)b["isPartOfComposite"] ?? false,
-                    });
-                }
-            }
-            return asset;
-        }
 
         /// <summary>A binding id that stays the same from run to run, so saved overrides find their binding again.</summary>
         internal static string StableId(string key)

@@ -9,15 +9,8 @@ namespace Sirenix.OdinInspector
     [AttributeUsage(AttributeTargets.Method)]
     public class ButtonAttribute : Attribute
     {
-        public string Name;
-
         public ButtonAttribute()
         {
-        }
-
-        public ButtonAttribute(string name)
-        {
-            Name = name;
         }
     }
 

@@ -3,7 +3,6 @@
 // ForceMeshUpdate) parses the rich text into its characters and links, and sizes the text from a
 // fixed advance per character (half the font size) and a line height of 1.2 font sizes.
 using System.Collections.Generic;
-using System.Globalization;
 using System.Text;
 using System.Text.RegularExpressions;
 using UnityEngine;
@@ -37,7 +36,6 @@ namespace TMPro
     public abstract class TMP_Text : MaskableGraphic
     {
         private static readonly Regex s_Tag = new Regex(@"<(/?)([a-zA-Z\-]+)(?:=(""[^""]*""|[^>]*))?[^>]*>");
-        private static readonly Regex s_Arg = new Regex(@"\{(\d+)(?::(\d+))?\}");
 
         [SerializeField] protected string m_text = string.Empty;
         [SerializeField] protected float m_fontSize = 36f;
@@ -99,23 +97,6 @@ namespace TMPro
         }
 
         public void SetText(string sourceText) => text = sourceText;
-        public void SetText(string sourceText, float arg0) => text = Format(sourceText, arg0);
-        public void SetText(string sourceText, float arg0, float arg1) => text = Format(sourceText, arg0, arg1);
-        public void SetText(string sourceText, float arg0, float arg1, float arg2) => text = Format(sourceText, arg0, arg1, arg2);
-
-        /// <summary>"{i}" becomes argument i; "{i:n}" writes it with n decimals.</summary>
-        private static string Format(string source, params float[] args)
-        {
-            if (source == null) return null;
-            return s_Arg.Replace(source, m =>
-            {
-                int i = int.Parse(m.Groups[1].Value, CultureInfo.InvariantCulture);
-                if (i >= args.Length) return m.Value;
-                return m.Groups[2].Success
-                    ? args[i].ToString("F" + m.Groups[2].Value, CultureInfo.InvariantCulture)
-                    : args[i].ToString(CultureInfo.InvariantCulture);
-            });
-        }
 
         /// <summary>Parses the text into characters and links, as the glyph layout would.</summary>
         public void ForceMeshUpdate(bool ignoreActiveState = false, bool forceTextReparsing = false)

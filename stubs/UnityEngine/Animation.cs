@@ -22,7 +22,6 @@ namespace UnityEngine
         readonly Dictionary<int, object> m_Parameters = new Dictionary<int, object>();
 
         public RuntimeAnimatorController runtimeAnimatorController { get; set; }
-        public float speed { get; set; } = 1f;
 
         public static int StringToHash(string name)
         {
@@ -35,19 +34,10 @@ namespace UnityEngine
             }
         }
 
-        T Get<T>(int id, T fallback) => m_Parameters.TryGetValue(id, out var v) && v is T t ? t : fallback;
-
         public void SetBool(string name, bool value) => m_Parameters[StringToHash(name)] = value;
-        public void SetBool(int id, bool value) => m_Parameters[id] = value;
-        public bool GetBool(string name) => Get(StringToHash(name), false);
-        public bool GetBool(int id) => Get(id, false);
         public void SetFloat(string name, float value) => m_Parameters[StringToHash(name)] = value;
-        public void SetFloat(int id, float value) => m_Parameters[id] = value;
-        public float GetFloat(string name) => Get(StringToHash(name), 0f);
         public void SetTrigger(string name) => m_Parameters[StringToHash(name)] = true;
-        public void SetTrigger(int id) => m_Parameters[id] = true;
         public void Play(string stateName) { }
-        public void Play(string stateName, int layer, float normalizedTime) { }
         public void Play(int stateNameHash, int layer, float normalizedTime) { }
         public void Update(float deltaTime) { }
     }
@@ -57,7 +47,6 @@ namespace UnityEngine
         public virtual void OnStateEnter(Animator animator, AnimatorStateInfo stateInfo, int layerIndex) { }
         public virtual void OnStateUpdate(Animator animator, AnimatorStateInfo stateInfo, int layerIndex) { }
         public virtual void OnStateExit(Animator animator, AnimatorStateInfo stateInfo, int layerIndex) { }
-        public virtual void OnStateMove(Animator animator, AnimatorStateInfo stateInfo, int layerIndex) { }
         public virtual void OnStateIK(Animator animator, AnimatorStateInfo stateInfo, int layerIndex) { }
         public virtual void OnStateMachineEnter(Animator animator, int stateMachinePathHash) { }
         public virtual void OnStateMachineExit(Animator animator, int stateMachinePathHash) { }
@@ -81,13 +70,11 @@ namespace UnityEngine
         public float volume { get; set; } = 1f;
         public float pitch { get; set; } = 1f;
         public bool loop { get; set; }
-        public bool mute { get; set; }
         public bool playOnAwake { get; set; } = true;
         public float spatialBlend { get; set; }
         public float spread { get; set; }
         public float minDistance { get; set; } = 1f;
         public float maxDistance { get; set; } = 500f;
-        public int priority { get; set; } = 128;
         public AudioRolloffMode rolloffMode { get; set; }
         public float time { get; set; }
         public bool isPlaying => m_Playing && !m_Paused && isActiveAndEnabled;
@@ -95,7 +82,6 @@ namespace UnityEngine
         public void Play() { m_Playing = true; m_Paused = false; time = 0; }
         public void Stop() { m_Playing = false; m_Paused = false; }
         public void Pause() => m_Paused = true;
-        public void UnPause() => m_Paused = false;
         public void SetCustomCurve(AudioSourceCurveType type, AnimationCurve curve) => m_Curves[type] = curve;
         public AnimationCurve GetCustomCurve(AudioSourceCurveType type) => m_Curves.TryGetValue(type, out var c) ? c : null;
     }
@@ -113,7 +99,6 @@ namespace UnityEngine
         Vector3 m_ShapeScale = Vector3.one;
 
         public bool isPlaying => m_Playing;
-        public float time { get; set; }
 
         public MainModule main => new MainModule(this);
         public EmissionModule emission => new EmissionModule(this);

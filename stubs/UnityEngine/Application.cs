@@ -32,8 +32,6 @@ namespace UnityEngine
         }
         public static string dataPath => AppContext.BaseDirectory;
         public static string version { get; set; } = "1.0.0";
-        public static string productName { get; set; } = "Rendania";
-        public static SystemLanguage systemLanguage => SystemLanguage.English;
         public static RuntimePlatform platform =>
             OperatingSystem.IsWindows() ? RuntimePlatform.WindowsPlayer : OperatingSystem.IsMacOS() ? RuntimePlatform.OSXPlayer : RuntimePlatform.LinuxPlayer;
         public static bool isEditor => false;

@@ -40,15 +40,12 @@ namespace UnityEngine.Assertions
         {
             if (!IsNullish(value)) Fail($"{value} should be null.", message);
         }
-        public static void IsNull(Object value, string message) => IsNull<Object>(value, message);
         public static void IsNotNull<T>(T value) where T : class => IsNotNull(value, null);
         public static void IsNotNull<T>(T value, string message) where T : class
         {
             if (IsNullish(value)) Fail("Value was Null\nShould not be Null", message);
         }
-        public static void IsNotNull(Object value, string message) => IsNotNull<Object>(value, message);
 
-        public static void AreEqual<T>(T expected, T actual) => AreEqual(expected, actual, null);
         public static void AreEqual<T>(T expected, T actual, string message) => AreEqual(expected, actual, message, EqualityComparer<T>.Default);
         public static void AreEqual<T>(T expected, T actual, string message, IEqualityComparer<T> comparer)
         {
@@ -59,7 +56,6 @@ namespace UnityEngine.Assertions
         {
             if (actual != expected) Fail($"Values are not equal.\nExpected: {expected} == {actual}", message);
         }
-        public static void AreNotEqual<T>(T expected, T actual) => AreNotEqual(expected, actual, null);
         public static void AreNotEqual<T>(T expected, T actual, string message) => AreNotEqual(expected, actual, message, EqualityComparer<T>.Default);
         public static void AreNotEqual<T>(T expected, T actual, string message, IEqualityComparer<T> comparer)
         {

@@ -13,7 +13,6 @@ namespace UnityEngine
 
         public bool isDone { get; private set; }
         public float progress { get; internal set; }
-        public int priority { get; set; }
 
         public event Action<AsyncOperation> completed
         {

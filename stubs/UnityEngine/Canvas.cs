@@ -93,14 +93,9 @@ namespace UnityEngine
     [Serializable]
     public class RectOffset
     {
-        [SerializeField] int m_Left, m_Right, m_Top, m_Bottom;
+        [SerializeField] int m_Left, m_Top;
         public RectOffset() { }
-        public RectOffset(int left, int right, int top, int bottom) { m_Left = left; m_Right = right; m_Top = top; m_Bottom = bottom; }
         public int left { get => m_Left; set => m_Left = value; }
-        public int right { get => m_Right; set => m_Right = value; }
         public int top { get => m_Top; set => m_Top = value; }
-        public int bottom { get => m_Bottom; set => m_Bottom = value; }
-        public int horizontal => m_Left + m_Right;
-        public int vertical => m_Top + m_Bottom;
     }
 }

@@ -1,5 +1,7 @@
 // Stand-in for the engine (UnityEngine): logging to the console and the engine's assertions.
 using System;
+using System.Diagnostics;
+using System.Reflection;
 
 namespace UnityEngine
 {
@@ -7,7 +9,8 @@ namespace UnityEngine
 
     public static class Debug
     {
-        public static bool isDebugBuild => true;
+        // a development build: the running program was built without optimizations
+        public static bool isDebugBuild => Assembly.GetEntryAssembly()?.GetCustomAttribute<DebuggableAttribute>()?.IsJITOptimizerDisabled ?? false;
 
         static void Write(LogType type, object message, Object context = null)
         {
@@ -20,8 +23,6 @@ namespace UnityEngine
 
         public static void Log(object message) => Write(LogType.Log, message);
         public static void Log(object message, Object context) => Write(LogType.Log, message, context);
-        public static void LogFormat(string format, params object[] args) => Write(LogType.Log, string.Format(format, args));
-        public static void LogFormat(Object context, string format, params object[] args) => Write(LogType.Log, string.Format(format, args), context);
         public static void LogWarning(object message) => Write(LogType.Warning, message);
         public static void LogWarning(object message, Object context) => Write(LogType.Warning, message, context);
         public static void LogError(object message) => Write(LogType.Error, message);
@@ -29,13 +30,5 @@ namespace UnityEngine
         public static void LogException(Exception exception) => Write(LogType.Exception, exception);
         public static void LogException(Exception exception, Object context) => Write(LogType.Exception, exception, context);
         public static void LogAssertion(object message) => Write(LogType.Assert, message);
-        public static void LogAssertion(object message, Object context) => Write(LogType.Assert, message, context);
-
-        public static void Assert(bool condition) { if (!condition) Write(LogType.Assert, "Assertion failed"); }
-        public static void Assert(bool condition, object message) { if (!condition) Write(LogType.Assert, message); }
-        public static void Assert(bool condition, string message) { if (!condition) Write(LogType.Assert, message); }
-
-        // nothing is drawn
-        public static void Break() { }
     }
 }

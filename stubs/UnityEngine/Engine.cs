@@ -89,11 +89,6 @@ namespace UnityEngine
             LowLevel.PlayerLoop.Run();
         }
 
-        public static void RunFrames(int n)
-        {
-            for (int i = 0; i < n && !HasQuit; i++) Frame();
-        }
-
         /// <summary>Runs frames until done() is true (checked before each frame) or maxFrames ran; returns done().</summary>
         public static bool RunUntil(Func<bool> done, int maxFrames)
         {
@@ -162,7 +157,6 @@ namespace UnityEngine
     public class RuntimeInitializeOnLoadMethodAttribute : Attribute
     {
         public RuntimeInitializeLoadType loadType { get; }
-        public RuntimeInitializeOnLoadMethodAttribute() { loadType = RuntimeInitializeLoadType.AfterSceneLoad; }
         public RuntimeInitializeOnLoadMethodAttribute(RuntimeInitializeLoadType loadType) { this.loadType = loadType; }
     }
 }

@@ -13,13 +13,11 @@ namespace UnityEngine.Events
     [Serializable]
     public abstract class UnityEventBase
     {
-        internal abstract int ListenerCount { get; }
     }
 
     public abstract class UnityEventBase<TDelegate> : UnityEventBase where TDelegate : Delegate
     {
         readonly List<TDelegate> m_Listeners = new List<TDelegate>();
-        internal override int ListenerCount => m_Listeners.Count;
 
         public void AddListener(TDelegate call) => m_Listeners.Add(call);
         public void RemoveListener(TDelegate call) => m_Listeners.Remove(call);
@@ -47,27 +45,15 @@ namespace UnityEngine.Events
     [Serializable]
     public class UnityEvent<T0, T1> : UnityEventBase<UnityAction<T0, T1>>
     {
-        public void Invoke(T0 arg0, T1 arg1)
-        {
-            foreach (var l in Listeners()) l(arg0, arg1);
-        }
     }
 
     [Serializable]
     public class UnityEvent<T0, T1, T2> : UnityEventBase<UnityAction<T0, T1, T2>>
     {
-        public void Invoke(T0 arg0, T1 arg1, T2 arg2)
-        {
-            foreach (var l in Listeners()) l(arg0, arg1, arg2);
-        }
     }
 
     [Serializable]
     public class UnityEvent<T0, T1, T2, T3> : UnityEventBase<UnityAction<T0, T1, T2, T3>>
     {
-        public void Invoke(T0 arg0, T1 arg1, T2 arg2, T3 arg3)
-        {
-            foreach (var l in Listeners()) l(arg0, arg1, arg2, arg3);
-        }
     }
 }

@@ -66,7 +66,6 @@ namespace UnityEngine
         }
 
         public Shader shader { get; set; }
-        public Color color { get => GetColor("_Color"); set => SetColor("_Color", value); }
 
         T Get<T>(string key, T fallback) => m_Values.TryGetValue(key, out var v) && v is T t ? t : fallback;
 
@@ -86,11 +85,6 @@ namespace UnityEngine
         public Vector2[] uv { get; set; } = Array.Empty<Vector2>();
         public Rendering.IndexFormat indexFormat { get; set; }
         public int blendShapeCount => 0;
-        public void Clear()
-        {
-            vertices = Array.Empty<Vector3>(); triangles = Array.Empty<int>(); uv = Array.Empty<Vector2>();
-        }
-        public void RecalculateBounds() { }
         public void RecalculateNormals() { }
     }
 
@@ -98,15 +92,12 @@ namespace UnityEngine
     public struct Keyframe
     {
         public float time, value, inTangent, outTangent;
-        public Keyframe(float time, float value) { this.time = time; this.value = value; inTangent = outTangent = 0; }
     }
 
     [Serializable]
     public class AnimationCurve
     {
         public Keyframe[] keys = Array.Empty<Keyframe>();
-        public AnimationCurve() { }
-        public AnimationCurve(params Keyframe[] keys) { this.keys = keys ?? Array.Empty<Keyframe>(); }
 
         // Hermite interpolation between the keys around time (clamped at the ends)
         public float Evaluate(float time)

@@ -29,7 +29,6 @@ namespace UnityEngine
     public struct RaycastHit
     {
         internal Collider m_Collider;
-        public Collider collider => m_Collider;
         public Transform transform => m_Collider != null ? m_Collider.transform : null;
         public Vector3 point { get; internal set; }
         public float distance { get; internal set; }

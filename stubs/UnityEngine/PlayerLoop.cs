@@ -20,7 +20,6 @@ namespace UnityEngine.LowLevel
     {
         static PlayerLoopSystem? s_Current;
 
-        public static PlayerLoopSystem GetDefaultPlayerLoop() => DefaultLoop.Build();
         public static PlayerLoopSystem GetCurrentPlayerLoop() => s_Current ?? (s_Current = DefaultLoop.Build()).Value;
         public static void SetPlayerLoop(PlayerLoopSystem loop) => s_Current = loop;
 

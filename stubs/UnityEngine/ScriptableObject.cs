@@ -1,22 +1,12 @@
 // Stand-in for the engine (UnityEngine): ScriptableObject (data assets; Awake and OnEnable run when one is created
 // or loaded) and TextAsset (a file's text).
 using System;
-using System.Text;
 
 namespace UnityEngine
 {
     public class ScriptableObject : Object
     {
         public static T CreateInstance<T>() where T : ScriptableObject => (T)CreateInstance(typeof(T));
-        public static ScriptableObject CreateInstance(string className)
-        {
-            foreach (var asm in AppDomain.CurrentDomain.GetAssemblies())
-            {
-                var t = asm.GetType(className) ?? Array.Find(SafeTypes(asm), x => x.Name == className);
-                if (t != null && typeof(ScriptableObject).IsAssignableFrom(t)) return CreateInstance(t);
-            }
-            return null;
-        }
         public static ScriptableObject CreateInstance(Type type)
         {
             var so = Create(type);
@@ -35,21 +25,13 @@ namespace UnityEngine
             Lifecycle.Call(so, "Awake");
             Lifecycle.Call(so, "OnEnable");
         }
-
-        static Type[] SafeTypes(System.Reflection.Assembly asm)
-        {
-            try { return asm.GetTypes(); }
-            catch (System.Reflection.ReflectionTypeLoadException e) { return Array.FindAll(e.Types, t => t != null); }
-        }
     }
 
     public class TextAsset : Object
     {
         readonly string m_Text;
-        public TextAsset() : this("") { }
         public TextAsset(string text) { m_Text = text ?? ""; }
         public string text => m_Text;
-        public byte[] bytes => Encoding.UTF8.GetBytes(m_Text);
         public override string ToString() => m_Text;
     }
 }

@@ -22,8 +22,6 @@ namespace UnityEngine.Networking
         CancellationTokenSource m_Cancel;
         UnityWebRequestAsyncOperation m_Operation;
 
-        public UnityWebRequest() { }
-        public UnityWebRequest(string url) { this.url = url; }
         public UnityWebRequest(string url, string method) { this.url = url; this.method = method; }
         public UnityWebRequest(string url, string method, DownloadHandler downloadHandler, UploadHandler uploadHandler)
         {
@@ -39,8 +37,6 @@ namespace UnityEngine.Networking
         public string error { get; private set; }
         public long responseCode { get; private set; }
         public bool isDone { get; private set; }
-        public bool isNetworkError => result == Result.ConnectionError;
-        public bool isHttpError => result == Result.ProtocolError;
 
         public static UnityWebRequest Get(string uri) => new UnityWebRequest(uri, kHttpVerbGET, new DownloadHandlerBuffer(), null);
 
@@ -136,9 +132,7 @@ namespace UnityEngine.Networking
     {
         byte[] m_Data;
         public bool isDone { get; private set; }
-        public byte[] data => m_Data;
         public string text => m_Data == null ? null : Encoding.UTF8.GetString(m_Data);
-        public string error { get; protected set; }
         internal virtual void Receive(byte[] bytes)
         {
             m_Data = bytes;
@@ -149,7 +143,6 @@ namespace UnityEngine.Networking
 
     public sealed class DownloadHandlerBuffer : DownloadHandler
     {
-        public static string GetContent(UnityWebRequest www) => www.downloadHandler?.text;
     }
 
     public abstract class UploadHandler : IDisposable
@@ -166,7 +159,6 @@ namespace UnityEngine.Networking
 
     public sealed class DownloadHandlerTexture : DownloadHandler
     {
-        public DownloadHandlerTexture() { }
         public DownloadHandlerTexture(bool readable) { }
         // images are not decoded here: the texture is a blank placeholder of the engine's default size
         public Texture2D texture => isDone ? new Texture2D(2, 2) { name = "downloaded" } : null;

@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using Rendania.Model;
+using Rendania.Model.Goods;
 using Rendania.View;
 using Rendania.View.HUD;
 using Rendania.View.Popups.Recipes;

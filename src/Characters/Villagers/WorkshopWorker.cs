@@ -3,6 +3,7 @@ using Cysharp.Threading.Tasks;
 using Rendania.Buildings;
 using Rendania.Model;
 using Rendania.Services;
+using Rendania.Services.Save;
 using UniRx;
 using UnityEngine.Assertions;
 

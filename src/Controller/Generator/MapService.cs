@@ -4,6 +4,7 @@ using Rendania.MapObjects;
 using Rendania.Model;
 using Rendania.Model.State;
 using Rendania.Services;
+using Rendania.World.Regions;
 using Newtonsoft.Json;
 using Pathfinding;
 using System.Collections;

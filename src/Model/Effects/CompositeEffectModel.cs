@@ -14,7 +14,6 @@ namespace Rendania.Model.Effects
   {
     public override bool IsPerk => true;
 
-    public bool isPositive;
     public EffectModel[] effects = new EffectModel[0];
 
     [SerializeField] TextArg[] dynamicDescriptionArgs = new TextArg[0];
@@ -27,8 +26,6 @@ namespace Rendania.Model.Effects
     [Header("Nested State Preview")]
     public bool hasNestedStatePreview;
     public int nestedStatePreviewEffectIndex;
-
-    public override bool IsPositive => isPositive;
 
     protected override string FormatedDescription => GetText(description.key, Array.ConvertAll(dynamicDescriptionArgs, GetTextArg));
 

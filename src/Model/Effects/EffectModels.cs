@@ -7,6 +7,7 @@ using Rendania.Controller.Generator;
 using Rendania.Services;
 using Rendania.Services.Analytics;
 
+using static Rendania.Model.Descriptions;
 using Rendania.Controller.Effects;
 using Rendania.Model.Generator;
 using Rendania.Characters.Villagers;

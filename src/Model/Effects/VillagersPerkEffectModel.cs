@@ -2,6 +2,7 @@ using Rendania.Characters.Villagers;
 using Sirenix.OdinInspector;
 using Sirenix.Serialization;
 using UnityEngine;
+using static Rendania.WorldConstants;
 
 namespace Rendania.Model.Effects {
   /// <summary>

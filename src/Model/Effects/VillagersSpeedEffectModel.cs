@@ -4,6 +4,7 @@ using Sirenix.OdinInspector;
 using Sirenix.Serialization;
 using System;
 using UnityEngine;
+using static Rendania.WorldConstants;
 
 namespace Rendania.Model.Effects {
   /// <summary>

@@ -3,6 +3,7 @@ using Sirenix.OdinInspector;
 using Sirenix.Serialization;
 using System.Collections.Generic;
 using UnityEngine;
+using static Rendania.WorldConstants;
 
 namespace Rendania.Model.Effects {
   /// <summary>

@@ -3,6 +3,7 @@ using Rendania.Characters.Villagers;
 using Sirenix.OdinInspector;
 using Sirenix.Serialization;
 using UnityEngine;
+using static Rendania.WorldConstants;
 
 namespace Rendania.Model.Effects {
   /// <summary>

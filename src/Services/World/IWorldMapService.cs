@@ -22,7 +22,6 @@ namespace Rendania.Services.World
         bool IsRevealed(Vector3Int cubicPos, int extraOffset = 0);
         void SetAsCity(Vector3Int cubicPos, int population, int score);
         bool CanReachEvent(WorldField field);
-        bool CanReachEvent(Vector3Int field);
         DifficultyModel GetMinDifficultyFor(WorldField field);
         void DebugForceNewCycle();
         void ResetGenerationStates();

@@ -1,3 +1,4 @@
+using Rendania.Map;
 using Rendania.Model;
 using Rendania.Services;
 using UnityEngine;

@@ -80,14 +80,5 @@ namespace Rendania.View.HUD
         protected override GameObject GetMainParent() => content.gameObject;
 
         protected override SoundModel GetShowSound() => Sounds.DecisionPopupShow;
-
-        protected override void EditorSetUp()
-        {
-            base.EditorSetUp();
-            this.EnsureComponent(header, out header, "Content/Header");
-            this.EnsureComponent(desc, out desc, "Content/Desc");
-            this.EnsureComponent(confirmButton, out confirmButton, "Content/ConfirmButton");
-            this.EnsureComponent(cancelButton, out cancelButton, "Content/CancelButton");
-        }
     }
 }

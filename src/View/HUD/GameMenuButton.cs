@@ -1,7 +1,6 @@
 using UnityEngine;
 using UnityEngine.UI;
 using UnityEngine.Assertions;
-using UniRx;
 
 namespace Rendania.View.HUD
 {
@@ -17,7 +16,7 @@ namespace Rendania.View.HUD
 
         void StartButton()
         {
-            button.AddCallback(() => GameBlackboardService.OnGameMenuRequested.OnNext(Unit.Default));
+            button.AddCallback(() => GameBlackboardService.OnGameMenuRequested.OnNext());
         }
 
         void EditorSetUp()

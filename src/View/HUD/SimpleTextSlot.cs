@@ -15,10 +15,5 @@ namespace Rendania.View.HUD
             this.text.text = text;
             SetActive(true);
         }
-
-        void EditorSetUp()
-        {
-            EnsureComponent(text, out text, "Text");
-        }
     }
 }

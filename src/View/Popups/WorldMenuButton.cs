@@ -1,6 +1,5 @@
 using Rendania.View.Popups;
 using Sirenix.OdinInspector;
-using UniRx;
 using UnityEngine;
 using UnityEngine.UI;
 
@@ -18,7 +17,7 @@ namespace Rendania.View.Popups
 
     private void StartButton()
     {
-      button.AddCallback( () => WorldBlackboardService.OnWorldMenuRequested.OnNext( Unit.Default ) );
+      button.AddCallback( () => WorldBlackboardService.OnWorldMenuRequested.OnNext() );
     }
 
     private void EditorSetUp()

@@ -3,6 +3,7 @@ using Rendania.Buildings;
 using Sirenix.OdinInspector;
 using Sirenix.Serialization;
 using UnityEngine;
+using static Rendania.WorldConstants;
 
 namespace Rendania.Model.Effects.Payment {
   /// <summary>

@@ -1,6 +1,7 @@
 using Sirenix.OdinInspector;
 using Sirenix.Serialization;
 using UnityEngine;
+using static Rendania.WorldConstants;
 
 namespace Rendania.Model.Effects.Recipes {
   /// <summary>

@@ -21,12 +21,5 @@ namespace Rendania.View.HUD.Hostility
             pointsText.text = state.points.ToString();
             SetActive(true);
         }
-
-        void EditorSetUp()
-        {
-            EnsureComponent(nameText, out nameText, "Name");
-            EnsureComponent(amountText, out amountText, "Amount");
-            EnsureComponent(pointsText, out pointsText, "Points");
-        }
     }
 }

@@ -39,12 +39,12 @@ namespace Rendania.View.Menu.Pick
         {
             int i = 0;
             foreach(var race in MetaStateService.EmbarkBonuses.caravans)
-                SetUpSlot(slots.GetOrCreate(i++), race);
+                SetUpSlot(GetOrCreate(slots, i++), race);
             
             // Picking runs before HideRest, so with a kept current it re-applies that pick,
             // otherwise it picks the first slot.
             PickDefault();
-            slots.HideRest(i);
+            HideRest(slots, i);
         }
 
         void SetUpSlot(CaravanPickSlot slot, EmbarkCaravanState state)
@@ -58,9 +58,9 @@ namespace Rendania.View.Menu.Pick
             // Fills the row up to three entries: with 1 caravan, 2 locked slots are shown; with 3
             // or more, none are.
             for (int j = MetaStateService.EmbarkBonuses.caravans.Count; j < 3; j++)
-                lockedSlots.GetOrCreate(i++).SetUp();
+                GetOrCreate(lockedSlots, i++).SetUp();
             
-            lockedSlots.HideRest(i);
+            HideRest(lockedSlots, i);
         }
 
 

@@ -70,13 +70,13 @@ namespace Rendania.View.Menu.Pick
             // Each distinct race gets one slot; for example, villagers A, A, B give A with 2 and B
             // with 1.
             foreach(var race in GetRevealedRaces())
-                raceSlots.GetOrCreate(i++).SetUp(race, GetAmountOf(race));
+                GetOrCreate(raceSlots, i++).SetUp(race, GetAmountOf(race));
 
             // not really supported atm, but will be useful if there's more races in the future
             for(; i < Settings.gameplayRaces; i++)
-                raceSlots.GetOrCreate(i).SetUpUnknown();
+                GetOrCreate(raceSlots, i).SetUpUnknown();
 
-            raceSlots.HideRest(i);
+            HideRest(raceSlots, i);
         }
 
         int GetAmountOf(RaceModel race)

@@ -36,8 +36,7 @@ namespace Rendania.WorldMap.UI.CustomGames {
             var index = 0;
             foreach (var model in MB.Settings.Races) {
                 if (MB.MetaConditionsService.IsUnlocked(model)) {
-                    slots
-                          .GetOrCreate(index++)
+                    GetOrCreate(slots, index++)
                           .SetUp(model, IsPicked(model), OnSlotClicked, ShouldBeInteractable);
                 }
             }

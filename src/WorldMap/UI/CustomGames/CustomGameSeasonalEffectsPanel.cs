@@ -122,11 +122,10 @@ namespace Rendania.WorldMap.UI.CustomGames {
             var index = 0;
             // Slots beyond the picked count are hidden, so an emptied list shows no slots.
             foreach (var item in picked) {
-                slots
-                    .GetOrCreate(index++)
+                GetOrCreate(slots, index++)
                     .SetUp(item, PickClicked);
             }
-            slots.HideRest(index);
+            HideRest(slots, index);
         }
 
         void OnPositiveValueChanged(float value) {

@@ -49,6 +49,8 @@ namespace Rendania.Tests
         public void MetaLoadSavesANewProfileThatTheSecondStartReadsBack()
         {
             Assert.Contains("Loaded: meta services", runs.First.output);
+            Assert.Contains("Written: " + runs.Save("Profiles.save"), runs.First.output);
+            Assert.Contains("Read back: " + runs.Save("Profiles.save"), runs.Second.output);
             Assert.Contains("Written: " + runs.Save("MetaSave.save"), runs.First.output);
             Assert.Contains("Read back: " + runs.Save("MetaSave.save"), runs.Second.output);
             Assert.Equal((long)runs.FirstMeta["account"]["creationTimestamp"], (long)runs.Read("MetaSave.save")["account"]["creationTimestamp"]);

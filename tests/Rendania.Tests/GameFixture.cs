@@ -1,6 +1,9 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
+using Cysharp.Threading.Tasks;
+using Rendania.Controller;
+using Rendania.Tutorial.Model;
 using UnityEngine;
 using Xunit;
 
@@ -26,9 +29,29 @@ namespace Rendania.Tests
             };
             var code = Host.Program.Load(Errors);
             if (code != 0) throw new InvalidOperationException("The game did not start: " + string.Join("\n", Errors));
+            TheWorldMap.Ensure();
         }
 
         public void Dispose() => Directory.Delete(Folder, true);
+    }
+
+    /// <summary>
+    /// A new profile's world map starts the first tutorial game, which leaves for the intro scene (4) that the host
+    /// doesn't describe; the tests go on from the world map loaded again with the tutorial games done.
+    /// </summary>
+    static class TheWorldMap
+    {
+        public static void Ensure()
+        {
+            var tutorial = MetaController.Instance.MetaServices.TutorialService;
+            if (tutorial.PersistentPhase.Value >= TutorialPhase.EndOfMetaIntro && WorldController.Instance?.WorldServices?.Loaded == true) return;
+            var until = DateTime.Now.AddSeconds(5);
+            Engine.RunUntil(() => WorldController.Instance == null || DateTime.Now > until, 10_000_000);
+            MetaController.Instance.MetaServices.MetaStateService.Tutorial.persistentPhase = TutorialPhase.EndOfMetaIntro;
+            tutorial.PersistentPhase.Value = TutorialPhase.EndOfMetaIntro;
+            if (WorldController.Instance == null) MainController.Instance.LoadWorldMap().Forget();
+            Assert.True(Engine.RunUntil(() => WorldController.Instance?.WorldServices?.Loaded == true, 10_000_000), "The world map did not load again");
+        }
     }
 
     [CollectionDefinition("Game")]

@@ -35,7 +35,7 @@ namespace Rendania.Model.Narration
         [SerializeField] TopicModel required;
 
         protected override bool IsRequirementMeet(TopicModel topic) =>
-            MetaStateService.Narration.topics.TryGetValue(topic.Name, out var state)
+            MetaStateService.Narration.topics.TryGetValue(required.Name, out var state)
             && state.amountShown > 0;
     }
 }

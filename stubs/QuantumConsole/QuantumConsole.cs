@@ -25,6 +25,9 @@ namespace QFSW.QC
         public event Action OnActivate;
         public event Action OnDeactivate;
 
+        /// <summary>Runs a line typed into the console.</summary>
+        public void InvokeCommand(string commandString) => Debug.Log("Unknown command: " + commandString);
+
         public void Toggle()
         {
             isActive = !isActive;

@@ -12,6 +12,10 @@ namespace UnityEngine.SceneManagement
         /// <summary>host/ describes the scene of a build index by a callback that creates its objects.</summary>
         public static void RegisterScene(int buildIndex, string name, Action build) => s_Scenes[buildIndex] = (name, build);
 
+        /// <summary>True while a scene load has not completed, for host/ to wait on.</summary>
+        public static bool IsLoading => s_Pending > 0;
+        static int s_Pending;
+
         public static AsyncOperation LoadSceneAsync(int sceneBuildIndex)
         {
             if (!s_Scenes.TryGetValue(sceneBuildIndex, out var scene))
@@ -20,8 +24,10 @@ namespace UnityEngine.SceneManagement
                 return null;
             }
             var op = new AsyncOperation { progress = 0.9f };
+            s_Pending++;
             op.Schedule(() =>
             {
+                s_Pending--;
                 foreach (var root in Lifecycle.Roots())
                     if (!root.m_DontDestroyOnLoad) Lifecycle.DestroyNow(root);
                 scene.build?.Invoke();

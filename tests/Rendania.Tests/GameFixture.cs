@@ -29,6 +29,7 @@ namespace Rendania.Tests
             };
             var code = Host.Program.Load(Errors);
             if (code != 0) throw new InvalidOperationException("The game did not start: " + string.Join("\n", Errors));
+            Host.Program.Play("click NewGameButton");
             TheWorldMap.Ensure();
         }
 

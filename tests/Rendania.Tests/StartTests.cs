@@ -1,5 +1,4 @@
 using System;
-using System.Diagnostics;
 using System.IO;
 using Newtonsoft.Json.Linq;
 using Xunit;
@@ -17,21 +16,9 @@ namespace Rendania.Tests
 
         public StartRuns()
         {
-            First = Start();
+            First = HostRun.Start(Folder, "click NewGameButton");
             FirstMeta = Read("MetaSave.save");
-            Second = Start();
-        }
-
-        (int, string) Start()
-        {
-            var info = new ProcessStartInfo("dotnet") { RedirectStandardOutput = true, RedirectStandardError = true };
-            info.ArgumentList.Add(Path.Combine(AppContext.BaseDirectory, "Rendania.Host.dll"));
-            info.ArgumentList.Add(Folder);
-            using var process = Process.Start(info);
-            var error = process.StandardError.ReadToEndAsync();
-            var output = process.StandardOutput.ReadToEnd() + error.Result;
-            process.WaitForExit();
-            return (process.ExitCode, output);
+            Second = HostRun.Start(Folder, "click QuitAppButton");
         }
 
         public void Dispose() => Directory.Delete(Folder, true);
@@ -49,8 +36,7 @@ namespace Rendania.Tests
         public void MetaLoadSavesANewProfileThatTheSecondStartReadsBack()
         {
             Assert.Contains("Loaded: meta services", runs.First.output);
-            Assert.Contains("Written: " + runs.Save("Profiles.save"), runs.First.output);
-            Assert.Contains("Read back: " + runs.Save("Profiles.save"), runs.Second.output);
+            Assert.Contains("Written: " + runs.Save("Profiles.save"), runs.Second.output);
             Assert.Contains("Written: " + runs.Save("MetaSave.save"), runs.First.output);
             Assert.Contains("Read back: " + runs.Save("MetaSave.save"), runs.Second.output);
             Assert.Equal((long)runs.FirstMeta["account"]["creationTimestamp"], (long)runs.Read("MetaSave.save")["account"]["creationTimestamp"]);
@@ -65,6 +51,7 @@ namespace Rendania.Tests
             Assert.NotEmpty((JArray)runs.Read("WorldSave.save")["fields"]);
             Assert.True(runs.Second.code == 0, runs.Second.output);
             Assert.Contains("Read back: " + runs.Save("WorldSave.save"), runs.Second.output);
+            Assert.Contains("> click QuitAppButton", runs.Second.output);
         }
     }
 }

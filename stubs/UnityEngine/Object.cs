@@ -75,6 +75,7 @@ namespace UnityEngine
             => (T)FindObjectOfType(typeof(T), includeInactive);
         public static Object FindObjectOfType(Type type, bool includeInactive)
             => Lifecycle.FindObjects(type, includeInactive).FirstOrDefault();
+        public static Object[] FindObjectsOfType(Type type) => Lifecycle.FindObjects(type, false).ToArray();
         public static T[] FindObjectsOfType<T>() where T : Object => FindObjectsOfType<T>(false);
         public static T[] FindObjectsOfType<T>(bool includeInactive) where T : Object
             => Lifecycle.FindObjects(typeof(T), includeInactive).Cast<T>().ToArray();

@@ -31,6 +31,33 @@ namespace Rendania.Services.World
                 .Where(phase => phase == CycleEndPhase.MapGenerationRequested)
                 .Subscribe(_ => OnCycleEnded())
                 .AddTo(destroyDisposables);
+            Serviceable.WorldBlackboardService.OnIronmanForfeitRequested
+                .Subscribe(_ => ForfeitIronman())
+                .AddTo(destroyDisposables);
+            Serviceable.WorldServices.AddLoadingCallback(CheckForIronmanResult);
+        }
+
+        private void ForfeitIronman()
+        {
+            Serviceable.MetaStateService.Ironman.forfeited = true;
+            CheckForIronmanResult();
+        }
+
+        /// <summary>
+        /// An ironman run ends once it is lost, or won with its cutscene seen. The profile records
+        /// the result once; the popup shows on every world map load after that.
+        /// </summary>
+        private void CheckForIronmanResult()
+        {
+            var ironman = Serviceable.IronmanService;
+            var hasWon = ironman.IsIronmanWon();
+            if (!ironman.IsIronmanMode || !ironman.IsIronmanLost() && !(hasWon && ironman.HasSeenCutscene()))
+                return;
+
+            if (!Serviceable.MetaStateService.Ironman.resultSaved)
+                Serviceable.ProfilesService.SetIronmanResult(hasWon);
+            Serviceable.MetaStateService.Ironman.resultSaved = true;
+            Serviceable.WorldBlackboardService.OnIronmanResultPopupRequested.OnNext(hasWon);
         }
 
         public bool IsStormAboutToCome()

@@ -41,6 +41,7 @@ namespace Rendania.Host
             hud.AddComponent<Canvas>();
             MenuButton<QuitWorldButton>(hud);
             IronmanViews(hud, map);
+            ChallengeViews(hud);
 
             world.SetActive(true);
             cameraObject.SetActive(true);

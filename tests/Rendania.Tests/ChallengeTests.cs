@@ -1,0 +1,93 @@
+using System;
+using System.IO;
+using Newtonsoft.Json.Linq;
+using Rendania.Controller;
+using Rendania.WorldMap.UI;
+using UnityEngine.UI;
+using Xunit;
+using Object = UnityEngine.Object;
+
+namespace Rendania.Tests
+{
+    /// <summary>
+    /// A returning player (the tutorial games behind, as GameFixture leaves them) embarks on the daily challenge, then on a
+    /// custom game, from the world map; the world map's quit button saves the conditions that the game (scene 1) would load.
+    /// </summary>
+    public class ChallengeRuns : IDisposable
+    {
+        public readonly string Folder = Directory.CreateTempSubdirectory("rendania-challenge-").FullName;
+        public readonly (int code, string output) Daily, Custom;
+        public readonly JToken DailyConditions, CustomConditions;
+
+        public ChallengeRuns()
+        {
+            HostRun.Start(Folder, "click NewGameButton");
+            var meta = Path.Combine(Folder, "MetaSave.save");
+            var state = JObject.Parse(File.ReadAllText(meta));
+            state["tutorial"]["persistentPhase"] = (int)Tutorial.Model.TutorialPhase.EndOfMetaIntro;
+            File.WriteAllText(meta, state.ToString());
+            Daily = HostRun.Start(Folder, "click LoadGameButton", "click DailyChallengePopupButton", "click DailyEmbarkButton", "click QuitWorldButton");
+            DailyConditions = JObject.Parse(File.ReadAllText(meta))["gameConditions"];
+            Custom = HostRun.Start(Folder, "click LoadGameButton", "click CustomGamePopupButton", "click RaceToggle", "click CustomEmbarkButton", "click QuitWorldButton");
+            CustomConditions = JObject.Parse(File.ReadAllText(meta))["gameConditions"];
+        }
+
+        public void Dispose() => Directory.Delete(Folder, true);
+    }
+
+    public class ChallengeTests : IClassFixture<ChallengeRuns>
+    {
+        readonly ChallengeRuns runs;
+        public ChallengeTests(ChallengeRuns runs) => this.runs = runs;
+
+        [Fact]
+        public void TheDailyChallengeEmbarksWithTodaysConditions()
+        {
+            Assert.Contains("Show DailyChallengePopup", runs.Daily.output);
+            Assert.True((bool)runs.DailyConditions["isDailyChallange"], runs.Daily.output);
+            Assert.Equal("Difficulty1", (string)runs.DailyConditions["difficulty"]);
+            Assert.Equal("Default", (string)runs.DailyConditions["biome"]);
+        }
+
+        [Fact]
+        public void ACustomGameEmbarksWithThePickedRaceAndTheConfigsOptions()
+        {
+            Assert.Contains("Show CustomGamePopup", runs.Custom.output);
+            Assert.True((bool)runs.CustomConditions["isCustomGame"], runs.Custom.output);
+            Assert.Equal("Human", (string)runs.CustomConditions["races"][0]);
+            Assert.Equal(20, (int)runs.CustomConditions["reputationToWin"]);
+        }
+    }
+
+    [Collection("Game")]
+    public class ChallengeLockTests
+    {
+        public ChallengeLockTests(GameFixture game) { }
+
+        [Fact]
+        public void WithoutItsPerkADailyChallengeOpensOnlyInTheDailyDebugMode()
+        {
+            var perks = MetaController.Instance.MetaServices.MetaStateService.Perks;
+            var refresh = WorldController.Instance.WorldServices.WorldBlackboardService.OnCapitalClosed;
+            var daily = Object.FindObjectOfType<DailyChallengePopupButton>().GetComponent<Button>();
+            var custom = Object.FindObjectOfType<CustomGamePopupButton>().GetComponent<Button>();
+            try
+            {
+                perks.dailyChallengeEnabled = perks.customGameEnabled = false;
+                refresh.OnNext(UniRx.Unit.Default);
+                Assert.False(daily.interactable);
+                Assert.False(custom.interactable);
+                DebugModes.Daily = true;
+                refresh.OnNext(UniRx.Unit.Default);
+                Assert.True(daily.interactable);
+                Assert.False(custom.interactable);
+            }
+            finally
+            {
+                DebugModes.Daily = false;
+                perks.dailyChallengeEnabled = perks.customGameEnabled = true;
+                refresh.OnNext(UniRx.Unit.Default);
+            }
+        }
+    }
+}

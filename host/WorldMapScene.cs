@@ -40,6 +40,8 @@ namespace Rendania.Host
             var hud = Inactive("WorldHUD");
             hud.AddComponent<Canvas>();
             MenuButton<QuitWorldButton>(hud);
+            IronmanViews(hud, map);
+            ChallengeViews(hud);
 
             world.SetActive(true);
             cameraObject.SetActive(true);

@@ -1,5 +1,5 @@
 // Stand-in for TextMesh Pro's controls and assets (TMPro): TMP_InputField (its text and edit events),
-// TMP_Dropdown (options, value, events; the list it would show is not built) and the font and
+// TMP_Dropdown (options, value, events; a click opens its option list, a toggle an item) and the font and
 // sprite assets, kept as plain holders.
 using System.Collections.Generic;
 using UnityEngine;
@@ -145,7 +145,26 @@ namespace TMPro
             if (sendCallback) m_OnValueChanged.Invoke(m_Value);
         }
 
-        /// <summary>The option list it would open is not built.</summary>
-        public virtual void OnPointerClick(PointerEventData eventData) { }
+        /// <summary>Opens its option list: a "Dropdown List" child with a toggle "Item i: text" for each option;
+        /// picking one sets the value and closes the list.</summary>
+        public virtual void OnPointerClick(PointerEventData eventData)
+        {
+            if (!IsActive() || !IsInteractable() || transform.Find("Dropdown List") != null) return;
+            var list = new GameObject("Dropdown List", typeof(RectTransform));
+            list.transform.SetParent(transform, false);
+            for (int i = 0; i < m_Options.Count; i++)
+            {
+                int index = i;
+                var item = new GameObject($"Item {i}: {m_Options[i].text}", typeof(RectTransform));
+                item.transform.SetParent(list.transform, false);
+                var toggle = item.AddComponent<Toggle>();
+                toggle.SetIsOnWithoutNotify(i == m_Value);
+                toggle.onValueChanged.AddListener(_ =>
+                {
+                    Destroy(list);
+                    value = index;
+                });
+            }
+        }
     }
 }

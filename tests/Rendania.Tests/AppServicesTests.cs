@@ -159,7 +159,7 @@ namespace Rendania.Tests
             {
                 Assert.False(texts.IsSupported("xe"));
                 Assert.False(texts.IsSupported("xi"));
-                Assert.Equal(new[] { "en" }, texts.GetSupportedLanguages());
+                Assert.Equal(new[] { "en", "de" }, texts.GetSupportedLanguages());
                 MainController.Instance.Build.isExperimental = true;
                 Assert.True(texts.IsSupported("xe"));
                 Assert.Equal(-1, texts.GetIndexOf("xi"));

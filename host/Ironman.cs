@@ -45,7 +45,6 @@ namespace Rendania.Host
             Set(display, "finalGameMarker", Child(calendar, "FinalMarker").AddComponent<RectTransform>());
             Set(display, "finalGameSlot", CitySlot(calendar, "FinalSlot"));
             Set(display, "citiesSlots", new System.Collections.Generic.List<WorldCalendarCitySlot> { CitySlot(calendar, "CitySlot") });
-            Decision(hud);
 
             var result = PopupOf<IronmanResultPopup>(hud, out content);
             Set(result, "button", Child(content, "ResultMenuButton").AddComponent<Button>());

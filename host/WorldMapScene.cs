@@ -40,8 +40,10 @@ namespace Rendania.Host
             var hud = Inactive("WorldHUD");
             hud.AddComponent<Canvas>();
             MenuButton<QuitWorldButton>(hud);
+            Decision(hud);
             IronmanViews(hud, map);
             ChallengeViews(hud);
+            WorldMenu(hud);
 
             world.SetActive(true);
             cameraObject.SetActive(true);

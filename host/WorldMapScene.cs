@@ -40,6 +40,7 @@ namespace Rendania.Host
             var hud = Inactive("WorldHUD");
             hud.AddComponent<Canvas>();
             MenuButton<QuitWorldButton>(hud);
+            WorldViews(map, hud);
 
             world.SetActive(true);
             cameraObject.SetActive(true);

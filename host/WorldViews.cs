@@ -3,8 +3,12 @@
 using System.Collections.Generic;
 using Rendania.View;
 using Rendania.View.HUD;
+using Rendania.View.SaveSupport;
 using Rendania.View.World.HUD;
+using Rendania.Narration.UI;
+using Rendania.View.UI;
 using Rendania.WorldMap.Controllers;
+using Rendania.WorldMap.UI;
 using Rendania.WorldMap.UI.WorldEvents;
 using TMPro;
 using UnityEngine;
@@ -45,7 +49,117 @@ namespace Rendania.Host
             Set(plate, "toResize", plate.gameObject.AddComponent<RectTransform>());
             Set(effect, "amountText", plate);
             Set(rewardsPopup, "cycleEffectsSlots", new List<CycleEffectSlot> { effect });
+
+            CapitalUpgrades(hud);
+            Home(hud);
         }
+
+        // the capital's upgrades: the HUD button, the popup with a structure's column of upgrade slots and the preview
+        // that buys the picked upgrade
+        static void CapitalUpgrades(GameObject hud)
+        {
+            MenuButton<CapitalUpgradesPopupButton>(hud);
+            var popup = Popup<CapitalUpgradePopup>(hud, out var content);
+            Set(popup, "closeButton", UIButton(content, "CloseButton"));
+            Set(popup, "scrollRect", Child(content, "ScrollView").AddComponent<ScrollRect>());
+            Set(popup, "layout", new CapitalUpgradePopup.Layout());
+            var structure = Child(content, "Structure").AddComponent<StructureUpgradeSlot>();
+            Set(structure, "rect", structure.gameObject.AddComponent<RectTransform>());
+            Set(structure, "verticalBar", Child(structure.gameObject, "ProgressBar").AddComponent<RectTransform>());
+            Set(structure, "barFill", Child(structure.gameObject, "Fill").AddComponent<RectTransform>());
+            var slot = Child(structure.gameObject, "CapitalUpgradeSlot").AddComponent<CapitalUpgradeSlot>();
+            Set(slot, "rect", slot.gameObject.AddComponent<RectTransform>());
+            Set(slot, "button", slot.gameObject.AddComponent<Button>());
+            Set(slot, "icon", Child(slot.gameObject, "Icon").AddComponent<Image>());
+            Set(slot, "frame", Child(slot.gameObject, "Frame").AddComponent<Image>());
+            Set(slot, "checkmark", Child(slot.gameObject, "Checkmark"));
+            var price = Child(slot.gameObject, "ResourcesPoints");
+            Set(slot, "priceParent", price);
+            Set(slot, "priceSlots", new List<MetaCurrencySlot> { CurrencySlot(price) });
+            Set(slot, "unlockEffect", Child(slot.gameObject, "UnlockEffect").AddComponent<ParticleSystem>());
+            var highlight = Child(slot.gameObject, "Highlight").AddComponent<UIHighlight>();
+            Set(highlight, "image", highlight.gameObject.AddComponent<Image>());
+            Set(slot, "highlight", highlight);
+            Set(structure, "slots", new List<CapitalUpgradeSlot> { slot });
+            Set(popup, "slots", new List<StructureUpgradeSlot> { structure });
+            var badge = Child(content, "LevelBadge").AddComponent<CapitalUpgradeLevelBadge>();
+            Set(badge, "rect", badge.gameObject.AddComponent<RectTransform>());
+            Set(badge, "levelText", Text(badge.gameObject, "LevelText"));
+            Set(popup, "levelBadges", new List<CapitalUpgradeLevelBadge> { badge });
+
+            var preview = Child(content, "Preview").AddComponent<CapitalUpgradePreview>();
+            var main = Child(preview.gameObject, "Content");
+            Set(preview, "mainContent", main);
+            Set(preview, "emptyContent", Child(preview.gameObject, "EmptyText"));
+            Set(preview, "nameText", Text(main, "Name"));
+            var unlock = Child(main, "UnlockButton");
+            unlock.AddComponent<RectTransform>();
+            Set(preview, "unlockButton", unlock.AddComponent<ButtonAdv>());
+            Set(preview, "layouts", new VerticalLayoutGroup[0]);
+            var reward = Child(main, "Reward").AddComponent<MetaRewardPreviewSlot>();
+            Set(reward, "icon", Child(reward.gameObject, "Icon").AddComponent<Image>());
+            Set(reward, "nameText", Text(reward.gameObject, "Name"));
+            Set(reward, "descText", Text(reward.gameObject, "Desc"));
+            Set(reward, "label", Text(reward.gameObject, "Label"));
+            Set(reward, "interactButton", UIButton(reward.gameObject, "PreviewButton"));
+            Set(preview, "rewardsSlots", new List<MetaRewardPreviewSlot> { reward });
+            Set(preview, "priceSlots", new List<MetaCurrencySlot> { CurrencySlot(main) });
+        }
+
+        static MetaCurrencySlot CurrencySlot(GameObject parent)
+        {
+            var go = Child(parent, "Currency");
+            go.AddComponent<RectTransform>();
+            var slot = go.AddComponent<MetaCurrencySlot>();
+            Set(slot, "icon", Child(go, "Icon").AddComponent<Image>());
+            var plate = Child(go, "Counter").AddComponent<TextPlate>();
+            Set(plate, "textMesh", Text(plate.gameObject, "Text"));
+            Set(plate, "toResize", plate.gameObject.AddComponent<RectTransform>());
+            Set(slot, "counter", plate);
+            return slot;
+        }
+
+        // the home: its HUD button, the pick of the narrator's hand, and the popup where the NPC talks
+        static void Home(GameObject hud)
+        {
+            var button = MenuButton<HomePopupButton>(hud);
+            Set(button, "topicsMarker", Child(button.gameObject, "Marker"));
+            Set(button, "trigger", Child(button.gameObject, "Tooltip").AddComponent<SimpleTooltipRemoteTrigger>());
+
+            var genderPopup = Popup<GenderPickPopup>(hud, out var content);
+            Set(genderPopup, "hideButton", UIButton(content, "HideButton"));
+            var gender = Child(content, "GenderPickSlot").AddComponent<GenderPickSlot>();
+            Set(gender, "button", UIButton(gender.gameObject, null));
+            Set(genderPopup, "slots", new[] { gender });
+
+            var homePopup = Popup<HomePopup>(hud, out content);
+            Set(homePopup, "decorations", new BaseHomeDecoration[0]);
+            var npc = Child(content, "NPCPanel").AddComponent<NPCPanel>();
+            var talk = Child(npc.gameObject, "Dialogue");
+            Set(npc, "button", UIButton(talk, null));
+            Set(npc, "npcName", Text(talk, "Name"));
+            Set(npc, "npcLabel", Text(talk, "Label"));
+            var typer = Child(talk, "Text").AddComponent<TextTyper>();
+            Set(typer, "textMesh", Text(typer.gameObject, "TextMesh"));
+            Set(npc, "textTyper", typer);
+            Set(npc, "pageMarker", Child(talk, "PageMarker"));
+            var branch = Child(npc.gameObject, "Branch").AddComponent<BranchPanel>();
+            var layout = branch.gameObject.AddComponent<VerticalLayout>();
+            Set(layout, "parent", branch.gameObject.AddComponent<RectTransform>());
+            Set(branch, "layout", layout);
+            var choice = Child(branch.gameObject, "ChoiceSlot").AddComponent<ChoiceSlot>();
+            choice.gameObject.AddComponent<RectTransform>();
+            Set(choice, "text", Text(choice.gameObject, "Label"));
+            Set(choice, "button", UIButton(choice.gameObject, "Button"));
+            Set(branch, "slots", new List<ChoiceSlot> { choice });
+            Set(npc, "branchPanel", branch);
+            Set(npc, "bodyParts", new BodyPart[0]);
+            Set(homePopup, "npcPanel", npc);
+        }
+
+        // ---- scene 0: the notice that meta loading waits on while a removed capital upgrade is refunded ----
+        static void CapitalRefundNotice(GameObject menu)
+            => Set(Popup<CapitalSaveSupportPopup>(menu, out var content), "confirmButton", UIButton(content, "Confirm"));
 
         // a popup named after its class, shown over its hidden "Content"
         static T Popup<T>(GameObject parent, out GameObject content) where T : Component
@@ -65,6 +179,11 @@ namespace Rendania.Host
             return go.AddComponent<Button>();
         }
 
-        static TMP_Text Text(GameObject parent, string name) => Child(parent, name).AddComponent<TextMeshProUGUI>();
+        static TMP_Text Text(GameObject parent, string name)
+        {
+            var go = Child(parent, name);
+            go.AddComponent<RectTransform>();
+            return go.AddComponent<TextMeshProUGUI>();
+        }
     }
 }

@@ -44,10 +44,7 @@ namespace Rendania.Host
             Set(rewardsPopup, "desc", Text(content, "Desc"));
             var effect = Child(content, "Effect").AddComponent<CycleEffectSlot>();
             Set(effect, "icon", Child(effect.gameObject, "Icon").AddComponent<Image>());
-            var plate = Child(effect.gameObject, "Amount").AddComponent<TextPlate>();
-            Set(plate, "textMesh", Text(plate.gameObject, "Text"));
-            Set(plate, "toResize", plate.gameObject.AddComponent<RectTransform>());
-            Set(effect, "amountText", plate);
+            Set(effect, "amountText", Plate(effect.gameObject, "Amount"));
             Set(rewardsPopup, "cycleEffectsSlots", new List<CycleEffectSlot> { effect });
 
             CapitalUpgrades(hud);
@@ -112,11 +109,17 @@ namespace Rendania.Host
             go.AddComponent<RectTransform>();
             var slot = go.AddComponent<MetaCurrencySlot>();
             Set(slot, "icon", Child(go, "Icon").AddComponent<Image>());
-            var plate = Child(go, "Counter").AddComponent<TextPlate>();
-            Set(plate, "textMesh", Text(plate.gameObject, "Text"));
-            Set(plate, "toResize", plate.gameObject.AddComponent<RectTransform>());
-            Set(slot, "counter", plate);
+            Set(slot, "counter", Plate(go, "Counter"));
             return slot;
+        }
+
+        static TextPlate Plate(GameObject parent, string name)
+        {
+            var go = Child(parent, name);
+            var plate = go.AddComponent<TextPlate>();
+            Set(plate, "toResize", go.AddComponent<RectTransform>());
+            Set(plate, "textMesh", Text(go, "Text"));
+            return plate;
         }
 
         // the home: its HUD button, the pick of the narrator's hand, and the popup where the NPC talks

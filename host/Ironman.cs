@@ -22,7 +22,6 @@ namespace Rendania.Host
             Set(contract, "declineButton", Child(content, "DeclineContractButton").AddComponent<Button>());
             Set(contract, "acceptedMarker", Child(content, "AcceptedMarker").AddComponent<Animator>());
 
-            MenuButton<CapitalUpgradesPopupButton>(hud);
             var upgrades = PopupOf<IronmanUpgradePopup>(hud, out content);
             Set(upgrades, "closeButton", Child(content, "CloseUpgradesButton").AddComponent<Button>());
             Set(upgrades, "picksHeader", Child(content, "PicksHeader").AddComponent<TextMeshProUGUI>());

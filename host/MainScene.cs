@@ -63,6 +63,7 @@ namespace Rendania.Host
             MenuButton<QuitAppButton>(menu);
             Decision(menu);
             MenuViews(menu);
+            CapitalRefundNotice(menu);
             var console = DeveloperConsole();
             main.SetActive(true);
             meta.SetActive(true);

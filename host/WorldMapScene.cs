@@ -44,6 +44,7 @@ namespace Rendania.Host
             IronmanViews(hud, map);
             ChallengeViews(hud);
             WorldMenu(hud);
+            WorldViews(map, hud);
 
             world.SetActive(true);
             cameraObject.SetActive(true);

@@ -40,6 +40,7 @@ namespace Rendania.Host
             var hud = Inactive("WorldHUD");
             hud.AddComponent<Canvas>();
             MenuButton<QuitWorldButton>(hud);
+            WorldAppViews(world);
 
             world.SetActive(true);
             cameraObject.SetActive(true);

@@ -71,8 +71,7 @@ namespace Rendania.Tests
             service.Load().Forget();
             var io = MainController.Instance.AppServices.SavesIOService;
             Assert.True(Engine.RunUntil(() => io.CorruptionTask.Value != null, 100));
-            io.CorruptionTask.Value.decision = SaveCorruptionDecision.Delete;
-            io.CorruptionTask.Value.completionSource.TrySetResult();
+            Array.Find(UnityEngine.Object.FindObjectsOfType<UnityEngine.UI.Button>(), b => b.name == "Delete").onClick.Invoke();
             Assert.True(Engine.RunUntil(() => service.Loaded, 100));
 
             Assert.False(File.Exists(path));

@@ -64,8 +64,7 @@ namespace Rendania.Tests
             var task = io.CorruptionTask.Value;
             Assert.True(task.backupExist);
             Assert.Equal(UniTaskStatus.Pending, load.Status);
-            task.decision = decision;
-            task.completionSource.TrySetResult();
+            Array.Find(UnityEngine.Object.FindObjectsOfType<UnityEngine.UI.Button>(), b => b.name == decision.ToString()).onClick.Invoke();
             Assert.True(Engine.RunUntil(() => load.Status != UniTaskStatus.Pending, 100));
 
             var backup = decision == SaveCorruptionDecision.Backup;

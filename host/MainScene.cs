@@ -64,6 +64,7 @@ namespace Rendania.Host
             Decision(menu);
             MenuViews(menu);
             CapitalRefundNotice(menu);
+            AppViews(main, menu);
             var console = DeveloperConsole();
             main.SetActive(true);
             meta.SetActive(true);

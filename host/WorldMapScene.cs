@@ -45,6 +45,7 @@ namespace Rendania.Host
             ChallengeViews(hud);
             WorldMenu(hud);
             WorldViews(map, hud);
+            WorldAppViews(world);
 
             world.SetActive(true);
             cameraObject.SetActive(true);

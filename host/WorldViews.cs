@@ -162,7 +162,10 @@ namespace Rendania.Host
 
         // ---- scene 0: the notice that meta loading waits on while a removed capital upgrade is refunded ----
         static void CapitalRefundNotice(GameObject menu)
-            => Set(Popup<CapitalSaveSupportPopup>(menu, out var content), "confirmButton", UIButton(content, "Confirm"));
+        {
+            Set(Popup<CapitalSaveSupportPopup>(menu, out var content), "confirmButton", UIButton(content, "Confirm"));
+            questions.Add(content);
+        }
 
         // a popup named after its class, shown over its hidden "Content"
         static T Popup<T>(GameObject parent, out GameObject content) where T : Component

@@ -37,8 +37,8 @@ namespace Rendania.Tests
     }
 
     /// <summary>
-    /// A new profile's world map starts the first tutorial game, which leaves for the intro scene (4) that the host
-    /// doesn't describe; the tests go on from the world map loaded again with the tutorial games done.
+    /// A new profile's world map starts the first tutorial game, which leaves for the intro scene (4); the tests go on
+    /// from the world map loaded again with the tutorial games done.
     /// </summary>
     static class TheWorldMap
     {

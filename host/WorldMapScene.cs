@@ -45,6 +45,7 @@ namespace Rendania.Host
             cameraObject.SetActive(true);
             map.SetActive(true);
             hud.SetActive(true);
+            EmbarkViews(map);
         }
     }
 }

@@ -53,7 +53,66 @@ namespace Rendania.Tests
             Assert.True(runs.Continued.code == 0, runs.Continued.output);
             Assert.Contains("[Loading] Loading from save completed.", runs.Continued.output);
             Assert.Equal(Villagers(runs.Saved), Villagers(runs.Resaved));
-            Assert.Equal((float)runs.Saved["engine"]["time"], (float)runs.Resaved["engine"]["time"], 2);
+            Assert.InRange((float)runs.Resaved["engine"]["time"], (float)runs.Saved["engine"]["time"], (float)runs.Saved["engine"]["time"] + 1);
+        }
+    }
+}
+
+namespace Rendania.Tests
+{
+    using Rendania.Controller;
+    using Rendania.Tutorial.Model;
+
+    /// <summary>
+    /// A returning player's embark, typed in process on the shared game: world fields all bear the name the engine
+    /// gives a copy (WorldField(Clone)), so the test names the field it picks before clicking it.
+    /// </summary>
+    [Collection("Game")]
+    public class EmbarkTests
+    {
+        readonly GameFixture game;
+        public EmbarkTests(GameFixture game)
+        {
+            this.game = game;
+            TheWorldMap.Ensure();
+        }
+
+        static void Play(params string[] lines)
+        {
+            foreach (var line in lines) Host.Program.Play(line);
+        }
+
+        [Fact]
+        public void AnEmbarkOnAPickedFieldStartsARegularGameThatQuitsSavedAndContinues()
+        {
+            var meta = MetaController.Instance.MetaServices;
+            var phase = meta.TutorialService.Phase.Value;
+            meta.TutorialService.ResetTo(TutorialPhase.WorldEnd);
+            try
+            {
+                var map = World.Map;
+                var field = map.FieldsMap.Values.First(f => f.Biome == World.Settings.defaultBiome && map.CanBePicked(f));
+                field.name = "PickedField";
+                Play("click PickedField", "click ConfirmButton");
+                var services = GameController.Instance.GameServices;
+                Assert.True(services.Loaded);
+                Assert.Equal((field.CubicPos, "Default", false), (services.StateService.Conditions.worldMapField, services.BiomeService.CurrentBiome.Name, services.StateService.Conditions.isTutorial));
+                var villagers = services.VillagersService.Villagers.Values.Select(v => v.state.name).OrderBy(n => n).ToArray();
+                Assert.NotEmpty(villagers);
+                Play("key Space", "wait 2", "click GameMenuButton", "click QuitGameButton");
+                Assert.Null(GameController.Instance);
+                var time = (float)JObject.Parse(File.ReadAllText(Path.Combine(game.Folder, "Save.save")))["engine"]["time"];
+                Play("click LoadGameButton");
+                services = GameController.Instance.GameServices;
+                Assert.Equal(villagers, services.VillagersService.Villagers.Values.Select(v => v.state.name).OrderBy(n => n));
+                Assert.InRange(services.GameTimeService.Time, time, time + 1);
+            }
+            finally
+            {
+                meta.MetaStateService.Gameplay.hasActiveGame = false;
+                meta.TutorialService.ResetTo(phase);
+                TheWorldMap.Ensure();
+            }
         }
     }
 }

@@ -19,6 +19,9 @@ namespace QFSW.QC
         public string Alias { get; }
         public string Description { get; }
 
+        /// <summary>A command named after its member.</summary>
+        public CommandAttribute() { }
+
         public CommandAttribute(string alias, string description = "")
         {
             Alias = alias;
@@ -102,7 +105,7 @@ namespace QFSW.QC
                 .Where(a => a == own || a.GetReferencedAssemblies().Any(n => n.Name == own.GetName().Name))
                 .SelectMany(Types).SelectMany(t => t.GetMembers(Members))
                 .Where(m => m is MethodInfo method && !method.ContainsGenericParameters || m is PropertyInfo)
-                .SelectMany(m => m.GetCustomAttributes<CommandAttribute>().Select(c => (c.Alias, m)))
+                .SelectMany(m => m.GetCustomAttributes<CommandAttribute>().Select(c => (Alias: c.Alias ?? m.Name, m)))
                 .ToLookup(c => c.Alias, c => c.m);
         }
 

@@ -125,12 +125,15 @@ namespace Rendania.Tools.Runtime
 		/// <summary>
 		/// An orbit with zero zoom speed.
 		/// </summary>
+		[Command]
 		public static void StartOrbitTimeLapse(float offsetX, float offsetY, float offsetZ, float orbitSpeed) {
 			StartOrbitArcTimeLapse(offsetX, offsetY, offsetZ, orbitSpeed, 0);
 		}
 
+		[Command]
 		public static void StartOrbitArcTimeLapse() { StartOrbitArcTimeLapse(10f, 16f, -10f, 5f, -2f); }
 
+		[Command]
 		public static void StartOrbitArcTimeLapse(float offsetX, float offsetY, float offsetZ, float orbitSpeed, float zoomSpeed) {
 			// Game time is unpaused first so the shot runs with time moving.
 			TimeScaleService.Unpause(false);
@@ -139,8 +142,10 @@ namespace Rendania.Tools.Runtime
 			TimelapseRecordingDirector.instance.StartOrbiting(offsetX, offsetY, offsetZ, orbitSpeed / 1000f, zoomSpeed / 1000f);
 		}
 
+		[Command]
 		public static void StartZoomTimeLapse() { StartZoomTimeLapse(0f, -4f, 4f, -0.1f); }
 
+		[Command]
 		public static void StartZoomTimeLapse(float yaw, float pitch, float initialHeight, float speed) {
 			TimeScaleService.Unpause(false);
 			// The director takes height before pitch, the reverse of this method's parameter

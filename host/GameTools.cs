@@ -52,8 +52,11 @@ namespace Rendania.Host
             var timelapseCamera = Child(Child(timelapse, "Rotator"), "TimelapsCamera");
             timelapseCamera.AddComponent<Camera>();
             Set(director, "brain", timelapseCamera.AddComponent<CinemachineBrain>());
-            Set(director, "orbiterCamera", VirtualCamera<CinemachineOrbitalTransposer>(timelapse, "TimelapsOrbiter"));
-            Set(director, "zoomerCamera", VirtualCamera<CinemachineTransposer>(timelapse, "TimelapsZoomer"));
+            var orbiter = VirtualCamera<CinemachineOrbitalTransposer>(timelapse, "TimelapsOrbiter");
+            var zoomer = VirtualCamera<CinemachineTransposer>(timelapse, "TimelapsZoomer");
+            orbiter.Priority = zoomer.Priority = 10; // above the shots' cameras (0, 1 while live)
+            Set(director, "orbiterCamera", orbiter);
+            Set(director, "zoomerCamera", zoomer);
             timelapse.SetActive(true);
         }
 

@@ -62,6 +62,9 @@ namespace Rendania.Host
             MenuButton<LoadGameButton>(menu);
             MenuButton<QuitAppButton>(menu);
             Decision(menu);
+            MenuViews(menu);
+            CapitalRefundNotice(menu);
+            AppViews(main, menu);
             var console = DeveloperConsole();
             main.SetActive(true);
             meta.SetActive(true);

@@ -40,6 +40,12 @@ namespace Rendania.Host
             var hud = Inactive("WorldHUD");
             hud.AddComponent<Canvas>();
             MenuButton<QuitWorldButton>(hud);
+            Decision(hud);
+            IronmanViews(hud, map);
+            ChallengeViews(hud);
+            WorldMenu(hud);
+            WorldViews(map, hud);
+            WorldAppViews(world);
 
             world.SetActive(true);
             cameraObject.SetActive(true);

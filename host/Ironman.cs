@@ -100,7 +100,7 @@ namespace Rendania.Host
             Set(slot, "highlight", highlight);
             Set(slot, "nameText", Child(go, "Name").AddComponent<TextMeshProUGUI>());
             Set(slot, "particle", Child(go, "Particle").AddComponent<ParticleSystem>());
-            Set(slot, "priceSlots", new System.Collections.Generic.List<MetaCurrencySlot>());
+            Set(slot, "priceSlots", new System.Collections.Generic.List<MetaCurrencySlot> { CurrencySlot(go) });
             return slot;
         }
 

@@ -11,7 +11,9 @@ namespace Rendania.Tests
 {
     /// <summary>
     /// A returning player (the tutorial games behind, as GameFixture leaves them) embarks on the daily challenge, then on a
-    /// custom game, from the world map; the world map's quit button saves the conditions that the game (scene 1) would load.
+    /// custom game, from the world map. Embarking loads the game (scene 1), which saves the conditions it starts with; a
+    /// daily game that can't start (on a day of the Sealed biome: no seal on its map yet) shows the error popup, whose menu
+    /// button leads to the menu, where quitting saves them. The custom game then starts from the world map, not that game.
     /// </summary>
     public class ChallengeRuns : IDisposable
     {
@@ -26,9 +28,12 @@ namespace Rendania.Tests
             var state = JObject.Parse(File.ReadAllText(meta));
             state["tutorial"]["persistentPhase"] = (int)Tutorial.Model.TutorialPhase.EndOfMetaIntro;
             File.WriteAllText(meta, state.ToString());
-            Daily = HostRun.Start(Folder, "click LoadGameButton", "click DailyChallengePopupButton", "click DailyEmbarkButton", "click QuitWorldButton");
-            DailyConditions = JObject.Parse(File.ReadAllText(meta))["gameConditions"];
-            Custom = HostRun.Start(Folder, "click LoadGameButton", "click CustomGamePopupButton", "click RaceToggle", "click CustomEmbarkButton", "click QuitWorldButton");
+            Daily = HostRun.Start(Folder, "click LoadGameButton", "click DailyChallengePopupButton", "click DailyEmbarkButton", "click MenuButton", "click QuitAppButton");
+            state = JObject.Parse(File.ReadAllText(meta));
+            DailyConditions = state["gameConditions"];
+            state["gameplay"]["hasActiveGame"] = false;
+            File.WriteAllText(meta, state.ToString());
+            Custom = HostRun.Start(Folder, "click LoadGameButton", "click CustomGamePopupButton", "click RaceToggle", "click CustomEmbarkButton");
             CustomConditions = JObject.Parse(File.ReadAllText(meta))["gameConditions"];
         }
 
@@ -46,7 +51,7 @@ namespace Rendania.Tests
             Assert.Contains("Show DailyChallengePopup", runs.Daily.output);
             Assert.True((bool)runs.DailyConditions["isDailyChallange"], runs.Daily.output);
             Assert.Equal("Difficulty1", (string)runs.DailyConditions["difficulty"]);
-            Assert.Equal("Default", (string)runs.DailyConditions["biome"]);
+            Assert.Contains((string)runs.DailyConditions["biome"], new[] { "Default", "Sealed" }); // the day's draw of the pickable biomes
         }
 
         [Fact]

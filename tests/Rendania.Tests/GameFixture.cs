@@ -52,6 +52,7 @@ namespace Rendania.Tests
             tutorial.PersistentPhase.Value = TutorialPhase.EndOfMetaIntro;
             if (WorldController.Instance == null) MainController.Instance.LoadWorldMap().Forget();
             Assert.True(Engine.RunUntil(() => WorldController.Instance?.WorldServices?.Loaded == true, 10_000_000), "The world map did not load again");
+            Host.Program.Settle();
         }
     }
 

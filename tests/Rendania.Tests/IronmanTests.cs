@@ -106,6 +106,7 @@ namespace Rendania.Tests
             finally
             {
                 Pick(first);
+                Profiles.RemoveProfile(Profiles.Manifest.Last()).Forget();
                 TheWorldMap.Ensure();
             }
         }

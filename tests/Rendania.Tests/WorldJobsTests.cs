@@ -106,7 +106,7 @@ namespace Rendania.Tests
         public void CapitalUpgradeBoughtInItsPopupIsPaidAndUnlocksTheHome()
         {
             Meta.Economy.metaCurrencies["Coins"] = 5;
-            Play("click CapitalUpgradesPopupButton", "click CapitalUpgradeSlot", "click UnlockButton");
+            Play("click CapitalUpgradesPopupButton", "click CapitalUpgradeSlot", "click UnlockButton", "click CloseButton");
             Assert.Contains("HomeUpgrade", Meta.Capital.unlockedUpgrades);
             Assert.Equal(2, Coins);
             Assert.True(Meta.Perks.homeEnbabled);

@@ -62,6 +62,7 @@ namespace Rendania.Host
             MenuButton<LoadGameButton>(menu);
             MenuButton<QuitAppButton>(menu);
             Decision(menu);
+            TwitchOptions(menu);
             var console = DeveloperConsole();
             main.SetActive(true);
             meta.SetActive(true);

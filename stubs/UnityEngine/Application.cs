@@ -1,6 +1,8 @@
 // Stand-in for the engine (UnityEngine): the application and its surroundings (screen, quality, cursor, system).
 // persistentDataPath and version have setters here so that host/ can set them; Quit ends the run of frames,
-// OpenURL prints the address. The screen and quality settings are plain holders: nothing is shown.
+// OpenURL prints the address and, as a browser would, loads a page of this machine (localhost), following its
+// redirects there (e.g. a login page that sends the browser back to the game's own listener); frames keep pace with
+// real time while it loads, as they do for a web request. The screen and quality settings are plain holders: nothing is shown.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -41,7 +43,29 @@ namespace UnityEngine
 
         public static void SetStackTraceLogType(LogType logType, StackTraceLogType stackTraceType) => s_StackTraceTypes[logType] = stackTraceType;
 
-        public static void OpenURL(string url) => Console.WriteLine("OpenURL: " + url);
+        public static void OpenURL(string url)
+        {
+            Console.WriteLine("OpenURL: " + url);
+            if (!Uri.TryCreate(url, UriKind.Absolute, out var uri) || !uri.IsLoopback) return;
+            var browsing = Browse(uri);
+            new AsyncOperation().Schedule(() => browsing.Wait(TimeSpan.FromSeconds(Time.Step)));
+        }
+
+        static async System.Threading.Tasks.Task Browse(Uri uri)
+        {
+            using var browser = new System.Net.Http.HttpClient(new System.Net.Http.HttpClientHandler { AllowAutoRedirect = false })
+                { Timeout = TimeSpan.FromSeconds(30) };
+            try
+            {
+                for (int hops = 0; hops < 10 && uri.IsLoopback; hops++)
+                {
+                    using var page = await browser.GetAsync(uri).ConfigureAwait(false);
+                    if (page.Headers.Location == null) return;
+                    uri = new Uri(uri, page.Headers.Location);
+                }
+            }
+            catch (Exception e) { Console.WriteLine($"OpenURL: {uri} failed: {e.Message}"); }
+        }
 
         public static void Quit() => Quit(0);
         public static void Quit(int exitCode)

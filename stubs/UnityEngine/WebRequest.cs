@@ -1,5 +1,6 @@
 // Stand-in for the engine (UnityEngine.Networking): UnityWebRequest makes its request with .NET's HttpClient;
-// the operation completes on the first frame after the response (or the failure) has come.
+// the operation completes on the first frame after the response (or the failure) has come. `hosts` plays the machine's
+// hosts file: an address that the code names and that this machine answers (set by host/) goes there instead.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -16,6 +17,9 @@ namespace UnityEngine.Networking
         public enum Result { InProgress, Success, ConnectionError, ProtocolError, DataProcessingError }
 
         static readonly HttpClient s_Client = new HttpClient();
+
+        /// <summary>Addresses that this machine answers: a url that starts with a key goes to its value instead.</summary>
+        public static readonly Dictionary<string, string> hosts = new Dictionary<string, string>();
 
         readonly Dictionary<string, string> m_Headers = new Dictionary<string, string>();
         Dictionary<string, string> m_ResponseHeaders;
@@ -68,7 +72,8 @@ namespace UnityEngine.Networking
         {
             try
             {
-                using var message = new HttpRequestMessage(new HttpMethod(method), url);
+                var to = hosts.Where(h => url.StartsWith(h.Key)).Select(h => h.Value + url.Substring(h.Key.Length)).FirstOrDefault();
+                using var message = new HttpRequestMessage(new HttpMethod(method), to ?? url);
                 if (uploadHandler?.data != null)
                 {
                     message.Content = new ByteArrayContent(uploadHandler.data);

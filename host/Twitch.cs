@@ -1,0 +1,127 @@
+// The start (host/): the stand-in streaming service (stubs/Twitch/), started beside the game when TwitchConfig is
+// active, where the config points (its API's port and its chat port); and, in scene 0, the options popup's tabs as far
+// as its Twitch tab: TwitchContent holds TwitchOptionsPanel with the fields that its code uses.
+using System;
+using System.IO;
+using Rendania.Model.Configs;
+using Rendania.View;
+using Rendania.View.HUD;
+using Rendania.View.Popups.GameMenu;
+using Rendania.View.UI;
+using TMPro;
+using Twitch;
+using UnityEngine;
+using UnityEngine.Networking;
+using UnityEngine.UI;
+
+namespace Rendania.Host
+{
+    public static partial class Program
+    {
+        /// <summary>The stand-in at the config's addresses; null when the config is off or its ports are taken.</summary>
+        public static TwitchServer StartTwitch()
+        {
+            var config = Resources.Load<TwitchConfig>("Configs/TwitchConfig");
+            if (config == null || !config.isActive) return null;
+            try
+            {
+                var server = new TwitchServer(config.clientId, config.clientSecret, "Streamer", new Uri(config.twitchAPIUrl).Port, config.chatPort,
+                    Path.Combine(Application.persistentDataPath, "TwitchStandIn.json"));
+                // the token exchange's address, which TwitchAuth names itself (src/Services/TwitchAuth.cs:80, :99)
+                UnityWebRequest.hosts["https://id.twitch.tv/"] = $"http://localhost:{server.HttpPort}/";
+                Console.WriteLine($"Twitch stand-in: http://localhost:{server.HttpPort}/, chat 127.0.0.1:{server.ChatPort}");
+                return server;
+            }
+            catch (Exception e)
+            {
+                Console.WriteLine("Twitch stand-in not started: " + e.Message);
+                return null;
+            }
+        }
+
+        // the options tabs: TabsPanel picks the first at its start; `click TwitchButton` shows TwitchContent
+        static void TwitchOptions(GameObject parent)
+        {
+            var tabs = Child(parent, "OptionsTabs");
+            var general = Tab(tabs, "General");
+            var twitch = Tab(tabs, "Twitch");
+            Set(tabs.AddComponent<TabsPanel>(), "buttons", new[] { general, twitch });
+            TwitchContent(Find(tabs, "TwitchContent"));
+        }
+
+        static TabsButton Tab(GameObject tabs, string name)
+        {
+            var go = Child(tabs, name + "Button");
+            var tab = go.AddComponent<TabsButton>();
+            Set(tab, "button", go.AddComponent<Button>());
+            Set(tab, "animator", go.AddComponent<Animator>());
+            var content = Child(tabs, name + "Content");
+            content.SetActive(false);
+            Set(tab, "content", content);
+            return tab;
+        }
+
+        static GameObject Find(GameObject parent, string name) => parent.transform.Find(name).gameObject;
+
+        static void TwitchContent(GameObject content)
+        {
+            var panel = content.AddComponent<TwitchOptionsPanel>();
+            var sections = Child(Child(Child(content, "Scroll View"), "Viewport"), "Content");
+            var auth = Child(sections, "AuthSection");
+            var authIn = Child(sections, "AuthInSection");
+            var general = Child(sections, "GeneralSection");
+            var polls = Child(sections, "PollsSection");
+            var chat = Child(sections, "ChatGameSection");
+            Set(panel, "loginContent", auth);
+            Set(panel, "logoutContent", authIn);
+            Set(panel, "generalContent", general);
+            Set(panel, "chatGameContent", chat);
+            Set(panel, "pollsContent", polls);
+            Set(panel, "pollsLockedContent", Child(polls, "LockedBlend"));
+            Set(panel, "loginButton", Child(auth, "LoginButton").AddComponent<Button>());
+            Set(panel, "logoutButton", Child(authIn, "LogoutButton").AddComponent<Button>());
+            Set(panel, "resetButton", Child(Child(content, "Buttons"), "Reset").AddComponent<Button>());
+            Set(panel, "userDisplayName", Child(Child(general, "User"), "Value").AddComponent<TextMeshProUGUI>());
+            Set(panel, "AutoLogin", Toggle(general, "AutoLogin"));
+            Set(panel, "ChannelPointsVotingEnabled", Toggle(polls, "ChannelPointsVotingEnabled"));
+            foreach (var field in new[] { "ChannelPointPerVote", "PollsSecDuration" })
+                Set(panel, field, Field(polls, field));
+            foreach (var mode in new[] { "CornerstonesPollMode", "BlueprintsPollMode", "OrdersPollMode", "NewcomersPollMode", "CaravanPollMode" })
+            {
+                var go = Child(polls, mode);
+                var dropdown = go.AddComponent<PollModeDropdown>();
+                Set(dropdown, "dropdown", go.AddComponent<TMP_Dropdown>());
+                Set(dropdown, "tooltipTrigger", go.AddComponent<SimpleTooltipRemoteTrigger>());
+                Set(panel, mode, dropdown);
+            }
+            foreach (var field in new[] { "ChatActorCooldownOnDeath", "ChatActionCooldown" })
+                Set(panel, field, Field(chat, field));
+            foreach (var toggle in new[] { "ForestFactionEnabled", "TownFactionEnabled", "LocalizeChatCommands" })
+                Set(panel, toggle, Toggle(chat, toggle));
+            var toggleButton = Toggle(chat, "ChatGameEnabled");
+            var chatGame = toggleButton.gameObject;
+            var chatToggle = chatGame.AddComponent<TwitchChatGameToggle>();
+            Set(chatToggle, "toggle", toggleButton);
+            Set(chatToggle, "button", Child(chatGame, "Button"));
+            Set(chatToggle, "statusText", Child(chatGame, "Status").AddComponent<TextMeshProUGUI>());
+            Set(panel, "ChatGameToggle", chatToggle);
+        }
+
+        static ToggleButton Toggle(GameObject parent, string name)
+        {
+            var go = Child(parent, name);
+            var toggle = go.AddComponent<ToggleButton>();
+            Set(toggle, "button", go.AddComponent<Button>());
+            Set(toggle, "checkmark", Child(go, "Checkmark"));
+            return toggle;
+        }
+
+        static ReactiveInputFieldInt Field(GameObject parent, string name)
+        {
+            var go = Child(parent, name);
+            var field = go.AddComponent<ReactiveInputFieldInt>();
+            Set(field, "inputField", go.AddComponent<TMP_InputField>());
+            return field;
+        }
+    }
+}

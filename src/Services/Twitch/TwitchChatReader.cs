@@ -158,8 +158,29 @@ namespace Rendania.Services.Twitch
         private void CreateClient()
         {
             twitchClient = new TcpClient(Config.chatUrl, Config.chatPort);
-            reader = new StreamReader(twitchClient.GetStream());
+            reader = new StreamReader(new ArrivedStream(twitchClient.GetStream()));
             writer = new StreamWriter(twitchClient.GetStream());
+        }
+
+        /// <summary>
+        /// The socket's stream as the reader sees it: a read takes what has arrived, or nothing, so Peek
+        /// answers at once. On this runtime StreamReader.Peek waits for data once its buffer is empty,
+        /// which would hold the frame until the server's next line.
+        /// </summary>
+        private class ArrivedStream : Stream
+        {
+            private readonly NetworkStream stream;
+            public ArrivedStream(NetworkStream stream) => this.stream = stream;
+            public override int Read(byte[] buffer, int offset, int count) => stream.DataAvailable ? stream.Read(buffer, offset, count) : 0;
+            public override bool CanRead => true;
+            public override bool CanSeek => false;
+            public override bool CanWrite => false;
+            public override long Length => throw new NotSupportedException();
+            public override long Position { get => throw new NotSupportedException(); set => throw new NotSupportedException(); }
+            public override void Flush() { }
+            public override long Seek(long offset, SeekOrigin origin) => throw new NotSupportedException();
+            public override void SetLength(long value) => throw new NotSupportedException();
+            public override void Write(byte[] buffer, int offset, int count) => throw new NotSupportedException();
         }
 
         private void Update()

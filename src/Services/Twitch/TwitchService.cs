@@ -149,10 +149,11 @@ namespace Rendania.Services.Twitch
       requestsManager = null;
       RemoveTokenFromLocalCache();
       // Disposes the update subscription of the old requests manager along with other destroy
-      // subscriptions.
+      // subscriptions; the chat wiring among them is made again, so a later login starts the chat.
       ResetDisposables();
 
       IsLoggedIn.Value = false;
+      PrepareChat();
 
       // Stops the chat reader right away in case IsLoggedIn was already false and raised no
       // change.

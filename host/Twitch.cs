@@ -27,7 +27,7 @@ namespace Rendania.Host
             {
                 var server = new TwitchServer(config.clientId, config.clientSecret, "Streamer", new Uri(config.twitchAPIUrl).Port, config.chatPort,
                     Path.Combine(Application.persistentDataPath, "TwitchStandIn.json"));
-                // the token exchange's address, which TwitchAuth names itself (src/Services/TwitchAuth.cs:80, :99)
+                // the token exchange's address, which TwitchAuth names itself (src/Services/TwitchAuth.cs:81, :103)
                 UnityWebRequest.hosts["https://id.twitch.tv/"] = $"http://localhost:{server.HttpPort}/";
                 Console.WriteLine($"Twitch stand-in: http://localhost:{server.HttpPort}/, chat 127.0.0.1:{server.ChatPort}");
                 return server;

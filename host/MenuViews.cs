@@ -168,6 +168,7 @@ namespace Rendania.Host
             Set(popup, "tutorialSkipButton", Ui<Button>(shared, "SkipTutorial"));
             var twitch = Child(content, "TwitchContent");
             Set(popup, "twitchCloseButton", Ui<Button>(twitch, "TwitchClose"));
+            TwitchContent(twitch);
             Tabs(content, ("GeneralButton", general), ("KeyBindingsButton", KeyBindings(content)), ("TwitchButton", twitch));
             return popup;
         }

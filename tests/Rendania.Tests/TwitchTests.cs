@@ -19,8 +19,8 @@ namespace Rendania.Tests
 
         public TwitchLoginRuns()
         {
-            First = HostRun.Start(Folder, "click TwitchButton", "click LoginButton", "wait 1").output;
-            Second = HostRun.Start(Folder, "click TwitchButton", "click LogoutButton").output;
+            First = HostRun.Start(Folder, "click OptionsButton", "click TwitchButton", "click LoginButton", "wait 1").output;
+            Second = HostRun.Start(Folder, "click OptionsButton", "click TwitchButton", "click LogoutButton").output;
         }
     }
 

@@ -70,6 +70,11 @@ namespace Rendania.Host
             list.gameObject.SetActive(false);
 
             MenuButton<DestroyBuildingButton>(hud);
+
+            // the controllers of the buildings on the map: houses in the hearths' range, the hearths' hub tiers
+            var controllers = Inactive("BuildingsControllers");
+            controllers.AddComponent<Rendania.Controller.Buildings.HubsController>();
+            controllers.SetActive(true);
         }
 
         // the active object that a click names: "<name>", the first of that name; "<name> <n>", the n-th of that name

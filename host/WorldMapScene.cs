@@ -51,6 +51,7 @@ namespace Rendania.Host
             cameraObject.SetActive(true);
             map.SetActive(true);
             hud.SetActive(true);
+            EmbarkViews(map);
         }
     }
 }

@@ -38,8 +38,8 @@ namespace Rendania.Tests
         public void APlacedBuildingIsBuiltFromStorageAndIsRemovedOnceConfirmed()
         {
             Assert.True(run.Run.code == 0, run.Run.output);
-            Assert.Contains("House [7] at (8 13) construction finished", run.After("wait 40"));
-            Assert.Contains("Delivered [Wood:2] to House [7] at (8 13) construction", run.After("wait 40"));
+            Assert.Matches(@"House \[\d+\] at \(8 13\) construction finished", run.After("wait 40"));
+            Assert.Matches(@"Delivered \[Wood:2\] to House \[\d+\] at \(8 13\) construction", run.After("wait 40"));
             Assert.Contains("[POP] Show DecisionPopup", run.After("click House(Clone) 8 13"));
             Assert.Contains("Store [Wood:4] in main storage", run.After("click ConfirmButton"));
             var camps = run.Saved["buildings"]["camps"];

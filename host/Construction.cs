@@ -71,10 +71,35 @@ namespace Rendania.Host
 
             MenuButton<DestroyBuildingButton>(hud);
 
+            // the woodcutters' tree marking: a slot that marks the trees under the brush, one that unmarks them
+            var harvest = Ui<HarvestPanel>(hud, "HarvestPanel");
+            Set(harvest, "slots", new[] { HarvestSlot(harvest.gameObject, "MarkTreesSlot", false), HarvestSlot(harvest.gameObject, "UnmarkTreesSlot", true) });
+            var brush = Inactive("HarvestAreaSelector");
+            var selector = brush.AddComponent<Rendania.MapTools.HarvestAreaSelector>();
+            var area = Child(brush, "Content");
+            var selection = Child(area, "Selection");
+            Set(selector, "content", area);
+            Set(selector, "toMove", selection.transform);
+            Set(selector, "toScale", Child(selection, "Circle").transform);
+            brush.SetActive(true);
+
             // the controllers of the buildings on the map: houses in the hearths' range, the hearths' hub tiers
             var controllers = Inactive("BuildingsControllers");
             controllers.AddComponent<Rendania.Controller.Buildings.HubsController>();
             controllers.SetActive(true);
+        }
+
+        static HarvestSlot HarvestSlot(GameObject panel, string name, bool isCancel)
+        {
+            var slot = Ui<HarvestSlot>(panel, name);
+            Set(slot, "button", slot.gameObject.AddComponent<Button>());
+            var highlight = Child(slot.gameObject, "Highlight");
+            highlight.SetActive(false);
+            Set(slot, "highlight", highlight);
+            Set(slot, "tooltipTrigger", slot.gameObject.AddComponent<SimpleTooltipRemoteTrigger>());
+            Set(slot, "model", Resources.Load<Rendania.Model.NaturalResourceModel>("Trees/Tree"));
+            Set(slot, "isCancel", isCancel);
+            return slot;
         }
 
         // the active object that a click names: "<name>", the first of that name; "<name> <n>", the n-th of that name

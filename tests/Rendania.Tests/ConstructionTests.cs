@@ -57,3 +57,72 @@ namespace Rendania.Tests
         }
     }
 }
+
+namespace Rendania.Tests
+{
+    using Rendania.Buildings;
+    using Rendania.Controller;
+    using Rendania.Tutorial.Model;
+
+    /// <summary>
+    /// The other building kinds in a regular game (the tutorials behind, rainpunk granted), embarked and typed in process
+    /// on the shared game; their workers and the engine's level are set as the buildings' panels would set them.
+    /// </summary>
+    [Collection("Game")]
+    public class BuildingKindsTests
+    {
+        public BuildingKindsTests(GameFixture game) => TheWorldMap.Ensure();
+
+        static void Play(params string[] lines)
+        {
+            foreach (var line in lines) Host.Program.Play(line);
+        }
+
+        static string[] Place(int category, int slot, params string[] fields)
+            => new[] { "click BuildingCategorySlot " + category, "click BuildingSlot " + slot }.Concat(fields.Select(f => "click Field(Clone) " + f)).Append("key Escape").ToArray();
+
+        [Fact]
+        public void EachKindIsBuiltAndWorks()
+        {
+            var meta = MetaController.Instance.MetaServices;
+            var phase = meta.TutorialService.Phase.Value;
+            meta.TutorialService.ResetTo(TutorialPhase.WorldEnd);
+            try
+            {
+                Play("meta.grantReward RainpunkReward");
+                var map = World.Map;
+                var field = map.FieldsMap.Values.First(f => f.Biome == World.Settings.defaultBiome && map.CanBePicked(f));
+                field.name = "PickedField";
+                Play("click PickedField", "click ConfirmButton", "key Space", "goods.add Wood 60", "goods.add Planks 2");
+                Play(Place(1, 7, "8 15").Concat(Place(1, 8, "12 10")).Concat(Place(1, 2, "8 12")).Concat(Place(1, 3, "12 8"))
+                    .Concat(Place(1, 4, "11 8", "10 8")).Concat(Place(1, 5, "10 14")).Concat(Place(1, 6, "14 8"))
+                    .Concat(Place(2, 1, "14 11")).Concat(Place(3, 1, "14 13")).Concat(Place(4, 1, "11 12")).Concat(Place(4, 2, "13 12")).ToArray());
+                Play("click MarkTreesSlot", "click Tree(Clone) 16 12", "key Escape", "wait 90");
+                var s = GameController.Instance.GameServices;
+                Assert.Equal(14, s.BuildingsService.Buildings.Values.Count(b => b.BuildingState.finished));
+                var idle = new System.Collections.Generic.Queue<Characters.Villagers.Villager>(s.VillagersService.Villagers.Values.Where(v => v.state.profession == "Villager"));
+                foreach (var b in s.BuildingsService.Buildings.Values.OfType<ProductionBuilding>().Where(b => b.BuildingModel.Name != "MainHearth"))
+                    for (int w = 0; w < b.Workplaces.Length; w++) s.VillagersService.SetProfession(idle.Dequeue(), b.Profession, b, w, false);
+                var workshop = s.BuildingsService.Workshops.Values.Single();
+                workshop.state.engines[0].requestedLevel = 1;
+                Play("wait 60");
+                Assert.True(s.RoadsService.HasRoad(new UnityEngine.Vector2Int(11, 12)));
+                Assert.NotEmpty(s.BuildingsService.Houses.Values.Single().state.residents);
+                Assert.Equal(0, s.BuildingsService.Hearths.Values.Single().state.hubIndex);
+                Assert.Contains(s.BuildingsService.Farmfields.Values, f => f.IsPlowed() || f.IsSeeded());
+                Assert.True(s.StorageService.Main.GetAmount("Clay") > 0);
+                Assert.True(s.DepositsService.Deposits.Values.Single().State.chargesLeft < 6);
+                Assert.Contains("InstitutionEffect", s.StateService.BuildingsEffects.activeInstitutionsEffects);
+                Assert.True(s.StorageService.Main.GetAmount("ClearWater") > 0);
+                Assert.Equal((1, 1), (workshop.state.engines[0].level, workshop.state.carts.Count));
+                Assert.True(s.ResourcesService.NaturalResources[new UnityEngine.Vector2Int(16, 12)].State.isMarked);
+            }
+            finally
+            {
+                meta.MetaStateService.Gameplay.hasActiveGame = false;
+                meta.TutorialService.ResetTo(phase);
+                TheWorldMap.Ensure();
+            }
+        }
+    }
+}

@@ -31,7 +31,7 @@ namespace Rendania.Host
             Set(race, "icon", race.gameObject.AddComponent<Image>());
             Set(daily, "racesSlots", new List<DailyPopupRaceSlot> { race });
             Set(daily, "seasonsSlots", new List<LockedSeasonEffectSlot>());
-            Set(daily, "embarkGoodsSlots", new List<GoodSlot>());
+            Set(daily, "embarkGoodsSlots", new List<GoodSlot> { EmbarkGoodSlot(content) });
             Set(daily, "embarkBonusesSlots", new List<EffectSlot>());
             Set(daily, "modifiersSlots", new List<EffectSlot>());
             Set(daily, "metaCurrenciesSlots", new List<MetaCurrencySlot>());

@@ -1,11 +1,20 @@
 // The start (host/): scene 1's HUD views for time, the settlement's information and the building panels of workers
 // and production.
 using System.Collections.Generic;
+using System.Linq;
+using System.Reflection;
 using Rendania.Model.Sound;
 using Rendania.View.HUD;
+using Rendania.View.HUD.Goals;
+using Rendania.View.HUD.Monitors;
+using Rendania.View.Popups.Recipes;
+using Rendania.View.Trends;
+using Rendania.View.UI.Wiki;
+using Rendania.WorldMap.UI.Goals;
 using TMPro;
 using UnityEngine;
 using UnityEngine.UI;
+using Object = UnityEngine.Object;
 
 namespace Rendania.Host
 {
@@ -13,23 +22,95 @@ namespace Rendania.Host
     {
         static void SettlementHUD(GameObject hud)
         {
-            var click = Resources.Load<SoundRef>("SettlementHUD/Click");
             for (var i = 0; i < Rendania.Services.TimeScaleService.Speeds.Length; i++)
             {
                 var slot = Ui<TimeScaleSlot>(hud, "TimeScaleSlot" + i);
-                Set(slot, "button", slot.gameObject.AddComponent<Button>());
-                Set(slot, "counter", Text(slot.gameObject, "Desc"));
                 Set(slot, "timeScale", Rendania.Services.TimeScaleService.Speeds[i]);
-                Set(slot, "sound", click);
-                Set(slot, "highlight", Highlight(slot.gameObject));
+                Fill(slot);
             }
+
+            var goods = Ui<GoodsHUD>(hud, "GoodsHUD");
+            var tracked = Ui<TrackedGoodsHUDSlot>(goods.gameObject, "TrackedGoodsHUDSlot");
+            Set(tracked, "trendMarker", Fill(Ui<TrackedGoodsTrendMarker>(tracked.gameObject, "TrendMarker")));
+            Fill(tracked);
+            Set(goods, "trackedSlot", tracked);
+            Set(goods, "categoriesSlots", new List<GoodsCategoryHUDSlot> { tracked, Fill(Ui<GoodsCategoryHUDSlot>(goods.gameObject, "GoodsCategoryHUDSlot")) });
+            Fill(goods);
+            foreach (var panel in Fill(Ui<RacesHUD>(hud, "RacesHUD")).GetComponentsInChildren<RacePanel>(true)) panel.gameObject.SetActive(false);
+            Fill(Ui<RecipesPopupButton>(hud, "RecipesPopupButton"));
+            Pop<RecipesPopup>(hud);
+            Fill(Ui<TrendsPopupButton>(hud, "TrendsPopupButton"));
+            Pop<TrendsPopup>(hud);
+            Fill(Ui<MonitorsHUD>(hud, "MonitorsHUD"));
+            Fill(Ui<GoalsHUD>(hud, "GoalsHUD"));
+            Pop<GoalsPopup>(hud);
+            Pop<WikiPopup>(hud, (wiki, content) =>
+            {
+                var basic = Ui<WikiBasicPanel>(content, "WikiBasicPanel");
+                Set(basic, "activeMarker", wiki.gameObject);
+                Set(wiki, "panels", new WikiCategoryPanel[] { Fill(basic), Fill(Ui<WikiRacesPanel>(content, "WikiRacesPanel")), Fill(Ui<WikiBuildingsPanel>(content, "WikiBuildingsPanel")) });
+            });
         }
 
-        static UIHighlight Highlight(GameObject parent)
+        // the rest of a view's serialized fields, as a scene holds them: a list or array gets one template element (hidden
+        // but for the kinds whose SetUp doesn't show them), an engine or game component a child named after the field (a
+        // picture or text inside a holder of that name), filled the same way; a serializable class a new instance; assets
+        // stay empty but sounds. Panels with an Instance, popups and the view's own kind stay empty.
+        static readonly System.Type[] Shown = { typeof(WikiCategoryButton) };
+
+        static T Fill<T>(T view, GameObject under = null, params System.Type[] owners) where T : Component
         {
-            var highlight = Ui<UIHighlight>(parent, "Highlight");
-            Set(highlight, "image", highlight.gameObject.AddComponent<Image>());
-            return highlight;
+            var chain = owners.Append(view.GetType()).ToArray();
+            under ??= view.gameObject;
+            for (var t = view.GetType(); t != typeof(MonoBehaviour); t = t.BaseType)
+                foreach (var f in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
+                {
+                    if (f.IsInitOnly || !(f.IsPublic || f.IsDefined(typeof(SerializeField))) || f.IsNotSerialized || f.GetValue(view) is object v && !(v is System.Collections.IList { Count: 0 })) continue;
+                    var type = f.FieldType;
+                    var element = type.IsArray ? type.GetElementType() : type.IsGenericType && type.GetGenericTypeDefinition() == typeof(List<>) ? type.GetGenericArguments()[0] : null;
+                    if (element != null)
+                    {
+                        var list = (System.Collections.IList)(type.IsArray ? System.Array.CreateInstance(element, 1) : System.Activator.CreateInstance(type));
+                        var item = Part(under, element.Name, element, chain);
+                        if (item == null) list = type.IsArray ? System.Array.CreateInstance(element, 0) : list;
+                        else if (type.IsArray) list[0] = item; else list.Add(item);
+                        if (item is Component c) c.gameObject.SetActive(Shown.Contains(element));
+                        f.SetValue(view, list);
+                    }
+                    else if (type == typeof(SoundRef)) f.SetValue(view, Resources.Load<SoundRef>("SettlementHUD/Click"));
+                    else if (type == typeof(string)) f.SetValue(view, "");
+                    else if (!typeof(Object).IsAssignableFrom(type) && type.IsDefined(typeof(System.SerializableAttribute), false) && !type.IsAbstract && type.GetConstructor(System.Type.EmptyTypes) != null)
+                        f.SetValue(view, System.Activator.CreateInstance(type));
+                    else if (Part(under, char.ToUpper(f.Name[0]) + f.Name.Substring(1), type, chain) is Object part)
+                        f.SetValue(view, part);
+                }
+            return view;
+        }
+
+        static object Part(GameObject parent, string name, System.Type type, System.Type[] chain)
+        {
+            if (type == typeof(GameObject)) return Ui<RectTransform>(parent, name).gameObject;
+            if (type == typeof(TMP_Text)) type = typeof(TextMeshProUGUI);
+            if (type == typeof(Graphic) || type == typeof(MaskableGraphic)) type = typeof(Image);
+            if (!typeof(Component).IsAssignableFrom(type) || type.IsAbstract || type.IsInterface || chain.Contains(type)
+                || typeof(Rendania.View.Popups.Popup).IsAssignableFrom(type) || type.GetField("Instance", BindingFlags.Static | BindingFlags.Public) != null) return null;
+            if (typeof(Transform).IsAssignableFrom(type)) return Ui<RectTransform>(parent, name);
+            if (typeof(Graphic).IsAssignableFrom(type)) parent = Ui<RectTransform>(parent, name).gameObject;
+            var part = name == "Button" && type == typeof(Button) && parent.GetComponent<Button>() == null ? parent.AddComponent<Button>() : Ui(parent, name, type);
+            if (part is Selectable selectable) selectable.targetGraphic = part.gameObject.AddComponent<Image>();
+            return type.Assembly == typeof(GoodsHUD).Assembly ? Fill(part, null, chain) : part;
+        }
+
+        // a popup named after its class, its parts in its Content, which stays hidden until the popup shows
+        static T Pop<T>(GameObject hud, System.Action<T, GameObject> parts = null) where T : Rendania.View.Popups.Popup
+        {
+            var popup = Ui<T>(hud, typeof(T).Name);
+            var content = Ui<RectTransform>(popup.gameObject, "Content");
+            Set(popup, "content", content);
+            parts?.Invoke(popup, content.gameObject);
+            Fill(popup, content.gameObject);
+            content.gameObject.SetActive(false);
+            return popup;
         }
     }
 }

@@ -46,6 +46,7 @@ namespace UnityEngine.InputSystem
 
     public interface IInputActionCollection2 : IInputActionCollection { }
 
+    [Serializable]
     public sealed class InputAction
     {
         public struct CallbackContext
@@ -62,6 +63,8 @@ namespace UnityEngine.InputSystem
         public event Action<CallbackContext> started;
         public event Action<CallbackContext> performed;
         public event Action<CallbackContext> canceled;
+
+        public InputAction() : this(null) { }
 
         public InputAction(string name = null, InputActionType type = default, string binding = null)
         {

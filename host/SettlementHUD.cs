@@ -3,6 +3,7 @@
 using System.Collections.Generic;
 using System.Linq;
 using System.Reflection;
+using Rendania.Buildings.UI;
 using Rendania.Model.Sound;
 using Rendania.View.HUD;
 using Rendania.View.HUD.Goals;
@@ -50,13 +51,36 @@ namespace Rendania.Host
                 Set(basic, "activeMarker", wiki.gameObject);
                 Set(wiki, "panels", new WikiCategoryPanel[] { Fill(basic), Fill(Ui<WikiRacesPanel>(content, "WikiRacesPanel")), Fill(Ui<WikiBuildingsPanel>(content, "WikiBuildingsPanel")) });
             });
+
+            Fill(Ui<ConsumptionPopupButton>(hud, "ConsumptionPopupButton"));
+            Pop<Rendania.View.Popups.Consumption.ConsumptionPopup>(hud);
+            Pop<HearthPanel>(hud, (panel, content) =>
+            {
+                var hub = Ui<HearthHubPanel>(content, "HubPanel");
+                Set(panel, "hubPanel", hub);
+                Set(panel, "hubPanelActivation", hub.gameObject.AddComponent<Rendania.View.ActivationLock>());
+                Fill(hub);
+                var blight = Ui<HearthBlightPanel>(content, "HearthBlightPanel");
+                Set(panel, "hearthBlightPanel", blight);
+                var tabs = Ui<BuildingTabsPanel>(content, "TabsPanel");
+                Set(panel, "tabsPanel", tabs);
+                var effects = Ui<BuildingPanelTab>(tabs.gameObject, "EffectsTab");
+                var blightTab = Ui<BuildingPanelTab>(tabs.gameObject, "BlightTab");
+                Set(blightTab, "toEnable", new[] { Fill(blight).gameObject.AddComponent<Rendania.View.ActivationLock>() });
+                Set(tabs, "tabs", new[] { Fill(Ui<BuildingPanelTab>(tabs.gameObject, "MainTab")), Fill(effects), Fill(blightTab) });
+                Set(panel, "effectsTab", effects);
+                Set(panel, "blightTab", blightTab);
+            });
         }
 
         // the rest of a view's serialized fields, as a scene holds them: a list or array gets one template element (hidden
-        // but for the kinds whose SetUp doesn't show them), an engine or game component a child named after the field (a
-        // picture or text inside a holder of that name), filled the same way; a serializable class a new instance; assets
-        // stay empty but sounds. Panels with an Instance, popups and the view's own kind stay empty.
+        // but for the kinds whose SetUp doesn't show them), an engine or game component a child named after the field (in a
+        // holder of its own, that the code may hide), filled the same way; a serializable class a new instance; assets
+        // stay empty but sounds; a view's activation lock is on the view. Panels with an Instance, popups, the view's own
+        // kind and optional parts stay empty.
         static readonly System.Type[] Shown = { typeof(WikiCategoryButton) };
+
+        static readonly string[] Optional = { "upgradesPanel" };
 
         static T Fill<T>(T view, GameObject under = null, params System.Type[] owners) where T : Component
         {
@@ -65,7 +89,7 @@ namespace Rendania.Host
             for (var t = view.GetType(); t != typeof(MonoBehaviour); t = t.BaseType)
                 foreach (var f in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
                 {
-                    if (f.IsInitOnly || !(f.IsPublic || f.IsDefined(typeof(SerializeField))) || f.IsNotSerialized || f.GetValue(view) is object v && !(v is System.Collections.IList { Count: 0 })) continue;
+                    if (f.IsInitOnly || !(f.IsPublic || f.IsDefined(typeof(SerializeField))) || f.IsNotSerialized || Optional.Contains(f.Name) || f.GetValue(view) is object v && !(v is System.Collections.IList { Count: 0 })) continue;
                     var type = f.FieldType;
                     var element = type.IsArray ? type.GetElementType() : type.IsGenericType && type.GetGenericTypeDefinition() == typeof(List<>) ? type.GetGenericArguments()[0] : null;
                     if (element != null)
@@ -77,7 +101,9 @@ namespace Rendania.Host
                         if (item is Component c) c.gameObject.SetActive(Shown.Contains(element));
                         f.SetValue(view, list);
                     }
-                    else if (type == typeof(SoundRef)) f.SetValue(view, Resources.Load<SoundRef>("SettlementHUD/Click"));
+                    else if (type == typeof(Rendania.View.ActivationLock))
+                        f.SetValue(view, view.GetComponent<Rendania.View.ActivationLock>() ?? view.gameObject.AddComponent<Rendania.View.ActivationLock>());
+                    else if (type == typeof(SoundRef)) f.SetValue(view, Resources.Load<SoundRef>("SettlementWork/Click"));
                     else if (type == typeof(string)) f.SetValue(view, "");
                     else if (!typeof(Object).IsAssignableFrom(type) && type.IsDefined(typeof(System.SerializableAttribute), false) && !type.IsAbstract && type.GetConstructor(System.Type.EmptyTypes) != null)
                         f.SetValue(view, System.Activator.CreateInstance(type));
@@ -95,22 +121,24 @@ namespace Rendania.Host
             if (!typeof(Component).IsAssignableFrom(type) || type.IsAbstract || type.IsInterface || chain.Contains(type)
                 || typeof(Rendania.View.Popups.Popup).IsAssignableFrom(type) || type.GetField("Instance", BindingFlags.Static | BindingFlags.Public) != null) return null;
             if (typeof(Transform).IsAssignableFrom(type)) return Ui<RectTransform>(parent, name);
-            if (typeof(Graphic).IsAssignableFrom(type)) parent = Ui<RectTransform>(parent, name).gameObject;
-            var part = name == "Button" && type == typeof(Button) && parent.GetComponent<Button>() == null ? parent.AddComponent<Button>() : Ui(parent, name, type);
+            var part = name == "Button" && typeof(Selectable).IsAssignableFrom(type) && parent.GetComponent<Selectable>() == null
+                ? parent.AddComponent(type) : Ui(Ui<RectTransform>(parent, name + "Holder").gameObject, name, type);
             if (part is Selectable selectable) selectable.targetGraphic = part.gameObject.AddComponent<Image>();
             return type.Assembly == typeof(GoodsHUD).Assembly ? Fill(part, null, chain) : part;
         }
 
-        // a popup named after its class, its parts in its Content, which stays hidden until the popup shows
-        static T Pop<T>(GameObject hud, System.Action<T, GameObject> parts = null) where T : Rendania.View.Popups.Popup
+        // a popup or building panel named after its class, its parts in its Content, which stays hidden until it shows
+        static T Pop<T>(GameObject hud, System.Action<T, GameObject> parts = null) where T : Component
         {
-            var popup = Ui<T>(hud, typeof(T).Name);
-            var content = Ui<RectTransform>(popup.gameObject, "Content");
-            Set(popup, "content", content);
-            parts?.Invoke(popup, content.gameObject);
-            Fill(popup, content.gameObject);
+            var view = Ui<T>(hud, typeof(T).Name);
+            var content = Ui<RectTransform>(view.gameObject, "Content");
+            var isObject = typeof(T).IsSubclassOf(typeof(Rendania.Buildings.UI.PreviewPanel));
+            Set(view, "content", isObject ? content.gameObject : content);
+            if (isObject) Set(view, "rect", view.GetComponent<RectTransform>());
+            parts?.Invoke(view, content.gameObject);
+            Fill(view, content.gameObject);
             content.gameObject.SetActive(false);
-            return popup;
+            return view;
         }
     }
 }

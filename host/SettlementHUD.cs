@@ -23,6 +23,7 @@ namespace Rendania.Host
     {
         static void SettlementHUD(GameObject hud)
         {
+            Object.FindObjectOfType<Rendania.Controller.GameControllerReferences>(true).prefabs = Resources.Load<Rendania.Model.GamePrefabs>("SettlementWork/GamePrefabs");
             for (var i = 0; i < Rendania.Services.TimeScaleService.Speeds.Length; i++)
             {
                 var slot = Ui<TimeScaleSlot>(hud, "TimeScaleSlot" + i);
@@ -60,17 +61,23 @@ namespace Rendania.Host
                 Set(panel, "hubPanel", hub);
                 Set(panel, "hubPanelActivation", hub.gameObject.AddComponent<Rendania.View.ActivationLock>());
                 Fill(hub);
-                var blight = Ui<HearthBlightPanel>(content, "HearthBlightPanel");
+                var blight = Fill(Ui<HearthBlightPanel>(content, "HearthBlightPanel"));
                 Set(panel, "hearthBlightPanel", blight);
-                var tabs = Ui<BuildingTabsPanel>(content, "TabsPanel");
-                Set(panel, "tabsPanel", tabs);
-                var effects = Ui<BuildingPanelTab>(tabs.gameObject, "EffectsTab");
-                var blightTab = Ui<BuildingPanelTab>(tabs.gameObject, "BlightTab");
-                Set(blightTab, "toEnable", new[] { Fill(blight).gameObject.AddComponent<Rendania.View.ActivationLock>() });
-                Set(tabs, "tabs", new[] { Fill(Ui<BuildingPanelTab>(tabs.gameObject, "MainTab")), Fill(effects), Fill(blightTab) });
-                Set(panel, "effectsTab", effects);
-                Set(panel, "blightTab", blightTab);
+                Set(Tabs(panel, content, "effectsTab", "blightTab")[2], "toEnable", new[] { blight.gameObject.AddComponent<Rendania.View.ActivationLock>() });
             });
+            Pop<WorkshopPanel>(hud, (panel, content) => Tabs(panel, content, "effectsTab", "rainpunkTab"));
+            Pop<CampPanel>(hud, (panel, content) => Tabs(panel, content, "effectsTab"));
+        }
+
+        // a building panel's tabs, the main one first, each in the panel's field of its name
+        static BuildingPanelTab[] Tabs(BuildingPanel panel, GameObject content, params string[] names)
+        {
+            var tabs = Ui<BuildingTabsPanel>(content, "TabsPanel");
+            Set(panel, "tabsPanel", tabs);
+            var all = names.Prepend("mainTab").Select(n => Fill(Ui<BuildingPanelTab>(tabs.gameObject, char.ToUpper(n[0]) + n.Substring(1)))).ToArray();
+            for (var i = 0; i < names.Length; i++) Set(panel, names[i], all[i + 1]);
+            Set(tabs, "tabs", all);
+            return all;
         }
 
         // the rest of a view's serialized fields, as a scene holds them: a list or array gets one template element (hidden
@@ -124,6 +131,7 @@ namespace Rendania.Host
             var part = name == "Button" && typeof(Selectable).IsAssignableFrom(type) && parent.GetComponent<Selectable>() == null
                 ? parent.AddComponent(type) : Ui(Ui<RectTransform>(parent, name + "Holder").gameObject, name, type);
             if (part is Selectable selectable) selectable.targetGraphic = part.gameObject.AddComponent<Image>();
+            if (part is TMP_InputField input) input.textComponent = Text(input.gameObject, "Text");
             return type.Assembly == typeof(GoodsHUD).Assembly ? Fill(part, null, chain) : part;
         }
 

@@ -85,7 +85,7 @@ namespace Rendania.Host
         // holder of its own, that the code may hide), filled the same way; a serializable class a new instance; assets
         // stay empty but sounds; a view's activation lock is on the view. Panels with an Instance, popups, the view's own
         // kind and optional parts stay empty.
-        static readonly System.Type[] Shown = { typeof(WikiCategoryButton) };
+        static readonly System.Type[] Shown = { typeof(WikiCategoryButton), typeof(Rendania.View.Popups.Consumption.NeedGlobalConsumptionSlot), typeof(BuildingProductionSlot) };
 
         static readonly string[] Optional = { "upgradesPanel" };
 
@@ -105,7 +105,7 @@ namespace Rendania.Host
                         var item = Part(under, element.Name, element, chain);
                         if (item == null) list = type.IsArray ? System.Array.CreateInstance(element, 0) : list;
                         else if (type.IsArray) list[0] = item; else list.Add(item);
-                        if (item is Component c) c.gameObject.SetActive(Shown.Contains(element));
+                        if (item is Component c) c.gameObject.SetActive(Shown.Any(k => k.IsAssignableFrom(element)));
                         f.SetValue(view, list);
                     }
                     else if (type == typeof(Rendania.View.ActivationLock))
@@ -125,6 +125,7 @@ namespace Rendania.Host
             if (type == typeof(GameObject)) return Ui<RectTransform>(parent, name).gameObject;
             if (type == typeof(TMP_Text)) type = typeof(TextMeshProUGUI);
             if (type == typeof(Graphic) || type == typeof(MaskableGraphic)) type = typeof(Image);
+            if (type == typeof(LayoutGroup) || type == typeof(HorizontalOrVerticalLayoutGroup)) type = typeof(VerticalLayoutGroup);
             if (!typeof(Component).IsAssignableFrom(type) || type.IsAbstract || type.IsInterface || chain.Contains(type)
                 || typeof(Rendania.View.Popups.Popup).IsAssignableFrom(type) || type.GetField("Instance", BindingFlags.Static | BindingFlags.Public) != null) return null;
             if (typeof(Transform).IsAssignableFrom(type)) return Ui<RectTransform>(parent, name);

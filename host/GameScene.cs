@@ -69,6 +69,7 @@ namespace Rendania.Host
             Decision(hud);
             GameTools(game, hud, camera);
             BuildConstruction(hud);
+            SettlementHUD(hud);
 
             game.SetActive(true);
             rig.SetActive(true);

@@ -70,6 +70,7 @@ namespace Rendania.Host
             GameTools(game, hud, camera);
             BuildConstruction(hud);
             SettlementHUD(hud);
+            SettlementEvents(hud);
 
             game.SetActive(true);
             rig.SetActive(true);

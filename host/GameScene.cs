@@ -67,6 +67,7 @@ namespace Rendania.Host
             MenuButton<GameMenuButton>(hud);
             GameMenu(hud);
             Decision(hud);
+            SettlementEnd(hud);
 
             game.SetActive(true);
             rig.SetActive(true);

@@ -133,7 +133,7 @@ namespace Rendania.Host
             Set(race, "trigger", race.gameObject.AddComponent<SimpleTooltipRemoteTrigger>());
             Set(race, "highlight", Highlight(Ui(race.gameObject, "Highlight")));
             Set(caravan, "raceSlots", new List<RaceSlot> { race });
-            Set(caravan, "goodsSlots", new List<GoodSlot>());
+            Set(caravan, "goodsSlots", new List<GoodSlot> { EmbarkGoodSlot(caravan.gameObject) });
             Set(caravan, "effectsSlots", new List<EffectSlot>());
             Set(caravans, "slots", new List<CaravanPickSlot> { caravan });
             var locked = Ui(caravansObject, "CaravanLockedSlot").AddComponent<CaravanLockedSlot>();
@@ -191,6 +191,18 @@ namespace Rendania.Host
             Set(screen, "biomePanel", biomePanel);
             Set(screen, "toShow", shown.ToArray());
             root.SetActive(true);
+        }
+
+        // a good with its amount, as the embark views list a caravan's goods
+        static GoodSlot EmbarkGoodSlot(GameObject parent)
+        {
+            var go = Child(parent, "GoodSlot");
+            var slot = go.AddComponent<GoodSlot>();
+            Set(slot, "rect", go.AddComponent<RectTransform>());
+            Set(slot, "icon", Child(go, "Icon").AddComponent<Image>());
+            Set(slot, "counter", Child(Child(go, "Counter"), "Text").AddComponent<TextMeshProUGUI>());
+            go.SetActive(false);
+            return slot;
         }
     }
 }

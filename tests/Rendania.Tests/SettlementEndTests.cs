@@ -8,7 +8,6 @@ using Rendania.Model.State;
 using Rendania.Services;
 using Rendania.Tutorial.Model;
 using Rendania.WorldMap;
-using UnityEngine;
 using Xunit;
 
 namespace Rendania.Tests
@@ -52,19 +51,81 @@ namespace Rendania.Tests
         }
     }
 
-    /// <summary>A regular game embarked on from the world map and ended; the world's and the meta's states are put back after.</summary>
+    /// <summary>A returning player's regular game, embarked on field (2, -1, -1) of the world map, won; then one abandoned.</summary>
+    public class EndRuns : IDisposable
+    {
+        readonly string folder = Directory.CreateTempSubdirectory("rendania-end-").FullName;
+        public readonly (int code, string output) Won, Lost;
+        public readonly JObject WonWorld, LostWorld;
+
+        public EndRuns()
+        {
+            HostRun.Start(folder, "click NewGameButton");
+            var meta = Path.Combine(folder, "MetaSave.save");
+            var state = JObject.Parse(File.ReadAllText(meta));
+            state["tutorial"]["persistentPhase"] = (int)TutorialPhase.EndOfMetaIntro;
+            File.WriteAllText(meta, state.ToString());
+            (Won, WonWorld) = Run("won", "game.win");
+            (Lost, LostWorld) = Run("lost", "click GameMenuButton", "click Abandon", "click ConfirmButton");
+        }
+
+        ((int, string), JObject) Run(string copy, params string[] end)
+        {
+            var dir = Path.Combine(folder, copy);
+            Directory.CreateDirectory(dir);
+            foreach (var file in Directory.GetFiles(folder)) File.Copy(file, Path.Combine(dir, Path.GetFileName(file)));
+            var run = HostRun.Start(dir, new[] { "click LoadGameButton", "click 1.86 0 0", "click ConfirmButton", "key Space", "wait 1" }
+                .Concat(end).Concat(new[] { "click MenuButton", "click QuitWorldButton" }).ToArray());
+            return (run, JObject.Parse(File.ReadAllText(Path.Combine(dir, "WorldSave.save"))));
+        }
+
+        public void Dispose() => Directory.Delete(folder, true);
+    }
+
+    public class EndTests : IClassFixture<EndRuns>
+    {
+        readonly EndRuns runs;
+        public EndTests(EndRuns runs) => this.runs = runs;
+
+        static readonly JToken Field = JObject.FromObject(new { x = 2, y = -1, z = -1 });
+
+        static void AssertBackOnTheWorldMap((int code, string output) run, string result)
+        {
+            Assert.True(run.code == 0, run.output);
+            var end = run.output.IndexOf("game_finished [result, " + result + "]");
+            Assert.True(end > 0 && run.output.IndexOf("Loaded: world services", run.output.IndexOf("> click MenuButton")) > end, run.output);
+        }
+
+        [Fact]
+        public void AWonGameGoesBackToTheWorldMapWithTheCityOnIt()
+        {
+            AssertBackOnTheWorldMap(runs.Won, "won");
+            Assert.Contains(runs.WonWorld["cities"], c => JToken.DeepEquals(c["Key"], Field));
+            Assert.Equal(1, (int)runs.WonWorld["cycle"]["gamesWonInCycle"]);
+        }
+
+        [Fact]
+        public void AnAbandonedGameIsLostAndGoesBackToTheWorldMapWithTheFailedCity()
+        {
+            AssertBackOnTheWorldMap(runs.Lost, "lost");
+            Assert.DoesNotContain(runs.LostWorld["cities"], c => JToken.DeepEquals(c["Key"], Field));
+            Assert.Contains(runs.LostWorld["failedCities"], c => JToken.DeepEquals(c["field"], Field));
+            Assert.Equal(1, (int)runs.LostWorld["cycle"]["gamesPlayedInCycle"]);
+        }
+    }
+
+    /// <summary>The rules, in a regular game embarked on in process; the world's and the meta's states are put back after.</summary>
     [Collection("Game")]
-    public class SettlementEndTests : IDisposable
+    public class SettlementEndRuleTests : IDisposable
     {
         readonly GameFixture game;
         readonly TutorialPhase phase;
         readonly string world, meta;
-        readonly Vector3Int field;
 
         static IMetaServices Meta => MetaController.Instance.MetaServices;
         static IGameServices Game => GameController.Instance.GameServices;
 
-        public SettlementEndTests(GameFixture game)
+        public SettlementEndRuleTests(GameFixture game)
         {
             this.game = game;
             TheWorldMap.Ensure();
@@ -74,7 +135,6 @@ namespace Rendania.Tests
             meta = JSON.ToJson(Meta.MetaStateService.State);
             var picked = World.Map.FieldsMap.Values.First(f => f.Biome == World.Settings.defaultBiome && World.Map.CanBePicked(f));
             picked.name = "PickedField";
-            field = picked.CubicPos;
             Play("click PickedField", "click ConfirmButton", "key Space");
         }
 
@@ -96,35 +156,6 @@ namespace Rendania.Tests
         static void Play(params string[] lines)
         {
             foreach (var line in lines) Host.Program.Play(line);
-        }
-
-        void AssertBackOnTheWorldMap()
-        {
-            Assert.Null(GameController.Instance);
-            Assert.True(WorldController.Instance.WorldServices.Loaded);
-            Assert.False(Meta.MetaStateService.Gameplay.hasActiveGame);
-            Assert.True((bool)JObject.Parse(File.ReadAllText(Path.Combine(game.Folder, "Save.save")))["gameObjectives"]["finished"]);
-        }
-
-        [Fact]
-        public void AWonGameGoesBackToTheWorldMapWithTheCityOnIt()
-        {
-            var won = World.State.cycle.gamesWonInCycle;
-            Play("wait 1", "game.win", "click MenuButton");
-            AssertBackOnTheWorldMap();
-            Assert.True(World.Map.GetField(field).IsCity());
-            Assert.Equal(won + 1, World.State.cycle.gamesWonInCycle);
-        }
-
-        [Fact]
-        public void AnAbandonedGameIsLostAndGoesBackToTheWorldMapWithTheFailedCity()
-        {
-            var played = World.State.cycle.gamesPlayedInCycle;
-            Play("wait 1", "click GameMenuButton", "click Abandon", "click ConfirmButton", "click MenuButton");
-            AssertBackOnTheWorldMap();
-            Assert.False(World.Map.GetField(field).IsCity());
-            Assert.Contains(World.State.failedCities, c => c.field == field && !c.wasWon);
-            Assert.Equal(played + 1, World.State.cycle.gamesPlayedInCycle);
         }
 
         [Fact]

@@ -71,6 +71,7 @@ namespace Rendania.Host
             BuildConstruction(hud);
             SettlementHUD(hud);
             SettlementEvents(hud);
+            SettlementEnd(hud);
 
             game.SetActive(true);
             rig.SetActive(true);

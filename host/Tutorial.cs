@@ -1,11 +1,14 @@
 // The start (host/): the tutorials' objects: in scene 1 the game tutorial's controller, in scene 3 the world tutorial's
 // controller and the HUD that starts tutorials 3 and 4; in both the tutorial tooltip and the texts that show it.
+using System.Collections.Generic;
 using System.Linq;
 using Rendania.Controller;
 using Rendania.Tutorial.Controllers;
 using Rendania.Tutorial.Model;
 using Rendania.Tutorial.Views;
 using Rendania.View;
+using Rendania.View.HUD;
+using Rendania.WorldMap.UI;
 using UnityEngine;
 using UnityEngine.UI;
 using static Rendania.Tutorial.Model.TutorialPhase;
@@ -36,6 +39,31 @@ namespace Rendania.Host
             TutorialTexts<TutorialText>(hud, GameTutorialTexts);
         }
 
+        // ---- scene 3: the world tutorial's controller, its tooltip and texts, the HUD whose slots start tutorial games ----
+        static void TutorialWorld(GameObject hud)
+        {
+            Child(hud, "WorldTutorialController").AddComponent<WorldTutorialController>();
+            TutorialTexts<WorldTutorialText>(hud, WorldTutorialTexts);
+
+            var go = Ui<RectTransform>(hud, "WorldTutorialsHUD").gameObject;
+            var tutorials = go.AddComponent<WorldTutorialsHUD>();
+            var panel = Ui<AnimatedPanel>(go, "Panel");
+            Set(panel, "positionTarget", panel.GetComponent<RectTransform>());
+            Set(panel, "scaleTarget", panel.GetComponent<RectTransform>());
+            Set(tutorials, "panel", panel);
+            Set(tutorials, "button", Ui<Button>(go, "TutorialsButton"));
+            Set(tutorials, "buttonIcon", Ui<Image>(go, "Icon"));
+            Set(tutorials, "slots", Enumerable.Range(1, 4).Select(n =>
+            {
+                var slot = Ui<WorldTutorialsHUDSlot>(panel.gameObject, "Tutorial" + n);
+                Set(slot, "label", Text(slot.gameObject, "Label"));
+                Set(slot, "button", slot.gameObject.AddComponent<Button>());
+                Set(slot, "completedMarker", Child(slot.gameObject, "Completed Marker"));
+                Set(slot, "trigger", slot.gameObject.AddComponent<SimpleTooltipRemoteTrigger>());
+                return slot;
+            }).ToList());
+        }
+
         // the tooltip, registered by its TooltipsRegister, and the texts that show it, one trigger a phase
         static void TutorialTexts<T>(GameObject hud, TutorialPhase[] phases) where T : TutorialText
         {
@@ -54,9 +82,14 @@ namespace Rendania.Host
             {
                 textsKeys = new[] { "Tutorial_" + phase },
                 buttonEnabled = !ScriptedPhases.Contains(phase),
+                showDelay = ShowDelays.TryGetValue(phase, out var delay) ? delay : 0,
                 showOn = phase,
             }).ToArray());
         }
+
+        // the texts shown once the script waits for them to close: the delays that TutorialsConfig gives it before
+        static readonly Dictionary<TutorialPhase, float> ShowDelays = new()
+            { [ResolveLow] = 3, [ResolveHigh] = 8, [Needs] = 8, [WorldIntro] = 2, [SealsGoal] = 2 };
 
         // the phases that wait on what the player does, not on the closed text
         static readonly TutorialPhase[] ScriptedPhases =

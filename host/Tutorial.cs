@@ -8,6 +8,7 @@ using Rendania.Tutorial.Model;
 using Rendania.Tutorial.Views;
 using Rendania.View;
 using Rendania.View.HUD;
+using Rendania.View.HUD.Result;
 using Rendania.WorldMap.UI;
 using UnityEngine;
 using UnityEngine.UI;
@@ -62,6 +63,22 @@ namespace Rendania.Host
                 Set(slot, "trigger", slot.gameObject.AddComponent<SimpleTooltipRemoteTrigger>());
                 return slot;
             }).ToList());
+
+            // the experience that EnsureLevel grants: its popup, closed by MetaRewardsClose once the bar has filled
+            var rewards = PopupOf<MetaRewardsPopup>(hud, out var content);
+            Set(rewards, "expBar", Ui<Slider>(content, "ExpBar"));
+            foreach (var name in new[] { "levelText", "expText", "gainedExpText" })
+                Set(rewards, name, Text(content, name));
+            var unlocks = Ui<ProgressionSlot>(content, "UpgradesSlot");
+            Set(unlocks, "icon", Ui<Image>(unlocks.gameObject, "Icon"));
+            Set(unlocks, "unlockParticles", new ParticleSystem[0]);
+            Set(rewards, "upgradesSlot", unlocks);
+            Set(rewards, "closeButton", Ui<Button>(content, "MetaRewardsClose"));
+            var reward = Ui<MetaRewardSlot>(content, "RewardSlot");
+            Set(reward, "icon", Ui<Image>(reward.gameObject, "Icon"));
+            Set(reward, "nameText", Text(reward.gameObject, "Name"));
+            Set(reward, "unlockParticles", new ParticleSystem[0]);
+            Set(rewards, "rewardsSlots", new List<MetaRewardSlot> { reward });
         }
 
         // the tooltip, registered by its TooltipsRegister, and the texts that show it, one trigger a phase

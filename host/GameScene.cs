@@ -72,6 +72,7 @@ namespace Rendania.Host
             SettlementHUD(hud);
             SettlementEvents(hud);
             SettlementEnd(hud);
+            TutorialGame(hud);
 
             game.SetActive(true);
             rig.SetActive(true);

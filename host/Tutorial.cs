@@ -1,0 +1,115 @@
+// The start (host/): the tutorials' objects: in scene 1 the game tutorial's controller, in scene 3 the world tutorial's
+// controller and the HUD that starts tutorials 3 and 4; in both the tutorial tooltip and the texts that show it.
+using System.Collections.Generic;
+using System.Linq;
+using Rendania.Controller;
+using Rendania.Tutorial.Controllers;
+using Rendania.Tutorial.Model;
+using Rendania.Tutorial.Views;
+using Rendania.View;
+using Rendania.View.HUD;
+using Rendania.View.HUD.Result;
+using Rendania.WorldMap.UI;
+using UnityEngine;
+using UnityEngine.UI;
+using static Rendania.Tutorial.Model.TutorialPhase;
+
+namespace Rendania.Host
+{
+    public static partial class Program
+    {
+        // the phases whose text the player reads and closes (TutorialContinue, or any key) before the script goes on
+        static readonly TutorialPhase[] GameTutorialTexts =
+        {
+            CameraControl, Impatience, Reputation, ReputationPick, TimeControl, Wood,
+            ResolveLow, ResolveHigh, Needs, NeedsMany, Farm, Tut2Goal,
+            HostilityGeneral, HostilityLevels, HostilityManage, SeasonalEffectsActivation, SeasonalEffectsLevels, Tut3Goal,
+            Rainpunk, InstallingEngines, UsingEngines, RainpunkPrice, BlightrotGrowth, Tut4Goal,
+        };
+
+        static readonly TutorialPhase[] WorldTutorialTexts =
+        {
+            WorldIntro, CapitalUpgrade, CycleIntro, CyclePreFinish, SealsGoal, EmbarkIntro, EmbarkCaravans,
+            EmbarkDifficulty, EmbarkPoints, WorldCTA,
+        };
+
+        // ---- scene 1: the game tutorial's controller, its tooltip and texts ----
+        static void TutorialGame(GameObject hud)
+        {
+            Child(hud, "GameTutorialController").AddComponent<GameTutorialController>();
+            TutorialTexts<TutorialText>(hud, GameTutorialTexts);
+        }
+
+        // ---- scene 3: the world tutorial's controller, its tooltip and texts, the HUD whose slots start tutorial games ----
+        static void TutorialWorld(GameObject hud)
+        {
+            Child(hud, "WorldTutorialController").AddComponent<WorldTutorialController>();
+            TutorialTexts<WorldTutorialText>(hud, WorldTutorialTexts);
+
+            var go = Ui<RectTransform>(hud, "WorldTutorialsHUD").gameObject;
+            var tutorials = go.AddComponent<WorldTutorialsHUD>();
+            var panel = Ui<AnimatedPanel>(go, "Panel");
+            Set(panel, "positionTarget", panel.GetComponent<RectTransform>());
+            Set(panel, "scaleTarget", panel.GetComponent<RectTransform>());
+            Set(tutorials, "panel", panel);
+            Set(tutorials, "button", Ui<Button>(go, "TutorialsButton"));
+            Set(tutorials, "buttonIcon", Ui<Image>(go, "Icon"));
+            Set(tutorials, "slots", Enumerable.Range(1, 4).Select(n =>
+            {
+                var slot = Ui<WorldTutorialsHUDSlot>(panel.gameObject, "Tutorial" + n);
+                Set(slot, "label", Text(slot.gameObject, "Label"));
+                Set(slot, "button", slot.gameObject.AddComponent<Button>());
+                Set(slot, "completedMarker", Child(slot.gameObject, "Completed Marker"));
+                Set(slot, "trigger", slot.gameObject.AddComponent<SimpleTooltipRemoteTrigger>());
+                return slot;
+            }).ToList());
+
+            // the experience that EnsureLevel grants: its popup, closed by MetaRewardsClose once the bar has filled
+            var rewards = PopupOf<MetaRewardsPopup>(hud, out var content);
+            Set(rewards, "expBar", Ui<Slider>(content, "ExpBar"));
+            foreach (var name in new[] { "levelText", "expText", "gainedExpText" })
+                Set(rewards, name, Text(content, name));
+            var unlocks = Ui<ProgressionSlot>(content, "UpgradesSlot");
+            Set(unlocks, "icon", Ui<Image>(unlocks.gameObject, "Icon"));
+            Set(unlocks, "unlockParticles", new ParticleSystem[0]);
+            Set(rewards, "upgradesSlot", unlocks);
+            Set(rewards, "closeButton", Ui<Button>(content, "MetaRewardsClose"));
+            var reward = Ui<MetaRewardSlot>(content, "RewardSlot");
+            Set(reward, "icon", Ui<Image>(reward.gameObject, "Icon"));
+            Set(reward, "nameText", Text(reward.gameObject, "Name"));
+            Set(reward, "unlockParticles", new ParticleSystem[0]);
+            Set(rewards, "rewardsSlots", new List<MetaRewardSlot> { reward });
+        }
+
+        // the tooltip, registered by its TooltipsRegister, and the texts that show it, one trigger a phase
+        static void TutorialTexts<T>(GameObject hud, TutorialPhase[] phases) where T : TutorialText
+        {
+            var tooltips = Ui<TooltipsRegister>(hud, "TutorialTooltips").gameObject;
+            var tooltip = Ui<TutorialTooltip>(tooltips, "TutorialTooltip");
+            var content = Child(tooltip.gameObject, "Content");
+            Set(tooltip, "canvasGroup", tooltip.gameObject.AddComponent<CanvasGroup>());
+            Set(tooltip, "button", Ui<Button>(content, "TutorialContinue"));
+            var typer = Ui<TextTyper>(content, "Text");
+            Set(typer, "textMesh", typer.gameObject.AddComponent<TMPro.TextMeshProUGUI>());
+            Set(tooltip, "textTyper", typer);
+            tooltip.gameObject.SetActive(false);
+
+            var texts = Ui<T>(hud, "TutorialText");
+            Set(texts, "triggers", phases.Select(phase => new TutorialTextTrigger
+            {
+                textsKeys = new[] { "Tutorial_" + phase },
+                buttonEnabled = !ScriptedPhases.Contains(phase),
+                showDelay = ShowDelays.TryGetValue(phase, out var delay) ? delay : 0,
+                showOn = phase,
+            }).ToArray());
+        }
+
+        // the texts shown once the script waits for them to close: the delays that TutorialsConfig gives it before
+        static readonly Dictionary<TutorialPhase, float> ShowDelays = new()
+            { [ResolveLow] = 3, [ResolveHigh] = 8, [Needs] = 8, [WorldIntro] = 2, [SealsGoal] = 2 };
+
+        // the phases that wait on what the player does, not on the closed text
+        static readonly TutorialPhase[] ScriptedPhases =
+            { CameraControl, ReputationPick, TimeControl, InstallingEngines, CapitalUpgrade, CyclePreFinish, EmbarkIntro };
+    }
+}

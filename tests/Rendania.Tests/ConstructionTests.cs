@@ -96,17 +96,17 @@ namespace Rendania.Tests
                 Play("click PickedField", "click ConfirmButton", "key Space", "goods.add Wood 60", "goods.add Planks 2");
                 Play(Place(1, 7, "8 15").Concat(Place(1, 8, "12 10")).Concat(Place(1, 2, "8 12")).Concat(Place(1, 3, "12 8"))
                     .Concat(Place(1, 4, "11 8", "10 8")).Concat(Place(1, 5, "10 14")).Concat(Place(1, 6, "14 8"))
-                    .Concat(Place(2, 1, "14 11")).Concat(Place(3, 1, "14 13")).Concat(Place(4, 1, "11 12")).Concat(Place(4, 2, "13 12")).ToArray());
+                    .Concat(Place(2, 1, "14 11")).Concat(Place(3, 1, "14 13")).Concat(Place(4, 1, "12 12")).Concat(Place(4, 2, "13 12")).ToArray());
                 Play("click MarkTreesSlot", "click Tree(Clone) 16 12", "key Escape", "wait 90");
                 var s = GameController.Instance.GameServices;
-                Assert.Equal(14, s.BuildingsService.Buildings.Values.Count(b => b.BuildingState.finished));
+                Assert.Equal(15, s.BuildingsService.Buildings.Values.Count(b => b.BuildingState.finished));
                 var idle = new System.Collections.Generic.Queue<Characters.Villagers.Villager>(s.VillagersService.Villagers.Values.Where(v => v.state.profession == "Villager"));
                 foreach (var b in s.BuildingsService.Buildings.Values.OfType<ProductionBuilding>().Where(b => b.BuildingModel.Name != "MainHearth"))
                     for (int w = 0; w < b.Workplaces.Length; w++) s.VillagersService.SetProfession(idle.Dequeue(), b.Profession, b, w, false);
                 var workshop = s.BuildingsService.Workshops.Values.Single();
                 workshop.state.engines[0].requestedLevel = 1;
                 Play("wait 60");
-                Assert.True(s.RoadsService.HasRoad(new UnityEngine.Vector2Int(11, 12)));
+                Assert.True(s.RoadsService.HasRoad(new UnityEngine.Vector2Int(12, 12)));
                 Assert.NotEmpty(s.BuildingsService.Houses.Values.Single().state.residents);
                 Assert.Equal(0, s.BuildingsService.Hearths.Values.Single().state.hubIndex);
                 Assert.Contains(s.BuildingsService.Farmfields.Values, f => f.IsPlowed() || f.IsSeeded());

@@ -6,7 +6,7 @@ using Xunit;
 
 namespace Rendania.Tests
 {
-    /// <summary>Starts of host/ on one data folder: a new profile's tutorial game, then a second start that continues it.</summary>
+    /// <summary>Starts of host/ on one data folder: a new profile's tutorial game (its first texts continued, which lets time run), then a second start that continues it.</summary>
     public class SettlementRuns : IDisposable
     {
         public readonly string Folder = Directory.CreateTempSubdirectory("rendania-settlement-").FullName;
@@ -15,7 +15,7 @@ namespace Rendania.Tests
 
         public SettlementRuns()
         {
-            NewProfile = HostRun.Start(Folder, "click NewGameButton", "key Escape", "key Space", "wait 20", "game.save");
+            NewProfile = HostRun.Start(Folder, "click NewGameButton", "key Escape", "wait 5", "click TutorialContinue", "wait 3", "click TutorialContinue", "wait 20", "game.save");
             Saved = Game();
             Continued = HostRun.Start(Folder, "click LoadGameButton", "game.save");
             Resaved = Game();
@@ -40,7 +40,9 @@ namespace Rendania.Tests
             Assert.True(runs.NewProfile.code == 0, output);
             Assert.Contains("Back consumed by IntroController", output);
             Assert.Contains("Loaded: game services", output);
-            Assert.Contains("[Speed] Change speed to 1", output);
+            // the tutorial holds time until its texts are continued, then lets it run
+            var unlocked = output.IndexOf("[TUT] has moved to TimeControl");
+            Assert.True(unlocked > 0 && output.IndexOf("[Speed] Change speed to 1") > unlocked, output);
             Assert.Contains("[CAL] Moved to 1:Drizzle:Second", output);
             Assert.Equal(3, Villagers(runs.Saved).Length);
             Assert.Contains(Villagers(runs.Saved), v => v.EndsWith(" Firekeeper"));

@@ -12,7 +12,7 @@ using Xunit;
 
 namespace Rendania.Tests
 {
-    /// <summary>A new profile's tutorial game run through its first storm into the second year.</summary>
+    /// <summary>A returning player's regular game (the tutorial skipped) run through its first storm into the second year.</summary>
     public class SeasonsRun : IDisposable
     {
         public readonly string Folder = Directory.CreateTempSubdirectory("rendania-seasons-").FullName;
@@ -21,7 +21,8 @@ namespace Rendania.Tests
 
         public SeasonsRun()
         {
-            Run = HostRun.Start(Folder, "click NewGameButton", "key Escape", "key Space", "wait 130", "game.save", "wait 20");
+            Run = HostRun.Start(Folder, "click OptionsButton", "click SkipTutorial", "click ConfirmButton", "click OptionsClose",
+                "click NewGameButton", "click 1.86 0 0", "click ConfirmButton", "key Space", "wait 130", "game.save", "wait 20");
             InStorm = JObject.Parse(File.ReadAllText(Path.Combine(Folder, "Save.save")));
         }
 

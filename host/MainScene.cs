@@ -65,6 +65,7 @@ namespace Rendania.Host
             MenuViews(menu);
             CapitalRefundNotice(menu);
             AppViews(main, menu);
+            TwitchErrorQuestion(main);
             var console = DeveloperConsole();
             main.SetActive(true);
             meta.SetActive(true);

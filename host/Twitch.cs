@@ -1,11 +1,15 @@
 // The start (host/): the stand-in streaming service (stubs/Twitch/), started beside the game when TwitchConfig is
 // active, where the config points (its API's port and its chat port); and, in scene 0, the options popup's tabs as far
-// as its Twitch tab: TwitchContent holds TwitchOptionsPanel with the fields that its code uses.
+// as its Twitch tab: TwitchContent holds TwitchOptionsPanel with the fields that its code uses; the question
+// about failed requests (TwitchErrorPopup, kept across scenes); in scene 1, the chat game's faction views.
 using System;
 using System.IO;
+using System.Collections.Generic;
+using Rendania.Controller.Twitch;
 using Rendania.Model.Configs;
 using Rendania.View;
 using Rendania.View.HUD;
+using Rendania.View.Popups;
 using Rendania.View.Popups.GameMenu;
 using Rendania.View.UI;
 using TMPro;
@@ -81,6 +85,26 @@ namespace Rendania.Host
             Set(chatToggle, "button", Child(chatGame, "Button"));
             Set(chatToggle, "statusText", Child(chatGame, "Status").AddComponent<TextMeshProUGUI>());
             Set(panel, "ChatGameToggle", chatToggle);
+        }
+
+        // ---- scene 0, kept across scenes: requests that ran out of tries, to retry or log out ----
+        static void TwitchErrorQuestion(GameObject main)
+        {
+            var popup = Question<TwitchErrorPopup>(main, out var content);
+            Set(popup, "retryButton", Child(content, "Retry").AddComponent<Button>());
+            Set(popup, "logoutButton", Child(content, "Logout").AddComponent<Button>());
+            Set(popup, "descText", Child(content, "Desc").AddComponent<TextMeshProUGUI>());
+        }
+
+        // ---- scene 1: the viewers of the town on villagers, those of the forest on name plates over glades ----
+        static void TwitchFactionViews(GameObject game)
+        {
+            Child(game, "TownFactionController").AddComponent<TownFactionController>();
+            var forest = Child(game, "ForestFactionController").AddComponent<ForestFactionController>();
+            var plate = Child(forest.gameObject, "NamePlate").AddComponent<ForestFactionNamePlate>();
+            Set(plate, "text", Child(plate.gameObject, "Text").AddComponent<TextMeshProUGUI>());
+            plate.gameObject.SetActive(false);
+            Set(forest, "namePlates", new List<ForestFactionNamePlate> { plate });
         }
 
         static ReactiveInputFieldInt Field(GameObject parent, string name)

@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.Diagnostics;
 using System.IO;
 
@@ -7,7 +8,7 @@ namespace Rendania.Tests
     /// <summary>A start of host/ on a data folder, with the player's lines typed to it, as the README runs it.</summary>
     public static class HostRun
     {
-        public static (int code, string output) Start(string folder, params string[] lines)
+        public static (int code, string output) Start(string folder, params IEnumerable<string> lines)
         {
             var info = new ProcessStartInfo("dotnet") { RedirectStandardInput = true, RedirectStandardOutput = true, RedirectStandardError = true };
             info.ArgumentList.Add(Path.Combine(AppContext.BaseDirectory, "Rendania.Host.dll"));

@@ -4,6 +4,7 @@ using System.IO;
 using System.Net.Sockets;
 using System.Threading;
 using Cysharp.Threading.Tasks;
+using Newtonsoft.Json.Linq;
 using Rendania.Controller;
 using Rendania.Services.Twitch;
 using UnityEngine;
@@ -11,33 +12,84 @@ using Xunit;
 
 namespace Rendania.Tests
 {
-    /// <summary>Two starts on one folder: the first logs in through the options' Twitch tab, the second logs in with the stored token and logs out.</summary>
-    public class TwitchLoginRuns
+    /// <summary>
+    /// Two starts on one folder. The first: a returning player logs in from the options' Twitch tab; on the world map, with
+    /// a second caravan, the embark screen's poll holds the caravan until it ends; in the settlement the chat game
+    /// answers chat lines typed to the console, in the chat that a viewer hears. The second logs in with the stored token
+    /// and logs out.
+    /// </summary>
+    public class TwitchRuns
     {
         public readonly string Folder = Directory.CreateTempSubdirectory("rendania-twitch-").FullName;
-        public readonly string First, Second;
+        public readonly string First, Second, Chat;
+        TwitchTests.Viewer ann;
 
-        public TwitchLoginRuns()
+        public TwitchRuns()
         {
-            First = HostRun.Start(Folder, "click TwitchButton", "click LoginButton", "wait 1").output;
-            Second = HostRun.Start(Folder, "click TwitchButton", "click LogoutButton").output;
+            First = HostRun.Start(Folder, Lines()).output;
+            Chat = ann.Heard;
+            ann.Dispose();
+            Second = HostRun.Start(Folder, "click OptionsButton", "click TwitchButton", "click LogoutButton").output;
+        }
+
+        IEnumerable<string> Lines()
+        {
+            // a viewer in the chat at the shipped config's port, where the host starts the stand-in
+            ann = new TwitchTests.Viewer(6667, "ann");
+            foreach (var line in new[] { "click OptionsButton", "click SkipTutorial", "click ConfirmButton", "click TwitchButton",
+                         "click LoginButton", "wait 1", "click TwitchClose", "click NewGameButton", "meta.grantReward CaravanSlot",
+                         "click -1.86 0 0", "click StartVoteButton", "click ConfirmButton", "twitch.chatmsg ann !help" })
+                yield return line;
+            // the help answered in chat: the lines before it are done; the poll runs 15 s of the real clock, while the host waits
+            ann.Hear("Join the town", 1);
+            Thread.Sleep(16000);
+            yield return "wait 1";
+            yield return "twitch.chatmsg ann !help";
+            // the poll's result asked for; it arrives while the host waits
+            ann.Hear("Join the town", 2);
+            Thread.Sleep(1000);
+            foreach (var line in new[] { "wait 1", "click ConfirmButton", "key Space", "wait 1", "twitch.chatmsg ann !town", "wait 1",
+                         "twitch.chatmsg ann !rest", "game.save", "twitch.chatmsg ann !leave", "wait 1" })
+                yield return line;
+            ann.Hear("no longer act for the town", 1);
         }
     }
 
-    public class TwitchLoginTests : IClassFixture<TwitchLoginRuns>
+    public class TwitchRunsTests : IClassFixture<TwitchRuns>
     {
-        readonly TwitchLoginRuns runs;
-        public TwitchLoginTests(TwitchLoginRuns runs) => this.runs = runs;
+        readonly TwitchRuns runs;
+        public TwitchRunsTests(TwitchRuns runs) => this.runs = runs;
 
         [Fact]
         public void A_login_is_stored_for_the_next_start_until_the_player_logs_out()
         {
             Assert.Contains("OpenURL: http://localhost:8080/oauth2/authorize", runs.First);
             Assert.Contains("COMPLETED BROADCASTER!. USER: 1 : Streamer", runs.First);
-            Assert.Contains("Chat connection completed", runs.First);
             Assert.DoesNotContain("OpenURL", runs.Second);
             Assert.Contains("COMPLETED BROADCASTER!. USER: 1 : Streamer", runs.Second);
             Assert.DoesNotContain("TwitchToken", File.ReadAllText(Path.Combine(runs.Folder, "PlayerPrefs.json")));
+        }
+
+        [Fact]
+        public void The_embark_screens_poll_holds_the_embark_until_its_result()
+        {
+            var output = runs.First;
+            int At(string part, int from = 0) => output.IndexOf(part, from, StringComparison.Ordinal);
+            var poll = At("[TW][POLL] Start Caravan pool");
+            var confirm = At("> click ConfirmButton", poll);
+            var result = At("GET: http://localhost:8080/helix/polls?");
+            Assert.True(0 < poll && poll < confirm && confirm < result && result < At("Loading scene 1"), output);
+            Assert.Contains("Loaded: game services", output);
+        }
+
+        [Fact]
+        public void The_chat_game_answers_help_join_an_effect_and_leave()
+        {
+            Assert.Contains("Join the town with !town", runs.Chat);
+            Assert.Contains("ann now act for the town.", runs.Chat);
+            Assert.Contains("[TW][CHAT] Execute ActorEffectProcessor for ann", runs.First);
+            Assert.Equal(new[] { "TwitchRest" }, JObject.Parse(File.ReadAllText(Path.Combine(runs.Folder, "Save.save")))["twitch"]["activeEffects"].Values<string>());
+            Assert.Contains("no longer act for the town", runs.Chat);
         }
     }
 
@@ -76,9 +128,9 @@ namespace Rendania.Tests
             }
             finally { config.clientSecret = secret; }
             Assert.False(Twitch.IsActive());
-            Twitch.ErrorTask.Value.decision = Services.Twitch.Networking.TwitchErrorDecision.Logout;
-            Twitch.ErrorTask.Value.completionSource.TrySetResult();
-            Assert.True(Run(() => Twitch.ErrorTask.Value == null));
+            // the player's answer to the question about the failed request
+            Host.Program.Play("click Logout");
+            Assert.Null(Twitch.ErrorTask.Value);
             Assert.False(Twitch.IsLoggedIn.Value);
             Assert.Equal(ChatConnectionStatus.None, Twitch.GetChatStatus());
         }
@@ -87,9 +139,9 @@ namespace Rendania.Tests
         public void Chat_votes_decide_a_world_map_poll_and_a_vote_after_its_end_is_not_counted()
         {
             LogIn();
-            using var ann = new Viewer(server, "ann");
-            using var bob = new Viewer(server, "bob");
-            using var cy = new Viewer(server, "cy");
+            using var ann = new Viewer(server.ChatPort, "ann");
+            using var bob = new Viewer(server.ChatPort, "bob");
+            using var cy = new Viewer(server.ChatPort, "cy");
             var duration = App.TwitchPrefsService.PollsSecDuration.Value;
             App.TwitchPrefsService.PollsSecDuration.Value = 2;
             // a second caravan to pick from, as a meta perk gives
@@ -118,30 +170,19 @@ namespace Rendania.Tests
             Assert.True(world.CanPickCaravan(1));
         }
 
-        [Fact]
-        public void Chat_commands_get_help_and_join_and_leave_a_faction()
-        {
-            LogIn();
-            var town = MainController.Instance.Settings.twitchConfig.townFaction;
-            using var ann = new Viewer(server, "ann");
-            ann.Say("!help");
-            Assert.True(Run(() => ann.Heard("Join the town with !town")));
-            ann.Say("!town");
-            Assert.True(Run(() => App.TwitchChattersService.IsInTeam("ann", town)));
-            ann.Say("!leave");
-            Assert.True(Run(() => !App.TwitchChattersService.IsInAnyTeam("ann")));
-        }
-
         /// <summary>A viewer in the broadcaster's chat, as an IRC client joins it.</summary>
-        sealed class Viewer : IDisposable
+        public sealed class Viewer : IDisposable
         {
-            readonly TcpClient tcp;
+            readonly TcpClient tcp = new();
             readonly StreamWriter writer;
             readonly List<string> lines = new();
 
-            public Viewer(global::Twitch.TwitchServer server, string name)
+            /// <summary>Joins as soon as the chat at that port listens, within a minute.</summary>
+            public Viewer(int port, string name)
             {
-                tcp = new TcpClient("127.0.0.1", server.ChatPort);
+                for (var until = DateTime.Now.AddMinutes(1); !tcp.Connected && DateTime.Now < until;)
+                    try { tcp.Connect("127.0.0.1", port); }
+                    catch (SocketException) { Thread.Sleep(100); }
                 writer = new StreamWriter(tcp.GetStream()) { AutoFlush = true };
                 var reader = new StreamReader(tcp.GetStream());
                 new Thread(() =>
@@ -155,9 +196,15 @@ namespace Rendania.Tests
 
             public void Say(string text) => writer.WriteLine("PRIVMSG #streamer :" + text);
 
-            public bool Heard(string part)
+            public string Heard
             {
-                lock (lines) return lines.Exists(l => l.Contains(part));
+                get { lock (lines) return string.Join("\n", lines); }
+            }
+
+            /// <summary>Waits, a minute at most, until a part of a line has been heard that many times.</summary>
+            public void Hear(string part, int times)
+            {
+                for (var until = DateTime.Now.AddMinutes(1); DateTime.Now < until && Heard.Split(part).Length <= times;) Thread.Sleep(100);
             }
 
             public void Dispose() => tcp.Dispose();

@@ -69,6 +69,10 @@ namespace Rendania.Host
             Decision(hud);
             GameTools(game, hud, camera);
             BuildConstruction(hud);
+            SettlementHUD(hud);
+            SettlementEvents(hud);
+            SettlementEnd(hud);
+            TutorialGame(hud);
 
             game.SetActive(true);
             rig.SetActive(true);

@@ -1,0 +1,71 @@
+using System;
+using System.IO;
+using System.Linq;
+using Newtonsoft.Json.Linq;
+using Xunit;
+
+namespace Rendania.Tests
+{
+    /// <summary>
+    /// One start of host/: a tutorial game at speed 3 where a workshop is built, its goods taken away, a crafter assigned
+    /// from its panel; wood is added back, then the game is paused from the HUD.
+    /// </summary>
+    public class SettlementWorkRun : IDisposable
+    {
+        public readonly string Folder = Directory.CreateTempSubdirectory("rendania-work-").FullName;
+        public readonly (int code, string output) Run;
+        public readonly JObject Saved;
+
+        public SettlementWorkRun()
+        {
+            Run = HostRun.Start(Folder, "click NewGameButton", "key Escape", "key 4",
+                "click BuildingCategorySlot 1", "click BuildingSlot 2", "click Field(Clone) 8 13", "wait 20",
+                "goods.removeAllGoods", "goods.add Berries 20",
+                "click Workshop(Clone) 8 13", "click BuildingWorkerSlot", "click RacesMenuSlot", "wait 20",
+                "goods.add Wood 12", "wait 30", "goods.get Planks", "click TimeScaleSlot0", "wait 20", "game.save");
+            Saved = JObject.Parse(File.ReadAllText(Path.Combine(Folder, "Save.save")));
+        }
+
+        // what the game printed after the nth typing of that line, up to the next line
+        public string After(string line, int nth = 0) =>
+            Run.output.Split("\n> ").Where(b => b.StartsWith(line + "\n")).Skip(nth).FirstOrDefault()?.Substring(line.Length) ?? "";
+
+        public void Dispose() => Directory.Delete(Folder, true);
+    }
+
+    public class SettlementWorkTests : IClassFixture<SettlementWorkRun>
+    {
+        readonly SettlementWorkRun run;
+        public SettlementWorkTests(SettlementWorkRun run) => this.run = run;
+
+        [Fact]
+        public void AVillagerAssignedFromTheWorkshopPanelWorksThere()
+        {
+            Assert.True(run.Run.code == 0, run.Run.output);
+            var crafter = run.Saved["actors"]["villagers"].Single(v => (string)v["profession"] == "Crafter");
+            Assert.Contains((int)crafter["id"], run.Saved["buildings"]["workshops"][0]["workers"].Select(w => (int)w));
+            Assert.Contains($"[{crafter["id"]}] WorkshopWorker Human entered Workshop", run.After("wait 30"));
+        }
+
+        [Fact]
+        public void ARecipesGoodsReachTheStorageAndTheConsoleReadsThem()
+        {
+            Assert.Contains("Store [Planks:2] in main storage", run.After("wait 30"));
+            Assert.True(int.Parse(run.After("goods.get Planks").Trim()) >= 2);
+        }
+
+        [Fact]
+        public void ARecipeWithoutItsInputsDoesNotProduce()
+        {
+            Assert.DoesNotContain("Planks", run.After("click RacesMenuSlot") + run.After("wait 20", 1));
+        }
+
+        [Fact]
+        public void PauseFromTheHUDStopsTheGameClock()
+        {
+            Assert.Contains("[Speed] Change speed to 3", run.After("key 4"));
+            Assert.Contains("[Speed] Change speed to 0", run.After("click TimeScaleSlot0"));
+            Assert.InRange((float)run.Saved["engine"]["time"], 3 * 69f, 3 * 75f);
+        }
+    }
+}

@@ -67,6 +67,9 @@ namespace Rendania.Host
             MenuButton<GameMenuButton>(hud);
             GameMenu(hud);
             Decision(hud);
+            GameTools(game, hud, camera);
+            BuildConstruction(hud);
+            SettlementHUD(hud);
             SettlementEvents(hud);
 
             game.SetActive(true);

@@ -71,6 +71,8 @@ namespace Rendania.Host
             BuildConstruction(hud);
             SettlementHUD(hud);
             SettlementEvents(hud);
+            SettlementEnd(hud);
+            TutorialGame(hud);
 
             game.SetActive(true);
             rig.SetActive(true);

@@ -12,51 +12,15 @@ using Xunit;
 
 namespace Rendania.Tests
 {
-    /// <summary>A new profile's tutorial game run through its first storm into the second year.</summary>
-    public class SeasonsRun : IDisposable
-    {
-        public readonly string Folder = Directory.CreateTempSubdirectory("rendania-seasons-").FullName;
-        public readonly (int code, string output) Run;
-        public readonly JObject InStorm;
-
-        public SeasonsRun()
-        {
-            Run = HostRun.Start(Folder, "click NewGameButton", "key Escape", "key Space", "wait 130", "game.save", "wait 20");
-            InStorm = JObject.Parse(File.ReadAllText(Path.Combine(Folder, "Save.save")));
-        }
-
-        public void Dispose() => Directory.Delete(Folder, true);
-    }
-
-    public class SeasonsTests : IClassFixture<SeasonsRun>
-    {
-        readonly SeasonsRun run;
-        public SeasonsTests(SeasonsRun run) => this.run = run;
-
-        [Fact]
-        public void AYearTurnsThroughItsSeasonsAndTheStormsEffectApplies()
-        {
-            Assert.True(run.Run.code == 0, run.Run.output);
-            var moves = new[] { "1:Clearance:First", "1:Storm:First", "2:Drizzle:First" }.Select(d => run.Run.output.IndexOf("[CAL] Moved to " + d)).ToArray();
-            Assert.True(moves[0] > 0 && moves[0] < moves[1] && moves[1] < moves[2], run.Run.output);
-            Assert.True((bool)run.InStorm["seasonalEffects"]["effects"]["StormHostility"]["isActive"]);
-            Assert.Equal(1, (int)run.InStorm["effects"]["perks"]["StormHostilityEffect"]["stacks"]);
-        }
-
-        [Fact]
-        public void HostilityRisesALevelAndItsResolvePenaltyApplies()
-        {
-            Assert.Equal(1, (int)run.InStorm["hostility"]["level"]);
-            Assert.Equal(1, (int)run.InStorm["actors"]["raceResolveEffects"]["Human"]["HostilityEffect"]["stacks"]);
-        }
-    }
-
-    /// <summary>A returning player's regular game, embarked on field (2, -1, -1) of the world map, won; then one abandoned.</summary>
+    /// <summary>
+    /// A returning player's regular game, embarked on field (2, -1, -1) of the world map: run through its first storm into
+    /// the second year; won; abandoned.
+    /// </summary>
     public class EndRuns : IDisposable
     {
         readonly string folder = Directory.CreateTempSubdirectory("rendania-end-").FullName;
-        public readonly (int code, string output) Won, Lost;
-        public readonly JObject WonWorld, LostWorld;
+        public readonly (int code, string output) Seasons, Won, Lost;
+        public readonly JObject InStorm, WonWorld, LostWorld;
 
         public EndRuns()
         {
@@ -65,18 +29,18 @@ namespace Rendania.Tests
             var state = JObject.Parse(File.ReadAllText(meta));
             state["tutorial"]["persistentPhase"] = (int)TutorialPhase.EndOfMetaIntro;
             File.WriteAllText(meta, state.ToString());
-            (Won, WonWorld) = Run("won", "game.win");
-            (Lost, LostWorld) = Run("lost", "click GameMenuButton", "click Abandon", "click ConfirmButton");
+            (Seasons, InStorm) = Run("seasons", "Save.save", "wait 129", "game.save", "wait 20");
+            (Won, WonWorld) = Run("won", "WorldSave.save", "game.win", "click MenuButton", "click QuitWorldButton");
+            (Lost, LostWorld) = Run("lost", "WorldSave.save", "click GameMenuButton", "click Abandon", "click ConfirmButton", "click MenuButton", "click QuitWorldButton");
         }
 
-        ((int, string), JObject) Run(string copy, params string[] end)
+        ((int, string), JObject) Run(string copy, string save, params string[] lines)
         {
             var dir = Path.Combine(folder, copy);
             Directory.CreateDirectory(dir);
             foreach (var file in Directory.GetFiles(folder)) File.Copy(file, Path.Combine(dir, Path.GetFileName(file)));
-            var run = HostRun.Start(dir, new[] { "click LoadGameButton", "click 1.86 0 0", "click ConfirmButton", "key Space", "wait 1" }
-                .Concat(end).Concat(new[] { "click MenuButton", "click QuitWorldButton" }).ToArray());
-            return (run, JObject.Parse(File.ReadAllText(Path.Combine(dir, "WorldSave.save"))));
+            var run = HostRun.Start(dir, new[] { "click LoadGameButton", "click 1.86 0 0", "click ConfirmButton", "key Space", "wait 1" }.Concat(lines).ToArray());
+            return (run, JObject.Parse(File.ReadAllText(Path.Combine(dir, save))));
         }
 
         public void Dispose() => Directory.Delete(folder, true);
@@ -94,6 +58,23 @@ namespace Rendania.Tests
             Assert.True(run.code == 0, run.output);
             var end = run.output.IndexOf("game_finished [result, " + result + "]");
             Assert.True(end > 0 && run.output.IndexOf("Loaded: world services", run.output.IndexOf("> click MenuButton")) > end, run.output);
+        }
+
+        [Fact]
+        public void AYearTurnsThroughItsSeasonsAndTheStormsEffectApplies()
+        {
+            Assert.True(runs.Seasons.code == 0, runs.Seasons.output);
+            var moves = new[] { "1:Clearance:First", "1:Storm:First", "2:Drizzle:First" }.Select(d => runs.Seasons.output.IndexOf("[CAL] Moved to " + d)).ToArray();
+            Assert.True(moves[0] > 0 && moves[0] < moves[1] && moves[1] < moves[2], runs.Seasons.output);
+            Assert.True((bool)runs.InStorm["seasonalEffects"]["effects"]["StormHostility"]["isActive"]);
+            Assert.Equal(1, (int)runs.InStorm["effects"]["perks"]["StormHostilityEffect"]["stacks"]);
+        }
+
+        [Fact]
+        public void HostilityRisesALevelAndItsResolvePenaltyApplies()
+        {
+            Assert.Equal(1, (int)runs.InStorm["hostility"]["level"]);
+            Assert.Equal(1, (int)runs.InStorm["actors"]["raceResolveEffects"]["Human"]["HostilityEffect"]["stacks"]);
         }
 
         [Fact]

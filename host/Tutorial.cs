@@ -9,8 +9,12 @@ using Rendania.Tutorial.Views;
 using Rendania.View;
 using Rendania.View.HUD;
 using Rendania.View.HUD.Result;
+using Rendania.View.Utils;
+using Rendania.WorldMap.Controllers;
+using Rendania.WorldMap.CycleEnd;
 using Rendania.WorldMap.UI;
 using UnityEngine;
+using UnityEngine.Playables;
 using UnityEngine.UI;
 using static Rendania.Tutorial.Model.TutorialPhase;
 
@@ -79,6 +83,35 @@ namespace Rendania.Host
             Set(reward, "nameText", Text(reward.gameObject, "Name"));
             Set(reward, "unlockParticles", new ParticleSystem[0]);
             Set(rewards, "rewardsSlots", new List<MetaRewardSlot> { reward });
+
+            // the capital view that the capital field opens and CapitalCloseButton closes (the step after the upgrade)
+            var transition = Child(hud, "WorldTransitionController").AddComponent<WorldTransitionController>();
+            Set(transition, "worldParent", Child(hud, "World"));
+            var capital = Child(hud, "Capital");
+            Set(transition, "capitalParent", capital);
+            Set(transition, "transitionAnimator", Child(hud, "TransitionOverlay").AddComponent<Animator>());
+            var capitalHud = capital.AddComponent<CapitalHUD>();
+            Set(capitalHud, "levelText", Text(capital, "LevelText"));
+            Set(capitalHud, "expText", Text(capital, "ExpText"));
+            Set(capitalHud, "closeButton", Ui<Button>(capital, "CapitalCloseButton"));
+
+            // the cycle's end: FinishButton's popup, confirmed by CycleEndConfirm, plays the director that asks for a new map
+            var cycleEnd = PopupOf<WorldCycleEndPopup>(hud, out content);
+            Set(cycleEnd, "closeButton", Ui<Button>(content, "CycleEndClose"));
+            Set(cycleEnd, "confirmButton", Ui<Button>(content, "CycleEndConfirm"));
+            Set(cycleEnd, "desc", Text(content, "Desc"));
+            var level = Ui<WorldCycleEndLevelPanel>(content, "ExpPanel");
+            Set(level, "gainedExp", Text(level.gameObject, "GainedExp"));
+            Set(level, "level", Text(level.gameObject, "Level"));
+            Set(level, "progressBar", Ui<Slider>(level.gameObject, "ProgressBar"));
+            Set(cycleEnd, "levelPanel", level);
+            var preview = Ui<CapitalUpgradePreviewSlot>(content, "UpgradeSlot");
+            Set(preview, "icon", Ui<Image>(preview.gameObject, "Icon"));
+            Set(cycleEnd, "slots", new List<CapitalUpgradePreviewSlot> { preview });
+            var director = Child(hud, "CycleEndDirector");
+            Set(director.AddComponent<CycleEndDirector>(), "playable", director.AddComponent<PlayableDirector>());
+            var overlay = Child(hud, "OverlayCamera");
+            Set(overlay.AddComponent<CameraRegister>(), "cam", overlay.AddComponent<Camera>());
         }
 
         // the tooltip, registered by its TooltipsRegister, and the texts that show it, one trigger a phase

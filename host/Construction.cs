@@ -2,6 +2,7 @@
 // the list of a category's buildings (a tooltip), the construction texts, the road and field planners, the removal button.
 using System.Collections.Generic;
 using System.Linq;
+using Rendania.Buildings.UI;
 using Rendania.Controller;
 using Rendania.View;
 using Rendania.View.HUD;
@@ -83,6 +84,22 @@ namespace Rendania.Host
             Set(selector, "toScale", Child(selection, "Circle").transform);
             brush.SetActive(true);
 
+            // the panels that a click on a finished building of the other kinds opens (their workers, as the camp's)
+            Pop<FarmPanel>(hud, (p, c) =>
+            {
+                Tabs(p, c, "effectsTab");
+                Set(p, "fieldModel", Resources.Load<Rendania.Buildings.FarmfieldModel>("Buildings/Farmfield"));
+            });
+            Pop<GathererHutPanel>(hud, (p, c) => Tabs(p, c, "effectsTab"));
+            Pop<MinePanel>(hud, (p, c) => Tabs(p, c, "effectsTab", "upgradesTab"));
+            Pop<ExtractorPanel>(hud, (p, c) => Tabs(p, c, "effectsTab"));
+            Pop<RainCatcherPanel>(hud, (p, c) => Tabs(p, c, "effectsTab"));
+            Pop<InstitutionPanel>(hud, (p, c) => Tabs(p, c, "effectsTab"));
+            Pop<HousePanel>(hud, (p, c) => Tabs(p, c, "upgradesTab"));
+            Pop<SimplePanel>(hud);
+            // the workshop panel's rainpunk tab shows an engine's slot for each engine its model has
+            foreach (var engine in hud.GetComponentsInChildren<Rendania.Buildings.UI.Rainpunk.EnginePanel>(true)) engine.gameObject.SetActive(true);
+
             // the controllers of the buildings on the map: houses in the hearths' range, the hearths' hub tiers
             var controllers = Inactive("BuildingsControllers");
             controllers.AddComponent<Rendania.Controller.Buildings.HubsController>();
@@ -103,22 +120,14 @@ namespace Rendania.Host
         }
 
         // the active object that a click names: "<name>", the first of that name; "<name> <n>", the n-th of that name
-        // (slots cloned from one template share its name); "<name> <x> <y>", the one of that name that stands on the
-        // map's field x, y (the map's fields are all "Field(Clone)"), aimed at the middle of that field
-        static GameObject Target(string name, out Vector3? aim)
+        // (slots cloned from one template share its name)
+        static GameObject Target(string name)
         {
-            aim = null;
             var all = Object.FindObjectsOfType<Transform>().Select(t => t.gameObject).ToList();
             var target = all.FirstOrDefault(g => g.name == name);
-            var words = name.Split(' ');
-            if (target != null || words.Length < 2 || !int.TryParse(words[^1], out var last)) return target;
-            if (words.Length > 2 && int.TryParse(words[^2], out var x))
-            {
-                var named = string.Join(' ', words[..^2]);
-                aim = new Vector3(x + 0.5f, 0, last + 0.5f);
-                return all.FirstOrDefault(g => g.name == named && Mathf.FloorToInt(g.transform.position.x) == x && Mathf.FloorToInt(g.transform.position.z) == last);
-            }
-            return all.Where(g => g.name == string.Join(' ', words[..^1])).Skip(last - 1).FirstOrDefault();
+            var space = name.LastIndexOf(' ');
+            if (target != null || space < 0 || !int.TryParse(name.Substring(space + 1), out var n)) return target;
+            return all.Where(g => g.name == name.Substring(0, space)).Skip(n - 1).FirstOrDefault();
         }
     }
 }

@@ -68,11 +68,11 @@ namespace Rendania.Host
             GameMenu(hud);
             Decision(hud);
             GameTools(game, hud, camera);
-            BuildConstruction(hud);
             SettlementHUD(hud);
             SettlementEvents(hud);
             SettlementEnd(hud);
             TutorialGame(hud);
+            BuildConstruction(hud);
 
             game.SetActive(true);
             rig.SetActive(true);

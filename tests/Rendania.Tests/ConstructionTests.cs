@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using Newtonsoft.Json.Linq;
@@ -6,27 +7,34 @@ using Xunit;
 
 namespace Rendania.Tests
 {
-    /// <summary>One start of host/: the camp put on F1 in the options, then a tutorial game where buildings are placed, built and removed.</summary>
-    public class ConstructionRun : IDisposable
+    /// <summary>A start of host/ that skips the tutorial in the options and embarks a regular game, then goes on with the lines.</summary>
+    public abstract class RegularGameRun : IDisposable
     {
         public readonly string Folder = Directory.CreateTempSubdirectory("rendania-construction-").FullName;
         public readonly (int code, string output) Run;
         public readonly JObject Saved;
 
-        public ConstructionRun()
+        protected RegularGameRun(string[] options, params string[] lines)
         {
-            Run = HostRun.Start(Folder, "click OptionsButton", "click KeyBindingsButton", "click BuildingDropdown",
-                "click Item 1: Woodcutters' Camp", "click OptionsClose", "click NewGameButton", "key Escape", "key Space",
-                "key F1", "click Field(Clone) 9 9", "click Field(Clone) 13 9",
-                "click BuildingCategorySlot 2", "click BuildingSlot", "click Field(Clone) 8 13", "wait 40",
-                "key Delete", "click House(Clone) 8 13", "click ConfirmButton", "game.save");
+            Run = HostRun.Start(Folder, options.Concat(new[] { "click SkipTutorial", "click ConfirmButton", "click OptionsClose",
+                "click NewGameButton", "click 1.86 0 0", "click ConfirmButton", "key Space" }).Concat(lines).Append("game.save").ToArray());
             Saved = JObject.Parse(File.ReadAllText(Path.Combine(Folder, "Save.save")));
         }
 
-        // what the game printed after the typed line, up to the next
-        public string After(string line) => string.Join("\n", Run.output.Split('\n').SkipWhile(l => l != "> " + line).Skip(1).TakeWhile(l => !l.StartsWith("> ")));
+        // what the game printed after the last time the line was typed, up to the next line
+        public string After(string line) => string.Join("\n", Run.output.Split('\n').Reverse().TakeWhile(l => l != "> " + line).Reverse().TakeWhile(l => !l.StartsWith("> ")));
+
+        public IEnumerable<JToken> Buildings(string kind) => Saved["buildings"][kind];
 
         public void Dispose() => Directory.Delete(Folder, true);
+    }
+
+    /// <summary>The camp put on F1 in the options; a house placed, built and removed.</summary>
+    public class ConstructionRun : RegularGameRun
+    {
+        public ConstructionRun() : base(new[] { "click OptionsButton", "click KeyBindingsButton", "click BuildingDropdown", "click Item 1: Woodcutters' Camp" },
+            "key F1", "click 9.5 0 9.5", "click 10.5 0 13.5", "click BuildingCategorySlot 2", "click BuildingSlot", "click 8.5 0 13.5", "wait 40",
+            "key Delete", "click 9.5 0 14.5", "click ConfirmButton") { }
     }
 
     public class ConstructionTests : IClassFixture<ConstructionRun>
@@ -38,91 +46,71 @@ namespace Rendania.Tests
         public void APlacedBuildingIsBuiltFromStorageAndIsRemovedOnceConfirmed()
         {
             Assert.True(run.Run.code == 0, run.Run.output);
-            Assert.Matches(@"House \[\d+\] at \(8 13\) construction finished", run.After("wait 40"));
             Assert.Matches(@"Delivered \[Wood:2\] to House \[\d+\] at \(8 13\) construction", run.After("wait 40"));
-            Assert.Contains("[POP] Show DecisionPopup", run.After("click House(Clone) 8 13"));
+            Assert.Matches(@"House \[\d+\] at \(8 13\) construction finished", run.After("wait 40"));
+            Assert.Contains("[POP] Show DecisionPopup", run.After("click 9.5 0 14.5"));
             Assert.Contains("Store [Wood:4] in main storage", run.After("click ConfirmButton"));
-            var camps = run.Saved["buildings"]["camps"];
-            Assert.Equal((13, 9, true), ((int)camps[0]["field"]["x"], (int)camps[0]["field"]["y"], (bool)camps[0]["finished"]));
-            Assert.Empty(run.Saved["buildings"]["houses"]);
+            Assert.Empty(run.Buildings("houses"));
         }
 
         [Fact]
         public void AShortcutStartsPlacingAndAnOccupiedFieldIsRefused()
         {
             Assert.Contains("Changing from IdleMode to ConstructionMode", run.After("key F1"));
-            Assert.DoesNotContain("ConstructionCompleted", run.After("click Field(Clone) 9 9"));
-            Assert.Contains("ConstructionCompleted", run.After("click Field(Clone) 13 9"));
-            Assert.Single(run.Saved["buildings"]["camps"]);
+            Assert.DoesNotContain("ConstructionCompleted", run.After("click 9.5 0 9.5"));
+            Assert.Contains("ConstructionCompleted", run.After("click 10.5 0 13.5"));
+            var camp = run.Buildings("camps").Single();
+            Assert.Equal((10, 13, true), ((int)camp["field"]["x"], (int)camp["field"]["y"], (bool)camp["finished"]));
         }
     }
-}
-
-namespace Rendania.Tests
-{
-    using Rendania.Buildings;
-    using Rendania.Controller;
-    using Rendania.Tutorial.Model;
 
     /// <summary>
-    /// The other building kinds in a regular game (the tutorials behind, rainpunk granted), embarked and typed in process
-    /// on the shared game; their workers and the engine's level are set as the buildings' panels would set them.
+    /// Rainpunk granted, every other kind placed in a regular game, its worker assigned from its panel, the workshop's
+    /// engine unlocked and raised, trees marked.
     /// </summary>
-    [Collection("Game")]
-    public class BuildingKindsTests
+    public class BuildingKindsRun : RegularGameRun
     {
-        public BuildingKindsTests(GameFixture game) => TheWorldMap.Ensure();
-
-        static void Play(params string[] lines)
+        static readonly (int category, int slot, string[] fields)[] Kinds =
         {
-            foreach (var line in lines) Host.Program.Play(line);
-        }
+            (1, 7, new[] { "8 15" }), (1, 8, new[] { "8 8" }), (1, 2, new[] { "8 13" }), (1, 3, new[] { "14 13" }), (1, 4, new[] { "13 15", "14 15" }),
+            (1, 5, new[] { "12 11" }), (1, 6, new[] { "14 11" }), (2, 1, new[] { "10 13" }), (3, 1, new[] { "12 8" }), (4, 1, new[] { "8 12" }), (4, 2, new[] { "9 12" }),
+        };
 
-        static string[] Place(int category, int slot, params string[] fields)
-            => new[] { "click BuildingCategorySlot " + category, "click BuildingSlot " + slot }.Concat(fields.Select(f => "click Field(Clone) " + f)).Append("key Escape").ToArray();
+        static string Field(string xy) => "click " + string.Join(" 0 ", xy.Split(' ').Select(n => n + ".5"));
+
+        public readonly JObject Earlier;
+
+        public BuildingKindsRun() : base(new[] { "meta.grantReward RainpunkReward", "click OptionsButton" }, Lines())
+            => Earlier = JObject.Parse(File.ReadAllText(Path.Combine(Folder, "Save_Backup.save")));
+
+        static string[] Lines() => new[] { "goods.add Wood 60", "goods.add Planks 2" }
+            .Concat(Kinds.SelectMany(k => new[] { "click BuildingCategorySlot " + k.category, "click BuildingSlot " + k.slot }.Concat(k.fields.Select(Field)).Append("key Escape")))
+            .Concat(new[] { "click MarkTreesSlot", "click 16.5 0 12.5", "key Escape", "wait 90", "game.save" })
+            .Concat(new[] { "8 15", "8 8", "14 13", "12 11", "14 11", "12 8", "8 13" }.SelectMany(f => new[] { Field(f), "click BuildingWorkerSlot", "click RacesMenuSlot" }))
+            .Concat(new[] { "click RainpunkTab", "click UnlockButton", "click PressureButton", "wait 60" }).ToArray();
+    }
+
+    public class BuildingKindsTests : IClassFixture<BuildingKindsRun>
+    {
+        readonly BuildingKindsRun run;
+        public BuildingKindsTests(BuildingKindsRun run) => this.run = run;
 
         [Fact]
         public void EachKindIsBuiltAndWorks()
         {
-            var meta = MetaController.Instance.MetaServices;
-            var phase = meta.TutorialService.Phase.Value;
-            meta.TutorialService.ResetTo(TutorialPhase.WorldEnd);
-            try
-            {
-                Play("meta.grantReward RainpunkReward");
-                var map = World.Map;
-                var field = map.FieldsMap.Values.First(f => f.Biome == World.Settings.defaultBiome && map.CanBePicked(f));
-                field.name = "PickedField";
-                Play("click PickedField", "click ConfirmButton", "key Space", "goods.add Wood 60", "goods.add Planks 2");
-                Play(Place(1, 7, "8 15").Concat(Place(1, 8, "12 10")).Concat(Place(1, 2, "8 12")).Concat(Place(1, 3, "12 8"))
-                    .Concat(Place(1, 4, "11 8", "10 8")).Concat(Place(1, 5, "10 14")).Concat(Place(1, 6, "14 8"))
-                    .Concat(Place(2, 1, "14 11")).Concat(Place(3, 1, "14 13")).Concat(Place(4, 1, "11 12")).Concat(Place(4, 2, "13 12")).ToArray());
-                Play("click MarkTreesSlot", "click Tree(Clone) 16 12", "key Escape", "wait 90");
-                var s = GameController.Instance.GameServices;
-                Assert.Equal(14, s.BuildingsService.Buildings.Values.Count(b => b.BuildingState.finished));
-                var idle = new System.Collections.Generic.Queue<Characters.Villagers.Villager>(s.VillagersService.Villagers.Values.Where(v => v.state.profession == "Villager"));
-                foreach (var b in s.BuildingsService.Buildings.Values.OfType<ProductionBuilding>().Where(b => b.BuildingModel.Name != "MainHearth"))
-                    for (int w = 0; w < b.Workplaces.Length; w++) s.VillagersService.SetProfession(idle.Dequeue(), b.Profession, b, w, false);
-                var workshop = s.BuildingsService.Workshops.Values.Single();
-                workshop.state.engines[0].requestedLevel = 1;
-                Play("wait 60");
-                Assert.True(s.RoadsService.HasRoad(new UnityEngine.Vector2Int(11, 12)));
-                Assert.NotEmpty(s.BuildingsService.Houses.Values.Single().state.residents);
-                Assert.Equal(0, s.BuildingsService.Hearths.Values.Single().state.hubIndex);
-                Assert.Contains(s.BuildingsService.Farmfields.Values, f => f.IsPlowed() || f.IsSeeded());
-                Assert.True(s.StorageService.Main.GetAmount("Clay") > 0);
-                Assert.True(s.DepositsService.Deposits.Values.Single().State.chargesLeft < 6);
-                Assert.Contains("InstitutionEffect", s.StateService.BuildingsEffects.activeInstitutionsEffects);
-                Assert.True(s.StorageService.Main.GetAmount("ClearWater") > 0);
-                Assert.Equal((1, 1), (workshop.state.engines[0].level, workshop.state.carts.Count));
-                Assert.True(s.ResourcesService.NaturalResources[new UnityEngine.Vector2Int(16, 12)].State.isMarked);
-            }
-            finally
-            {
-                meta.MetaStateService.Gameplay.hasActiveGame = false;
-                meta.TutorialService.ResetTo(phase);
-                TheWorldMap.Ensure();
-            }
+            Assert.True(run.Run.code == 0, run.Run.output);
+            var kinds = new[] { "extractors", "rainCatchers", "workshops", "farms", "farmfields", "gathererHuts", "mines", "houses", "institutions", "roads", "decorations" };
+            Assert.All(kinds, k => Assert.True(run.Buildings(k).Any() && run.Buildings(k).All(b => (bool)b["finished"]), k));
+            // the house takes villagers and the hub rises while the hearth burns, which it does at one of the last two saves
+            Assert.Contains(new[] { run.Earlier, run.Saved }, s => s["buildings"]["houses"][0]["residents"].HasValues && (int)s["buildings"]["hearths"][0]["hubIndex"] == 0);
+            Assert.Contains(run.Buildings("farmfields"), f => (bool)f["isPlowed"] || f["production"].HasValues);
+            Assert.Contains("Store [Clay:", run.Run.output);
+            Assert.True((int)run.Saved["world"]["resourcesDeposits"][0]["Value"]["chargesLeft"] < 6);
+            Assert.Contains("InstitutionEffect", run.Saved["buildingsEffects"]["activeInstitutionsEffects"].Values<string>());
+            Assert.Contains("Store [ClearWater:", run.Run.output);
+            var workshop = run.Buildings("workshops").Single();
+            Assert.Equal((true, 1, 1), ((bool)workshop["rainpunkUnlocked"], (int)workshop["engines"][0]["level"], workshop["carts"].Count()));
+            Assert.Contains(run.Saved["world"]["naturalResources"], r => (int)r["Key"]["x"] == 16 && (int)r["Key"]["y"] == 12 && (bool)r["Value"]["isMarked"]);
         }
     }
 }

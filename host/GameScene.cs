@@ -72,6 +72,7 @@ namespace Rendania.Host
             SettlementEvents(hud);
             SettlementEnd(hud);
             TutorialGame(hud);
+            TwitchFactionViews(game);
             BuildConstruction(hud);
 
             game.SetActive(true);

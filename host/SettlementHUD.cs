@@ -38,7 +38,7 @@ namespace Rendania.Host
             Set(goods, "trackedSlot", tracked);
             Set(goods, "categoriesSlots", new List<GoodsCategoryHUDSlot> { tracked, Fill(Ui<GoodsCategoryHUDSlot>(goods.gameObject, "GoodsCategoryHUDSlot")) });
             Fill(goods);
-            foreach (var panel in Fill(Ui<RacesHUD>(hud, "RacesHUD")).GetComponentsInChildren<RacePanel>(true)) panel.gameObject.SetActive(false);
+            Fill(Ui<RacesHUD>(hud, "RacesHUD"));
             Fill(Ui<RecipesPopupButton>(hud, "RecipesPopupButton"));
             Pop<RecipesPopup>(hud);
             Fill(Ui<TrendsPopupButton>(hud, "TrendsPopupButton"));
@@ -83,11 +83,13 @@ namespace Rendania.Host
         // the rest of a view's serialized fields, as a scene holds them: a list or array gets one template element (hidden
         // but for the kinds whose SetUp doesn't show them), an engine or game component a child named after the field (in a
         // holder of its own, that the code may hide), filled the same way; a serializable class a new instance; assets
-        // stay empty but sounds; a view's activation lock is on the view. Panels with an Instance, popups, the view's own
-        // kind and optional parts stay empty.
-        static readonly System.Type[] Shown = { typeof(WikiCategoryButton), typeof(Rendania.View.Popups.Consumption.NeedGlobalConsumptionSlot), typeof(BuildingProductionSlot) };
+        // stay empty but sounds, a prefab the view copies, a race panel and the races menu are hidden; a view's
+        // activation lock is on the view. Panels with an Instance, popups, the view's own kind and optional parts stay
+        // empty.
+        static readonly System.Type[] Shown = { typeof(WikiCategoryButton), typeof(Rendania.View.Popups.Consumption.NeedGlobalConsumptionSlot), typeof(BuildingProductionSlot), typeof(RaceNeedSlot) };
 
         static readonly string[] Optional = { "upgradesPanel" };
+        static readonly System.Type[] Hidden = { typeof(RacePanel), typeof(RacesMenu) };
 
         static T Fill<T>(T view, GameObject under = null, params System.Type[] owners) where T : Component
         {
@@ -115,7 +117,10 @@ namespace Rendania.Host
                     else if (!typeof(Object).IsAssignableFrom(type) && type.IsDefined(typeof(System.SerializableAttribute), false) && !type.IsAbstract && type.GetConstructor(System.Type.EmptyTypes) != null)
                         f.SetValue(view, System.Activator.CreateInstance(type));
                     else if (Part(under, char.ToUpper(f.Name[0]) + f.Name.Substring(1), type, chain) is Object part)
+                    {
                         f.SetValue(view, part);
+                        if ((f.Name.EndsWith("Prefab") || Hidden.Contains(type)) && part is Component hidden) hidden.gameObject.SetActive(false);
+                    }
                 }
             return view;
         }

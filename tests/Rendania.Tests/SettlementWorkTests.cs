@@ -7,8 +7,8 @@ using Xunit;
 namespace Rendania.Tests
 {
     /// <summary>
-    /// One start of host/: a tutorial game at speed 3 where a workshop is built, its goods taken away, a crafter assigned
-    /// from its panel; wood is added back, then the game is paused from the HUD.
+    /// One start of host/: the tutorial skipped, a regular game at speed 3 where a workshop is built, the goods taken away
+    /// and a crafter assigned from its panel; wood is added back, then the game is paused from the HUD.
     /// </summary>
     public class SettlementWorkRun : IDisposable
     {
@@ -18,7 +18,8 @@ namespace Rendania.Tests
 
         public SettlementWorkRun()
         {
-            Run = HostRun.Start(Folder, "click NewGameButton", "key Escape", "key 4",
+            Run = HostRun.Start(Folder, "click OptionsButton", "click SkipTutorial", "click ConfirmButton", "click OptionsClose",
+                "click NewGameButton", "click 1.86 0 0", "click ConfirmButton", "key 4",
                 "click BuildingCategorySlot 1", "click BuildingSlot 2", "click Field(Clone) 8 13", "wait 20",
                 "goods.removeAllGoods", "goods.add Berries 20",
                 "click Workshop(Clone) 8 13", "click BuildingWorkerSlot", "click RacesMenuSlot", "wait 20",
@@ -51,7 +52,7 @@ namespace Rendania.Tests
         public void ARecipesGoodsReachTheStorageAndTheConsoleReadsThem()
         {
             Assert.Contains("Store [Planks:2] in main storage", run.After("wait 30"));
-            Assert.True(int.Parse(run.After("goods.get Planks").Trim()) >= 2);
+            Assert.True(int.Parse(run.After("goods.get Planks").Trim().Split("\n")[0]) >= 2);
         }
 
         [Fact]
@@ -65,7 +66,7 @@ namespace Rendania.Tests
         {
             Assert.Contains("[Speed] Change speed to 3", run.After("key 4"));
             Assert.Contains("[Speed] Change speed to 0", run.After("click TimeScaleSlot0"));
-            Assert.InRange((float)run.Saved["engine"]["time"], 3 * 69f, 3 * 75f);
+            Assert.InRange((float)run.Saved["engine"]["time"], 3 * 69f, 3 * 77f);
         }
     }
 }

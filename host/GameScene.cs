@@ -73,6 +73,7 @@ namespace Rendania.Host
             SettlementEvents(hud);
             SettlementEnd(hud);
             TutorialGame(hud);
+            TwitchFactionViews(game);
 
             game.SetActive(true);
             rig.SetActive(true);

@@ -1,0 +1,141 @@
+using System;
+using System.IO;
+using System.Linq;
+using System.Text.RegularExpressions;
+using Newtonsoft.Json.Linq;
+using Rendania.Tutorial.Model;
+using Xunit;
+
+namespace Rendania.Tests
+{
+    /// <summary>
+    /// A returning player's regular game (embarked on the world field at 1.86, 0, 0) in which each of the settlement's
+    /// events is played from its view: orders, newcomers, a blueprint and the trading post it unlocks, a glade and its
+    /// relic, a payment, cornerstones, the trader, a trade route; then game time runs until the timed order fails.
+    /// </summary>
+    public class SettlementEventsRun : IDisposable
+    {
+        readonly string folder = Directory.CreateTempSubdirectory("rendania-events-").FullName;
+        public readonly (int code, string output) Run;
+        public readonly JObject Game;
+
+        public SettlementEventsRun()
+        {
+            HostRun.Start(folder, "click NewGameButton");
+            var meta = Path.Combine(folder, "MetaSave.save");
+            var state = JObject.Parse(File.ReadAllText(meta));
+            state["tutorial"]["persistentPhase"] = (int)TutorialPhase.EndOfMetaIntro;
+            File.WriteAllText(meta, state.ToString());
+            Run = HostRun.Start(folder, "meta.grantReward TradeRoutesUnlock", "click LoadGameButton", "click 1.86 0 0", "click ConfirmButton",
+                "key Space", "wait 3",
+                "key O", "click PickButton", "click OptionButton", "click CompleteButton", "goods.add Wood 60", "click HideButton", "click DeliverButton",
+                "newcomers.forceTraderArrival", "wait 1", "click NewcomersPopupButton", "click GroupButton",
+                "click ReputationRewardButton", "click BlueprintButton", "click BuildingCategorySlot 3", "click BuildingSlot 2", "click Field(Clone) 13 9", "key Escape",
+                "debug.modes.natural-resources true", "click Tree(Clone) 6 1", "debug.modes.natural-resources false",
+                "click Relic(Clone) 2 2", "click WorkerSlot", "click RaceButton", "click StartInvestigationButton", "key Escape",
+                "effects.AddEffect Payment", "click PaymentsPopupButton", "click PayButton", "click PaymentsHideButton",
+                "wait 20",
+                "click SeasonRewardsButton", "click RerollButton", "click RewardButton", "effects.cornerstone.pack", "click SeasonRewardsButton", "click SkipButton",
+                "click TradingPost(Clone) 13 9", "click TraderStorageSlots", "click TraderAmountButtons", "click TraderConfirmAmount",
+                "click VillageStorageSlots", "click VillageAutoButton", "click VillageConfirmAmount", "click TradeButton",
+                "click TraderBuyButton", "goods.add Amber 10", "click TraderBuyButton", "click AssaultButton", "click AssaultConfirmButton",
+                "goods.add Berries 200", "goods.add Wood 1000", "click TradeRoutesPopupButton", "click AcceptOfferButton", "click RoutesHideButton",
+                "wait 60", "game.save");
+            Game = JObject.Parse(File.ReadAllText(Path.Combine(folder, "Save.save")));
+        }
+
+        /// <summary>What the game printed from the typed line to the next one (the n-th time that line was typed).</summary>
+        public string After(string line, int n = 1)
+        {
+            var at = -1;
+            for (int i = 0; i < n; i++) at = Run.output.IndexOf("> " + line + "\n", at + 1);
+            var end = Run.output.IndexOf("\n> ", at + 1);
+            return Run.output.Substring(at, (end < 0 ? Run.output.Length : end) - at);
+        }
+
+        public void Dispose() => Directory.Delete(folder, true);
+    }
+
+    public class SettlementEventsTests : IClassFixture<SettlementEventsRun>
+    {
+        readonly SettlementEventsRun run;
+        readonly JObject game;
+        public SettlementEventsTests(SettlementEventsRun run) => (this.run, game) = (run, run.Game);
+
+        float Reputation(int source) => (float)game["gameObjectives"]["reputationSources"][source];
+
+        [Fact]
+        public void APickedOrderIsDeliveredForReputationAndATimedOneFails()
+        {
+            Assert.True(run.Run.code == 0, run.Run.output);
+            Assert.Contains("[completed, True]", run.After("click DeliverButton"));
+            var orders = game["orders"]["currentOrders"].ToDictionary(o => (string)o["tierModel"]);
+            Assert.True((bool)orders["Pickable"]["completed"] && !(bool)orders["Pickable"]["isFailed"]);
+            Assert.True((bool)orders["Given"]["isFailed"]);
+            Assert.Equal(2, Reputation(1));
+        }
+
+        [Fact]
+        public void ACornerstoneIsPickedAndTheNextSkippedForTheDeclineGood()
+        {
+            Assert.Contains("[Cor] Generate cornerstones for 1 Drizzle Second", run.Run.output);
+            Assert.Matches(@"\[pick, \w*Speed\]", run.After("click RewardButton"));
+            Assert.Contains("Store [Wood:5]", run.After("click SkipButton"));
+            Assert.Empty(game["gameplay"]["currentCornerstonePicks"]);
+        }
+
+        [Fact]
+        public void NewcomersArriveWithTheirGoods()
+        {
+            Assert.Contains("Store [Berries:", run.After("click GroupButton"));
+            Assert.Null(game["newcomers"]["current"].Value<JObject>());
+            Assert.True((float)game["newcomers"]["lastNewcomers"] > 0);
+        }
+
+        [Fact]
+        public void TheTraderComesToTheTradingPostBuiltFromItsBlueprintTradesAndIsAssaulted()
+        {
+            Assert.Contains("[pick, TradingPost]", run.After("click BlueprintButton"));
+            Assert.Contains("construction finished", run.Run.output);
+            Assert.Contains("[Trade] Arrive Trader", run.Run.output);
+            Assert.Contains("Store [Berries:10]", run.After("click TradeButton"));
+            Assert.Contains("will die", run.After("click AssaultConfirmButton"));
+            Assert.Equal("Trader", (string)game["trade"]["assaultedTraders"][0]);
+        }
+
+        [Fact]
+        public void ACutTreeRevealsTheDangerousGladeWhoseRelicTheScoutResolves()
+        {
+            Assert.Equal(30, (int)game["hostility"]["sources"].First(s => (int)s["Key"] == 30)["Value"]["points"]);
+            Assert.Contains("will change to Scout", run.After("click RaceButton"));
+            Assert.True((bool)game["buildings"]["relics"][0]["investigationFinished"]);
+            Assert.Equal(1, Reputation(3));
+        }
+
+        [Fact]
+        public void ATradeRouteIsCollectedAndAPaymentPaid()
+        {
+            Assert.Contains("was  paid on time", run.After("click PayButton"));
+            Assert.Contains("[TR] Collect route to", run.After("wait 60"));
+        }
+
+        [Fact]
+        public void AnOrderWithoutItsGoodsIsNotDelivered() => Assert.DoesNotContain("orders_finished", run.After("click CompleteButton"));
+
+        [Fact]
+        public void ARerollDrawsAnotherCornerstone()
+        {
+            var shown = Regex.Match(run.After("click RerollButton"), @"cornerstone_reroll \[option_1, (\w+)\]").Groups[1].Value;
+            var picked = Regex.Match(run.After("click RewardButton"), @"\[pick, (\w+)\]").Groups[1].Value;
+            Assert.NotEqual("", shown);
+            Assert.NotEqual(shown, picked);
+        }
+
+        [Fact]
+        public void MerchandiseWithoutTheCurrencyIsNotBought()
+        {
+            Assert.DoesNotContain("Remove: [Amber", run.After("click TraderBuyButton"));
+            Assert.Contains("Remove: [Amber:5]", run.After("click TraderBuyButton", 2));
+        }
+    }
+}

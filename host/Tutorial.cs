@@ -68,22 +68,6 @@ namespace Rendania.Host
                 return slot;
             }).ToList());
 
-            // the experience that EnsureLevel grants: its popup, closed by MetaRewardsClose once the bar has filled
-            var rewards = PopupOf<MetaRewardsPopup>(hud, out var content);
-            Set(rewards, "expBar", Ui<Slider>(content, "ExpBar"));
-            foreach (var name in new[] { "levelText", "expText", "gainedExpText" })
-                Set(rewards, name, Text(content, name));
-            var unlocks = Ui<ProgressionSlot>(content, "UpgradesSlot");
-            Set(unlocks, "icon", Ui<Image>(unlocks.gameObject, "Icon"));
-            Set(unlocks, "unlockParticles", new ParticleSystem[0]);
-            Set(rewards, "upgradesSlot", unlocks);
-            Set(rewards, "closeButton", Ui<Button>(content, "MetaRewardsClose"));
-            var reward = Ui<MetaRewardSlot>(content, "RewardSlot");
-            Set(reward, "icon", Ui<Image>(reward.gameObject, "Icon"));
-            Set(reward, "nameText", Text(reward.gameObject, "Name"));
-            Set(reward, "unlockParticles", new ParticleSystem[0]);
-            Set(rewards, "rewardsSlots", new List<MetaRewardSlot> { reward });
-
             // the capital view that the capital field opens and CapitalCloseButton closes (the step after the upgrade)
             var transition = Child(hud, "WorldTransitionController").AddComponent<WorldTransitionController>();
             Set(transition, "worldParent", Child(hud, "World"));
@@ -96,7 +80,7 @@ namespace Rendania.Host
             Set(capitalHud, "closeButton", Ui<Button>(capital, "CapitalCloseButton"));
 
             // the cycle's end: FinishButton's popup, confirmed by CycleEndConfirm, plays the director that asks for a new map
-            var cycleEnd = PopupOf<WorldCycleEndPopup>(hud, out content);
+            var cycleEnd = PopupOf<WorldCycleEndPopup>(hud, out var content);
             Set(cycleEnd, "closeButton", Ui<Button>(content, "CycleEndClose"));
             Set(cycleEnd, "confirmButton", Ui<Button>(content, "CycleEndConfirm"));
             Set(cycleEnd, "desc", Text(content, "Desc"));

@@ -1,0 +1,171 @@
+using System;
+using System.IO;
+using System.Linq;
+using Cysharp.Threading.Tasks;
+using Newtonsoft.Json.Linq;
+using Rendania.Controller;
+using Rendania.Model.State;
+using Rendania.Services;
+using Rendania.Tutorial.Model;
+using Rendania.WorldMap;
+using Xunit;
+
+namespace Rendania.Tests
+{
+    /// <summary>
+    /// A returning player's regular game, embarked on field (2, -1, -1) of the world map: run through its first storm into
+    /// the second year; won; abandoned.
+    /// </summary>
+    public class EndRuns : IDisposable
+    {
+        readonly string folder = Directory.CreateTempSubdirectory("rendania-end-").FullName;
+        public readonly (int code, string output) Seasons, Won, Lost;
+        public readonly JObject InStorm, WonWorld, LostWorld;
+
+        public EndRuns()
+        {
+            HostRun.Start(folder, "click NewGameButton");
+            var meta = Path.Combine(folder, "MetaSave.save");
+            var state = JObject.Parse(File.ReadAllText(meta));
+            state["tutorial"]["persistentPhase"] = (int)TutorialPhase.EndOfMetaIntro;
+            File.WriteAllText(meta, state.ToString());
+            (Seasons, InStorm) = Run("seasons", "Save.save", "wait 129", "game.save", "wait 20");
+            (Won, WonWorld) = Run("won", "WorldSave.save", "game.win", "click MenuButton", "click QuitWorldButton");
+            (Lost, LostWorld) = Run("lost", "WorldSave.save", "click GameMenuButton", "click Abandon", "click ConfirmButton", "click MenuButton", "click QuitWorldButton");
+        }
+
+        ((int, string), JObject) Run(string copy, string save, params string[] lines)
+        {
+            var dir = Path.Combine(folder, copy);
+            Directory.CreateDirectory(dir);
+            foreach (var file in Directory.GetFiles(folder)) File.Copy(file, Path.Combine(dir, Path.GetFileName(file)));
+            var run = HostRun.Start(dir, new[] { "click LoadGameButton", "click 1.86 0 0", "click ConfirmButton", "key Space", "wait 1" }.Concat(lines).ToArray());
+            return (run, JObject.Parse(File.ReadAllText(Path.Combine(dir, save))));
+        }
+
+        public void Dispose() => Directory.Delete(folder, true);
+    }
+
+    public class EndTests : IClassFixture<EndRuns>
+    {
+        readonly EndRuns runs;
+        public EndTests(EndRuns runs) => this.runs = runs;
+
+        static readonly JToken Field = JObject.FromObject(new { x = 2, y = -1, z = -1 });
+
+        static void AssertBackOnTheWorldMap((int code, string output) run, string result)
+        {
+            Assert.True(run.code == 0, run.output);
+            var end = run.output.IndexOf("game_finished [result, " + result + "]");
+            Assert.True(end > 0 && run.output.IndexOf("Loaded: world services", run.output.IndexOf("> click MenuButton")) > end, run.output);
+        }
+
+        [Fact]
+        public void AYearTurnsThroughItsSeasonsAndTheStormsEffectApplies()
+        {
+            Assert.True(runs.Seasons.code == 0, runs.Seasons.output);
+            var moves = new[] { "1:Clearance:First", "1:Storm:First", "2:Drizzle:First" }.Select(d => runs.Seasons.output.IndexOf("[CAL] Moved to " + d)).ToArray();
+            Assert.True(moves[0] > 0 && moves[0] < moves[1] && moves[1] < moves[2], runs.Seasons.output);
+            Assert.True((bool)runs.InStorm["seasonalEffects"]["effects"]["StormHostility"]["isActive"]);
+            Assert.Equal(1, (int)runs.InStorm["effects"]["perks"]["StormHostilityEffect"]["stacks"]);
+        }
+
+        [Fact]
+        public void HostilityRisesALevelAndItsResolvePenaltyApplies()
+        {
+            Assert.Equal(1, (int)runs.InStorm["hostility"]["level"]);
+            Assert.Equal(1, (int)runs.InStorm["actors"]["raceResolveEffects"]["Human"]["HostilityEffect"]["stacks"]);
+        }
+
+        [Fact]
+        public void AWonGameGoesBackToTheWorldMapWithTheCityOnIt()
+        {
+            AssertBackOnTheWorldMap(runs.Won, "won");
+            Assert.Contains(runs.WonWorld["cities"], c => JToken.DeepEquals(c["Key"], Field));
+            Assert.Equal(1, (int)runs.WonWorld["cycle"]["gamesWonInCycle"]);
+        }
+
+        [Fact]
+        public void AnAbandonedGameIsLostAndGoesBackToTheWorldMapWithTheFailedCity()
+        {
+            AssertBackOnTheWorldMap(runs.Lost, "lost");
+            Assert.DoesNotContain(runs.LostWorld["cities"], c => JToken.DeepEquals(c["Key"], Field));
+            Assert.Contains(runs.LostWorld["failedCities"], c => JToken.DeepEquals(c["field"], Field));
+            Assert.Equal(1, (int)runs.LostWorld["cycle"]["gamesPlayedInCycle"]);
+        }
+    }
+
+    /// <summary>The rules, in a regular game embarked on in process; the world's and the meta's states are put back after.</summary>
+    [Collection("Game")]
+    public class SettlementEndRuleTests : IDisposable
+    {
+        readonly GameFixture game;
+        readonly TutorialPhase phase;
+        readonly string world, meta;
+
+        static IMetaServices Meta => MetaController.Instance.MetaServices;
+        static IGameServices Game => GameController.Instance.GameServices;
+
+        public SettlementEndRuleTests(GameFixture game)
+        {
+            this.game = game;
+            TheWorldMap.Ensure();
+            phase = Meta.TutorialService.Phase.Value;
+            Meta.TutorialService.ResetTo(TutorialPhase.WorldEnd);
+            world = JSON.ToJson(World.State);
+            meta = JSON.ToJson(Meta.MetaStateService.State);
+            var picked = World.Map.FieldsMap.Values.First(f => f.Biome == World.Settings.defaultBiome && World.Map.CanBePicked(f));
+            picked.name = "PickedField";
+            Play("click PickedField", "click ConfirmButton", "key Space");
+        }
+
+        public void Dispose()
+        {
+            if (GameController.Instance != null) ToTheWorldMap();
+            World.Set(World.StateService, "state", JSON.FromJson<WorldState>(world));
+            World.Set(Meta.MetaStateService, "state", JSON.FromJson<MetaState>(meta));
+            Meta.TutorialService.ResetTo(phase);
+            ToTheWorldMap();
+        }
+
+        static void ToTheWorldMap()
+        {
+            MainController.Instance.LoadWorldMap().Forget();
+            Host.Program.Settle();
+        }
+
+        static void Play(params string[] lines)
+        {
+            foreach (var line in lines) Host.Program.Play(line);
+        }
+
+        [Fact]
+        public void NoAutosaveRunsInATutorialPhase()
+        {
+            var save = Path.Combine(game.Folder, "Save.save");
+            using var interval = World.Swap(World.Settings, "autoSaveInterval", 1f);
+            Play("click GameMenuButton", "click QuitGameButton", "click LoadGameButton");
+            var last = File.GetLastWriteTimeUtc(save);
+            Meta.TutorialService.ResetTo(TutorialPhase.Tut1_Introduction);
+            Play("wait 2.5");
+            Assert.Equal(last, File.GetLastWriteTimeUtc(save));
+            Meta.TutorialService.ResetTo(TutorialPhase.WorldEnd);
+            Play("wait 2.5");
+            Assert.NotEqual(last, File.GetLastWriteTimeUtc(save));
+        }
+
+        [Fact]
+        public void ImpatienceAtItsCapLosesOnlyOnceTheGracePeriodRunsOut()
+        {
+            var reputation = Game.ReputationService;
+            using var grace = World.Swap(Game.BiomeService.Reputation, "baseGracePeriod", 2f);
+            Play("wait 0.1");
+            reputation.AddReputationPenalty(reputation.GetReputationPenaltyToLoose(), ReputationChangeSource.Other, false);
+            Play("wait 1.5");
+            Assert.True(reputation.HasReputationPenaltyToLoose());
+            Assert.False(Game.StateService.GameObjectives.hasLost);
+            Play("wait 1");
+            Assert.True(Game.StateService.GameObjectives.hasLost);
+        }
+    }
+}

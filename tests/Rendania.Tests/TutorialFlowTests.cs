@@ -12,7 +12,8 @@ namespace Rendania.Tests
         {
             var folder = Directory.CreateTempSubdirectory("rendania-tutflow-").FullName;
             var (code, output) = HostRun.Start(folder, "click NewGameButton", "wait 2", "key Escape", "wait 4",
-                "click TutorialContinue", "wait 3", "click TutorialContinue", "wait 4", "click TutorialContinue",
+                "click TutorialContinue", "wait 3", "click TutorialContinue", "wait 2", "click ReputationRewardButton",
+                "click BlueprintButton", "wait 4", "click TutorialContinue",
                 "game.win", "click MenuButton", "wait 1");
             Directory.Delete(folder, true);
 

@@ -68,6 +68,7 @@ namespace Rendania.Host
             GameMenu(hud);
             Decision(hud);
             GameTools(game, hud, camera);
+            WorldGames(game, hud);
 
             game.SetActive(true);
             rig.SetActive(true);

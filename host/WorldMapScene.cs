@@ -46,6 +46,7 @@ namespace Rendania.Host
             WorldMenu(hud);
             WorldViews(map, hud);
             WorldAppViews(world);
+            WorldGamesMap(hud);
 
             world.SetActive(true);
             cameraObject.SetActive(true);

@@ -28,7 +28,7 @@ namespace Rendania.Tests
             File.WriteAllText(meta, state.ToString());
             Daily = HostRun.Start(Folder, "click LoadGameButton", "click DailyChallengePopupButton", "click DailyEmbarkButton", "click QuitWorldButton");
             DailyConditions = JObject.Parse(File.ReadAllText(meta))["gameConditions"];
-            Custom = HostRun.Start(Folder, "click LoadGameButton", "click CustomGamePopupButton", "click RaceToggle", "click CustomEmbarkButton", "click QuitWorldButton");
+            Custom = HostRun.Start(Folder, "click NewGameButton", "click ConfirmButton", "click CustomGamePopupButton", "click RaceToggle", "click CustomEmbarkButton", "click QuitWorldButton");
             CustomConditions = JObject.Parse(File.ReadAllText(meta))["gameConditions"];
         }
 
@@ -46,7 +46,7 @@ namespace Rendania.Tests
             Assert.Contains("Show DailyChallengePopup", runs.Daily.output);
             Assert.True((bool)runs.DailyConditions["isDailyChallange"], runs.Daily.output);
             Assert.Equal("Difficulty1", (string)runs.DailyConditions["difficulty"]);
-            Assert.Equal("Default", (string)runs.DailyConditions["biome"]);
+            Assert.Contains((string)runs.DailyConditions["biome"], new[] { "Default", "Sealed" }); // the day's draw among the pickable biomes
         }
 
         [Fact]

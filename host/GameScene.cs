@@ -68,6 +68,11 @@ namespace Rendania.Host
             GameMenu(hud);
             Decision(hud);
             GameTools(game, hud, camera);
+            BuildConstruction(hud);
+            SettlementHUD(hud);
+            SettlementEvents(hud);
+            SettlementEnd(hud);
+            TutorialGame(hud);
             WorldGames(game, hud);
 
             game.SetActive(true);

@@ -1,10 +1,8 @@
-// The start (host/): scene 3's second decision of a world event; scene 1's seal game: glade buildings (the seal among
-// them) built as their glade is revealed, the seal's plagues, its panel (the picked seal's kit: a slot a part, with its
-// order's objectives and complete button) and its closing once completed.
+// The start (host/): scene 3's second decision of a world event; scene 1's seal game: the seal's plagues, its panel (the
+// picked seal's kit: a slot a part, with its order's objectives and complete button) and its closing once completed.
 using System.Collections.Generic;
 using Rendania.Buildings.UI.Seals;
 using Rendania.Controller.Buildings;
-using Rendania.Glades.Controller;
 using Rendania.View;
 using Rendania.View.HUD;
 using Rendania.View.HUD.Orders;
@@ -32,9 +30,6 @@ namespace Rendania.Host
         // ---- scene 1: the seal game ----
         static void WorldGames(GameObject game, GameObject hud)
         {
-            // the glades' buildings controller is described once, where another part may already have put it
-            if (Object.FindObjectOfType<GladesBuildingsController>(true) == null)
-                Child(game, "GladesBuildingsController").AddComponent<GladesBuildingsController>();
             Child(game, "SealDirector").AddComponent<SealDirector>();
             Child(game, "SealPlaguesController").AddComponent<SealPlaguesController>();
 

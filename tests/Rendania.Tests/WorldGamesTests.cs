@@ -8,10 +8,10 @@ using Xunit;
 namespace Rendania.Tests
 {
     /// <summary>
-    /// Starts of host/ that play the world map's games, each on a folder of its own: a returning player takes the event's
-    /// seal fragments and plays the seal (seed 0: the seal's sealed field at 0 -3.22 0; the sealed game's seal glade at
-    /// fields 18-20 x 10-12, a tree beside it at 17 11); a returning player plays the event's game and comes back to its
-    /// rewards; an ironman profile (seed 5: a field at 1.86 1.074 0) loses a game.
+    /// Starts of host/ that play the world map's games, each on a folder of its own and back to the world map through the
+    /// result popup: a returning player takes the event's seal fragments and plays the seal (seed 0: a sealed field at
+    /// 0 -3.22 0; the sealed game's seal glade at fields 18-20 x 10-12, a tree beside it at 17 11); a returning player
+    /// plays the event's game and takes its rewards; an ironman profile (seed 5: a field at 1.86 1.074 0) loses a game.
     /// </summary>
     public class WorldGamesRuns : IDisposable
     {
@@ -23,14 +23,13 @@ namespace Rendania.Tests
         {
             Seal = HostRun.Start(folders[0], Returning.Concat(new[] { "click WorldEvent(Clone)", "click Decision", "click 0 -3.22 0", "click ConfirmButton",
                 "game.win", "debug.modes.natural-resources true", "click 17.5 0 11.5", "click 19.5 0 11.5", "click CompleteButton", "wait 5",
-                "click GameMenuButton", "click QuitGameButton" }).ToArray());
+                "click MenuButton" }).ToArray());
             Event = HostRun.Start(folders[1], Returning.Concat(new[] { "click WorldEvent(Clone)", "click GameDecision", "click CancelButton", "wait 1",
-                "click WorldEvent(Clone)", "click GameDecision", "click ConfirmButton", "game.win", "click GameMenuButton", "click QuitGameButton",
-                "click NewGameButton", "click ConfirmButton", "wait 1.1", "click CancelButton", "click QuitWorldButton" }).ToArray());
+                "click WorldEvent(Clone)", "click GameDecision", "click ConfirmButton", "game.win", "click MenuButton", "wait 1.1", "click CancelButton",
+                "click QuitWorldButton" }).ToArray());
             File.WriteAllText(Path.Combine(folders[2], "Profiles.save"), "[{}, {\"id\": \"iron\", \"name\": \"#1\", \"lastPickTime\": 1, \"isIronman\": true, \"isIronmanActive\": true, \"ironmanWorldSeed\": 5}]");
             Ironman = HostRun.Start(folders[2], "click NewGameButton", "click AcceptContractButton", "wait 3", "click 1.86 1.074 0", "click ConfirmButton",
-                "click GameMenuButton", "click Abandon", "click ConfirmButton", "click GameMenuButton", "click QuitGameButton", "click LoadGameButton",
-                "click ResultMenuButton", "click QuitAppButton");
+                "click GameMenuButton", "click Abandon", "click ConfirmButton", "click MenuButton", "click ResultMenuButton", "click QuitAppButton");
         }
 
         public JToken Read(int run, string file) => JToken.Parse(File.ReadAllText(Path.Combine(folders[run], file)));
@@ -76,7 +75,7 @@ namespace Rendania.Tests
         public void ALostGameEndsTheIronmanRunAtTheNextWorldMap()
         {
             var output = runs.Ironman.output;
-            Assert.True(output.IndexOf("Show IronmanResultPopup") > output.IndexOf("> click LoadGameButton"), output);
+            Assert.True(output.IndexOf("Show IronmanResultPopup") > output.IndexOf("> click MenuButton"), output);
             Assert.Equal(1, (int)runs.Read(2, "iron/MetaSave.save")["stats"]["gamesLost"]);
             var profile = runs.Read(2, "Profiles.save")[1];
             Assert.Equal((false, false), ((bool)profile["isIronmanActive"], (bool)profile["ironmanResult"]));

@@ -74,7 +74,6 @@ namespace Rendania.Host
             TutorialGame(hud);
             TwitchFactionViews(game);
             BuildConstruction(hud);
-            WorldGames(game, hud);
 
             game.SetActive(true);
             rig.SetActive(true);

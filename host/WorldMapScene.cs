@@ -47,7 +47,6 @@ namespace Rendania.Host
             WorldViews(map, hud);
             WorldAppViews(world);
             TutorialWorld(hud);
-            WorldGamesMap(hud);
 
             world.SetActive(true);
             cameraObject.SetActive(true);

@@ -74,6 +74,7 @@ namespace Rendania.Host
             SettlementEnd(hud);
             TutorialGame(hud);
             TwitchFactionViews(game);
+            WorldGames(game, hud);
 
             game.SetActive(true);
             rig.SetActive(true);

@@ -47,6 +47,7 @@ namespace Rendania.Host
             WorldViews(map, hud);
             WorldAppViews(world);
             TutorialWorld(hud);
+            WorldGamesMap(hud);
 
             world.SetActive(true);
             cameraObject.SetActive(true);

@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using System.Linq;
 using UnityEngine;
 using UniRx;
 
@@ -19,6 +20,7 @@ namespace Rendania.WorldMap.Controllers
 
         void SetUp()
         {
+            FinishPlayedEvents();
             SpawnEvents();
             PrepareForEvents();
         }
@@ -40,10 +42,27 @@ namespace Rendania.WorldMap.Controllers
                 .AddTo(this);
             WorldBlackboardService.OnEventFieldClicked.Subscribe(ShowEvent).AddTo(this);
             WorldBlackboardService.WorldEventRemovalRequested.Subscribe(RemoveEvent).AddTo(this);
+            WorldBlackboardService.OnEmbark.Subscribe(StartGame).AddTo(this);
+            WorldBlackboardService.OnFieldPreviewClosed.Subscribe(CancelDecision).AddTo(this);
         }
 
 
         Dictionary<Vector3Int, WorldEvent> events = new();
+
+
+        /// <summary>
+        /// An event whose decision started a game (GameStarted marks it active) takes that game's
+        /// result once the world map is back, a won game having left a city on its field, and is
+        /// resolved.
+        /// </summary>
+        void FinishPlayedEvents()
+        {
+            foreach (var state in MB.WorldStateService.WorldEvents.Values.Where(s => s.isActive).ToList())
+            {
+                MB.Settings.GetWorldEvent(state.model).GameFinished(state, MB.WorldStateService.IsCity(state.field));
+                RemoveEvent(state);
+            }
+        }
 
 
         void RebuildEvents()
@@ -97,6 +116,24 @@ namespace Rendania.WorldMap.Controllers
             MB.WorldStateService.Cycle.finishedEvents.Add(state.model);
             if (events.Remove(state.field, out var worldEvent))
                 worldEvent.gameObject.Destroy();
+        }
+
+
+        /// <summary>
+        /// The embark screen opens on an event's field only through a decision that plays a game
+        /// there: an embark starts that game, a closed screen takes the decision back.
+        /// </summary>
+        void StartGame(WorldField field)
+        {
+            if (events.TryGetValue(field.CubicPos, out var worldEvent))
+                worldEvent.model.GameStarted(worldEvent.state);
+        }
+
+
+        void CancelDecision(WorldField field)
+        {
+            if (events.TryGetValue(field.CubicPos, out var worldEvent))
+                worldEvent.model.CancelExecution(worldEvent.state);
         }
 
 

@@ -69,11 +69,11 @@ namespace Rendania.Host
             Decision(hud);
             GameTools(game, hud, camera);
             SettlementHUD(hud);
+            BuildConstruction(hud);
             SettlementEvents(hud);
             SettlementEnd(hud);
             TutorialGame(hud);
             TwitchFactionViews(game);
-            BuildConstruction(hud);
 
             game.SetActive(true);
             rig.SetActive(true);

@@ -20,9 +20,9 @@ namespace Rendania.Tests
         {
             Run = HostRun.Start(Folder, "click OptionsButton", "click SkipTutorial", "click ConfirmButton", "click OptionsClose",
                 "click NewGameButton", "click 1.86 0 0", "click ConfirmButton", "key 4",
-                "click BuildingCategorySlot 1", "click BuildingSlot 2", "click Field(Clone) 8 13", "wait 20",
+                "click BuildingCategorySlot 1", "click BuildingSlot 2", "click 8.5 0 13.5", "wait 20",
                 "goods.removeAllGoods", "goods.add Berries 20",
-                "click Workshop(Clone) 8 13", "click BuildingWorkerSlot", "click RacesMenuSlot", "wait 20",
+                "click 9 0 14", "click BuildingWorkerSlot", "click RacesMenuSlot", "wait 20",
                 "goods.add Wood 12", "wait 30", "goods.get Planks", "click TimeScaleSlot0", "wait 20", "game.save");
             Saved = JObject.Parse(File.ReadAllText(Path.Combine(Folder, "Save.save")));
         }

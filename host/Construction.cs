@@ -97,8 +97,6 @@ namespace Rendania.Host
             Pop<InstitutionPanel>(hud, (p, c) => Tabs(p, c, "effectsTab"));
             Pop<HousePanel>(hud, (p, c) => Tabs(p, c, "upgradesTab"));
             Pop<SimplePanel>(hud);
-            // the workshop panel's rainpunk tab shows an engine's slot for each engine its model has
-            foreach (var engine in hud.GetComponentsInChildren<Rendania.Buildings.UI.Rainpunk.EnginePanel>(true)) engine.gameObject.SetActive(true);
 
             // the controllers of the buildings on the map: houses in the hearths' range, the hearths' hub tiers
             var controllers = Inactive("BuildingsControllers");

@@ -68,12 +68,12 @@ namespace Rendania.Host
             GameMenu(hud);
             Decision(hud);
             GameTools(game, hud, camera);
+            BuildConstruction(hud);
             SettlementHUD(hud);
             SettlementEvents(hud);
             SettlementEnd(hud);
             TutorialGame(hud);
             TwitchFactionViews(game);
-            BuildConstruction(hud);
 
             game.SetActive(true);
             rig.SetActive(true);

@@ -85,7 +85,7 @@ namespace Rendania.Host
         // holder of its own, that the code may hide), filled the same way; a serializable class a new instance; assets
         // stay empty but sounds; a view's activation lock is on the view. Panels with an Instance, popups, the view's own
         // kind and optional parts stay empty.
-        static readonly System.Type[] Shown = { typeof(WikiCategoryButton), typeof(Rendania.View.Popups.Consumption.NeedGlobalConsumptionSlot), typeof(BuildingProductionSlot) };
+        static readonly System.Type[] Shown = { typeof(WikiCategoryButton), typeof(Rendania.View.Popups.Consumption.NeedGlobalConsumptionSlot), typeof(BuildingProductionSlot), typeof(Rendania.Buildings.UI.Rainpunk.EnginePanel) };
 
         static readonly string[] Optional = { "upgradesPanel" };
 

@@ -118,14 +118,22 @@ namespace Rendania.Host
         }
 
         // the active object that a click names: "<name>", the first of that name; "<name> <n>", the n-th of that name
-        // (slots cloned from one template share its name)
-        static GameObject Target(string name)
+        // (slots cloned from one template share its name); "<name> <x> <y>", the one of that name that stands on the
+        // map's field x, y (the map's fields are all "Field(Clone)"), aimed at the middle of that field
+        static GameObject Target(string name, out Vector3? aim)
         {
+            aim = null;
             var all = Object.FindObjectsOfType<Transform>().Select(t => t.gameObject).ToList();
             var target = all.FirstOrDefault(g => g.name == name);
-            var space = name.LastIndexOf(' ');
-            if (target != null || space < 0 || !int.TryParse(name.Substring(space + 1), out var n)) return target;
-            return all.Where(g => g.name == name.Substring(0, space)).Skip(n - 1).FirstOrDefault();
+            var words = name.Split(' ');
+            if (target != null || words.Length < 2 || !int.TryParse(words[^1], out var last)) return target;
+            if (words.Length > 2 && int.TryParse(words[^2], out var x))
+            {
+                var named = string.Join(' ', words[..^2]);
+                aim = new Vector3(x + 0.5f, 0, last + 0.5f);
+                return all.FirstOrDefault(g => g.name == named && Mathf.FloorToInt(g.transform.position.x) == x && Mathf.FloorToInt(g.transform.position.z) == last);
+            }
+            return all.Where(g => g.name == string.Join(' ', words[..^1])).Skip(last - 1).FirstOrDefault();
         }
     }
 }

@@ -92,7 +92,7 @@ namespace Rendania.Tests
             Assert.True((float)game["newcomers"]["lastNewcomers"] > 0);
         }
 
-        [Fact(Skip = "Its run clicks a map object by the click form that the merge replaced by click x y z (open work)")]
+        [Fact]
         public void TheTraderComesToTheTradingPostBuiltFromItsBlueprintTradesAndIsAssaulted()
         {
             Assert.Contains("[pick, TradingPost]", run.After("click BlueprintButton"));
@@ -103,7 +103,7 @@ namespace Rendania.Tests
             Assert.Equal("Trader", (string)game["trade"]["assaultedTraders"][0]);
         }
 
-        [Fact(Skip = "Its run clicks a map object by the click form that the merge replaced by click x y z (open work)")]
+        [Fact]
         public void ACutTreeRevealsTheDangerousGladeWhoseRelicTheScoutResolves()
         {
             Assert.Equal(30, (int)game["hostility"]["sources"].First(s => (int)s["Key"] == 30)["Value"]["points"]);
@@ -112,7 +112,7 @@ namespace Rendania.Tests
             Assert.Equal(1, Reputation(3));
         }
 
-        [Fact(Skip = "Its run clicks a map object by the click form that the merge replaced by click x y z (open work)")]
+        [Fact]
         public void ATradeRouteIsCollectedAndAPaymentPaid()
         {
             Assert.Contains("was  paid on time", run.After("click PayButton"));
@@ -131,7 +131,7 @@ namespace Rendania.Tests
             Assert.NotEqual(shown, picked);
         }
 
-        [Fact(Skip = "Its run clicks a map object by the click form that the merge replaced by click x y z (open work)")]
+        [Fact]
         public void MerchandiseWithoutTheCurrencyIsNotBought()
         {
             Assert.DoesNotContain("Remove: [Amber", run.After("click TraderBuyButton"));

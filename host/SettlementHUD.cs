@@ -86,7 +86,7 @@ namespace Rendania.Host
         // stay empty but sounds, a prefab the view copies, a race panel and the races menu are hidden; a view's
         // activation lock is on the view. Panels with an Instance, popups, the view's own kind and optional parts stay
         // empty.
-        static readonly System.Type[] Shown = { typeof(WikiCategoryButton), typeof(Rendania.View.Popups.Consumption.NeedGlobalConsumptionSlot), typeof(BuildingProductionSlot), typeof(RaceNeedSlot) };
+        static readonly System.Type[] Shown = { typeof(WikiCategoryButton), typeof(Rendania.View.Popups.Consumption.NeedGlobalConsumptionSlot), typeof(BuildingProductionSlot), typeof(RaceNeedSlot), typeof(Rendania.Buildings.UI.Rainpunk.EnginePanel) };
 
         static readonly string[] Optional = { "upgradesPanel" };
         static readonly System.Type[] Hidden = { typeof(RacePanel), typeof(RacesMenu) };

@@ -73,11 +73,7 @@ namespace Rendania.Host
         // a popup named after its class, its content hidden until it is shown
         static T Question<T>(GameObject parent, out GameObject content) where T : Popup
         {
-            var go = Child(parent, typeof(T).Name);
-            content = Child(go, "Content");
-            var popup = go.AddComponent<T>();
-            Set(popup, "content", content.AddComponent<RectTransform>());
-            content.SetActive(false);
+            var popup = Popup<T>(parent, out content);
             questions.Add(content);
             return popup;
         }

@@ -18,7 +18,7 @@ namespace Rendania.Host
         {
             var dailyButton = MenuButton<DailyChallengePopupButton>(hud);
             Set(dailyButton, "tooltipTrigger", dailyButton.gameObject.AddComponent<SimpleTooltipRemoteTrigger>());
-            var daily = PopupOf<DailyChallengePopup>(hud, out var content);
+            var daily = Popup<DailyChallengePopup>(hud, out var content);
             Set(daily, "embarkButton", Child(content, "DailyEmbarkButton").AddComponent<Button>());
             Set(daily, "closeButton", Child(content, "DailyCloseButton").AddComponent<Button>());
             Set(daily, "biomeText", Child(content, "Biome").AddComponent<TextMeshProUGUI>());
@@ -38,7 +38,7 @@ namespace Rendania.Host
 
             var customButton = MenuButton<CustomGamePopupButton>(hud);
             Set(customButton, "tooltipTrigger", customButton.gameObject.AddComponent<SimpleTooltipRemoteTrigger>());
-            var custom = PopupOf<CustomGamePopup>(hud, out content);
+            var custom = Popup<CustomGamePopup>(hud, out content);
             Set(custom, "embarkButton", Child(content, "CustomEmbarkButton").AddComponent<Button>());
             Set(custom, "closeButton", Child(content, "CustomCloseButton").AddComponent<Button>());
             Set(custom, "saveButton", Child(content, "CustomSaveButton").AddComponent<Button>());

@@ -17,12 +17,12 @@ namespace Rendania.Host
         // ---- scene 3: the contract, the upgrades, the calendar that forfeits, the result and the citadel ----
         static void IronmanViews(GameObject hud, GameObject map)
         {
-            var contract = PopupOf<IronmanContractPopup>(hud, out var content);
+            var contract = Popup<IronmanContractPopup>(hud, out var content);
             Set(contract, "acceptButton", Child(content, "AcceptContractButton").AddComponent<Button>());
             Set(contract, "declineButton", Child(content, "DeclineContractButton").AddComponent<Button>());
             Set(contract, "acceptedMarker", Child(content, "AcceptedMarker").AddComponent<Animator>());
 
-            var upgrades = PopupOf<IronmanUpgradePopup>(hud, out content);
+            var upgrades = Popup<IronmanUpgradePopup>(hud, out content);
             Set(upgrades, "closeButton", Child(content, "CloseUpgradesButton").AddComponent<Button>());
             Set(upgrades, "picksHeader", Child(content, "PicksHeader").AddComponent<TextMeshProUGUI>());
             Set(upgrades, "maxContent", Child(content, "MaxText"));
@@ -45,7 +45,7 @@ namespace Rendania.Host
             Set(display, "finalGameSlot", CitySlot(calendar, "FinalSlot"));
             Set(display, "citiesSlots", new System.Collections.Generic.List<WorldCalendarCitySlot> { CitySlot(calendar, "CitySlot") });
 
-            var result = PopupOf<IronmanResultPopup>(hud, out content);
+            var result = Popup<IronmanResultPopup>(hud, out content);
             Set(result, "button", Child(content, "ResultMenuButton").AddComponent<Button>());
             Set(result, "header", Child(content, "ResultHeader").AddComponent<TextMeshProUGUI>());
             Set(result, "desc", Child(content, "ResultDesc").AddComponent<TextMeshProUGUI>());
@@ -74,17 +74,6 @@ namespace Rendania.Host
             Set(slot, "lossesTrigger", losses.AddComponent<SimpleTooltipRemoteTrigger>());
             Set(slot, "clearTrigger", clearButton.gameObject.AddComponent<SimpleTooltipRemoteTrigger>());
             return slot;
-        }
-
-        // a popup named after its class, with its content hidden until it shows
-        static T PopupOf<T>(GameObject parent, out GameObject content) where T : Popup
-        {
-            var go = Child(parent, typeof(T).Name);
-            content = Child(go, "Content");
-            var popup = go.AddComponent<T>();
-            Set(popup, "content", content.AddComponent<RectTransform>());
-            content.SetActive(false);
-            return popup;
         }
 
         static IronmanUpgradeSlot UpgradeSlot(GameObject parent, string name)

@@ -16,7 +16,7 @@ namespace Rendania.Host
         // ---- scene 1: the result popup (won or lost), its menu button goes back to the world map ----
         static void SettlementEnd(GameObject hud)
         {
-            var result = PopupOf<GameResultPopup>(hud, out var content);
+            var result = Popup<GameResultPopup>(hud, out var content);
             var buttons = Child(content, "Buttons");
             var menu = Child(buttons, "MenuButton");
             Set(result, "menuButton", menu.AddComponent<Button>());

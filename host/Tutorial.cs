@@ -80,7 +80,7 @@ namespace Rendania.Host
             Set(capitalHud, "closeButton", Ui<Button>(capital, "CapitalCloseButton"));
 
             // the cycle's end: FinishButton's popup, confirmed by CycleEndConfirm, plays the director that asks for a new map
-            var cycleEnd = PopupOf<WorldCycleEndPopup>(hud, out var content);
+            var cycleEnd = Popup<WorldCycleEndPopup>(hud, out var content);
             Set(cycleEnd, "closeButton", Ui<Button>(content, "CycleEndClose"));
             Set(cycleEnd, "confirmButton", Ui<Button>(content, "CycleEndConfirm"));
             Set(cycleEnd, "desc", Text(content, "Desc"));

@@ -13,7 +13,8 @@ namespace Rendania.Tests
 
         public GameToolsRuns()
         {
-            Game = HostRun.Start(Folder, "click NewGameButton", "key Escape", "key Space", "key Numpad1", "key NumpadEnter", "wait 1",
+            Game = HostRun.Start(Folder, "click NewGameButton", "key Escape", "wait 4", "click TutorialContinue", "wait 3", "click TutorialContinue", "wait 2",
+                "click ReputationRewardButton", "click BlueprintButton", "wait 4", "click TutorialContinue", "key Numpad1", "key NumpadEnter", "wait 1",
                 "key ScrollLock", "wait 10", "key ScrollLock", "StartOrbitArcTimeLapse", "key Space", "key Pause", "key Space",
                 "click GameMenuButton", "click Report", "click SubmitReportButton", "click Options", "click languageDropdown",
                 "click Item 1: Deutsch", "click ConfirmButton", "key Numpad1").output;

@@ -18,7 +18,8 @@ namespace Rendania.Tests
 
         public SettlementWorkRun()
         {
-            Run = HostRun.Start(Folder, "click NewGameButton", "key Escape", "key 4",
+            Run = HostRun.Start(Folder, "click NewGameButton", "key Escape", "wait 4", "click TutorialContinue", "wait 3", "click TutorialContinue", "wait 2",
+                "click ReputationRewardButton", "click BlueprintButton", "wait 4", "click TutorialContinue", "key 4",
                 "click BuildingCategorySlot 1", "click BuildingSlot 2", "click Field(Clone) 8 13", "wait 20",
                 "goods.removeAllGoods", "goods.add Berries 20",
                 "click Workshop(Clone) 8 13", "click BuildingWorkerSlot", "click RacesMenuSlot", "wait 20",

@@ -6,7 +6,7 @@ using Xunit;
 
 namespace Rendania.Tests
 {
-    /// <summary>Starts of host/ on one data folder: a new profile's tutorial game, then a second start that continues it.</summary>
+    /// <summary>Starts of host/ on one data folder: a new profile's tutorial game (its first texts continued, which lets time run), then a second start that continues it.</summary>
     public class SettlementRuns : IDisposable
     {
         public readonly string Folder = Directory.CreateTempSubdirectory("rendania-settlement-").FullName;
@@ -41,7 +41,9 @@ namespace Rendania.Tests
             Assert.True(runs.NewProfile.code == 0, output);
             Assert.Contains("Back consumed by IntroController", output);
             Assert.Contains("Loaded: game services", output);
-            Assert.Contains("[Speed] Change speed to 1", output);
+            // the tutorial holds time until its texts are continued, then lets it run
+            var unlocked = output.IndexOf("[TUT] has moved to TimeControl");
+            Assert.True(unlocked > 0 && output.IndexOf("[Speed] Change speed to 1") > unlocked, output);
             Assert.Contains("[CAL] Moved to 1:Drizzle:Second", output);
             Assert.Equal(3, Villagers(runs.Saved).Length);
             Assert.Contains(Villagers(runs.Saved), v => v.EndsWith(" Firekeeper"));

@@ -55,7 +55,7 @@ namespace Rendania.Tests
         [Fact]
         public void ScrollLockShotsRunUntilScrollLockAgain() => Assert.DoesNotContain("at Rendania.Tools.Recording.", runs.Game);
 
-        [Fact(Skip = "The run is a tutorial game, whose script now holds time; it must move to a regular game (open work)")]
+        [Fact]
         public void TheTimelapseBlocksPausingUntilPauseStopsIt()
         {
             var timelapse = Between("StartOrbitArcTimeLapse", "key Pause");

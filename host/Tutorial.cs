@@ -1,5 +1,6 @@
 // The start (host/): the tutorials' objects: in scene 1 the game tutorial's controller, in scene 3 the world tutorial's
-// controller and the HUD that starts tutorials 3 and 4; in both the tutorial tooltip and the texts that show it.
+// controller, the HUD that starts tutorials 3 and 4, and the capital view and cycle end that its steps wait on; in both
+// the tutorial tooltip and the texts that show it.
 using System.Collections.Generic;
 using System.Linq;
 using Rendania.Controller;

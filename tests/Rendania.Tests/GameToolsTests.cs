@@ -13,7 +13,8 @@ namespace Rendania.Tests
 
         public GameToolsRuns()
         {
-            Game = HostRun.Start(Folder, "click NewGameButton", "key Escape", "key Space", "key Numpad1", "key NumpadEnter", "wait 1",
+            Game = HostRun.Start(Folder, "click NewGameButton", "key Escape", "wait 4", "click TutorialContinue", "wait 3", "click TutorialContinue", "wait 2",
+                "click ReputationRewardButton", "click BlueprintButton", "wait 4", "click TutorialContinue", "key Numpad1", "key NumpadEnter", "wait 1",
                 "key ScrollLock", "wait 10", "key ScrollLock", "StartOrbitArcTimeLapse", "key Space", "key Pause", "key Space",
                 "click GameMenuButton", "click Report", "click SubmitReportButton", "click Options", "click languageDropdown",
                 "click Item 1: Deutsch", "click ConfirmButton", "key Numpad1").output;
@@ -54,7 +55,7 @@ namespace Rendania.Tests
         [Fact]
         public void ScrollLockShotsRunUntilScrollLockAgain() => Assert.DoesNotContain("at Rendania.Tools.Recording.", runs.Game);
 
-        [Fact(Skip = "The run is a tutorial game, whose script now holds time; it must move to a regular game (open work)")]
+        [Fact]
         public void TheTimelapseBlocksPausingUntilPauseStopsIt()
         {
             var timelapse = Between("StartOrbitArcTimeLapse", "key Pause");

@@ -1,66 +1,38 @@
-using System;
-using System.IO;
 using System.Linq;
 using System.Text.RegularExpressions;
 using Newtonsoft.Json.Linq;
-using Rendania.Tutorial.Model;
 using Xunit;
 
 namespace Rendania.Tests
 {
     /// <summary>
-    /// A returning player's regular game (embarked on the world field at 1.86, 0, 0) in which each of the settlement's
-    /// events is played from its view: orders, newcomers, a blueprint and the trading post it unlocks, a glade and its
-    /// relic, a payment, cornerstones, the trader, a trade route; then game time runs until the timed order fails.
+    /// A regular game in which each of the settlement's events is played from its view: orders, newcomers, a blueprint
+    /// and the trading post it unlocks, a glade and its relic, a payment, cornerstones, the trader, a trade route; then
+    /// game time runs until the timed order fails.
     /// </summary>
-    public class SettlementEventsRun : IDisposable
+    public class SettlementEventsRun : RegularGameRun
     {
-        readonly string folder = Directory.CreateTempSubdirectory("rendania-events-").FullName;
-        public readonly (int code, string output) Run;
-        public readonly JObject Game;
-
-        public SettlementEventsRun()
-        {
-            HostRun.Start(folder, "click NewGameButton");
-            var meta = Path.Combine(folder, "MetaSave.save");
-            var state = JObject.Parse(File.ReadAllText(meta));
-            state["tutorial"]["persistentPhase"] = (int)TutorialPhase.EndOfMetaIntro;
-            File.WriteAllText(meta, state.ToString());
-            Run = HostRun.Start(folder, "meta.grantReward TradeRoutesUnlock", "click LoadGameButton", "click 1.86 0 0", "click ConfirmButton",
-                "key Space", "wait 3",
-                "key O", "click PickButton", "click OptionButton", "click CompleteButton", "goods.add Wood 60", "click HideButton", "click DeliverButton",
-                "newcomers.forceTraderArrival", "wait 1", "click NewcomersPopupButton", "click GroupButton",
-                "click ReputationRewardButton", "click BlueprintButton", "click BuildingCategorySlot 3", "click BuildingSlot 2", "click Field(Clone) 13 9", "key Escape",
-                "debug.modes.natural-resources true", "click Tree(Clone) 6 1", "debug.modes.natural-resources false",
-                "click Relic(Clone) 2 2", "click WorkerSlot", "click RaceButton", "click StartInvestigationButton", "key Escape",
-                "effects.AddEffect Payment", "click PaymentsPopupButton", "click PayButton", "click PaymentsHideButton",
-                "wait 20",
-                "click SeasonRewardsButton", "click RerollButton", "click RewardButton", "effects.cornerstone.pack", "click SeasonRewardsButton", "click SkipButton",
-                "click TradingPost(Clone) 13 9", "click TraderStorageSlots", "click TraderAmountButtons", "click TraderConfirmAmount",
-                "click VillageStorageSlots", "click VillageAutoButton", "click VillageConfirmAmount", "click TradeButton",
-                "click TraderBuyButton", "goods.add Amber 10", "click TraderBuyButton", "click AssaultButton", "click AssaultConfirmButton",
-                "goods.add Berries 200", "goods.add Wood 1000", "click TradeRoutesPopupButton", "click AcceptOfferButton", "click RoutesHideButton",
-                "wait 60", "game.save");
-            Game = JObject.Parse(File.ReadAllText(Path.Combine(folder, "Save.save")));
-        }
-
-        /// <summary>What the game printed from the typed line to the next one (the n-th time that line was typed).</summary>
-        public string After(string line, int n = 1)
-        {
-            var at = -1;
-            for (int i = 0; i < n; i++) at = Run.output.IndexOf("> " + line + "\n", at + 1);
-            var end = Run.output.IndexOf("\n> ", at + 1);
-            return Run.output.Substring(at, (end < 0 ? Run.output.Length : end) - at);
-        }
-
-        public void Dispose() => Directory.Delete(folder, true);
+        public SettlementEventsRun() : base(new[] { "meta.grantReward TradeRoutesUnlock", "click OptionsButton" }, "wait 3",
+            "key O", "click PickButton", "click OptionButton", "click CompleteButton", "goods.add Wood 60", "click HideButton", "click DeliverButton",
+            "newcomers.forceTraderArrival", "wait 1", "click NewcomersPopupButton", "click GroupButton",
+            "click ReputationRewardButton", "click BlueprintButton", "click BuildingCategorySlot 3", "click BuildingSlot 2", "click 13.5 0 9.5", "key Escape",
+            "debug.modes.natural-resources true", "click 6.5 0 1.5", "debug.modes.natural-resources false",
+            "click 2.5 0 2.5", "click WorkerSlot", "click RaceButton", "click StartInvestigationButton", "key Escape",
+            "effects.AddEffect Payment", "click PaymentsPopupButton", "click PayButton", "click PaymentsHideButton",
+            "wait 20",
+            "click SeasonRewardsButton", "click RerollButton", "click RewardButton", "effects.cornerstone.pack", "click SeasonRewardsButton 1", "click SkipButton",
+            "click 13.5 0 9.5", "click TraderStorageSlots", "click TraderAmountButtons", "click TraderConfirmAmount",
+            "click VillageStorageSlots", "click VillageAutoButton", "click VillageConfirmAmount", "click TradeButton",
+            "click TraderBuyButton", "goods.add Amber 10", "click TraderBuyButton 1", "click AssaultButton", "click AssaultConfirmButton",
+            "goods.add Berries 200", "goods.add Wood 1000", "click TradeRoutesPopupButton", "click AcceptOfferButton", "click RoutesHideButton",
+            "wait 60") { }
     }
 
     public class SettlementEventsTests : IClassFixture<SettlementEventsRun>
     {
         readonly SettlementEventsRun run;
         readonly JObject game;
-        public SettlementEventsTests(SettlementEventsRun run) => (this.run, game) = (run, run.Game);
+        public SettlementEventsTests(SettlementEventsRun run) => (this.run, game) = (run, run.Saved);
 
         float Reputation(int source) => (float)game["gameObjectives"]["reputationSources"][source];
 
@@ -135,7 +107,7 @@ namespace Rendania.Tests
         public void MerchandiseWithoutTheCurrencyIsNotBought()
         {
             Assert.DoesNotContain("Remove: [Amber", run.After("click TraderBuyButton"));
-            Assert.Contains("Remove: [Amber:5]", run.After("click TraderBuyButton", 2));
+            Assert.Contains("Remove: [Amber:5]", run.After("click TraderBuyButton 1"));
         }
     }
 }

@@ -75,6 +75,7 @@ namespace Rendania.Host
             TutorialGame(hud);
             TwitchFactionViews(game);
             WorldGames(game, hud);
+            Blight(hud);
 
             game.SetActive(true);
             rig.SetActive(true);

@@ -1,0 +1,41 @@
+using System.IO;
+using System.Linq;
+using Newtonsoft.Json.Linq;
+using Xunit;
+
+namespace Rendania.Tests
+{
+    /// <summary>
+    /// Rainpunk granted, a regular game: a workshop and, from the corruption button, a blight post built; the workshop's
+    /// engine run on water through the first storm (saved then), then a fighter put in the post for the second storm.
+    /// </summary>
+    public class BlightRun : RegularGameRun
+    {
+        public readonly JObject InStorm;
+
+        public BlightRun() : base(new[] { "meta.grantReward RainpunkReward", "click OptionsButton" },
+            "goods.add Wood 40", "click BuildingCategorySlot 1", "click BuildingSlot 2", "click 8.5 0 13.5", "key Escape",
+            "click CorruptionButton", "click BuildingSlot 2", "click 12.5 0 11.5", "key Escape", "wait 40",
+            "click 8.5 0 13.5", "click BuildingWorkerSlot", "click RacesMenuSlot", "click RainpunkTab", "click UnlockButton", "click PressureButton",
+            "goods.add ClearWater 20", "key Escape", "wait 90", "game.save",
+            "click 12.5 0 11.5", "click BuildingWorkerSlot", "click RacesMenuSlot", "key Escape", "wait 160")
+            => InStorm = JObject.Parse(File.ReadAllText(Path.Combine(Folder, "Save_Backup.save")));
+    }
+
+    public class BlightTests : IClassFixture<BlightRun>
+    {
+        readonly BlightRun run;
+        public BlightTests(BlightRun run) => this.run = run;
+
+        [Fact]
+        public void EnginesMakeCystsThatCorruptTheHearthInAStormAndAFighterBurnsThem()
+        {
+            Assert.True(run.Run.code == 0, run.Run.output);
+            Assert.True((bool)run.InStorm["blightActivation"]["active"], run.Run.output);
+            Assert.True((int)run.InStorm["buildings"]["workshops"][0]["blight"]["activeCysts"] > 0);
+            Assert.True((float)run.InStorm["buildings"]["hearths"][0]["corruption"] > 0);
+            Assert.Contains("in order to fight", run.After("wait 160"));
+            Assert.True((int)run.Saved["stats"]["cystsBurned"] > 0, run.Run.output);
+        }
+    }
+}

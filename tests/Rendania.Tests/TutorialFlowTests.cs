@@ -27,5 +27,17 @@ namespace Rendania.Tests
             Assert.True(At("[Gen] Biom: Biome2", back) > back, output);
             Assert.True(At("[TUT] Progress to Tut2Input", back) > back, output);
         }
+
+        /// <summary>Tutorial 4, started from the world map's tutorials once rainpunk is granted, grows its cysts on the workshop and ends.</summary>
+        [Fact]
+        public void TutorialFourRunsPastItsBlightToItsEnd()
+        {
+            var folder = Directory.CreateTempSubdirectory("rendania-tut4-").FullName;
+            var (code, output) = HostRun.Start(folder, "meta.grantReward RainpunkReward", "click OptionsButton", "click SkipTutorial", "click ConfirmButton", "click OptionsClose",
+                "click NewGameButton", "click TutorialsButton", "click Tutorial4", "click ConfirmButton", "key Space", "wait 3", "click TutorialContinue", "wait 3", "click UnlockButton",
+                "wait 3", "click TutorialContinue", "wait 3", "click TutorialContinue", "wait 3", "click TutorialContinue", "wait 5", "click TutorialContinue");
+            Directory.Delete(folder, true);
+            Assert.True(code == 0 && output.IndexOf("[TUT] Progress to Tut4End") > output.IndexOf("[TUT] Progress to BlightrotGrowth"), output);
+        }
     }
 }

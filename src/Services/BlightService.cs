@@ -229,7 +229,7 @@ namespace Rendania.Services
             foreach (var building in Serviceable.BuildingsService.BuildingsBlights)
             {
                 // Distances are centre to centre; the source itself is never chosen.
-                if (building != source && building.GetInactiveCysts() > 0 && Vector3.Distance(pos, building.Owner.Center) < range)
+                if (building.Owner != source && building.GetInactiveCysts() > 0 && Vector3.Distance(pos, building.Owner.Center) < range)
                     return building;
             }
 

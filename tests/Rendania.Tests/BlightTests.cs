@@ -7,7 +7,8 @@ namespace Rendania.Tests
 {
     /// <summary>
     /// Rainpunk granted, a regular game: a workshop and, from the corruption button, a blight post built; the workshop's
-    /// engine run on water through the first storm (saved then), then a fighter put in the post for the second storm.
+    /// engine run on four water (two cysts) through the first storm (saved then); a second workshop built and the first
+    /// removed, then a fighter put in the post for the second storm.
     /// </summary>
     public class BlightRun : RegularGameRun
     {
@@ -17,8 +18,10 @@ namespace Rendania.Tests
             "goods.add Wood 40", "click BuildingCategorySlot 1", "click BuildingSlot 2", "click 8.5 0 13.5", "key Escape",
             "click CorruptionButton", "click BuildingSlot 2", "click 12.5 0 11.5", "key Escape", "wait 40",
             "click 8.5 0 13.5", "click BuildingWorkerSlot", "click RacesMenuSlot", "click RainpunkTab", "click UnlockButton", "click PressureButton",
-            "goods.add ClearWater 20", "key Escape", "wait 90", "game.save",
-            "click 12.5 0 11.5", "click BuildingWorkerSlot", "click RacesMenuSlot", "key Escape", "wait 160")
+            "goods.add ClearWater 4", "key Escape", "wait 90", "game.save",
+            "goods.add Wood 20", "click BuildingCategorySlot 1", "click BuildingSlot 2", "click 14.5 0 13.5", "key Escape", "wait 40",
+            "key Delete", "click 8.5 0 13.5", "click ConfirmButton", "key Escape",
+            "click 12.5 0 11.5", "click BuildingWorkerSlot", "click RacesMenuSlot", "key Escape", "wait 100")
             => InStorm = JObject.Parse(File.ReadAllText(Path.Combine(Folder, "Save_Backup.save")));
     }
 
@@ -34,8 +37,11 @@ namespace Rendania.Tests
             Assert.True((bool)run.InStorm["blightActivation"]["active"], run.Run.output);
             Assert.True((int)run.InStorm["buildings"]["workshops"][0]["blight"]["activeCysts"] > 0);
             Assert.True((float)run.InStorm["buildings"]["hearths"][0]["corruption"] > 0);
-            Assert.Contains("in order to fight", run.After("wait 160"));
-            Assert.True((int)run.Saved["stats"]["cystsBurned"] > 0, run.Run.output);
+            Assert.Contains("in order to fight", run.After("wait 100"));
+            // the removed workshop's two cysts went to the other one, where the fighter burned them
+            var burned = (int)run.Saved["stats"]["cystsBurned"];
+            Assert.True(burned > 0, run.Run.output);
+            Assert.Equal(2, burned + (int)run.Buildings("workshops").Single()["blight"]["activeCysts"]);
         }
     }
 }

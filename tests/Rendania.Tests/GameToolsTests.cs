@@ -5,7 +5,7 @@ using Xunit;
 
 namespace Rendania.Tests
 {
-    /// <summary>Two starts on one folder: a tutorial game with the dev tools and the game menu; then its save damaged.</summary>
+    /// <summary>Two starts on one folder: a tutorial game with the dev tools and the game menu; then its save damaged, and a regular game whose autosave fails.</summary>
     public class GameToolsRuns : IDisposable
     {
         public readonly string Folder = Directory.CreateTempSubdirectory("rendania-tools-").FullName;
@@ -19,7 +19,9 @@ namespace Rendania.Tests
                 "click GameMenuButton", "click Report", "click SubmitReportButton", "click Options", "click languageDropdown",
                 "click Item 1: Deutsch", "click ConfirmButton", "key Numpad1").output;
             File.WriteAllText(Path.Combine(Folder, "Save.save"), "{}");
-            Damaged = HostRun.Start(Folder, "key NumpadEnter", "click LoadGameButton", "click MenuButton", "wait 1").output;
+            Damaged = HostRun.Start(Folder, "key NumpadEnter", "click LoadGameButton", "click MenuButton", "wait 1",
+                "click OptionsButton", "click SkipTutorial", "click ConfirmButton", "click OptionsClose", "click NewGameButton", "click ConfirmButton",
+                "click 1.86 0 0", "click ConfirmButton", "key 4", "debug.modes.io-exception true", "wait 101", "click NewGameButton", "click MenuButton").output;
         }
 
         public void Dispose() => Directory.Delete(Folder, true);
@@ -84,6 +86,16 @@ namespace Rendania.Tests
         public void ADamagedSaveShowsTheErrorPopupWhoseMenuButtonGoesBackToTheMenu()
         {
             var menu = runs.Damaged.Substring(runs.Damaged.IndexOf("> click MenuButton", StringComparison.Ordinal));
+            Assert.Contains("[Scene] Loading scene 0 completed", menu);
+        }
+
+        [Fact]
+        public void AFailedAutosaveShowsTheErrorPopupWithoutNewGameAndItsMenuButtonSavesAgain()
+        {
+            var failed = runs.Damaged.Substring(runs.Damaged.LastIndexOf("> wait 101", StringComparison.Ordinal));
+            Assert.Contains("Nothing named NewGameButton is active.", failed);
+            var menu = failed.Substring(failed.IndexOf("> click MenuButton", StringComparison.Ordinal));
+            Assert.Contains("at Rendania.Controller.ErrorPopup.TryToSave()", menu);
             Assert.Contains("[Scene] Loading scene 0 completed", menu);
         }
     }

@@ -87,9 +87,9 @@ namespace Rendania.Services.Twitch
             // Before meta services are loaded there is no tutorial state to ask, so this counts as
             // no tutorial.
             if (Serviceable.MetaController == null || !Serviceable.MetaServices.Loaded) return false;
-            // In a game only tutorials of the current biome count; outside a game any active
-            // tutorial does.
-            return Serviceable.IsGameActive ? Serviceable.TutorialService.IsAnyTutorial(Serviceable.Biome) : Serviceable.TutorialService.IsActive();
+            // In a game only tutorials of the current biome count; outside a game, and while a game's
+            // services (its biome) still load, any active tutorial does.
+            return Serviceable.IsGameActive && Serviceable.GameServices.Loaded ? Serviceable.TutorialService.IsAnyTutorial(Serviceable.Biome) : Serviceable.TutorialService.IsActive();
         }
     }
 }

@@ -75,6 +75,7 @@ namespace Rendania.Host
             TutorialGame(hud);
             TwitchFactionViews(game);
             WorldGames(game, hud);
+            AltarViews(hud);
 
             game.SetActive(true);
             rig.SetActive(true);

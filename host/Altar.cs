@@ -1,7 +1,11 @@
 // The start (host/): the objects of scene 1 that the altar's panel looks up: its pick slots (AltarPickButton), the skip
-// and hide buttons, the villagers' checkbox, the race and meta currency toggles. Described with the settlement events'
+// and hide buttons, the villagers' checkbox, the race and meta currency toggles;
+// and the altar's marker (AltarIndicator). Described with the settlement events'
 // view helper (SettlementEvents.cs): a field's object is named after it, or at the path after the colon.
+using Rendania.Buildings.Controllers;
 using Rendania.Buildings.UI.Altars;
+using Rendania.Buildings.View;
+using Rendania.View.UI;
 using UnityEngine;
 
 namespace Rendania.Host
@@ -18,6 +22,12 @@ namespace Rendania.Host
             HiddenViews.Add(typeof(AltarRaceSlot));
             HiddenViews.Add(typeof(AltarMetaCurrencySlot));
             EventView<AltarPanel>(hud);
+            // the marker over the altar while a pick waits in the storm: AltarIndicator focuses the altar and opens its panel
+            EventFields[typeof(AltarIndicatorController)] = "indicator:AltarIndicator";
+            EventFields[typeof(AltarIndicator)] = "button:. progressBar indicator:.";
+            EventFields[typeof(WorldIndicator)] = "rect:. arrow:ArrowContainer";
+            HiddenViews.Add(typeof(AltarIndicator));
+            EventView<AltarIndicatorController>(hud);
         }
     }
 }

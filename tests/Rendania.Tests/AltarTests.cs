@@ -4,14 +4,14 @@ using Xunit;
 namespace Rendania.Tests
 {
     /// <summary>
-    /// The altar unlocked before embarking, built in a regular game; a reputation point charges it, and in the storm its
-    /// panel's pick is refused while villagers may not pay, then bought with a villager.
+    /// The altar unlocked before embarking, built in a regular game; a reputation point charges it, and in the storm its marker
+    /// opens its panel, whose pick is refused while villagers may not pay, then bought with a villager.
     /// </summary>
     public class AltarRun : RegularGameRun
     {
         public AltarRun() : base(new[] { "meta.grantReward AltarUnlock", "click OptionsButton" },
             "click BuildingCategorySlot 3", "click BuildingSlot 2", "click 8.5 0 13.5", "key Escape", "wait 40",
-            "effects.AddEffect Reputation", "wait 88", "click 8.5 0 13.5",
+            "effects.AddEffect Reputation", "wait 86", "click AltarIndicator",
             "click VillagersCheckbox", "click AltarPickButton 1", "click VillagersCheckbox", "click AltarPickButton") { }
     }
 
@@ -25,6 +25,7 @@ namespace Rendania.Tests
         {
             Assert.True(run.Run.code == 0, run.Run.output);
             Assert.Contains("Altar [13] at (8 13) construction finished", run.After("wait 40"));
+            Assert.Contains("Show AltarPanel", run.After("click AltarIndicator"));
             Assert.Contains("will die. Reason: Altar_Sacrifice", run.After("click AltarPickButton"));
             Assert.Equal("AltarBlessingEffect", (string)run.Saved["stats"]["altarCornerstonesPicked"].Single());
             Assert.Equal(1, (int)run.Saved["altar"]["lastPickedCharge"]);

@@ -76,6 +76,7 @@ namespace Rendania.Host
             TwitchFactionViews(game);
             WorldGames(game, hud);
             Blight(hud);
+            AltarViews(hud);
 
             game.SetActive(true);
             rig.SetActive(true);

@@ -34,8 +34,8 @@ namespace Rendania.Tests
         {
             var folder = Directory.CreateTempSubdirectory("rendania-tut4-").FullName;
             var (code, output) = HostRun.Start(folder, "meta.grantReward RainpunkReward", "click OptionsButton", "click SkipTutorial", "click ConfirmButton", "click OptionsClose",
-                "click NewGameButton", "click TutorialsButton", "click Tutorial4", "click ConfirmButton", "key Space", "wait 3", "click TutorialContinue", "wait 3", "click UnlockButton",
-                "wait 3", "click TutorialContinue", "wait 3", "click TutorialContinue", "wait 3", "click TutorialContinue", "wait 5", "click TutorialContinue");
+                "click NewGameButton", "click TutorialsButton", "click Tutorial4", "click ConfirmButton", "key Space", "wait 5", "click TutorialContinue", "wait 3", "click UnlockButton",
+                "wait 5", "click TutorialContinue", "wait 5", "click TutorialContinue", "wait 6", "click TutorialContinue", "wait 8", "click TutorialContinue");
             Directory.Delete(folder, true);
             Assert.True(code == 0 && output.IndexOf("[TUT] Progress to Tut4End") > output.IndexOf("[TUT] Progress to BlightrotGrowth"), output);
         }

@@ -95,7 +95,7 @@ namespace Rendania.Tests
         readonly BuildingKindsRun run;
         public BuildingKindsTests(BuildingKindsRun run) => this.run = run;
 
-        [Fact(Skip = "Two of its fourteen buildings stay unfinished since the blueprints merged; the slots it clicks may name other buildings (open work)")]
+        [Fact]
         public void EachKindIsBuiltAndWorks()
         {
             Assert.True(run.Run.code == 0, run.Run.output);

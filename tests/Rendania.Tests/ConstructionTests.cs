@@ -107,7 +107,7 @@ namespace Rendania.Tests
             Assert.Contains("Store [Clay:", run.Run.output);
             Assert.True((int)run.Saved["world"]["resourcesDeposits"][0]["Value"]["chargesLeft"] < 6);
             Assert.Contains("InstitutionEffect", run.Saved["buildingsEffects"]["activeInstitutionsEffects"].Values<string>());
-            Assert.Contains("Store [ClearWater:", run.Run.output);
+            Assert.All(new[] { "Extractor", "RainCatcher" }, b => Assert.Matches(@"left " + b + @" .*\nStore \[ClearWater:", run.Run.output));
             var workshop = run.Buildings("workshops").Single();
             Assert.Equal((true, 1, 1), ((bool)workshop["rainpunkUnlocked"], (int)workshop["engines"][0]["level"], workshop["carts"].Count()));
             Assert.Contains(run.Saved["world"]["naturalResources"], r => (int)r["Key"]["x"] == 16 && (int)r["Key"]["y"] == 12 && (bool)r["Value"]["isMarked"]);

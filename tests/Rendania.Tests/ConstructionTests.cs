@@ -70,6 +70,8 @@ namespace Rendania.Tests
     /// </summary>
     public class BuildingKindsRun : RegularGameRun
     {
+        // a category's slots follow its models' order: spring pump, rain collector, workshop, farm, its fields, gatherer hut,
+        // mine; house; institution; road, decoration
         static readonly (int category, int slot, string[] fields)[] Kinds =
         {
             (1, 7, new[] { "8 15" }), (1, 8, new[] { "8 8" }), (1, 2, new[] { "8 13" }), (1, 3, new[] { "14 13" }), (1, 4, new[] { "13 15", "14 15" }),

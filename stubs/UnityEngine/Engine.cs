@@ -86,7 +86,25 @@ namespace UnityEngine
         {
             Start();
             if (HasQuit) return;
+            WaitForThreadPool();
             LowLevel.PlayerLoop.Run();
+        }
+
+        static int s_Idle = int.MaxValue; // the fewest other pool threads seen busy: those that are always (a test runner's)
+
+        // a frame of the simulated clock takes no real time, however busy the machine: the work that frames handed to
+        // the thread pool (a parse, a file write) is done before the next frame runs (work still running after 3 s counts as idle)
+        static void WaitForThreadPool()
+        {
+            ThreadPool.GetMaxThreads(out var max, out _);
+            for (var until = Environment.TickCount64 + 3000; ; Thread.Sleep(1))
+            {
+                ThreadPool.GetAvailableThreads(out var free, out _);
+                var busy = max - free - (Thread.CurrentThread.IsThreadPoolThread ? 1 : 0);
+                s_Idle = Math.Min(s_Idle, busy);
+                if (ThreadPool.PendingWorkItemCount == 0 && busy <= s_Idle) return;
+                if (Environment.TickCount64 > until) { s_Idle = busy; return; }
+            }
         }
 
         /// <summary>Runs frames until done() is true (checked before each frame) or maxFrames ran; returns done().</summary>

@@ -46,8 +46,8 @@ namespace Rendania.Tests
         {
             var tutorial = MetaController.Instance.MetaServices.TutorialService;
             if (tutorial.PersistentPhase.Value >= TutorialPhase.EndOfMetaIntro && WorldController.Instance?.WorldServices?.Loaded == true) return;
-            var until = DateTime.Now.AddSeconds(5);
-            Engine.RunUntil(() => WorldController.Instance == null || DateTime.Now > until, 10_000_000);
+            var until = Time.unscaledTime + 5;
+            Engine.RunUntil(() => WorldController.Instance == null || Time.unscaledTime > until, 10_000_000);
             MetaController.Instance.MetaServices.MetaStateService.Tutorial.persistentPhase = TutorialPhase.EndOfMetaIntro;
             tutorial.PersistentPhase.Value = TutorialPhase.EndOfMetaIntro;
             if (WorldController.Instance == null) MainController.Instance.LoadWorldMap().Forget();

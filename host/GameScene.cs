@@ -75,6 +75,8 @@ namespace Rendania.Host
             TutorialGame(hud);
             TwitchFactionViews(game);
             WorldGames(game, hud);
+            Blight(hud);
+            AltarViews(hud);
 
             game.SetActive(true);
             rig.SetActive(true);

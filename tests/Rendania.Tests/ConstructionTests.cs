@@ -70,6 +70,8 @@ namespace Rendania.Tests
     /// </summary>
     public class BuildingKindsRun : RegularGameRun
     {
+        // a category's slots follow its models' order: spring pump, rain collector, workshop, farm, its fields, gatherer hut,
+        // mine; house; institution; road, decoration
         static readonly (int category, int slot, string[] fields)[] Kinds =
         {
             (1, 7, new[] { "8 15" }), (1, 8, new[] { "8 8" }), (1, 2, new[] { "8 13" }), (1, 3, new[] { "14 13" }), (1, 4, new[] { "13 15", "14 15" }),
@@ -95,7 +97,7 @@ namespace Rendania.Tests
         readonly BuildingKindsRun run;
         public BuildingKindsTests(BuildingKindsRun run) => this.run = run;
 
-        [Fact(Skip = "Two of its fourteen buildings stay unfinished since the blueprints merged; the slots it clicks may name other buildings (open work)")]
+        [Fact]
         public void EachKindIsBuiltAndWorks()
         {
             Assert.True(run.Run.code == 0, run.Run.output);
@@ -107,7 +109,7 @@ namespace Rendania.Tests
             Assert.Contains("Store [Clay:", run.Run.output);
             Assert.True((int)run.Saved["world"]["resourcesDeposits"][0]["Value"]["chargesLeft"] < 6);
             Assert.Contains("InstitutionEffect", run.Saved["buildingsEffects"]["activeInstitutionsEffects"].Values<string>());
-            Assert.Contains("Store [ClearWater:", run.Run.output);
+            Assert.All(new[] { "Extractor", "RainCatcher" }, b => Assert.Matches(@"left " + b + @" .*\nStore \[ClearWater:", run.Run.output));
             var workshop = run.Buildings("workshops").Single();
             Assert.Equal((true, 1, 1), ((bool)workshop["rainpunkUnlocked"], (int)workshop["engines"][0]["level"], workshop["carts"].Count()));
             Assert.Contains(run.Saved["world"]["naturalResources"], r => (int)r["Key"]["x"] == 16 && (int)r["Key"]["y"] == 12 && (bool)r["Value"]["isMarked"]);

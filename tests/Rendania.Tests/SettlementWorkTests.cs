@@ -19,7 +19,7 @@ namespace Rendania.Tests
         public SettlementWorkRun()
         {
             Run = HostRun.Start(Folder, "click OptionsButton", "click SkipTutorial", "click ConfirmButton", "click OptionsClose",
-                "click NewGameButton", "click 1.86 0 0", "click ConfirmButton", "key 4",
+                "click NewGameButton", "click 1.86 0 0", "click ConfirmButton", "key 4", "key Minus", "key Equals",
                 "click BuildingCategorySlot 1", "click BuildingSlot 2", "click 8.5 0 13.5", "wait 20",
                 "goods.removeAllGoods", "goods.add Berries 20",
                 "click 9 0 14", "click BuildingWorkerSlot", "click RacesMenuSlot", "wait 20",
@@ -65,8 +65,57 @@ namespace Rendania.Tests
         public void PauseFromTheHUDStopsTheGameClock()
         {
             Assert.Contains("[Speed] Change speed to 3", run.After("key 4"));
+            Assert.Contains("[Speed] Change speed to 2", run.After("key Minus"));
+            Assert.Contains("[Speed] Change speed to 3", run.After("key Equals"));
             Assert.Contains("[Speed] Change speed to 0", run.After("click TimeScaleSlot0"));
             Assert.InRange((float)run.Saved["engine"]["time"], 3 * 69f, 3 * 77f);
+        }
+    }
+
+    /// <summary>
+    /// A regular game at speed 3 with berries in store: the villagers eat them at the hearth that the firekeeper fuels;
+    /// then the berries are prohibited from the consumption popup and hunger runs its course (the autosave at 300 s of game
+    /// time is kept as the backup).
+    /// </summary>
+    public class HearthRun : RegularGameRun
+    {
+        public readonly JObject Hungry;
+
+        public HearthRun() : base(new[] { "meta.grantReward ConsumptionControl", "click OptionsButton" }, "key 4", "goods.add Berries 100", "wait 30",
+            "click ConsumptionPopupButton", "click Toggle", "click HideButton", "wait 130")
+            => Hungry = JObject.Parse(File.ReadAllText(Path.Combine(Folder, "Save_Backup.save")));
+    }
+
+    public class HearthTests : IClassFixture<HearthRun>
+    {
+        readonly HearthRun run;
+        public HearthTests(HearthRun run) => this.run = run;
+
+        [Fact]
+        public void TheFirekeeperFuelsTheHearthWhereTheVillagersEat()
+        {
+            Assert.True(run.Run.code == 0, run.Run.output);
+            Assert.Matches(@"MainHearth \[\d+\] at \(12 13\) will add \[Wood:\d\] to the fire", run.After("wait 30"));
+            Assert.Contains("Take [Berries:1]", run.After("wait 30"));
+        }
+
+        [Fact]
+        public void AProhibitedFoodIsLeftAndHungerLowersResolveThenKills()
+        {
+            Assert.False((bool)run.Saved["actors"]["consumptionPermits"]["Human"]["Berries"]);
+            Assert.DoesNotContain("Take [Berries", run.After("wait 130"));
+            Assert.All(run.Hungry["actors"]["villagers"], v => Assert.True((int)v["resolveEffects"]["Hunger"]["Resolve"] < 0 && v["resolveEffects"]["Prohibited"] != null));
+            Assert.True((float)run.Hungry["actors"]["targetRacesResolve"]["Human"] < (float)run.Saved["actors"]["targetRacesResolve"]["Human"]);
+            Assert.Contains("will die. Reason: Villagers_DeathReason_Hunger", run.After("wait 130"));
+        }
+
+        [Fact]
+        public void TheLastVillagerGoneLosesTheGame()
+        {
+            Assert.Empty(run.Saved["actors"]["villagers"]);
+            var output = run.After("wait 130");
+            var lost = output.IndexOf("game_finished [result, lost]");
+            Assert.True(lost > output.LastIndexOf("will die.") && output.IndexOf("[POP] Show GameResultPopup", lost) > lost, output);
         }
     }
 }

@@ -13,8 +13,8 @@ using Xunit;
 namespace Rendania.Tests
 {
     /// <summary>
-    /// A returning player's regular game, embarked on field (2, -1, -1) of the world map: run through its first storm into
-    /// the second year; won; abandoned.
+    /// A returning player's regular game, embarked on field (2, -1, -1) of the world map: a farm with its fields and farmer
+    /// run through its first storm into the second year; won; abandoned.
     /// </summary>
     public class EndRuns : IDisposable
     {
@@ -29,7 +29,9 @@ namespace Rendania.Tests
             var state = JObject.Parse(File.ReadAllText(meta));
             state["tutorial"]["persistentPhase"] = (int)TutorialPhase.EndOfMetaIntro;
             File.WriteAllText(meta, state.ToString());
-            (Seasons, InStorm) = Run("seasons", "Save.save", "wait 129", "game.save", "wait 20");
+            (Seasons, InStorm) = Run("seasons", "Save.save", "click BuildingCategorySlot 1", "click BuildingSlot 3", "click 14.5 0 13.5",
+                "click BuildingCategorySlot 1", "click BuildingSlot 4", "click 13.5 0 15.5", "click 14.5 0 15.5", "key Escape", "wait 20",
+                "click 14.5 0 13.5", "click BuildingWorkerSlot", "click RacesMenuSlot", "key Escape", "wait 109", "game.save", "wait 20");
             (Won, WonWorld) = Run("won", "WorldSave.save", "game.win", "click MenuButton", "click QuitWorldButton");
             (Lost, LostWorld) = Run("lost", "WorldSave.save", "click GameMenuButton", "click Abandon", "click ConfirmButton", "click MenuButton", "click QuitWorldButton");
         }
@@ -68,6 +70,15 @@ namespace Rendania.Tests
             Assert.True(moves[0] > 0 && moves[0] < moves[1] && moves[1] < moves[2], runs.Seasons.output);
             Assert.True((bool)runs.InStorm["seasonalEffects"]["effects"]["StormHostility"]["isActive"]);
             Assert.Equal(1, (int)runs.InStorm["effects"]["perks"]["StormHostilityEffect"]["stacks"]);
+        }
+
+        [Fact]
+        public void AFarmsCropIsHarvestedInClearance()
+        {
+            var output = runs.Seasons.output;
+            var harvest = output.IndexOf("Store [Grain:");
+            Assert.Contains("will change to Farmer", output);
+            Assert.True(harvest > output.IndexOf("[CAL] Moved to 1:Clearance:First") && harvest < output.IndexOf("[CAL] Moved to 1:Storm:First"), output);
         }
 
         [Fact]

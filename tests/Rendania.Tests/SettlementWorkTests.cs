@@ -73,16 +73,19 @@ namespace Rendania.Tests
     }
 
     /// <summary>
-    /// A regular game at speed 3 with berries in store: the villagers eat them at the hearth that the firekeeper fuels;
-    /// then the berries are prohibited from the consumption popup and hunger runs its course (the autosave at 300 s of game
-    /// time is kept as the backup).
+    /// A regular game at speed 3 with berries in store: a camp is built and its woodcutter assigned; the villagers eat at the
+    /// hearth that the firekeeper fuels; then the berries are prohibited from the consumption popup, the woodcutter is
+    /// unassigned, and hunger runs its course (the autosave at 300 s of game time is kept as the backup).
     /// </summary>
     public class HearthRun : RegularGameRun
     {
         public readonly JObject Hungry;
 
-        public HearthRun() : base(new[] { "meta.grantReward ConsumptionControl", "click OptionsButton" }, "key 4", "goods.add Berries 100", "wait 30",
-            "click ConsumptionPopupButton", "click Toggle", "click HideButton", "wait 130")
+        public HearthRun() : base(new[] { "meta.grantReward ConsumptionControl", "click OptionsButton" },
+            "click BuildingCategorySlot 1", "click BuildingSlot 1", "click 10.5 0 13.5", "key 4", "goods.add Berries 100", "wait 10",
+            "click 10.5 0 13.5", "click BuildingWorkerSlot", "click RacesMenuSlot", "key Escape", "wait 40",
+            "click ConsumptionPopupButton", "click Toggle", "click HideButton", "wait 45",
+            "click 10.5 0 13.5", "click BuildingWorkerSlot", "click RemovalButton", "key Escape", "wait 100")
             => Hungry = JObject.Parse(File.ReadAllText(Path.Combine(Folder, "Save_Backup.save")));
     }
 
@@ -92,28 +95,39 @@ namespace Rendania.Tests
         public HearthTests(HearthRun run) => this.run = run;
 
         [Fact]
-        public void TheFirekeeperFuelsTheHearthWhereTheVillagersEat()
+        public void TheFirekeeperFuelsTheHearthWhereTheVillagersEatAndACampsWoodcutterBringsWood()
         {
             Assert.True(run.Run.code == 0, run.Run.output);
-            Assert.Matches(@"MainHearth \[\d+\] at \(12 13\) will add \[Wood:\d\] to the fire", run.After("wait 30"));
-            Assert.Contains("Take [Berries:1]", run.After("wait 30"));
+            Assert.Matches(@"MainHearth \[\d+\] at \(12 13\) will add \[Wood:\d\] to the fire", run.After("wait 40"));
+            Assert.Contains("Take [Berries:1]", run.After("wait 40"));
+            Assert.Contains("will change to Woodcutter", run.After("click RacesMenuSlot"));
+            Assert.Contains("Store [Wood:", run.After("wait 10") + run.After("wait 40"));
         }
 
         [Fact]
-        public void AProhibitedFoodIsLeftAndHungerLowersResolveThenKills()
+        public void AWorkerUnassignedFromThePanelIsAVillagerAgain()
+        {
+            Assert.Contains("will change to Villager", run.After("click RemovalButton"));
+            Assert.DoesNotContain(run.Hungry["actors"]["villagers"], v => (string)v["profession"] == "Woodcutter");
+        }
+
+        [Fact]
+        public void AProhibitedFoodIsLeftAndLowersResolveAndHungerKills()
         {
             Assert.False((bool)run.Saved["actors"]["consumptionPermits"]["Human"]["Berries"]);
-            Assert.DoesNotContain("Take [Berries", run.After("wait 130"));
-            Assert.All(run.Hungry["actors"]["villagers"], v => Assert.True((int)v["resolveEffects"]["Hunger"]["Resolve"] < 0 && v["resolveEffects"]["Prohibited"] != null));
+            Assert.DoesNotContain("Take [Berries", run.After("wait 100"));
+            Assert.NotEmpty(run.Hungry["actors"]["villagers"]);
+            Assert.All(run.Hungry["actors"]["villagers"], v => Assert.True((int)v["resolveEffects"]["Prohibited"]["Resolve"] < 0 && v["resolveEffects"]["BerriesEffect"] == null));
+            // with no one left the race's resolve is back at its base
             Assert.True((float)run.Hungry["actors"]["targetRacesResolve"]["Human"] < (float)run.Saved["actors"]["targetRacesResolve"]["Human"]);
-            Assert.Contains("will die. Reason: Villagers_DeathReason_Hunger", run.After("wait 130"));
+            Assert.Contains("will die. Reason: Villagers_DeathReason_Hunger", run.After("wait 100"));
         }
 
         [Fact]
         public void TheLastVillagerGoneLosesTheGame()
         {
             Assert.Empty(run.Saved["actors"]["villagers"]);
-            var output = run.After("wait 130");
+            var output = run.After("wait 100");
             var lost = output.IndexOf("game_finished [result, lost]");
             Assert.True(lost > output.LastIndexOf("will die.") && output.IndexOf("[POP] Show GameResultPopup", lost) > lost, output);
         }

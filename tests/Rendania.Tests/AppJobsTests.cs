@@ -5,12 +5,16 @@ using Xunit;
 
 namespace Rendania.Tests
 {
-    /// <summary>Three starts on one folder: a bug report; then corrupt saves, left alone; then answered.</summary>
+    /// <summary>
+    /// Four starts on one folder: a bug report; then corrupt saves, left alone; then answered; then world and game saves
+    /// of another version, confirmed.
+    /// </summary>
     public class AppJobRuns : IDisposable
     {
         public readonly string Folder = Directory.CreateTempSubdirectory("rendania-app-").FullName;
-        public readonly (int code, string output) First, Unanswered, Answered;
+        public readonly (int code, string output) First, Unanswered, Answered, OtherVersion;
         public readonly string MetaLeft;
+        public readonly JObject MetaBefore;
         public string Save(string file) => Path.Combine(Folder, file);
 
         public AppJobRuns()
@@ -25,6 +29,15 @@ namespace Rendania.Tests
             Unanswered = HostRun.Start(Folder);
             MetaLeft = File.ReadAllText(Save("MetaSave.save"));
             Answered = HostRun.Start(Folder, "click Delete", "click Backup", "wait 3");
+            // the answered start loaded the meta save's backup and wrote no meta save
+            MetaBefore = meta;
+            var other = (JObject)meta.DeepClone();
+            other["savesSupport"]["worldSupportCode"] = other["savesSupport"]["gameSupportCode"] = "old";
+            other["gameplay"]["hasActiveGame"] = true;
+            File.WriteAllText(Save("MetaSave.save"), other.ToString());
+            File.WriteAllText(Save("WorldSave.save"), "{}");
+            File.WriteAllText(Save("Save.save"), "{}");
+            OtherVersion = HostRun.Start(Folder, "click Confirm", "click Confirm", "wait 1");
         }
 
         public void Dispose() => Directory.Delete(Folder, true);
@@ -74,5 +87,20 @@ namespace Rendania.Tests
         [Fact]
         public void GoalReachedUnlocksItsAchievementOnThePlatform() =>
             Assert.Contains("[ACH] Would unlock FINISH_GAMES", runs.Answered.output);
+
+        [Fact]
+        public void SavesOfAnotherVersionAskThenTheWorldIsMadeAnewAndTheGameCountsAsWon()
+        {
+            var output = runs.OtherVersion.output;
+            Assert.True(runs.OtherVersion.code == 0, output);
+            var world = output.IndexOf("[POP] Show WorldSaveSupportPopup");
+            var game = output.IndexOf("[POP] Show GameSaveSupportPopup");
+            Assert.True(world > 0 && world < output.IndexOf("> click Confirm") && game > output.IndexOf("> click Confirm"), output);
+            Assert.True(output.IndexOf("[Map Gen] Generate map from seed") > game, output);
+            Assert.False(File.Exists(runs.Save("Save.save")));
+            var meta = JObject.Parse(File.ReadAllText(runs.Save("MetaSave.save")));
+            Assert.Equal((int)runs.MetaBefore["stats"]["gamesWon"] + 1, (int)meta["stats"]["gamesWon"]);
+            Assert.NotEqual("{}", File.ReadAllText(runs.Save("WorldSave.save")));
+        }
     }
 }

@@ -73,7 +73,9 @@ namespace Rendania.Tests
     }
 
     /// <summary>
-    /// A regular game at speed 3 with berries in store: a camp is built and its woodcutter assigned; the villagers eat at the
+    /// A regular game whose information views are opened first: the recipes (P), the trends, the races (their highlight
+    /// mode), the game menu (it holds time: a speed key is refused) and its wiki. Then at speed 3 with berries in store:
+    /// a camp is built and its woodcutter assigned; the villagers eat at the
     /// hearth that the firekeeper fuels; then the berries are prohibited from the consumption popup, the woodcutter is
     /// unassigned, and hunger runs its course (the autosave at 300 s of game time is kept as the backup).
     /// </summary>
@@ -82,6 +84,8 @@ namespace Rendania.Tests
         public readonly JObject Hungry;
 
         public HearthRun() : base(new[] { "meta.grantReward ConsumptionControl", "click OptionsButton" },
+            "key P", "click HideButton", "click TrendsPopupButton", "click HideButton", "click RacesHUDSlot", "key Escape",
+            "click GameMenuButton", "key 3", "click Wiki", "click WikiCategoryButton", "click CloseButton", "click Close",
             "click BuildingCategorySlot 1", "click BuildingSlot 1", "click 10.5 0 13.5", "key 4", "goods.add Berries 100", "wait 10",
             "click 10.5 0 13.5", "click BuildingWorkerSlot", "click RacesMenuSlot", "key Escape", "wait 40",
             "click ConsumptionPopupButton", "click Toggle", "click HideButton", "wait 45",
@@ -93,6 +97,18 @@ namespace Rendania.Tests
     {
         readonly HearthRun run;
         public HearthTests(HearthRun run) => this.run = run;
+
+        [Fact]
+        public void TheInformationViewsOpenAndTheGameMenuHoldsTime()
+        {
+            Assert.Contains("[POP] Show RecipesPopup", run.After("key P"));
+            Assert.Contains("[POP] Show TrendsPopup", run.After("click TrendsPopupButton"));
+            Assert.Contains("Changing from IdleMode to RaceMode", run.After("click RacesHUDSlot"));
+            Assert.Contains("[Speed] Change speed to 0", run.After("click GameMenuButton"));
+            Assert.DoesNotContain("[Speed]", run.After("key 3"));
+            Assert.Contains("[POP] Show WikiPopup", run.After("click Wiki"));
+            Assert.DoesNotContain("[Speed]", run.After("click Close"));
+        }
 
         [Fact]
         public void TheFirekeeperFuelsTheHearthWhereTheVillagersEatAndACampsWoodcutterBringsWood()

@@ -110,4 +110,29 @@ namespace Rendania.Tests
             Assert.Contains("Remove: [Amber:5]", run.After("click TraderBuyButton 1"));
         }
     }
+
+    /// <summary>A regular game where the trading post is built from the blueprint; its trader stays, leaves, and the next is forced.</summary>
+    public class TraderRun : RegularGameRun
+    {
+        public TraderRun() : base(new[] { "click OptionsButton" }, "click ReputationRewardButton", "click BlueprintButton", "click BuildingCategorySlot 3",
+            "click BuildingSlot 2", "click 13.5 0 9.5", "wait 92", "click 13.5 0 9.5", "click ForceButton", "click CancelButton", "wait 3") { }
+    }
+
+    public class TraderTests : IClassFixture<TraderRun>
+    {
+        readonly TraderRun run;
+        public TraderTests(TraderRun run) => this.run = run;
+
+        [Fact]
+        public void TheTraderLeavesAfterItsStayAndTheEmptyPostForcesTheNextOne()
+        {
+            Assert.True(run.Run.code == 0, run.Run.output);
+            var trade = run.Saved["trade"];
+            var visit = trade["visit"];
+            Assert.True((float)trade["lastDeparture"] > 0);
+            Assert.Contains("[Trade] Arrive Trader", run.After("wait 3"));
+            Assert.True((bool)visit["forced"] && (int)trade["forceArrivalUsages"] == 1);
+            Assert.True((float)visit["arrivalTime"] < (float)visit["travelStartTime"] + (float)visit["travelRawDuration"]);
+        }
+    }
 }

@@ -8,7 +8,8 @@ namespace Rendania.Tests
 {
     /// <summary>
     /// One start of host/: the tutorial skipped, a regular game at speed 3 where a workshop is built, the goods taken away
-    /// and a crafter assigned from its panel; wood is added back, then the game is paused from the HUD.
+    /// and a crafter assigned from its panel; planks and wood are added back with the recipe's limit raised to 1 (reached),
+    /// then the limit is lifted; then the game is paused from the HUD.
     /// </summary>
     public class SettlementWorkRun : IDisposable
     {
@@ -23,7 +24,8 @@ namespace Rendania.Tests
                 "click BuildingCategorySlot 1", "click BuildingSlot 2", "click 8.5 0 13.5", "wait 20",
                 "goods.removeAllGoods", "goods.add Berries 20",
                 "click 9 0 14", "click BuildingWorkerSlot", "click RacesMenuSlot", "wait 20",
-                "goods.add Wood 12", "wait 30", "goods.get Planks", "click TimeScaleSlot0", "wait 20", "game.save");
+                "goods.add Planks 3", "click PlusButton", "goods.add Wood 30", "wait 21", "click MinusButton",
+                "wait 30", "goods.get Planks", "click TimeScaleSlot0", "wait 20", "game.save");
             Saved = JObject.Parse(File.ReadAllText(Path.Combine(Folder, "Save.save")));
         }
 
@@ -62,13 +64,21 @@ namespace Rendania.Tests
         }
 
         [Fact]
+        public void ARecipeAtItsLimitIsNotCraftedUntilTheLimitIsLifted()
+        {
+            Assert.DoesNotContain("entered Workshop", run.After("wait 21"));
+            Assert.Contains("Store [Planks:2]", run.After("wait 30"));
+            Assert.Equal(0, (int)run.Saved["buildings"]["workshops"][0]["recipes"][0]["limit"]);
+        }
+
+        [Fact]
         public void PauseFromTheHUDStopsTheGameClock()
         {
             Assert.Contains("[Speed] Change speed to 3", run.After("key 4"));
             Assert.Contains("[Speed] Change speed to 2", run.After("key Minus"));
             Assert.Contains("[Speed] Change speed to 3", run.After("key Equals"));
             Assert.Contains("[Speed] Change speed to 0", run.After("click TimeScaleSlot0"));
-            Assert.InRange((float)run.Saved["engine"]["time"], 3 * 69f, 3 * 77f);
+            Assert.InRange((float)run.Saved["engine"]["time"], 3 * 90f, 3 * 98f);
         }
     }
 

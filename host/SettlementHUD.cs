@@ -133,7 +133,7 @@ namespace Rendania.Host
             if (type == typeof(LayoutGroup) || type == typeof(HorizontalOrVerticalLayoutGroup)) type = typeof(VerticalLayoutGroup);
             if (!typeof(Component).IsAssignableFrom(type) || type.IsAbstract || type.IsInterface || chain.Contains(type)
                 || typeof(Rendania.View.Popups.Popup).IsAssignableFrom(type) || type.GetField("Instance", BindingFlags.Static | BindingFlags.Public) != null) return null;
-            if (typeof(Transform).IsAssignableFrom(type)) return Ui<RectTransform>(parent, name);
+            if (typeof(Transform).IsAssignableFrom(type)) return Ui<RectTransform>(Ui<RectTransform>(parent, name + "Holder").gameObject, name);
             var part = name == "Button" && typeof(Selectable).IsAssignableFrom(type) && parent.GetComponent<Selectable>() == null
                 ? parent.AddComponent(type) : Ui(Ui<RectTransform>(parent, name + "Holder").gameObject, name, type);
             if (part is Selectable selectable) selectable.targetGraphic = part.gameObject.AddComponent<Image>();

@@ -83,8 +83,9 @@ namespace Rendania.Tests
     }
 
     /// <summary>
-    /// A regular game whose information views are opened first: the recipes (P), the trends, the races (their highlight
-    /// mode), the game menu (it holds time: a speed key is refused) and its wiki. Then at speed 3 with berries in store:
+    /// A regular game whose firekeeper is unassigned, the alert that follows clicked (it opens the hearth) and one assigned
+    /// again; then the information views are opened: the recipes (P), the trends, the races (their highlight mode), the
+    /// game menu (it holds time: a speed key is refused) and its wiki. Then at speed 3 with berries in store:
     /// a camp is built and its woodcutter assigned; the villagers eat at the
     /// hearth that the firekeeper fuels; then the berries are prohibited from the consumption popup, the woodcutter is
     /// unassigned, and hunger runs its course (the autosave at 300 s of game time is kept as the backup).
@@ -94,6 +95,8 @@ namespace Rendania.Tests
         public readonly JObject Hungry;
 
         public HearthRun() : base(new[] { "meta.grantReward ConsumptionControl", "click OptionsButton" },
+            "click 12.5 0 13.5", "click BuildingWorkerSlot", "click RemovalButton", "key Escape", "wait 2", "click MonitorsHUDSlot",
+            "click BuildingWorkerSlot", "click RacesMenuSlot", "key Escape",
             "key P", "click HideButton", "click TrendsPopupButton", "click HideButton", "click RacesHUDSlot", "key Escape",
             "click GameMenuButton", "key 3", "click Wiki", "click WikiCategoryButton", "click CloseButton", "click Close",
             "click BuildingCategorySlot 1", "click BuildingSlot 1", "click 10.5 0 13.5", "key 4", "goods.add Berries 100", "wait 10",
@@ -107,6 +110,14 @@ namespace Rendania.Tests
     {
         readonly HearthRun run;
         public HearthTests(HearthRun run) => this.run = run;
+
+        [Fact]
+        public void AnAlertTellsOfTheMissingFirekeeperAndOpensTheHearth()
+        {
+            Assert.DoesNotContain("Nothing named MonitorsHUDSlot", run.After("click MonitorsHUDSlot"));
+            Assert.Contains("HearthPanel (Rendania.Buildings.UI.HearthPanel) reuesting", run.After("click MonitorsHUDSlot"));
+            Assert.Contains("will change to Firekeeper", run.Run.output.Substring(run.Run.output.IndexOf("> click MonitorsHUDSlot")));
+        }
 
         [Fact]
         public void TheInformationViewsOpenAndTheGameMenuHoldsTime()

@@ -85,20 +85,21 @@ namespace Rendania.Tests
     /// <summary>
     /// A regular game whose firekeeper is unassigned, the alert that follows clicked (it opens the hearth) and one assigned
     /// again; then the information views are opened: the recipes (P), the trends, the races (their highlight mode), the
-    /// game menu (it holds time: a speed key is refused) and its wiki. Then at speed 3 with berries in store:
-    /// a camp is built and its woodcutter assigned; the villagers eat at the
-    /// hearth that the firekeeper fuels; then the berries are prohibited from the consumption popup, the woodcutter is
-    /// unassigned, and hunger runs its course (the autosave at 300 s of game time is kept as the backup).
+    /// game menu (it holds time: a speed key is refused), its wiki and goals (unlocked beforehand). Then at speed 3 with
+    /// berries in store: a camp is built and its woodcutter assigned; the villagers eat at the hearth that the firekeeper
+    /// fuels; then the berries are prohibited from the consumption popup, the woodcutter is unassigned, and hunger runs
+    /// its course (the autosave at 300 s of game time is kept as the backup).
     /// </summary>
     public class HearthRun : RegularGameRun
     {
         public readonly JObject Hungry;
 
-        public HearthRun() : base(new[] { "meta.grantReward ConsumptionControl", "click OptionsButton" },
+        public HearthRun() : base(new[] { "meta.grantReward ConsumptionControl", "meta.grantReward GoalsUnlock", "click OptionsButton" },
             "click 12.5 0 13.5", "click BuildingWorkerSlot", "click RemovalButton", "key Escape", "wait 2", "click MonitorsHUDSlot",
             "click BuildingWorkerSlot", "click RacesMenuSlot", "key Escape",
             "key P", "click HideButton", "click TrendsPopupButton", "click HideButton", "click RacesHUDSlot", "key Escape",
-            "click GameMenuButton", "key 3", "click Wiki", "click WikiCategoryButton", "click CloseButton", "click Close",
+            "click GameMenuButton", "key 3", "click Wiki", "click WikiCategoryButton", "click CloseButton", "click Goals", "click HideButton",
+            "click Close",
             "click BuildingCategorySlot 1", "click BuildingSlot 1", "click 10.5 0 13.5", "key 4", "goods.add Berries 100", "wait 10",
             "click 10.5 0 13.5", "click BuildingWorkerSlot", "click RacesMenuSlot", "key Escape", "wait 40",
             "click ConsumptionPopupButton", "click Toggle", "click HideButton", "wait 45",
@@ -128,6 +129,7 @@ namespace Rendania.Tests
             Assert.Contains("[Speed] Change speed to 0", run.After("click GameMenuButton"));
             Assert.DoesNotContain("[Speed]", run.After("key 3"));
             Assert.Contains("[POP] Show WikiPopup", run.After("click Wiki"));
+            Assert.Contains("[POP] Show GoalsPopup", run.After("click Goals"));
             Assert.DoesNotContain("[Speed]", run.After("click Close"));
         }
 

@@ -7,8 +7,8 @@ namespace Rendania.Tests
 {
     /// <summary>
     /// A regular game in which each of the settlement's events is played from its view: orders, newcomers, a blueprint
-    /// and the trading post it unlocks, a glade and its relic, a payment, cornerstones, the trader, a trade route; then
-    /// game time runs until the timed order fails.
+    /// and the trading post it unlocks, a glade and its relic, a plain glade, a payment, cornerstones, the trader, a trade
+    /// route; then game time runs until the timed order fails.
     /// </summary>
     public class SettlementEventsRun : RegularGameRun
     {
@@ -16,7 +16,7 @@ namespace Rendania.Tests
             "key O", "click PickButton", "click OptionButton", "click CompleteButton", "goods.add Wood 60", "click HideButton", "click DeliverButton",
             "newcomers.forceTraderArrival", "wait 1", "click NewcomersPopupButton", "click GroupButton",
             "click ReputationRewardButton", "click BlueprintButton", "click BuildingCategorySlot 3", "click BuildingSlot 2", "click 13.5 0 9.5", "key Escape",
-            "debug.modes.natural-resources true", "click 6.5 0 1.5", "debug.modes.natural-resources false",
+            "debug.modes.natural-resources true", "click 6.5 0 1.5", "click 11.5 0 6.5", "debug.modes.natural-resources false",
             "click 2.5 0 2.5", "click WorkerSlot", "click RaceButton", "click StartInvestigationButton", "key Escape",
             "effects.AddEffect Payment", "click PaymentsPopupButton", "click PayButton", "click PaymentsHideButton",
             "wait 20",
@@ -35,6 +35,7 @@ namespace Rendania.Tests
         public SettlementEventsTests(SettlementEventsRun run) => (this.run, game) = (run, run.Saved);
 
         float Reputation(int source) => (float)game["gameObjectives"]["reputationSources"][source];
+        JToken Hostility(int source) => game["hostility"]["sources"].First(s => (int)s["Key"] == source)["Value"];
 
         [Fact]
         public void APickedOrderIsDeliveredForReputationAndATimedOneFails()
@@ -78,10 +79,18 @@ namespace Rendania.Tests
         [Fact]
         public void ACutTreeRevealsTheDangerousGladeWhoseRelicTheScoutResolves()
         {
-            Assert.Equal(30, (int)game["hostility"]["sources"].First(s => (int)s["Key"] == 30)["Value"]["points"]);
+            Assert.Equal(30, (int)Hostility(30)["points"]);
             Assert.Contains("will change to Scout", run.After("click RaceButton"));
             Assert.True((bool)game["buildings"]["relics"][0]["investigationFinished"]);
             Assert.Equal(1, Reputation(3));
+        }
+
+        [Fact]
+        public void ACutTreeRevealsThePlainGladeWhoseRewardIsStoredAndWhichCountsAsAPlainGladeOnly()
+        {
+            Assert.Contains("Store [Berries:10]", run.After("click 11.5 0 6.5"));
+            Assert.Equal((1, 10), ((int)Hostility(20)["sourceAmount"], (int)Hostility(20)["points"]));
+            Assert.Equal(1, (int)Hostility(30)["sourceAmount"]);
         }
 
         [Fact]

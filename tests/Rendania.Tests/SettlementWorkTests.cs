@@ -8,7 +8,8 @@ namespace Rendania.Tests
 {
     /// <summary>
     /// One start of host/: the tutorial skipped, a regular game at speed 3 where a workshop is built, the goods taken away
-    /// and a crafter assigned from its panel; wood is added back, then the game is paused from the HUD.
+    /// and a crafter assigned from its panel; planks and wood are added back with the recipe's limit raised to 1 (reached),
+    /// then the limit is lifted; then the game is paused from the HUD.
     /// </summary>
     public class SettlementWorkRun : IDisposable
     {
@@ -19,11 +20,12 @@ namespace Rendania.Tests
         public SettlementWorkRun()
         {
             Run = HostRun.Start(Folder, "click OptionsButton", "click SkipTutorial", "click ConfirmButton", "click OptionsClose",
-                "click NewGameButton", "click 1.86 0 0", "click ConfirmButton", "key 4",
+                "click NewGameButton", "click 1.86 0 0", "click ConfirmButton", "key 4", "key Minus", "key Equals",
                 "click BuildingCategorySlot 1", "click BuildingSlot 2", "click 8.5 0 13.5", "wait 20",
                 "goods.removeAllGoods", "goods.add Berries 20",
                 "click 9 0 14", "click BuildingWorkerSlot", "click RacesMenuSlot", "wait 20",
-                "goods.add Wood 12", "wait 30", "goods.get Planks", "click TimeScaleSlot0", "wait 20", "game.save");
+                "goods.add Planks 3", "click PlusButton", "goods.add Wood 30", "wait 21", "click MinusButton",
+                "wait 30", "goods.get Planks", "click TimeScaleSlot0", "wait 20", "game.save");
             Saved = JObject.Parse(File.ReadAllText(Path.Combine(Folder, "Save.save")));
         }
 
@@ -62,11 +64,111 @@ namespace Rendania.Tests
         }
 
         [Fact]
+        public void ARecipeAtItsLimitIsNotCraftedUntilTheLimitIsLifted()
+        {
+            Assert.DoesNotContain("entered Workshop", run.After("wait 21"));
+            Assert.Contains("Store [Planks:2]", run.After("wait 30"));
+            Assert.Equal(0, (int)run.Saved["buildings"]["workshops"][0]["recipes"][0]["limit"]);
+        }
+
+        [Fact]
         public void PauseFromTheHUDStopsTheGameClock()
         {
             Assert.Contains("[Speed] Change speed to 3", run.After("key 4"));
+            Assert.Contains("[Speed] Change speed to 2", run.After("key Minus"));
+            Assert.Contains("[Speed] Change speed to 3", run.After("key Equals"));
             Assert.Contains("[Speed] Change speed to 0", run.After("click TimeScaleSlot0"));
-            Assert.InRange((float)run.Saved["engine"]["time"], 3 * 69f, 3 * 77f);
+            Assert.InRange((float)run.Saved["engine"]["time"], 3 * 90f, 3 * 98f);
+        }
+    }
+
+    /// <summary>
+    /// A regular game whose firekeeper is unassigned, the alert that follows clicked (it opens the hearth) and one assigned
+    /// again; then the information views are opened: the recipes (P), the trends, the races (their highlight mode), the
+    /// game menu (it holds time: a speed key is refused), its wiki and goals (unlocked beforehand). Then at speed 3 with
+    /// berries in store: a camp is built and its woodcutter assigned; the villagers eat at the hearth that the firekeeper
+    /// fuels; then the berries are prohibited from the consumption popup, the woodcutter is unassigned, and hunger runs
+    /// its course (the autosave at 300 s of game time is kept as the backup).
+    /// </summary>
+    public class HearthRun : RegularGameRun
+    {
+        public readonly JObject Hungry;
+
+        public HearthRun() : base(new[] { "meta.grantReward ConsumptionControl", "meta.grantReward GoalsUnlock", "click OptionsButton" },
+            "click 12.5 0 13.5", "click BuildingWorkerSlot", "click RemovalButton", "key Escape", "wait 2", "click MonitorsHUDSlot",
+            "click BuildingWorkerSlot", "click RacesMenuSlot", "key Escape",
+            "key P", "click HideButton", "click TrendsPopupButton", "click HideButton", "click RacesHUDSlot", "key Escape",
+            "click GameMenuButton", "key 3", "click Wiki", "click WikiCategoryButton", "click CloseButton", "click Goals", "click HideButton",
+            "click Close",
+            "click BuildingCategorySlot 1", "click BuildingSlot 1", "click 10.5 0 13.5", "key 4", "goods.add Berries 100", "wait 10",
+            "click 10.5 0 13.5", "click BuildingWorkerSlot", "click RacesMenuSlot", "key Escape", "wait 40",
+            "click ConsumptionPopupButton", "click Toggle", "click HideButton", "wait 45",
+            "click 10.5 0 13.5", "click BuildingWorkerSlot", "click RemovalButton", "key Escape", "wait 100")
+            => Hungry = JObject.Parse(File.ReadAllText(Path.Combine(Folder, "Save_Backup.save")));
+    }
+
+    public class HearthTests : IClassFixture<HearthRun>
+    {
+        readonly HearthRun run;
+        public HearthTests(HearthRun run) => this.run = run;
+
+        [Fact]
+        public void AnAlertTellsOfTheMissingFirekeeperAndOpensTheHearth()
+        {
+            Assert.DoesNotContain("Nothing named MonitorsHUDSlot", run.After("click MonitorsHUDSlot"));
+            Assert.Contains("HearthPanel (Rendania.Buildings.UI.HearthPanel) reuesting", run.After("click MonitorsHUDSlot"));
+            Assert.Contains("will change to Firekeeper", run.Run.output.Substring(run.Run.output.IndexOf("> click MonitorsHUDSlot")));
+        }
+
+        [Fact]
+        public void TheInformationViewsOpenAndTheGameMenuHoldsTime()
+        {
+            Assert.Contains("[POP] Show RecipesPopup", run.After("key P"));
+            Assert.Contains("[POP] Show TrendsPopup", run.After("click TrendsPopupButton"));
+            Assert.Contains("Changing from IdleMode to RaceMode", run.After("click RacesHUDSlot"));
+            Assert.Contains("[Speed] Change speed to 0", run.After("click GameMenuButton"));
+            Assert.DoesNotContain("[Speed]", run.After("key 3"));
+            Assert.Contains("[POP] Show WikiPopup", run.After("click Wiki"));
+            Assert.Contains("[POP] Show GoalsPopup", run.After("click Goals"));
+            Assert.DoesNotContain("[Speed]", run.After("click Close"));
+        }
+
+        [Fact]
+        public void TheFirekeeperFuelsTheHearthWhereTheVillagersEatAndACampsWoodcutterBringsWood()
+        {
+            Assert.True(run.Run.code == 0, run.Run.output);
+            Assert.Matches(@"MainHearth \[\d+\] at \(12 13\) will add \[Wood:\d\] to the fire", run.After("wait 40"));
+            Assert.Contains("Take [Berries:1]", run.After("wait 40"));
+            Assert.Contains("will change to Woodcutter", run.After("click RacesMenuSlot"));
+            Assert.Contains("Store [Wood:", run.After("wait 10") + run.After("wait 40"));
+        }
+
+        [Fact]
+        public void AWorkerUnassignedFromThePanelIsAVillagerAgain()
+        {
+            Assert.Contains("will change to Villager", run.After("click RemovalButton"));
+            Assert.DoesNotContain(run.Hungry["actors"]["villagers"], v => (string)v["profession"] == "Woodcutter");
+        }
+
+        [Fact]
+        public void AProhibitedFoodIsLeftAndLowersResolveAndHungerKills()
+        {
+            Assert.False((bool)run.Saved["actors"]["consumptionPermits"]["Human"]["Berries"]);
+            Assert.DoesNotContain("Take [Berries", run.After("wait 100"));
+            Assert.NotEmpty(run.Hungry["actors"]["villagers"]);
+            Assert.All(run.Hungry["actors"]["villagers"], v => Assert.True((int)v["resolveEffects"]["Prohibited"]["Resolve"] < 0 && v["resolveEffects"]["BerriesEffect"] == null));
+            // with no one left the race's resolve is back at its base
+            Assert.True((float)run.Hungry["actors"]["targetRacesResolve"]["Human"] < (float)run.Saved["actors"]["targetRacesResolve"]["Human"]);
+            Assert.Contains("will die. Reason: Villagers_DeathReason_Hunger", run.After("wait 100"));
+        }
+
+        [Fact]
+        public void TheLastVillagerGoneLosesTheGame()
+        {
+            Assert.Empty(run.Saved["actors"]["villagers"]);
+            var output = run.After("wait 100");
+            var lost = output.IndexOf("game_finished [result, lost]");
+            Assert.True(lost > output.LastIndexOf("will die.") && output.IndexOf("[POP] Show GameResultPopup", lost) > lost, output);
         }
     }
 }

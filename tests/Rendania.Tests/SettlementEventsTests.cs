@@ -21,9 +21,9 @@ namespace Rendania.Tests
             "effects.AddEffect Payment", "click PaymentsPopupButton", "click PayButton", "click PaymentsHideButton",
             "wait 20",
             "click SeasonRewardsButton", "click RerollButton", "click RewardButton", "effects.cornerstone.pack", "click SeasonRewardsButton 1", "click SkipButton",
-            "click 13.5 0 9.5", "click TraderStorageSlots", "click TraderAmountButtons", "click TraderConfirmAmount",
+            "wait 12", "click 13.5 0 9.5", "click TraderStorageSlots", "click TraderAmountButtons", "click TraderConfirmAmount",
             "click VillageStorageSlots", "click VillageAutoButton", "click VillageConfirmAmount", "click TradeButton",
-            "click TraderBuyButton", "goods.add Amber 10", "click TraderBuyButton 1", "wait 10", "click AssaultButton", "click AssaultConfirmButton",
+            "click TraderBuyButton", "goods.add Amber 10", "click TraderBuyButton 1", "click AssaultButton", "click AssaultConfirmButton",
             "goods.add Berries 200", "goods.add Wood 1000", "click TradeRoutesPopupButton", "click AcceptOfferButton", "click RoutesHideButton",
             "wait 60") { }
     }

@@ -12,8 +12,6 @@ namespace Rendania.Tests
     /// </summary>
     public class BlightRun : RegularGameRun
     {
-        public readonly JObject InStorm;
-
         public BlightRun() : base(new[] { "meta.grantReward RainpunkReward", "click OptionsButton" },
             "goods.add Wood 40", "click BuildingCategorySlot 1", "click BuildingSlot 2", "click 8.5 0 13.5", "key Escape",
             "click CorruptionButton", "click BuildingSlot 2", "click 12.5 0 11.5", "key Escape", "wait 40",
@@ -21,8 +19,7 @@ namespace Rendania.Tests
             "goods.add ClearWater 4", "key Escape", "wait 90", "game.save",
             "goods.add Wood 20", "click BuildingCategorySlot 1", "click BuildingSlot 2", "click 14.5 0 13.5", "key Escape", "wait 40",
             "key Delete", "click 8.5 0 13.5", "click ConfirmButton", "key Escape",
-            "click 12.5 0 11.5", "click BuildingWorkerSlot", "click RacesMenuSlot", "key Escape", "wait 100")
-            => InStorm = JObject.Parse(File.ReadAllText(Path.Combine(Folder, "Save_Backup.save")));
+            "click 12.5 0 11.5", "click BuildingWorkerSlot", "click RacesMenuSlot", "key Escape", "wait 100") { }
     }
 
     public class BlightTests : IClassFixture<BlightRun>
@@ -34,9 +31,9 @@ namespace Rendania.Tests
         public void EnginesMakeCystsThatCorruptTheHearthInAStormAndAFighterBurnsThem()
         {
             Assert.True(run.Run.code == 0, run.Run.output);
-            Assert.True((bool)run.InStorm["blightActivation"]["active"], run.Run.output);
-            Assert.True((int)run.InStorm["buildings"]["workshops"][0]["blight"]["activeCysts"] > 0);
-            Assert.True((float)run.InStorm["buildings"]["hearths"][0]["corruption"] > 0);
+            Assert.True((bool)run.Backup["blightActivation"]["active"], run.Run.output);
+            Assert.True((int)run.Backup["buildings"]["workshops"][0]["blight"]["activeCysts"] > 0);
+            Assert.True((float)run.Backup["buildings"]["hearths"][0]["corruption"] > 0);
             Assert.Contains("in order to fight", run.After("wait 100"));
             // the removed workshop's two cysts went to the other one, where the fighter burned them
             var burned = (int)run.Saved["stats"]["cystsBurned"];

@@ -12,13 +12,16 @@ namespace Rendania.Tests
     {
         public readonly string Folder = Directory.CreateTempSubdirectory("rendania-construction-").FullName;
         public readonly (int code, string output) Run;
-        public readonly JObject Saved;
+        // the last save (the final game.save) and the one before it, which the game keeps as its backup
+        public readonly JObject Saved, Backup;
 
         protected RegularGameRun(string[] options, params string[] lines)
         {
             Run = HostRun.Start(Folder, options.Concat(new[] { "click SkipTutorial", "click ConfirmButton", "click OptionsClose",
                 "click NewGameButton", "click 1.86 0 0", "click ConfirmButton", "key Space" }).Concat(lines).Append("game.save").ToArray());
             Saved = JObject.Parse(File.ReadAllText(Path.Combine(Folder, "Save.save")));
+            var backup = Path.Combine(Folder, "Save_Backup.save");
+            Backup = File.Exists(backup) ? JObject.Parse(File.ReadAllText(backup)) : null;
         }
 
         // what the game printed after the last time the line was typed, up to the next line
@@ -80,10 +83,7 @@ namespace Rendania.Tests
 
         static string Field(string xy) => "click " + string.Join(" 0 ", xy.Split(' ').Select(n => n + ".5"));
 
-        public readonly JObject Earlier;
-
-        public BuildingKindsRun() : base(new[] { "meta.grantReward RainpunkReward", "click OptionsButton" }, Lines())
-            => Earlier = JObject.Parse(File.ReadAllText(Path.Combine(Folder, "Save_Backup.save")));
+        public BuildingKindsRun() : base(new[] { "meta.grantReward RainpunkReward", "click OptionsButton" }, Lines()) { }
 
         static string[] Lines() => new[] { "goods.add Wood 60", "goods.add Planks 2" }
             .Concat(Kinds.SelectMany(k => new[] { "click BuildingCategorySlot " + k.category, "click BuildingSlot " + k.slot }.Concat(k.fields.Select(Field)).Append("key Escape")))
@@ -104,7 +104,7 @@ namespace Rendania.Tests
             var kinds = new[] { "extractors", "rainCatchers", "workshops", "farms", "farmfields", "gathererHuts", "mines", "houses", "institutions", "roads", "decorations" };
             Assert.All(kinds, k => Assert.True(run.Buildings(k).Any() && run.Buildings(k).All(b => (bool)b["finished"]), k));
             // the house takes villagers and the hub rises while the hearth burns, which it does at one of the last two saves
-            Assert.Contains(new[] { run.Earlier, run.Saved }, s => s["buildings"]["houses"][0]["residents"].HasValues && (int)s["buildings"]["hearths"][0]["hubIndex"] == 0);
+            Assert.Contains(new[] { run.Backup, run.Saved }, s => s["buildings"]["houses"][0]["residents"].HasValues && (int)s["buildings"]["hearths"][0]["hubIndex"] == 0);
             Assert.Contains(run.Buildings("farmfields"), f => (bool)f["isPlowed"] || f["production"].HasValues);
             Assert.Contains("Store [Clay:", run.Run.output);
             Assert.True((int)run.Saved["world"]["resourcesDeposits"][0]["Value"]["chargesLeft"] < 6);

@@ -92,8 +92,6 @@ namespace Rendania.Tests
     /// </summary>
     public class HearthRun : RegularGameRun
     {
-        public readonly JObject Hungry;
-
         public HearthRun() : base(new[] { "meta.grantReward ConsumptionControl", "meta.grantReward GoalsUnlock", "click OptionsButton" },
             "click 12.5 0 13.5", "click BuildingWorkerSlot", "click RemovalButton", "key Escape", "wait 2", "click MonitorsHUDSlot",
             "click BuildingWorkerSlot", "click RacesMenuSlot", "key Escape",
@@ -103,8 +101,7 @@ namespace Rendania.Tests
             "click BuildingCategorySlot 1", "click BuildingSlot 1", "click 10.5 0 13.5", "key 4", "goods.add Berries 100", "wait 10",
             "click 10.5 0 13.5", "click BuildingWorkerSlot", "click RacesMenuSlot", "key Escape", "wait 40",
             "click ConsumptionPopupButton", "click Toggle", "click HideButton", "wait 45",
-            "click 10.5 0 13.5", "click BuildingWorkerSlot", "click RemovalButton", "key Escape", "wait 100")
-            => Hungry = JObject.Parse(File.ReadAllText(Path.Combine(Folder, "Save_Backup.save")));
+            "click 10.5 0 13.5", "click BuildingWorkerSlot", "click RemovalButton", "key Escape", "wait 100") { }
     }
 
     public class HearthTests : IClassFixture<HearthRun>
@@ -147,7 +144,7 @@ namespace Rendania.Tests
         public void AWorkerUnassignedFromThePanelIsAVillagerAgain()
         {
             Assert.Contains("will change to Villager", run.After("click RemovalButton"));
-            Assert.DoesNotContain(run.Hungry["actors"]["villagers"], v => (string)v["profession"] == "Woodcutter");
+            Assert.DoesNotContain(run.Backup["actors"]["villagers"], v => (string)v["profession"] == "Woodcutter");
         }
 
         [Fact]
@@ -155,10 +152,10 @@ namespace Rendania.Tests
         {
             Assert.False((bool)run.Saved["actors"]["consumptionPermits"]["Human"]["Berries"]);
             Assert.DoesNotContain("Take [Berries", run.After("wait 100"));
-            Assert.NotEmpty(run.Hungry["actors"]["villagers"]);
-            Assert.All(run.Hungry["actors"]["villagers"], v => Assert.True((int)v["resolveEffects"]["Prohibited"]["Resolve"] < 0 && v["resolveEffects"]["BerriesEffect"] == null));
+            Assert.NotEmpty(run.Backup["actors"]["villagers"]);
+            Assert.All(run.Backup["actors"]["villagers"], v => Assert.True((int)v["resolveEffects"]["Prohibited"]["Resolve"] < 0 && v["resolveEffects"]["BerriesEffect"] == null));
             // with no one left the race's resolve is back at its base
-            Assert.True((float)run.Hungry["actors"]["targetRacesResolve"]["Human"] < (float)run.Saved["actors"]["targetRacesResolve"]["Human"]);
+            Assert.True((float)run.Backup["actors"]["targetRacesResolve"]["Human"] < (float)run.Saved["actors"]["targetRacesResolve"]["Human"]);
             Assert.Contains("will die. Reason: Villagers_DeathReason_Hunger", run.After("wait 100"));
         }
 

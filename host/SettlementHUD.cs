@@ -11,6 +11,7 @@ using Rendania.View.HUD.Monitors;
 using Rendania.View.Popups.Recipes;
 using Rendania.View.Trends;
 using Rendania.View.UI.Wiki;
+using Rendania.WorldMap.UI.CustomGames;
 using Rendania.WorldMap.UI.Goals;
 using TMPro;
 using UnityEngine;
@@ -37,6 +38,14 @@ namespace Rendania.Host
             Fill(tracked);
             Set(goods, "trackedSlot", tracked);
             Set(goods, "categoriesSlots", new List<GoodsCategoryHUDSlot> { tracked, Fill(Ui<GoodsCategoryHUDSlot>(goods.gameObject, "GoodsCategoryHUDSlot")) });
+            // the picked category's goods: their slots under the grid that the HUD shows and hides
+            var grid = Fill(Ui<Rendania.View.GridLayout>(goods.gameObject, "GoodsSlots"));
+            Set(goods, "goodsParent", grid.gameObject);
+            Set(goods, "goodsLayout", grid);
+            var goodSlot = Fill(Ui<GoodsHUDSlot>(grid.gameObject, "GoodsHUDSlot"));
+            goodSlot.gameObject.SetActive(false);
+            Set(goods, "goodsSlots", new List<GoodsHUDSlot> { goodSlot });
+            grid.gameObject.SetActive(false);
             Fill(goods);
             Fill(Ui<RacesHUD>(hud, "RacesHUD"));
             Fill(Ui<RecipesPopupButton>(hud, "RecipesPopupButton"));
@@ -67,6 +76,16 @@ namespace Rendania.Host
             });
             Pop<WorkshopPanel>(hud, (panel, content) => Tabs(panel, content, "effectsTab", "rainpunkTab"));
             Pop<CampPanel>(hud, (panel, content) => Tabs(panel, content, "effectsTab"));
+            // the storage's goods as a list or a grid, each under the parent that the panel shows for it
+            Pop<StoragePanel>(hud, (panel, content) =>
+            {
+                foreach (var (field, parent, slot) in new[] { ("storageSlots", "listSlotsParent", typeof(StorageGoodSlot)), ("gridStorageSlots", "gridSlotsParent", typeof(SimpleStorageGoodSlot)) })
+                {
+                    var under = Ui<RectTransform>(content, char.ToUpper(parent[0]) + parent.Substring(1)).gameObject;
+                    Set(panel, parent, under);
+                    Set(panel, field, new List<BaseStorageGoodSlot> { Fill((BaseStorageGoodSlot)Ui(under, slot.Name, slot)) });
+                }
+            });
         }
 
         // a building panel's tabs, the main one first, each in the panel's field of its name

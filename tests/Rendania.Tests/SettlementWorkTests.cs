@@ -168,4 +168,44 @@ namespace Rendania.Tests
             Assert.True(lost > output.LastIndexOf("will die.") && output.IndexOf("[POP] Show GameResultPopup", lost) > lost, output);
         }
     }
+
+    /// <summary>
+    /// A regular game whose picked order is completed from its slot in the orders popup; the goods row's picked category
+    /// clicked shut and open again; the main storage's panel opened, a good tracked from it, and closed.
+    /// </summary>
+    public class StorageViewsRun : RegularGameRun
+    {
+        public StorageViewsRun() : base(new[] { "click OptionsButton" }, "wait 3", "key O", "click PickButton", "click OptionButton",
+            "goods.add Wood 60", "click CompleteButton", "click GoodsCategoryHUDSlot", "click GoodsHUDSlot", "click GoodsCategoryHUDSlot 1",
+            "click GoodsHUDSlot 1", "click TrackedGoodsHUDSlot", "click 11.5 0 9.5", "click TrackedToggle", "key Escape", "click TrackedGoodsHUDSlot 1") { }
+    }
+
+    public class StorageViewsTests : IClassFixture<StorageViewsRun>
+    {
+        readonly StorageViewsRun run;
+        public StorageViewsTests(StorageViewsRun run) => this.run = run;
+
+        [Fact]
+        public void AnOrderIsCompletedFromItsSlot()
+        {
+            Assert.True(run.Run.code == 0, run.Run.output);
+            Assert.Contains("[completed, True]", run.After("click CompleteButton"));
+        }
+
+        [Fact]
+        public void ThePickedGoodsCategoryClickedHidesItsGoodsAndClickedAgainShowsThem()
+        {
+            Assert.Contains("Nothing named GoodsHUDSlot is active", run.After("click GoodsHUDSlot"));
+            Assert.DoesNotContain("Nothing named", run.After("click GoodsHUDSlot 1"));
+        }
+
+        [Fact]
+        public void TheMainStoragesPanelShowsTheStoredGoodsOneOfWhichIsTrackedAndCloses()
+        {
+            Assert.Contains("StoragePanel (Rendania.Buildings.UI.StoragePanel) reuesting", run.After("click 11.5 0 9.5"));
+            Assert.Contains("Nothing named TrackedGoodsHUDSlot is active", run.After("click TrackedGoodsHUDSlot"));
+            Assert.DoesNotContain("Nothing named", run.After("click TrackedGoodsHUDSlot 1"));
+            Assert.Contains("Back consumed by StoragePanel", run.After("key Escape"));
+        }
+    }
 }

@@ -2,6 +2,7 @@
 // key bindings), and the reloader that follows a change of language; each with the serialized fields its code uses.
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.Reflection;
 using Rendania.Model.Configs;
 using Rendania.Narration.UI;
@@ -15,6 +16,7 @@ using Rendania.View.UI;
 using Rendania.Voting;
 using TMPro;
 using UnityEngine;
+using UnityEngine.EventSystems;
 using UnityEngine.UI;
 
 namespace Rendania.Host
@@ -177,6 +179,28 @@ namespace Rendania.Host
         {
             ["maxFPSSlider"] = (30, 240), ["uiScrollSensitivitySlider"] = (1, 100), ["shadowsFadeDistanceSlider"] = (10, 100)
         };
+
+        // a click on a slider presses the pointer along it, "<slider> <fraction>" at that fraction of its length from the
+        // left end (0 to 1), "<slider>" at its middle; the screen is the overlay canvas's space
+        static bool ClickSlider(string line)
+        {
+            var words = line.Split(' ');
+            var along = 0.5f;
+            var given = words.Length > 1 && float.TryParse(words[^1], NumberStyles.Float, CultureInfo.InvariantCulture, out along);
+            var named = given ? string.Join(' ', words[..^1]) : line;
+            if (!given) along = 0.5f;
+            var slider = Target(named, out _)?.GetComponent<Slider>();
+            if (slider == null) return false;
+            var corners = new Vector3[4];
+            ((RectTransform)slider.transform).GetWorldCorners(corners);
+            var data = new PointerEventData(EventSystem.current)
+                { button = PointerEventData.InputButton.Left, position = Vector3.Lerp((corners[0] + corners[1]) / 2, (corners[2] + corners[3]) / 2, along) };
+            ExecuteEvents.Execute(slider.gameObject, data, ExecuteEvents.pointerEnterHandler);
+            ExecuteEvents.Execute(slider.gameObject, data, ExecuteEvents.pointerDownHandler);
+            ExecuteEvents.Execute(slider.gameObject, data, ExecuteEvents.pointerUpHandler);
+            ExecuteEvents.Execute(slider.gameObject, data, ExecuteEvents.pointerExitHandler);
+            return true;
+        }
 
         // the key bindings tab: the prompt and a template slot of each kind (keyboard, mouse, building shortcut)
         static GameObject KeyBindings(GameObject content)

@@ -56,6 +56,8 @@ namespace UnityEngine.EventSystems
         public PointerEventData(EventSystem eventSystem) : base(eventSystem) { }
 
         public InputButton button { get; set; }
+        /// <summary>The pointer's screen position.</summary>
+        public Vector2 position { get; set; }
     }
 
     /// <summary>Base of the UI components; a MonoBehaviour whose life-cycle methods are overridable.</summary>

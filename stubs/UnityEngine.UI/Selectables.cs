@@ -1,7 +1,8 @@
 // Stand-in for the engine's UI controls (UnityEngine.UI): Selectable, Button, Toggle, ToggleGroup,
-// Slider, Scrollbar, ScrollRect, and the legacy InputField and Dropdown. They keep their state and
-// raise their events as the engine does; a host or a test drives them through the pointer handlers
-// (e.g. Button.OnPointerClick, or ExecuteEvents) or by setting their values.
+// Slider (a press along it sets its value), Scrollbar, ScrollRect, and the legacy InputField and
+// Dropdown. They keep their state and raise their events as the engine does; a host or a test drives
+// them through the pointer handlers (e.g. Button.OnPointerClick, or ExecuteEvents) or by setting
+// their values.
 using System.Collections.Generic;
 using UnityEngine.Events;
 using UnityEngine.EventSystems;
@@ -239,6 +240,20 @@ namespace UnityEngine.UI
             if (m_Value == v) return;
             m_Value = v;
             m_OnValueChanged.Invoke(v);
+        }
+
+        /// <summary>
+        /// A left press puts the value where the pointer presses along the slider, left to right: its own rect stands
+        /// for the track, and the screen is the canvas's space (an overlay canvas).
+        /// </summary>
+        public override void OnPointerDown(PointerEventData eventData)
+        {
+            if (!IsActive() || !IsInteractable() || eventData.button != PointerEventData.InputButton.Left) return;
+            base.OnPointerDown(eventData);
+            var track = (RectTransform)transform;
+            if (track.rect.width <= 0) return;
+            var local = (Vector2)track.InverseTransformPoint(eventData.position) - track.rect.position;
+            value = Mathf.Lerp(m_MinValue, m_MaxValue, local.x / track.rect.width);
         }
     }
 

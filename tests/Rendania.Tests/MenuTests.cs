@@ -62,7 +62,7 @@ namespace Rendania.Tests
         public OptionsRuns()
         {
             First = HostRun.Start(Folder,
-                "click OptionsButton", "click worldMapGridToggle", "click KeyBindingsButton", "click KeyBindingSlot", "key S", "wait 1",
+                "click OptionsButton", "click masterVolumeSlider 0.25", "click worldMapGridToggle", "click KeyBindingsButton", "click KeyBindingSlot", "key S", "wait 1",
                 "click OptionsClose", "click OptionsButton", "click SkipTutorial", "click ConfirmButton", "click OptionsClose",
                 "click NewGameButton", "click WorldMenuButton", "click WorldOptions", "click cameraEdgeScrollingToggle",
                 "click OptionsClose", "click WorldMenuClose");
@@ -98,6 +98,7 @@ namespace Rendania.Tests
             Assert.Contains("[POP] Show WorldMenuPopup", runs.First.output);
             foreach (var prefs in new[] { runs.FirstPrefs, runs.SecondPrefs })
             {
+                Assert.Equal(0.5f, (float)prefs["masterVolume"]);
                 Assert.True((bool)prefs["worldMapGrid"]);
                 Assert.False((bool)prefs["cameraEdgeScrolling"]);
                 Assert.Equal("<Keyboard>/s", Binding(prefs, "CameraForward"));

@@ -28,7 +28,7 @@ namespace Rendania.Tests
             File.WriteAllText(Save("Profiles.save"), "garbage");
             Unanswered = HostRun.Start(Folder);
             MetaLeft = File.ReadAllText(Save("MetaSave.save"));
-            Answered = HostRun.Start(Folder, "click Delete", "click Backup", "wait 3");
+            Answered = HostRun.Start(Folder, "click Contact", "click Delete", "click Backup", "wait 3");
             // the answered start loaded the meta save's backup and wrote no meta save
             MetaBefore = meta;
             var other = (JObject)meta.DeepClone();
@@ -76,9 +76,10 @@ namespace Rendania.Tests
         }
 
         [Fact]
-        public void DeleteAndBackupGoOnLoading()
+        public void ContactOpensTheSupportAddressAndDeleteAndBackupGoOnLoading()
         {
             var output = runs.Answered.output;
+            Assert.Matches(@"> click Contact\r?\nOpenURL: \S", output);
             Assert.True(output.IndexOf("Loaded: app services") > output.IndexOf("> click Delete"), output);
             Assert.True(output.IndexOf("Loaded: meta services") > output.IndexOf("> click Backup"), output);
             Assert.False(File.Exists(runs.Save("Profiles.save")));

@@ -1,4 +1,4 @@
-// The start (host/): the main menu's own views in scene 0: news, roadmap, voting, profiles and the options (with the
+// The start (host/): the main menu's own views in scene 0: news, updates, roadmap, voting, profiles and the options (with the
 // key bindings), and the reloader that follows a change of language; each with the serialized fields its code uses.
 using System;
 using System.Collections.Generic;
@@ -11,6 +11,7 @@ using Rendania.View.GameNews;
 using Rendania.View.HUD;
 using Rendania.View.Menu;
 using Rendania.View.Popups;
+using Rendania.View.Popups.Demo;
 using Rendania.View.Popups.GameMenu;
 using Rendania.View.UI;
 using Rendania.Voting;
@@ -27,6 +28,7 @@ namespace Rendania.Host
         {
             menu.AddComponent<LanguageMenuReloader>();
             News(menu);
+            Updates(menu);
             MenuButton<RoadmapButton>(menu);
             Roadmap(menu);
             Voting(menu);
@@ -49,6 +51,23 @@ namespace Rendania.Host
             Set(slot, "linkText", link);
             Set(slot, "linkButton", link.gameObject.AddComponent<Button>());
             Set(panel, "slots", new List<MenuNewsSlot> { slot });
+        }
+
+        // the updates popup: the entry shown (name, description, image) with the paging buttons
+        static void Updates(GameObject menu)
+        {
+            var (popup, content) = Popup<UpdatesPopup>(menu);
+            Set(popup, "config", Resources.Load<UpdatesContentConfig>("Configs/UpdatesContentConfig"));
+            Set(popup, "closeButton", Ui<Button>(content, "UpdatesClose"));
+            Set(popup, "moreButton", Ui<Button>(content, "UpdatesMore"));
+            var current = Child(content, "Current");
+            Set(popup, "nextButton", Ui<Button>(current, "UpdatesNext"));
+            Set(popup, "prevButton", Ui<Button>(current, "UpdatesPrev"));
+            Set(popup, "nameText", Text(current, "Name"));
+            Set(popup, "descText", Text(current, "Desc"));
+            var image = Child(current, "Image");
+            Set(popup, "imageParent", image);
+            Set(popup, "image", Ui<Image>(image, "Image"));
         }
 
         static void Roadmap(GameObject menu)

@@ -52,6 +52,37 @@ namespace Rendania.Tests
         }
     }
 
+    /// <summary>Two starts on one folder: a new player's updates, shown by themselves, then on the news panel's button.</summary>
+    public class UpdatesRuns : IDisposable
+    {
+        public readonly string Folder = Directory.CreateTempSubdirectory("rendania-updates-").FullName;
+        public readonly string First, Again;
+
+        public UpdatesRuns()
+        {
+            First = HostRun.Start(Folder, "wait 2", "click UpdatesClose", "click QuitAppButton").output;
+            Again = HostRun.Start(Folder, "wait 2", "click UpdatesButton", "click UpdatesClose").output;
+        }
+
+        public void Dispose() => Directory.Delete(Folder, true);
+    }
+
+    public class UpdatesTests : IClassFixture<UpdatesRuns>
+    {
+        readonly UpdatesRuns runs;
+        public UpdatesTests(UpdatesRuns runs) => this.runs = runs;
+
+        [Fact]
+        public void UpdatesShowByThemselvesUntilSeenThenOnlyOnTheButtonAndClose()
+        {
+            var shown = runs.First.IndexOf("[POP] Show UpdatesPopup", StringComparison.Ordinal);
+            Assert.True(shown > 0 && shown < runs.First.IndexOf("> click UpdatesClose", StringComparison.Ordinal), runs.First);
+            shown = runs.Again.IndexOf("[POP] Show UpdatesPopup", StringComparison.Ordinal);
+            Assert.True(shown > runs.Again.IndexOf("> click UpdatesButton", StringComparison.Ordinal), runs.Again);
+            Assert.Contains("[POP] Hide UpdatesPopup", runs.Again);
+        }
+    }
+
     /// <summary>Two starts on one folder: options and a key rebound from the menu and the world map, then the language.</summary>
     public class OptionsRuns : IDisposable
     {

@@ -1,7 +1,8 @@
-// The start (host/): the main menu's own views in scene 0: news, roadmap, voting, profiles and the options (with the
+// The start (host/): the main menu's own views in scene 0: news, updates, roadmap, voting, profiles and the options (with the
 // key bindings), and the reloader that follows a change of language; each with the serialized fields its code uses.
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.Reflection;
 using Rendania.Model.Configs;
 using Rendania.Narration.UI;
@@ -10,11 +11,13 @@ using Rendania.View.GameNews;
 using Rendania.View.HUD;
 using Rendania.View.Menu;
 using Rendania.View.Popups;
+using Rendania.View.Popups.Demo;
 using Rendania.View.Popups.GameMenu;
 using Rendania.View.UI;
 using Rendania.Voting;
 using TMPro;
 using UnityEngine;
+using UnityEngine.EventSystems;
 using UnityEngine.UI;
 
 namespace Rendania.Host
@@ -25,6 +28,7 @@ namespace Rendania.Host
         {
             menu.AddComponent<LanguageMenuReloader>();
             News(menu);
+            Updates(menu);
             MenuButton<RoadmapButton>(menu);
             Roadmap(menu);
             Voting(menu);
@@ -47,6 +51,23 @@ namespace Rendania.Host
             Set(slot, "linkText", link);
             Set(slot, "linkButton", link.gameObject.AddComponent<Button>());
             Set(panel, "slots", new List<MenuNewsSlot> { slot });
+        }
+
+        // the updates popup: the entry shown (name, description, image) with the paging buttons
+        static void Updates(GameObject menu)
+        {
+            var (popup, content) = Popup<UpdatesPopup>(menu);
+            Set(popup, "config", Resources.Load<UpdatesContentConfig>("Configs/UpdatesContentConfig"));
+            Set(popup, "closeButton", Ui<Button>(content, "UpdatesClose"));
+            Set(popup, "moreButton", Ui<Button>(content, "UpdatesMore"));
+            var current = Child(content, "Current");
+            Set(popup, "nextButton", Ui<Button>(current, "UpdatesNext"));
+            Set(popup, "prevButton", Ui<Button>(current, "UpdatesPrev"));
+            Set(popup, "nameText", Text(current, "Name"));
+            Set(popup, "descText", Text(current, "Desc"));
+            var image = Child(current, "Image");
+            Set(popup, "imageParent", image);
+            Set(popup, "image", Ui<Image>(image, "Image"));
         }
 
         static void Roadmap(GameObject menu)
@@ -177,6 +198,28 @@ namespace Rendania.Host
         {
             ["maxFPSSlider"] = (30, 240), ["uiScrollSensitivitySlider"] = (1, 100), ["shadowsFadeDistanceSlider"] = (10, 100)
         };
+
+        // a click on a slider presses the pointer along it, "<slider> <fraction>" at that fraction of its length from the
+        // left end (0 to 1), "<slider>" at its middle; the screen is the overlay canvas's space
+        static bool ClickSlider(string line)
+        {
+            var words = line.Split(' ');
+            var along = 0.5f;
+            var given = words.Length > 1 && float.TryParse(words[^1], NumberStyles.Float, CultureInfo.InvariantCulture, out along);
+            var named = given ? string.Join(' ', words[..^1]) : line;
+            if (!given) along = 0.5f;
+            var slider = Target(named, out _)?.GetComponent<Slider>();
+            if (slider == null) return false;
+            var corners = new Vector3[4];
+            ((RectTransform)slider.transform).GetWorldCorners(corners);
+            var data = new PointerEventData(EventSystem.current)
+                { button = PointerEventData.InputButton.Left, position = Vector3.Lerp((corners[0] + corners[1]) / 2, (corners[2] + corners[3]) / 2, along) };
+            ExecuteEvents.Execute(slider.gameObject, data, ExecuteEvents.pointerEnterHandler);
+            ExecuteEvents.Execute(slider.gameObject, data, ExecuteEvents.pointerDownHandler);
+            ExecuteEvents.Execute(slider.gameObject, data, ExecuteEvents.pointerUpHandler);
+            ExecuteEvents.Execute(slider.gameObject, data, ExecuteEvents.pointerExitHandler);
+            return true;
+        }
 
         // the key bindings tab: the prompt and a template slot of each kind (keyboard, mouse, building shortcut)
         static GameObject KeyBindings(GameObject content)

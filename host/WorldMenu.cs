@@ -1,7 +1,8 @@
 // The start (host/): the world map's menu in scene 3: WorldMenuButton, WorldMenuPopup with the options popup, the
-// decision popup that the options ask through, and the reloader that follows a change of language.
+// decision popup that the options ask through, the wiki that it asks for, and the reloader that follows a change of language.
 using Rendania.View;
 using Rendania.View.Popups;
+using Rendania.View.UI.Wiki;
 using UnityEngine;
 using UnityEngine.UI;
 
@@ -23,6 +24,12 @@ namespace Rendania.Host
             Set(popup, "wikiButton", Ui<Button>(content, "WorldWiki"));
             Set(popup, "canvasGroup", popup.gameObject.AddComponent<CanvasGroup>());
             Set(popup, "optionsPopup", Options(hud));
+            Pop<WikiPopup>(hud, (wiki, content) =>
+            {
+                var basic = Ui<WikiBasicPanel>(content, "WikiBasicPanel");
+                Set(basic, "activeMarker", wiki.gameObject);
+                Set(wiki, "panels", new WikiCategoryPanel[] { Fill(basic), Fill(Ui<WikiRacesPanel>(content, "WikiRacesPanel")), Fill(Ui<WikiBuildingsPanel>(content, "WikiBuildingsPanel")) });
+            });
         }
     }
 }

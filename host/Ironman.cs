@@ -14,7 +14,7 @@ namespace Rendania.Host
 {
     public static partial class Program
     {
-        // ---- scene 3: the contract, the upgrades, the calendar that forfeits, the result and the citadel ----
+        // ---- scene 3: the contract, the upgrades with the preview that buys a pick, the calendar that forfeits, the result and the citadel ----
         static void IronmanViews(GameObject hud, GameObject map)
         {
             var contract = Popup<IronmanContractPopup>(hud, out var content);
@@ -29,6 +29,7 @@ namespace Rendania.Host
             Set(upgrades, "pickSlots", new System.Collections.Generic.List<IronmanUpgradeSlot> { UpgradeSlot(content, "PickSlot") });
             Set(upgrades, "coreSlots", new System.Collections.Generic.List<IronmanUpgradeSlot> { UpgradeSlot(content, "CoreSlot") });
             Set(upgrades, "unlockedSlots", new System.Collections.Generic.List<CapitalUpgradePreviewSlot> { PreviewSlot(content) });
+            UpgradePreview<IronmanUpgradePreview>(content);
 
             var calendar = Child(hud, "WorldCalendarDisplay");
             var display = calendar.AddComponent<WorldCalendarDisplay>();

@@ -83,8 +83,13 @@ namespace Rendania.Host
             Set(badge, "rect", badge.gameObject.AddComponent<RectTransform>());
             Set(badge, "levelText", Text(badge.gameObject, "LevelText"));
             Set(popup, "levelBadges", new List<CapitalUpgradeLevelBadge> { badge });
+            UpgradePreview<CapitalUpgradePreview>(content);
+        }
 
-            var preview = Child(content, "Preview").AddComponent<CapitalUpgradePreview>();
+        // the preview of the picked upgrade: its name, rewards and price, and the UnlockButton that buys it
+        static void UpgradePreview<T>(GameObject content) where T : CapitalUpgradePreview
+        {
+            var preview = Child(content, "Preview").AddComponent<T>();
             var main = Child(preview.gameObject, "Content");
             Set(preview, "mainContent", main);
             Set(preview, "emptyContent", Child(preview.gameObject, "EmptyText"));

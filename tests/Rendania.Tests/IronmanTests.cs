@@ -134,6 +134,19 @@ namespace Rendania.Tests
         });
 
         [Fact]
+        public void APickIsRefusedBelowItsIronmanPriceAndBoughtAtItWithItsReward() => InNewIronmanProfile(() =>
+        {
+            Meta.Economy.metaCurrencies["Coins"] = 1;
+            foreach (var line in new[] { "click CapitalUpgradesPopupButton", "click PickSlot", "click UnlockButton" }) Host.Program.Play(line);
+            Assert.Empty(Meta.Capital.unlockedUpgrades);
+            Meta.Economy.metaCurrencies["Coins"] = 2;
+            Host.Program.Play("click PickSlot");
+            Host.Program.Play("click UnlockButton");
+            Assert.Equal(new[] { "IronmanUpgrade1" }, Meta.Capital.unlockedUpgrades);
+            Assert.Equal((0, 1, true), (Meta.Economy.metaCurrencies["Coins"], Meta.Ironman.completedPicks, Meta.Perks.homeEnbabled));
+        });
+
+        [Fact]
         public void YearsRunningOutLeaveTheRunOpenUntilItIsForfeited() => InNewIronmanProfile(() =>
         {
             Type("ironman.loose");

@@ -1,5 +1,6 @@
 using System;
 using System.IO;
+using System.Linq;
 using Newtonsoft.Json.Linq;
 using Xunit;
 
@@ -52,6 +53,25 @@ namespace Rendania.Tests
             Assert.True(runs.Second.code == 0, runs.Second.output);
             Assert.Contains("Read back: " + runs.Save("WorldSave.save"), runs.Second.output);
             Assert.Contains("> click QuitAppButton", runs.Second.output);
+        }
+    }
+
+    /// <summary>A save from before the seals, its highest won difficulty carried over to the first seal by the save-upgrade question.</summary>
+    public class SaveUpgradeTests
+    {
+        [Fact]
+        public void TheTransferToTheFirstSealGeneratesTheNextMapWithItsContractedSeals()
+        {
+            var folder = Directory.CreateTempSubdirectory("rendania-upgrade-").FullName;
+            try
+            {
+                File.WriteAllText(Path.Combine(folder, "MetaSave.save"), "{ \"stats\": { \"highestWonDifficulty\": 3 } }");
+                var (code, output) = HostRun.Start(folder, "click Option 2");
+                Assert.True(code == 0 && output.Contains("Loaded: meta services"), output);
+                var seals = JObject.Parse(File.ReadAllText(Path.Combine(folder, "WorldSave.save")))["seals"];
+                Assert.Equal(new[] { "Seal1", "Seal1", "Seal2", "Seal2" }, seals.Select(s => (string)s["Value"]["model"]).Order());
+            }
+            finally { Directory.Delete(folder, true); }
         }
     }
 }

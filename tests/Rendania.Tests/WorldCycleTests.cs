@@ -111,6 +111,7 @@ namespace Rendania.Tests
             var oldTownField = World.State.fields[town];
             using var currencies = World.Swap(World.Settings, "metaCurrencies", Currencies(1), "metaCurrenciesCache");
             (Cycle.sealFragments, Cycle.sealTried, Cycle.sealWon) = (3, World.Settings.worldSeals[0].Name, true);
+            using var highest = World.Swap(Meta.Stats, "highestWonSeal", World.Settings.worldSeals[0].Name);
             int seed = World.State.seed, balance = Meta.Economy.metaCurrencies.GetValueOrDefault("Currency0");
             var phases = new List<CycleEndPhase>();
             using var listen = WorldController.Instance.WorldServices.WorldBlackboardService.OnCycleEndPhase.Subscribe(phases.Add);

@@ -103,6 +103,15 @@ namespace Rendania.Tests
         }
 
         [Fact]
+        public void WorldMenuOpensTheWikiWhichCloses()
+        {
+            Play("click WorldMenuButton", "click WorldWiki");
+            Assert.True(Shown("WikiPopup"));
+            Play("click CloseButton", "click WorldMenuClose");
+            Assert.False(Shown("WikiPopup"));
+        }
+
+        [Fact]
         public void CapitalUpgradeBoughtInItsPopupIsPaidAndUnlocksTheHome()
         {
             Meta.Economy.metaCurrencies["Coins"] = 5;

@@ -55,12 +55,7 @@ namespace Rendania.Host
             Fill(Ui<MonitorsHUD>(hud, "MonitorsHUD"));
             Fill(Ui<GoalsHUD>(hud, "GoalsHUD"));
             Pop<GoalsPopup>(hud);
-            Pop<WikiPopup>(hud, (wiki, content) =>
-            {
-                var basic = Ui<WikiBasicPanel>(content, "WikiBasicPanel");
-                Set(basic, "activeMarker", wiki.gameObject);
-                Set(wiki, "panels", new WikiCategoryPanel[] { Fill(basic), Fill(Ui<WikiRacesPanel>(content, "WikiRacesPanel")), Fill(Ui<WikiBuildingsPanel>(content, "WikiBuildingsPanel")) });
-            });
+            Wiki(hud);
 
             Fill(Ui<ConsumptionPopupButton>(hud, "ConsumptionPopupButton"));
             Pop<Rendania.View.Popups.Consumption.ConsumptionPopup>(hud);

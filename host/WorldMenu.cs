@@ -24,12 +24,15 @@ namespace Rendania.Host
             Set(popup, "wikiButton", Ui<Button>(content, "WorldWiki"));
             Set(popup, "canvasGroup", popup.gameObject.AddComponent<CanvasGroup>());
             Set(popup, "optionsPopup", Options(hud));
-            Pop<WikiPopup>(hud, (wiki, content) =>
-            {
-                var basic = Ui<WikiBasicPanel>(content, "WikiBasicPanel");
-                Set(basic, "activeMarker", wiki.gameObject);
-                Set(wiki, "panels", new WikiCategoryPanel[] { Fill(basic), Fill(Ui<WikiRacesPanel>(content, "WikiRacesPanel")), Fill(Ui<WikiBuildingsPanel>(content, "WikiBuildingsPanel")) });
-            });
+            Wiki(hud);
         }
+
+        /// <summary>The wiki popup with its categories' panels, as the world menu and the settlement's game menu ask for it.</summary>
+        static void Wiki(GameObject hud) => Pop<WikiPopup>(hud, (wiki, content) =>
+        {
+            var basic = Ui<WikiBasicPanel>(content, "WikiBasicPanel");
+            Set(basic, "activeMarker", wiki.gameObject);
+            Set(wiki, "panels", new WikiCategoryPanel[] { Fill(basic), Fill(Ui<WikiRacesPanel>(content, "WikiRacesPanel")), Fill(Ui<WikiBuildingsPanel>(content, "WikiBuildingsPanel")) });
+        });
     }
 }

@@ -178,5 +178,16 @@ namespace Rendania.Tests
             Play("wait 1");
             Assert.True(Game.StateService.GameObjectives.hasLost);
         }
+
+        [Fact]
+        public void HostilitysResolvePenaltyStacksWithItsLevelAndFallsWithIt()
+        {
+            var villager = Game.VillagersService.Villagers.Values.First().state.resolveEffects;
+            var race = Game.StateService.Actors.raceResolveEffects["Human"];
+            Play("hostility.AddHostility 25", "hostility.AddHostility 100", "wait 0.1");
+            Assert.Equal((2, 2, 2), (Game.HostilityService.Level.Value, race["HostilityEffect"].stacks, villager["HostilityEffect"].ticks));
+            Play("hostility.AddHostility -50", "wait 0.1");
+            Assert.Equal((1, 1, 1), (Game.HostilityService.Level.Value, race["HostilityEffect"].stacks, villager["HostilityEffect"].ticks));
+        }
     }
 }

@@ -7,8 +7,8 @@ namespace Rendania.Tests
 {
     /// <summary>
     /// A regular game in which each of the settlement's events is played from its view: orders, newcomers, a blueprint
-    /// and the trading post it unlocks, a glade and its relic, a plain glade, a payment, cornerstones, the trader, a trade
-    /// route; then game time runs until the timed order fails.
+    /// and the trading post it unlocks, a glade and its relic, a plain glade, the payment that the relic gives, cornerstones,
+    /// the trader, a trade route; then game time runs until the timed order fails.
     /// </summary>
     public class SettlementEventsRun : RegularGameRun
     {
@@ -18,10 +18,10 @@ namespace Rendania.Tests
             "click ReputationRewardButton", "click BlueprintButton", "click BuildingCategorySlot 3", "click BuildingSlot 2", "click 13.5 0 9.5", "key Escape",
             "debug.modes.natural-resources true", "click 6.5 0 1.5", "click 11.5 0 6.5", "debug.modes.natural-resources false",
             "click 2.5 0 2.5", "click WorkerSlot", "click RaceButton", "click StartInvestigationButton", "key Escape",
-            "effects.AddEffect Payment", "click PaymentsPopupButton", "click PayButton", "click PaymentsHideButton",
             "wait 20",
             "click SeasonRewardsButton", "click RerollButton", "click RewardButton", "effects.cornerstone.pack", "click SeasonRewardsButton 1", "click SkipButton",
-            "wait 12", "click 13.5 0 9.5", "click TraderStorageSlots", "click TraderAmountButtons", "click TraderConfirmAmount",
+            "wait 12", "click PaymentsPopupButton", "click PayButton", "click PaymentsHideButton",
+            "click 13.5 0 9.5", "click TraderStorageSlots", "click TraderAmountButtons", "click TraderConfirmAmount",
             "click VillageStorageSlots", "click VillageAutoButton", "click VillageConfirmAmount", "click TradeButton",
             "click TraderBuyButton", "goods.add Amber 10", "click TraderBuyButton 1", "click AssaultButton", "click AssaultConfirmButton",
             "goods.add Berries 200", "goods.add Wood 1000", "click TradeRoutesPopupButton", "click AcceptOfferButton", "click RoutesHideButton",
@@ -72,7 +72,7 @@ namespace Rendania.Tests
             Assert.Contains("construction finished", run.Run.output);
             Assert.Contains("[Trade] Arrive Trader", run.Run.output);
             Assert.Contains("Store [Berries:10]", run.After("click TradeButton"));
-            Assert.Contains("will die", run.After("click AssaultConfirmButton"));
+            Assert.Contains("will die. Reason: Trader_AssaultDeath", run.After("click AssaultConfirmButton"));
             Assert.Equal("Trader", (string)game["trade"]["assaultedTraders"][0]);
         }
 

@@ -168,4 +168,29 @@ namespace Rendania.Tests
             Assert.True(lost > output.LastIndexOf("will die.") && output.IndexOf("[POP] Show GameResultPopup", lost) > lost, output);
         }
     }
+
+    /// <summary>A regular game where the villagers are fed but homeless (saved, the backup), then two houses house four.</summary>
+    public class ResolveRun : RegularGameRun
+    {
+        public ResolveRun() : base(new[] { "click OptionsButton" }, "wait 70", "game.save", "click BuildingCategorySlot 2", "click BuildingSlot",
+            "click 8.5 0 13.5", "click BuildingCategorySlot 2", "click BuildingSlot", "click 14.5 0 11.5", "wait 60") { }
+    }
+
+    public class ResolveTests : IClassFixture<ResolveRun>
+    {
+        readonly ResolveRun run;
+        public ResolveTests(ResolveRun run) => this.run = run;
+
+        static float FromResolve(JObject game) => (float)game["gameObjectives"]["reputationSources"][2];
+
+        [Fact]
+        public void FedVillagersEarnReputationFromResolveOnceHousedOnly()
+        {
+            Assert.True(run.Run.code == 0, run.Run.output);
+            Assert.All(run.Backup["actors"]["villagers"], v => Assert.True(v["resolveEffects"]["BerriesEffect"] != null && v["resolveEffects"]["Homeless"] != null));
+            Assert.Equal(0, FromResolve(run.Backup));
+            Assert.Equal(4, run.Saved["actors"]["villagers"].Count(v => v["resolveEffects"]["Homeless"] == null));
+            Assert.True(FromResolve(run.Saved) > 0);
+        }
+    }
 }

@@ -67,7 +67,7 @@ namespace Rendania.Tests
 
             var service = Load();
 
-            Assert.Equal((1, 100, 100), (service.Level.level, service.Level.exp, service.Level.targetExp));
+            Assert.Equal((3, 300, 300), (service.Level.level, service.Level.exp, service.Level.targetExp));
             Assert.Equal(4, service.Stats.session);
             Assert.Equal(Application.version, service.State.version);
             var backup = JsonIO.GetFromFile<MetaState>(Path.Combine(dir, MetaStateFixer.metaBackupFileName));
@@ -112,7 +112,7 @@ namespace Rendania.Tests
 
             Assert.Same(state, Fix(state));
 
-            Assert.Equal(1, state.level.level);
+            Assert.Equal(3, state.level.level);
             Assert.False(File.Exists(Path.Combine(dir, MetaStateFixer.metaBackupSuccessfulFileName)));
         }
 

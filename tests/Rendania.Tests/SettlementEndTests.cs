@@ -165,6 +165,22 @@ namespace Rendania.Tests
             Assert.NotEqual(last, File.GetLastWriteTimeUtc(save));
         }
 
+        // a loss turns each reputation point into the biome's 10 experience and pays the field's coins in the share of
+        // reputation reached; stored experience and coins add theirs; experience past a level's end goes on in the next
+        [Fact]
+        public void ALostGamesReputationAndStoredGoodsTurnIntoExperienceAndCoinsAndALevel()
+        {
+            var level = Meta.MetaStateService.Level;
+            (level.level, level.exp, level.targetExp) = (1, 90, 100);
+            var rewards = Game.StateService.Conditions.rewards.Single(c => c.name == "Coins").amount;
+            var coins = Meta.MetaEconomyService.GetAmount("Coins");
+            Game.ReputationService.AddReputationPoints(3, ReputationChangeSource.Other, null);
+            Play("goods.add CoinsGood 7", "goods.add ExpGood 4", "game.loose", "wait 0.1");
+            Assert.Equal((2, 24, 200), (level.level, level.exp, level.targetExp));
+            Assert.Contains("AltarUnlock", Meta.MetaStateService.Rewards.activeRewards);
+            Assert.Equal(coins + UnityEngine.Mathf.RoundToInt(rewards * 3 / 12f) + 7, Meta.MetaEconomyService.GetAmount("Coins"));
+        }
+
         [Fact]
         public void ImpatienceAtItsCapLosesOnlyOnceTheGracePeriodRunsOut()
         {

@@ -18,6 +18,7 @@ namespace Rendania.Host
         static void IronmanViews(GameObject hud, GameObject map)
         {
             var contract = Popup<IronmanContractPopup>(hud, out var content);
+            Set(contract, "blend", Backdrop(contract.gameObject));
             Set(contract, "acceptButton", Child(content, "AcceptContractButton").AddComponent<Button>());
             Set(contract, "declineButton", Child(content, "DeclineContractButton").AddComponent<Button>());
             Set(contract, "acceptedMarker", Child(content, "AcceptedMarker").AddComponent<Animator>());
@@ -60,6 +61,16 @@ namespace Rendania.Host
             var helper = citadel.AddComponent<IronmanCitadelHelper>();
             Set(helper, "clickCollider", citadel.AddComponent<Collider2D>());
             Set(helper, "highlight", Child(citadel, "Highlight"));
+        }
+
+        // a popup's backdrop, shown with it: an image stretched over the whole screen, as the popup is over the HUD
+        static Image Backdrop(GameObject popup)
+        {
+            var blend = Ui<Image>(popup, "Blend");
+            foreach (var rect in new[] { popup.AddComponent<RectTransform>(), blend.rectTransform })
+                (rect.anchorMin, rect.anchorMax, rect.sizeDelta) = (Vector2.zero, Vector2.one, Vector2.zero);
+            blend.gameObject.SetActive(false);
+            return blend;
         }
 
         // the ironman part of a slot in the menu's profiles popup (ProfilesPopup.ironmanSlots); the ProfileSlot fields

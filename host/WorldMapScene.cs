@@ -39,6 +39,7 @@ namespace Rendania.Host
 
             var hud = Inactive("WorldHUD");
             hud.AddComponent<Canvas>();
+            hud.AddComponent<GraphicRaycaster>();
             MenuButton<QuitWorldButton>(hud);
             Decision(hud);
             IronmanViews(hud, map);

@@ -1,8 +1,10 @@
 // Stand-in for the engine's UI event system (UnityEngine.EventSystems): the handler interfaces,
-// the event data, UIBehaviour, EventSystem (current, the selected object, the hovered object),
-// Physics2DRaycaster and ExecuteEvents, through which a host or a test sends pointer and selection
-// events to objects.
+// the event data, UIBehaviour, EventSystem (current, the selected object, the hovered object, the UI
+// under the pointer), Physics2DRaycaster and ExecuteEvents, through which a host or a test sends
+// pointer and selection events to objects.
 using System.Collections.Generic;
+using System.Linq;
+using UnityEngine.UI;
 
 namespace UnityEngine.EventSystems
 {
@@ -112,8 +114,22 @@ namespace UnityEngine.EventSystems
             m_SelectionGuard = false;
         }
 
-        /// <summary>True while the pointer is over an active UI object (told by the pointer-enter and -exit events).</summary>
-        public bool IsPointerOverGameObject() => pointerOver != null && pointerOver.activeInHierarchy;
+        /// <summary>
+        /// True while the pointer is over an active UI object: one that the pointer events entered, or a shown
+        /// raycast-target graphic that a canvas's enabled GraphicRaycaster finds under it. Nothing is laid out, so only a
+        /// graphic stretched over the whole of its canvas (a popup's backdrop) is known to lie under the pointer.
+        /// </summary>
+        public bool IsPointerOverGameObject() => pointerOver != null && pointerOver.activeInHierarchy || Graphic.s_Enabled.Any(Covers);
+
+        static bool Covers(Graphic graphic)
+        {
+            var t = graphic.transform;
+            for (; t != null && t.GetComponent<Canvas>() == null; t = t.parent)
+                if (!(t is RectTransform r) || r.anchorMin != Vector2.zero || r.anchorMax != Vector2.one || r.offsetMin != Vector2.zero || r.offsetMax != Vector2.zero)
+                    return false;
+            var raycaster = t?.GetComponent<GraphicRaycaster>();
+            return raycaster != null && raycaster.isActiveAndEnabled && t.GetComponent<Canvas>().isActiveAndEnabled && graphic.raycastTarget && graphic.isActiveAndEnabled;
+        }
     }
 
     /// <summary>Finds the 2D colliders under the pointer for the event system; no physics runs here, so it is only switched on and off.</summary>

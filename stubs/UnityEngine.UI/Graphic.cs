@@ -65,6 +65,9 @@ namespace UnityEngine.UI
         private UnityAction m_OnDirtyVertices;
         private readonly VertexHelper m_Mesh = new VertexHelper();
 
+        // the enabled graphics, which the graphic raycasters look through
+        internal static readonly List<Graphic> s_Enabled = new List<Graphic>();
+
         public virtual Color color
         {
             get => m_Color;
@@ -94,7 +97,14 @@ namespace UnityEngine.UI
         protected override void OnEnable()
         {
             base.OnEnable();
+            s_Enabled.Add(this);
             SetAllDirty();
+        }
+
+        protected override void OnDisable()
+        {
+            s_Enabled.Remove(this);
+            base.OnDisable();
         }
 
         public virtual void SetAllDirty()

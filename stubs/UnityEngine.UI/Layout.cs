@@ -31,6 +31,7 @@ namespace UnityEngine.UI
         public Vector2 referenceResolution { get; set; } = new Vector2(800, 600);
     }
 
+    /// <summary>Lets the event system find its canvas's graphics under the pointer (EventSystem.IsPointerOverGameObject).</summary>
     public class GraphicRaycaster : UIBehaviour { }
 
     public class Mask : UIBehaviour { }

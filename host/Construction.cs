@@ -8,6 +8,7 @@ using Rendania.View;
 using Rendania.View.HUD;
 using Rendania.View.HUD.Construction;
 using UnityEngine;
+using UnityEngine.EventSystems;
 using UnityEngine.UI;
 using Object = UnityEngine.Object;
 
@@ -117,15 +118,18 @@ namespace Rendania.Host
             return slot;
         }
 
-        // the active object that a click names: "<name>", the one of that name on top (the last in the hierarchy's
-        // depth-first order, which the engine draws last); "<name> <n>", the n-th of that name
+        // the active object that a click names: "<name>", the first of that name that no shown popup's backdrop covers
+        // (else the first); "<name> <n>", the n-th of that name
         // (slots cloned from one template share its name); "<name> <x> <y>", the one of that name that stands on the
         // map's field x, y (the map's fields are all "Field(Clone)"), aimed at the middle of that field
         static GameObject Target(string name, out Vector3? aim)
         {
             aim = null;
             var all = Object.FindObjectsOfType<Transform>().Select(t => t.gameObject).ToList();
-            var target = all.LastOrDefault(g => g.name == name);
+            var shown = new List<RaycastResult>();
+            EventSystem.current?.RaycastAll(new PointerEventData(EventSystem.current), shown);
+            // one drawn before a shown backdrop lies under it, where the pointer can't reach: one that it can comes first
+            var target = all.Where(g => g.name == name).OrderBy(g => shown.Any(r => all.IndexOf(r.gameObject) > all.IndexOf(g))).FirstOrDefault();
             var words = name.Split(' ');
             if (target != null || words.Length < 2 || !int.TryParse(words[^1], out var last)) return target;
             if (words.Length > 2 && int.TryParse(words[^2], out var x))

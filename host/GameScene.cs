@@ -42,6 +42,7 @@ namespace Rendania.Host
 
             var hud = Inactive("HUD");
             var canvas = hud.AddComponent<Canvas>();
+            hud.AddComponent<GraphicRaycaster>();
 
             var game = Inactive("GameController");
             var refs = game.AddComponent<GameControllerReferences>();

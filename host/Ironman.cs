@@ -63,16 +63,6 @@ namespace Rendania.Host
             Set(helper, "highlight", Child(citadel, "Highlight"));
         }
 
-        // a popup's backdrop, shown with it: an image stretched over the whole screen, as the popup is over the HUD
-        static Image Backdrop(GameObject popup)
-        {
-            var blend = Ui<Image>(popup, "Blend");
-            foreach (var rect in new[] { popup.AddComponent<RectTransform>(), blend.rectTransform })
-                (rect.anchorMin, rect.anchorMax, rect.sizeDelta) = (Vector2.zero, Vector2.one, Vector2.zero);
-            blend.gameObject.SetActive(false);
-            return blend;
-        }
-
         // the ironman part of a slot in the menu's profiles popup (ProfilesPopup.ironmanSlots); the ProfileSlot fields
         // are the menu's, the clear tooltip sits on the slot's clear button
         static IronmanProfileSlot IronmanSlotFields(IronmanProfileSlot slot, Button clearButton)

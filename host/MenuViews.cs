@@ -233,6 +233,18 @@ namespace Rendania.Host
             return (popup, content.gameObject);
         }
 
+        // a popup's backdrop (Popup.blend), shown with it behind its content: an image stretched over the whole screen,
+        // as the popup is over its canvas
+        static Image Backdrop(GameObject popup)
+        {
+            var blend = Ui<Image>(popup, "Blend");
+            blend.transform.SetAsFirstSibling();
+            foreach (var rect in new[] { popup.GetComponent<RectTransform>() ?? popup.AddComponent<RectTransform>(), blend.rectTransform })
+                (rect.anchorMin, rect.anchorMax, rect.sizeDelta) = (Vector2.zero, Vector2.one, Vector2.zero);
+            blend.gameObject.SetActive(false);
+            return blend;
+        }
+
         static T Ui<T>(GameObject parent, string name) where T : Component => (T)Ui(parent, name, typeof(T));
 
         static Component Ui(GameObject parent, string name, Type type)

@@ -1,7 +1,7 @@
 // Stand-in for the engine's UI event system (UnityEngine.EventSystems): the handler interfaces,
 // the event data, UIBehaviour, EventSystem (current, the selected object, the hovered object, the UI
-// under the pointer), Physics2DRaycaster and ExecuteEvents, through which a host or a test sends
-// pointer and selection events to objects.
+// under the pointer), RaycastResult, Physics2DRaycaster and ExecuteEvents, through which a host or a
+// test sends pointer and selection events to objects.
 using System.Collections.Generic;
 using System.Linq;
 using UnityEngine.UI;
@@ -121,6 +121,14 @@ namespace UnityEngine.EventSystems
         /// </summary>
         public bool IsPointerOverGameObject() => pointerOver != null && pointerOver.activeInHierarchy || Graphic.s_Enabled.Any(Covers);
 
+        /// <summary>The UI graphics under the pointer, as IsPointerOverGameObject finds them.</summary>
+        public void RaycastAll(PointerEventData eventData, List<RaycastResult> raycastResults)
+        {
+            raycastResults.Clear();
+            foreach (var graphic in Graphic.s_Enabled)
+                if (Covers(graphic)) raycastResults.Add(new RaycastResult { gameObject = graphic.gameObject });
+        }
+
         static bool Covers(Graphic graphic)
         {
             var t = graphic.transform;
@@ -130,6 +138,12 @@ namespace UnityEngine.EventSystems
             var raycaster = t?.GetComponent<GraphicRaycaster>();
             return raycaster != null && raycaster.isActiveAndEnabled && t.GetComponent<Canvas>().isActiveAndEnabled && graphic.raycastTarget && graphic.isActiveAndEnabled;
         }
+    }
+
+    /// <summary>An object that a raycast found under the pointer.</summary>
+    public struct RaycastResult
+    {
+        public GameObject gameObject { get; set; }
     }
 
     /// <summary>Finds the 2D colliders under the pointer for the event system; no physics runs here, so it is only switched on and off.</summary>

@@ -11,6 +11,7 @@ using Rendania.Services;
 using Rendania.Tools.Runtime;
 using Rendania.WorldMap;
 using Rendania.WorldMap.UI;
+using UniRx;
 using UnityEngine;
 using Xunit;
 using Object = UnityEngine.Object;
@@ -65,7 +66,7 @@ namespace Rendania.Tests
         }
     }
 
-    /// <summary>The console's ironman commands on a new ironman profile, in the running game; the default profile after.</summary>
+    /// <summary>The console's ironman commands and the clicks they open or keep shut, on a new ironman profile in the running game; the default profile after.</summary>
     [Collection("Game")]
     public class IronmanCommandTests
     {
@@ -91,7 +92,7 @@ namespace Rendania.Tests
             Host.Program.Settle();
         }
 
-        static void InNewIronmanProfile(Action play)
+        static void InNewIronmanProfile(Action play, Action underContract = null)
         {
             var first = Profiles.Current;
             Profiles.CreateNewProfile("#1", true);
@@ -99,6 +100,7 @@ namespace Rendania.Tests
             try
             {
                 Host.Program.Play("click NewGameButton");
+                underContract?.Invoke();
                 Host.Program.Play("click AcceptContractButton");
                 Host.Program.Play("wait 3");
                 play();
@@ -132,6 +134,25 @@ namespace Rendania.Tests
             Assert.True(Shown<IronmanResultPopup>());
             Assert.Equal(end, Profiles.Current.ironmanEndTime);
         });
+
+        [Fact]
+        public void NeitherTheMapUnderTheContractNorTheCitadelOfARunNotWonTakesAClick()
+        {
+            var previews = 0;
+            InNewIronmanProfile(() =>
+            {
+                Host.Program.Play("click IronmanCitadel");
+                Assert.Null(Object.FindObjectOfType<IronmanEndCutsceneController>());
+                Host.Program.Play("click PickedField");
+                Assert.Equal(1, previews);
+            }, () =>
+            {
+                World.Map.FieldsMap.Values.First(World.Map.CanBePicked).name = "PickedField";
+                WorldController.Instance.WorldServices.WorldBlackboardService.OnFieldPreviewShown.Subscribe(_ => previews++);
+                Host.Program.Play("click PickedField");
+                Assert.Equal(0, previews);
+            });
+        }
 
         [Fact]
         public void YearsRunningOutLeaveTheRunOpenUntilItIsForfeited() => InNewIronmanProfile(() =>

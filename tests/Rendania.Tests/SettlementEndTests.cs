@@ -166,6 +166,18 @@ namespace Rendania.Tests
         }
 
         [Fact]
+        public void TheShownOrdersPopupsHideButtonIsClickedNotANewsSlotsBehindIt()
+        {
+            var content = UnityEngine.Object.FindObjectOfType<View.HUD.Orders.OrdersPopup>().transform.Find("Content").gameObject;
+            Play("wait 3", "key O");
+            Game.NewsService.PublishNews("news");
+            Play("wait 0.1");
+            Assert.True(content.activeSelf);
+            Play("click HideButton");
+            Assert.False(content.activeSelf);
+        }
+
+        [Fact]
         public void ImpatienceAtItsCapLosesOnlyOnceTheGracePeriodRunsOut()
         {
             var reputation = Game.ReputationService;

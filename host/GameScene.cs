@@ -39,6 +39,9 @@ namespace Rendania.Host
             cameraObject.transform.localPosition = new Vector3(0, 12, -12);
             cameraObject.transform.localRotation = Quaternion.Euler(45, 0, 0);
             var camera = cameraObject.AddComponent<Camera>();
+            // the listener, whose volume follows the options' master volume
+            cameraObject.AddComponent<AudioListener>();
+            cameraObject.AddComponent<Rendania.View.ListenerVolumeAdjuster>();
 
             var hud = Inactive("HUD");
             var canvas = hud.AddComponent<Canvas>();

@@ -182,6 +182,16 @@ namespace Rendania.Tests
         }
 
         [Fact]
+        public void TheListenersVolumeFollowsTheMasterVolume()
+        {
+            var volume = MainController.Instance.AppServices.ClientPrefsService.MasterVolume;
+            var before = volume.Value;
+            volume.Value = 0.5f;
+            Assert.Equal(0.5f, UnityEngine.AudioListener.volume);
+            volume.Value = before;
+        }
+
+        [Fact]
         public void TheShownOrdersPopupsHideButtonIsClickedNotANewsSlotsBehindIt()
         {
             var content = UnityEngine.Object.FindObjectOfType<View.HUD.Orders.OrdersPopup>().transform.Find("Content").gameObject;

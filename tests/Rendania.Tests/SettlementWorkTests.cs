@@ -171,12 +171,12 @@ namespace Rendania.Tests
 
     /// <summary>
     /// A regular game whose picked order is completed from its slot in the orders popup; the goods row's picked category
-    /// clicked shut and open again; the main storage's panel opened, a good tracked from it, and closed.
+    /// clicked shut and open again once the popup is hidden; the main storage's panel opened, a good tracked from it, and closed.
     /// </summary>
     public class StorageViewsRun : RegularGameRun
     {
         public StorageViewsRun() : base(new[] { "click OptionsButton" }, "wait 3", "key O", "click PickButton", "click OptionButton",
-            "goods.add Wood 60", "click CompleteButton", "click GoodsCategoryHUDSlot", "click GoodsHUDSlot", "click GoodsCategoryHUDSlot 1",
+            "goods.add Wood 60", "click CompleteButton", "click HideButton", "click GoodsCategoryHUDSlot", "click GoodsHUDSlot", "click GoodsCategoryHUDSlot 1",
             "click GoodsHUDSlot 1", "click TrackedGoodsHUDSlot", "click 11.5 0 9.5", "click TrackedToggle", "key Escape", "click TrackedGoodsHUDSlot 1") { }
     }
 

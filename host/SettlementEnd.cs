@@ -1,5 +1,5 @@
-// The start (host/): the objects of scene 1 that end a game (the result popup with its progression panel) and the blight
-// controller that corrupts the hearth in a storm.
+// The start (host/): the objects of scene 1 that end a game (the result popup with its progression panel and the level-up
+// popup) and the blight controller that corrupts the hearth in a storm.
 using System.Collections.Generic;
 using Rendania.Controller.Buildings;
 using Rendania.View.HUD;
@@ -43,6 +43,19 @@ namespace Rendania.Host
             Set(panel, "goalsSlots", new List<GoalProgressionSlot> { Slot<GoalProgressionSlot>(go, "GoalSlot") });
             Set(panel, "metaCurrenciesSlots", new List<MetaCurrencySlot> { CurrencySlot(go) });
             Set(result, "progressionPanel", panel);
+
+            // the level-up popup that the progression panel asks for: the new level, the upgrades slot, the level's rewards
+            var levelUp = Popup<MetaLevelUpPopup>(hud, out content);
+            Set(levelUp, "levelText", Text(content, "LevelText"));
+            Set(levelUp, "upgradesSlot", Slot<ProgressionSlot>(content, "Upgrades"));
+            Set(levelUp, "closeButton", UIButton(content, "LevelUpCloseButton"));
+            var reward = Child(content, "RewardSlot").AddComponent<MetaRewardSlot>();
+            Set(reward, "icon", Child(reward.gameObject, "Icon").AddComponent<Image>());
+            Set(reward, "nameText", Text(reward.gameObject, "Name"));
+            Set(reward, "amountText", Text(reward.gameObject, "Amount"));
+            Set(reward, "unlockParticles", new ParticleSystem[0]);
+            reward.gameObject.SetActive(false);
+            Set(levelUp, "rewardsSlots", new List<MetaRewardSlot> { reward });
 
             var blight = Child(hud, "BlightController").AddComponent<BlightController>();
             Set(blight, "blightMaterial", new Material((Shader)null));

@@ -179,6 +179,13 @@ namespace Rendania.Tests
             Assert.Equal((2, 24, 200), (level.level, level.exp, level.targetExp));
             Assert.Contains("AltarUnlock", Meta.MetaStateService.Rewards.activeRewards);
             Assert.Equal(coins + UnityEngine.Mathf.RoundToInt(rewards * 3 / 12f) + 7, Meta.MetaEconomyService.GetAmount("Coins"));
+            // the level-up popup shows the new level and its reward; closed, it lets the result's bar go on into level 2
+            var popup = UnityEngine.Object.FindObjectOfType<View.HUD.MetaLevelUpPopup>().transform.Find("Content");
+            Play("wait 6");
+            Assert.Equal(("Level 2", "Altar"), (popup.Find("LevelText").GetComponent<TMPro.TMP_Text>().text, popup.Find("RewardSlot/Name").GetComponent<TMPro.TMP_Text>().text));
+            Play("click LevelUpCloseButton", "wait 2");
+            Assert.False(popup.gameObject.activeSelf);
+            Assert.Equal("24/200", UnityEngine.Object.FindObjectOfType<View.HUD.Result.GameProgressionPanel>().transform.Find("ExpText").GetComponent<TMPro.TMP_Text>().text);
         }
 
         [Fact]

@@ -24,9 +24,9 @@ namespace Rendania.Host
             questions.Any(q => q != null && q.activeInHierarchy) || Object.FindObjectOfType<ErrorPopup>() != null;
 
         // ---- scene 0: the save questions and the report overlay live on the main controller, kept across scenes ----
-        static void AppViews(GameObject main, GameObject menu)
+        static void AppViews(GameObject main, GameObject popups, GameObject menu)
         {
-            var corruption = Question<SaveCorruptionPopup>(main, out var content);
+            var corruption = Question<SaveCorruptionPopup>(popups, out var content);
             var backup = Child(content, "Backup");
             Set(corruption, "backupButton", backup.AddComponent<Button>());
             Set(corruption, "backupDateText", Child(backup, "DateText").AddComponent<TextMeshProUGUI>());

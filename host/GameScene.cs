@@ -93,7 +93,7 @@ namespace Rendania.Host
         {
             var go = Child(hud, "GameMenuPopup");
             var content = Child(go, "Content");
-            var popup = go.AddComponent<GameMenuPopup>();
+            var popup = Backdrop(go.AddComponent<GameMenuPopup>());
             Set(popup, "content", content.AddComponent<RectTransform>());
             Set(popup, "canvasGroup", go.AddComponent<CanvasGroup>());
             foreach (var name in new[] { "optionsButton", "closeButton", "hideButton", "reportButton", "abandonButton", "wikiButton", "goalsButton" })

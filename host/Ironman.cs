@@ -18,7 +18,6 @@ namespace Rendania.Host
         static void IronmanViews(GameObject hud, GameObject map)
         {
             var contract = Popup<IronmanContractPopup>(hud, out var content);
-            Set(contract, "blend", Backdrop(contract.gameObject));
             Set(contract, "acceptButton", Child(content, "AcceptContractButton").AddComponent<Button>());
             Set(contract, "declineButton", Child(content, "DeclineContractButton").AddComponent<Button>());
             Set(contract, "acceptedMarker", Child(content, "AcceptedMarker").AddComponent<Animator>());

@@ -58,14 +58,19 @@ namespace Rendania.Host
             meta.AddComponent<MetaController>();
             var menu = Inactive("Menu");
             menu.AddComponent<Canvas>();
+            menu.AddComponent<GraphicRaycaster>();
             MenuButton<NewGameButton>(menu);
             MenuButton<LoadGameButton>(menu);
             MenuButton<QuitAppButton>(menu);
             Decision(menu);
             MenuViews(menu);
             CapitalRefundNotice(menu);
-            AppViews(main, menu);
-            TwitchErrorQuestion(main);
+            // the app's popups, kept across scenes with the main controller, on a canvas of their own
+            var popups = Child(main, "AppPopups");
+            popups.AddComponent<Canvas>();
+            popups.AddComponent<GraphicRaycaster>();
+            AppViews(main, popups, menu);
+            TwitchErrorQuestion(popups);
             var console = DeveloperConsole();
             main.SetActive(true);
             meta.SetActive(true);
@@ -89,7 +94,7 @@ namespace Rendania.Host
         {
             var go = Child(parent, "DecisionPopup");
             var content = Child(go, "Content");
-            var popup = go.AddComponent<DecisionPopup>();
+            var popup = Backdrop(go.AddComponent<DecisionPopup>());
             Set(popup, "content", content.AddComponent<RectTransform>());
             Set(popup, "header", Child(content, "Header").AddComponent<TextMeshProUGUI>());
             Set(popup, "desc", Child(content, "Desc").AddComponent<TextMeshProUGUI>());

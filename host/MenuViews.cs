@@ -90,7 +90,7 @@ namespace Rendania.Host
         {
             var panel = MenuButton<VotingPanel>(menu);
             Set(panel, "timeText", Text(panel.gameObject, "Time"));
-            var popup = Ui<VotingPopup>(menu, "VotingPopup");
+            var popup = Backdrop(Ui<VotingPopup>(menu, "VotingPopup"));
             popup.gameObject.SetActive(false);
             var content = Ui<RectTransform>(popup.gameObject, "Content");
             Set(popup, "content", content);
@@ -154,7 +154,7 @@ namespace Rendania.Host
         {
             var go = Child(parent, "OptionsPopup");
             go.SetActive(false);
-            var popup = go.AddComponent<OptionsPopup>();
+            var popup = Backdrop(go.AddComponent<OptionsPopup>());
             var content = Ui<RectTransform>(go, "Content").gameObject;
             Set(popup, "content", content.transform);
             var general = Child(content, "GeneralContent");
@@ -273,19 +273,22 @@ namespace Rendania.Host
             var content = Ui<RectTransform>(popup.gameObject, "Content");
             content.gameObject.SetActive(false);
             Set(popup, "content", content);
+            Backdrop(popup);
             return (popup, content.gameObject);
         }
 
-        // a popup's backdrop (Popup.blend), shown with it behind its content: an image stretched over the whole screen,
-        // as the popup is over its canvas
-        static Image Backdrop(GameObject popup)
+        // a popup's backdrop (Popup.blend), which its code shows with it and hides with it, behind its content: an image
+        // stretched over the whole screen, as the popup is over its canvas; a view that is no popup gets none
+        static T Backdrop<T>(T view) where T : Component
         {
-            var blend = Ui<Image>(popup, "Blend");
+            if (!(view is Popup)) return view;
+            var blend = Ui<Image>(view.gameObject, "Blend");
             blend.transform.SetAsFirstSibling();
-            foreach (var rect in new[] { popup.GetComponent<RectTransform>() ?? popup.AddComponent<RectTransform>(), blend.rectTransform })
+            foreach (var rect in new[] { view.GetComponent<RectTransform>() ?? view.gameObject.AddComponent<RectTransform>(), blend.rectTransform })
                 (rect.anchorMin, rect.anchorMax, rect.sizeDelta) = (Vector2.zero, Vector2.one, Vector2.zero);
             blend.gameObject.SetActive(false);
-            return blend;
+            Set(view, "blend", blend);
+            return view;
         }
 
         static T Ui<T>(GameObject parent, string name) where T : Component => (T)Ui(parent, name, typeof(T));

@@ -158,7 +158,7 @@ namespace Rendania.Host
         // a popup or building panel named after its class, its parts in its Content, which stays hidden until it shows
         static T Pop<T>(GameObject hud, System.Action<T, GameObject> parts = null) where T : Component
         {
-            var view = Ui<T>(hud, typeof(T).Name);
+            var view = Backdrop(Ui<T>(hud, typeof(T).Name));
             var content = Ui<RectTransform>(view.gameObject, "Content");
             var isObject = typeof(T).IsSubclassOf(typeof(Rendania.Buildings.UI.PreviewPanel));
             Set(view, "content", isObject ? content.gameObject : content);

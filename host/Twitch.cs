@@ -88,9 +88,9 @@ namespace Rendania.Host
         }
 
         // ---- scene 0, kept across scenes: requests that ran out of tries, to retry or log out ----
-        static void TwitchErrorQuestion(GameObject main)
+        static void TwitchErrorQuestion(GameObject popups)
         {
-            var popup = Question<TwitchErrorPopup>(main, out var content);
+            var popup = Question<TwitchErrorPopup>(popups, out var content);
             Set(popup, "retryButton", Child(content, "Retry").AddComponent<Button>());
             Set(popup, "logoutButton", Child(content, "Logout").AddComponent<Button>());
             Set(popup, "descText", Child(content, "Desc").AddComponent<TextMeshProUGUI>());

@@ -177,7 +177,7 @@ namespace Rendania.Host
         {
             var go = Child(parent, typeof(T).Name);
             content = Child(go, "Content");
-            var popup = go.AddComponent<T>();
+            var popup = Backdrop(go.AddComponent<T>());
             Set(popup, "content", content.AddComponent<RectTransform>());
             content.SetActive(false);
             return popup;

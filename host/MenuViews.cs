@@ -204,20 +204,14 @@ namespace Rendania.Host
         static bool ClickSlider(string line)
         {
             var words = line.Split(' ');
-            var along = 0.5f;
-            var given = words.Length > 1 && float.TryParse(words[^1], NumberStyles.Float, CultureInfo.InvariantCulture, out along);
-            var named = given ? string.Join(' ', words[..^1]) : line;
-            if (!given) along = 0.5f;
+            var (named, along) = words.Length > 1 && float.TryParse(words[^1], NumberStyles.Float, CultureInfo.InvariantCulture, out var fraction)
+                ? (string.Join(' ', words[..^1]), fraction) : (line, 0.5f);
             var slider = Target(named, out _)?.GetComponent<Slider>();
             if (slider == null) return false;
             var corners = new Vector3[4];
             ((RectTransform)slider.transform).GetWorldCorners(corners);
-            var data = new PointerEventData(EventSystem.current)
-                { button = PointerEventData.InputButton.Left, position = Vector3.Lerp((corners[0] + corners[1]) / 2, (corners[2] + corners[3]) / 2, along) };
-            ExecuteEvents.Execute(slider.gameObject, data, ExecuteEvents.pointerEnterHandler);
-            ExecuteEvents.Execute(slider.gameObject, data, ExecuteEvents.pointerDownHandler);
-            ExecuteEvents.Execute(slider.gameObject, data, ExecuteEvents.pointerUpHandler);
-            ExecuteEvents.Execute(slider.gameObject, data, ExecuteEvents.pointerExitHandler);
+            PointerPress(slider.gameObject, new PointerEventData(EventSystem.current)
+                { button = PointerEventData.InputButton.Left, position = Vector3.Lerp((corners[0] + corners[1]) / 2, (corners[2] + corners[3]) / 2, along) });
             return true;
         }
 

@@ -39,7 +39,7 @@ namespace Rendania.Host
             var game = Question<GameSaveSupportPopup>(menu, out content);
             Set(game, "confirmButton", Child(content, "Confirm").AddComponent<Button>());
             Set(game, "modifierRewardSlot", Child(content, "ModifierReward"));
-            Set(game, "currencySlots", new List<MetaCurrencySlot> { Child(content, "Slot").AddComponent<MetaCurrencySlot>() });
+            Set(game, "currencySlots", new List<MetaCurrencySlot> { CurrencySlot(content) });
             var upgrade = Question<SaveUpgradeDecisionPopup>(menu, out content);
             Set(upgrade, "header", Child(content, "Title").AddComponent<TextMeshProUGUI>());
             Set(upgrade, "desc", Child(content, "Desc").AddComponent<TextMeshProUGUI>());

@@ -34,6 +34,8 @@ namespace Rendania.Tests
             var other = (JObject)meta.DeepClone();
             other["savesSupport"]["worldSupportCode"] = other["savesSupport"]["gameSupportCode"] = "old";
             other["gameplay"]["hasActiveGame"] = true;
+            // the discarded game's rewards, which its notice shows
+            other["savesSupport"]["currentRunRewards"] = JArray.Parse("[{ name: 'Coins', amount: 40 }]");
             File.WriteAllText(Save("MetaSave.save"), other.ToString());
             File.WriteAllText(Save("WorldSave.save"), "{}");
             File.WriteAllText(Save("Save.save"), "{}");
@@ -90,7 +92,7 @@ namespace Rendania.Tests
             Assert.Contains("[ACH] Would unlock FINISH_GAMES", runs.Answered.output);
 
         [Fact]
-        public void SavesOfAnotherVersionAskThenTheWorldIsMadeAnewAndTheGameCountsAsWon()
+        public void SavesOfAnotherVersionAskThenTheWorldIsMadeAnewAndTheGameCountsAsWonWithItsRewards()
         {
             var output = runs.OtherVersion.output;
             Assert.True(runs.OtherVersion.code == 0, output);
@@ -101,6 +103,7 @@ namespace Rendania.Tests
             Assert.False(File.Exists(runs.Save("Save.save")));
             var meta = JObject.Parse(File.ReadAllText(runs.Save("MetaSave.save")));
             Assert.Equal((int)runs.MetaBefore["stats"]["gamesWon"] + 1, (int)meta["stats"]["gamesWon"]);
+            Assert.Equal(40, (int)meta["economy"]["metaCurrencies"]["Coins"]);
             Assert.NotEqual("{}", File.ReadAllText(runs.Save("WorldSave.save")));
         }
     }

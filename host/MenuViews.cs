@@ -170,9 +170,20 @@ namespace Rendania.Host
                     }
                     Set(popup, f.Name, control);
                 }
+            // the narrator's hand: a slot a hand (male 0, female 1), each with its highlight, in the order of the hands
             var gender = Ui<OptionsGenderPicker>(general, "Gender");
-            Set(gender, "slots", new GenderPickSlot[0]);
-            Set(gender, "highlights", new UIHighlight[0]);
+            var hands = new GenderPickSlot[2];
+            var highlights = new UIHighlight[2];
+            for (var i = 0; i < hands.Length; i++)
+            {
+                hands[i] = Ui<GenderPickSlot>(gender.gameObject, "GenderPickSlot");
+                Set(hands[i], "gender", i);
+                Set(hands[i], "button", hands[i].gameObject.AddComponent<Button>());
+                highlights[i] = Ui<UIHighlight>(hands[i].gameObject, "Highlight");
+                Set(highlights[i], "image", highlights[i].gameObject.AddComponent<Image>());
+            }
+            Set(gender, "slots", hands);
+            Set(gender, "highlights", highlights);
             Set(popup, "genderPicker", gender);
             var fuel = Ui<AllowedFuelToggle>(general, "AllowedFuel");
             var toggle = Ui<ToggleButton>(fuel.gameObject, "Toggle");

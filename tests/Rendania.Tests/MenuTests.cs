@@ -83,7 +83,8 @@ namespace Rendania.Tests
         }
     }
 
-    /// <summary>Two starts on one folder: options and a key rebound from the menu and the world map, then the language.</summary>
+    /// <summary>Two starts on one folder: options and a key rebound from the menu and the world map (and the narrator's hand,
+    /// picked before, changed in its options), then the language.</summary>
     public class OptionsRuns : IDisposable
     {
         public readonly string Folder = Directory.CreateTempSubdirectory("rendania-options-").FullName;
@@ -95,8 +96,8 @@ namespace Rendania.Tests
             First = HostRun.Start(Folder,
                 "click OptionsButton", "click masterVolumeSlider 0.25", "click worldMapGridToggle", "click KeyBindingsButton", "click KeyBindingSlot", "key S", "wait 1",
                 "click OptionsClose", "click OptionsButton", "click SkipTutorial", "click ConfirmButton", "click OptionsClose",
-                "click NewGameButton", "click WorldMenuButton", "click WorldOptions", "click cameraEdgeScrollingToggle",
-                "click OptionsClose", "click WorldMenuClose");
+                "click NewGameButton", "narration.hand 0", "click WorldMenuButton", "click WorldOptions", "click cameraEdgeScrollingToggle",
+                "click GenderPickSlot 2", "click OptionsClose", "click WorldMenuClose", "narration.hand");
             FirstPrefs = Prefs();
             Second = HostRun.Start(Folder, "click OptionsButton", "click languageDropdown", "click Item 1: Deutsch", "click ConfirmButton", "wait 1");
             SecondPrefs = Prefs();
@@ -141,6 +142,13 @@ namespace Rendania.Tests
         {
             Assert.Equal("<Keyboard>/s", Binding(runs.FirstPrefs, "CameraForward"));
             Assert.Null(Binding(runs.FirstPrefs, "CameraBackward"));
+        }
+
+        [Fact]
+        public void TheHandPickedInTheOptionsIsTheNarrators()
+        {
+            Assert.DoesNotContain("Nothing named", runs.First.output);
+            Assert.Equal("1", runs.First.output.Split('\n').SkipWhile(l => l != "> narration.hand").Skip(1).First());
         }
 
         [Fact]

@@ -49,16 +49,22 @@ namespace Rendania.Host
             Set(levelUp, "levelText", Text(content, "LevelText"));
             Set(levelUp, "upgradesSlot", Slot<ProgressionSlot>(content, "Upgrades"));
             Set(levelUp, "closeButton", UIButton(content, "LevelUpCloseButton"));
+            Set(levelUp, "rewardsSlots", new List<MetaRewardSlot> { RewardSlot(content) });
+
+            var blight = Child(hud, "BlightController").AddComponent<BlightController>();
+            Set(blight, "blightMaterial", new Material((Shader)null));
+        }
+
+        // a reward's slot in the level-up and rewards popups, hidden until a reward is shown in it
+        static MetaRewardSlot RewardSlot(GameObject content)
+        {
             var reward = Child(content, "RewardSlot").AddComponent<MetaRewardSlot>();
             Set(reward, "icon", Child(reward.gameObject, "Icon").AddComponent<Image>());
             Set(reward, "nameText", Text(reward.gameObject, "Name"));
             Set(reward, "amountText", Text(reward.gameObject, "Amount"));
             Set(reward, "unlockParticles", new ParticleSystem[0]);
             reward.gameObject.SetActive(false);
-            Set(levelUp, "rewardsSlots", new List<MetaRewardSlot> { reward });
-
-            var blight = Child(hud, "BlightController").AddComponent<BlightController>();
-            Set(blight, "blightMaterial", new Material((Shader)null));
+            return reward;
         }
 
         static T Slot<T>(GameObject parent, string name) where T : ProgressionSlot

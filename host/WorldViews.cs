@@ -48,6 +48,7 @@ namespace Rendania.Host
             Set(rewardsPopup, "cycleEffectsSlots", new List<CycleEffectSlot> { effect });
 
             CapitalUpgrades(hud);
+            CapitalGoals(hud);
             Home(hud);
         }
 
@@ -84,6 +85,29 @@ namespace Rendania.Host
             Set(badge, "levelText", Text(badge.gameObject, "LevelText"));
             Set(popup, "levelBadges", new List<CapitalUpgradeLevelBadge> { badge });
             UpgradePreview<CapitalUpgradePreview>(content);
+            // the summary of the meta perks, a row (label, value) a perk, rebuilt as the popup shows
+            var perks = Child(content, "MetaPerksSummaryPanel").AddComponent<MetaPerksSummaryPanel>();
+            var row = Child(perks.gameObject, "PerkSlot").AddComponent<LabelValueSlot>();
+            Set(row, "label", Text(row.gameObject, "Label"));
+            Set(row, "value", Text(row.gameObject, "Value"));
+            Set(perks, "slots", new List<LabelValueSlot> { row });
+        }
+
+        // the capital's goals: the HUD button, the goals popup, whose slots claim the rewards of the goals met, and the
+        // rewards popup that grants them (the level's bar, the rewards, RewardsCloseButton)
+        static void CapitalGoals(GameObject hud)
+        {
+            var button = MenuButton<CapitalGoalsButton>(hud);
+            Set(button, "tooltipTrigger", button.gameObject.AddComponent<SimpleTooltipRemoteTrigger>());
+            Pop<Rendania.WorldMap.UI.Goals.GoalsPopup>(hud);
+
+            var rewards = Popup<MetaRewardsPopup>(hud, out var content);
+            Set(rewards, "expBar", Child(content, "ExpBar").AddComponent<Slider>());
+            foreach (var name in new[] { "levelText", "expText", "gainedExpText" })
+                Set(rewards, name, Text(content, char.ToUpper(name[0]) + name.Substring(1)));
+            Set(rewards, "upgradesSlot", Slot<Rendania.View.HUD.Result.ProgressionSlot>(content, "Upgrades"));
+            Set(rewards, "closeButton", UIButton(content, "RewardsCloseButton"));
+            Set(rewards, "rewardsSlots", new List<MetaRewardSlot> { RewardSlot(content) });
         }
 
         // the preview of the picked upgrade: its name, rewards and price, and the UnlockButton that buys it

@@ -66,6 +66,33 @@ namespace Rendania.Tests
         }
     }
 
+    /// <summary>
+    /// An ironman run starts with its failure rewards (the preview build counts its losses), buys the core upgrade with
+    /// them, embarks, builds a camp and a house from the buildings a regular game has, and the trader sets out to it.
+    /// </summary>
+    public class IronmanSettlementTests
+    {
+        [Fact]
+        public void AnIronmanRunBuysItsCoreUpgradeWithItsFailureRewardsAndItsSettlementBuildsACampAndAHouseForTheTrader()
+        {
+            var folder = Directory.CreateTempSubdirectory("rendania-ironman-").FullName;
+            File.WriteAllText(Path.Combine(folder, "Profiles.save"), "[{}, {\"id\": \"iron\", \"name\": \"#1\", \"lastPickTime\": 1, \"isIronman\": true, \"isIronmanActive\": true, \"ironmanWorldSeed\": 5}]");
+            var (code, output) = HostRun.Start(folder, "click NewGameButton", "click AcceptContractButton", "wait 3", "click CapitalUpgradesPopupButton",
+                "click CoreSlot", "click UnlockButton", "click CloseUpgradesButton", "click 1.86 0 0", "click ConfirmButton", "key Space",
+                "click BuildingCategorySlot 1", "click BuildingSlot 1", "click 10.5 0 13.5", "key Escape",
+                "click BuildingCategorySlot 2", "click BuildingSlot 1", "click 8.5 0 13.5", "key Escape", "wait 1", "game.save");
+            var meta = JToken.Parse(File.ReadAllText(Path.Combine(folder, "iron/MetaSave.save")));
+            var game = JToken.Parse(File.ReadAllText(Path.Combine(folder, "iron/Save.save")));
+            Directory.Delete(folder, true);
+
+            Assert.True(code == 0, output);
+            Assert.Equal(2, (int)meta["economy"]["lifetimeMetaCurrencies"]["Coins"]);
+            Assert.Equal(new[] { "IronmanCore" }, meta["capitalState"]["unlockedUpgrades"].Values<string>());
+            Assert.Equal((1, 1), (game["buildings"]["camps"].Count(), game["buildings"]["houses"].Count()));
+            Assert.Equal("Trader", (string)game["trade"]["visit"]["trader"]);
+        }
+    }
+
     /// <summary>The console's ironman commands and the clicks they open or keep shut, on a new ironman profile in the running game; the default profile after.</summary>
     [Collection("Game")]
     public class IronmanCommandTests

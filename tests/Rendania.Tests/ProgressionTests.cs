@@ -42,5 +42,33 @@ namespace Rendania.Tests
             Assert.Equal(3 + 20, lifetime - balance);
             Assert.True(won >= 23 && lifetime >= won + 7, output);
         }
+
+        // a game won with stored experience reaches level 3: level 2 unlocks the deeds and trade routes, level 3 the
+        // consumption control and a second caravan; the next game opens them, and its end meets the deed, whose reward,
+        // claimed in the capital, raises the blueprints to choose from
+        [Fact]
+        public void LevelsTwoAndThreeUnlockDeedsTradeRoutesConsumptionAndACaravanAndTheMetDeedIsRewarded()
+        {
+            var folder = Directory.CreateTempSubdirectory("rendania-progression-").FullName;
+            var (code, output) = HostRun.Start(folder, "click OptionsButton", "click SkipTutorial", "click ConfirmButton", "click OptionsClose",
+                "click NewGameButton", "click 1.86 0 0", "click ConfirmButton", "key Space", "goods.add ExpGood 180", "game.win", "click MenuButton",
+                "click 1.86 1.074 0", "click ConfirmButton", "key 4", "click ReputationRewardButton", "click BlueprintButton",
+                "click BuildingCategorySlot 3", "click BuildingSlot 2", "click 13.5 0 9.5", "key Escape", "wait 20", "click TradeRoutesPopupButton",
+                "click RoutesHideButton", "click ConsumptionPopupButton", "click HideButton", "click GameMenuButton", "click Goals", "click HideButton",
+                "click Close", "game.win", "click MenuButton", "click CapitalGoalsButton", "click CompleteButton", "wait 2", "click RewardsCloseButton",
+                "click QuitWorldButton");
+            var meta = JObject.Parse(File.ReadAllText(Path.Combine(folder, "MetaSave.save")));
+            Directory.Delete(folder, true);
+
+            Assert.True(code == 0, output);
+            Assert.Equal(3, (int)meta["level"]["level"]);
+            Assert.Equal(2, meta["embarkBonuses"]["caravans"].Count());
+            foreach (var (line, popup) in new[] { ("click TradeRoutesPopupButton", "TradeRoutesPopup"), ("click ConsumptionPopupButton", "ConsumptionPopup"),
+                ("click Goals", "GoalsPopup"), ("click CompleteButton", "MetaRewardsPopup") })
+                Assert.Contains("[POP] Show " + popup, output.Substring(output.IndexOf("> " + line)));
+            var deed = meta["goals"]["goals"].Single(g => (string)g["model"] == "FinishGames");
+            Assert.Equal((1, true, true), ((int)deed["amount"], (bool)deed["completed"], (bool)deed["rewarded"]));
+            Assert.Equal(1, (int)meta["perks"]["bonusReputationRewardsPicks"]);
+        }
     }
 }

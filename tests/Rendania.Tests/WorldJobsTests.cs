@@ -115,7 +115,14 @@ namespace Rendania.Tests
         public void CapitalUpgradeBoughtInItsPopupIsPaidAndUnlocksTheHome()
         {
             Meta.Economy.metaCurrencies["Coins"] = 5;
-            Play("click CapitalUpgradesPopupButton", "click CapitalUpgradeSlot", "click UnlockButton", "click CloseButton");
+            Play("click CapitalUpgradesPopupButton", "click CapitalUpgradeSlot", "click UnlockButton");
+            // beside the upgrades, the summary of the meta perks: a row a perk, the cornerstone rerolls of level 1's reward at +1
+            var rows = Find<WorldMap.UI.MetaPerksSummaryPanel>().GetComponentsInChildren<View.HUD.LabelValueSlot>()
+                .Select(r => string.Join(" ", r.GetComponentsInChildren<TMPro.TMP_Text>().Select(t => t.text))).ToList();
+            Assert.Equal(26, rows.Count);
+            Assert.Equal(("Blueprints to choose from +0", "Caravans to choose from +0"), (rows[0], rows[3]));
+            Assert.EndsWith("CornerstoneReroll< +1", rows[11]);
+            Play("click CloseButton");
             Assert.Contains("HomeUpgrade", Meta.Capital.unlockedUpgrades);
             Assert.Equal(2, Coins);
             Assert.True(Meta.Perks.homeEnbabled);

@@ -30,7 +30,7 @@ namespace Rendania.Host
             var race = Child(content, "RaceSlot").AddComponent<DailyPopupRaceSlot>();
             Set(race, "icon", race.gameObject.AddComponent<Image>());
             Set(daily, "racesSlots", new List<DailyPopupRaceSlot> { race });
-            Set(daily, "seasonsSlots", new List<LockedSeasonEffectSlot>());
+            Set(daily, "seasonsSlots", new List<LockedSeasonEffectSlot> { SeasonEffectSlot(content) });
             Set(daily, "embarkGoodsSlots", new List<GoodSlot> { EmbarkGoodSlot(content) });
             Set(daily, "embarkBonusesSlots", new List<EffectSlot>());
             Set(daily, "modifiersSlots", new List<EffectSlot>());

@@ -158,9 +158,18 @@ namespace Rendania.Host
             Set(effect, "amountText", Plate(effect.gameObject, "Amount"));
             effect.gameObject.SetActive(false);
             Set(fieldPanel, "fieldEffects", new List<EffectSlot> { effect });
-            Set(fieldPanel, "cycleEffects", new List<CycleEffectSlot>());
-            Set(fieldPanel, "goalsSlots", new List<StaticGoalSlot>());
-            Set(fieldPanel, "seasonsSlots", new List<LockedSeasonEffectSlot>());
+            // the cycle's effects, the cycle goals and the difficulty's seasonal effects, positive and negative
+            var cycleEffect = Ui(content, "CycleEffectSlot").AddComponent<CycleEffectSlot>();
+            Set(cycleEffect, "icon", Ui(cycleEffect.gameObject, "Icon").AddComponent<Image>());
+            Set(cycleEffect, "amountText", Plate(cycleEffect.gameObject, "Counter"));
+            cycleEffect.gameObject.SetActive(false);
+            Set(fieldPanel, "cycleEffects", new List<CycleEffectSlot> { cycleEffect });
+            var goal = Ui(content, "GoalSlot").AddComponent<StaticGoalSlot>();
+            Set(goal, "icon", Ui(goal.gameObject, "Icon").AddComponent<Image>());
+            Set(goal, "trigger", goal.gameObject.AddComponent<TooltipTrigger>());
+            goal.gameObject.SetActive(false);
+            Set(fieldPanel, "goalsSlots", new List<StaticGoalSlot> { goal });
+            Set(fieldPanel, "seasonsSlots", new List<LockedSeasonEffectSlot> { SeasonEffectSlot(content) });
 
             // the lower panel: the difficulty picker and the town's name
             var lower = Panel(root, "LowerPanel");
@@ -201,6 +210,20 @@ namespace Rendania.Host
             Set(slot, "rect", go.AddComponent<RectTransform>());
             Set(slot, "icon", Child(go, "Icon").AddComponent<Image>());
             Set(slot, "counter", Child(Child(go, "Counter"), "Text").AddComponent<TextMeshProUGUI>());
+            go.SetActive(false);
+            return slot;
+        }
+
+        // a seasonal effect to come, shown only as positive or negative, as the embark views list the difficulty's
+        static LockedSeasonEffectSlot SeasonEffectSlot(GameObject parent)
+        {
+            var go = Child(parent, "SeasonEffectSlot");
+            go.AddComponent<RectTransform>();
+            var slot = go.AddComponent<LockedSeasonEffectSlot>();
+            Set(slot, "frame", Child(go, "Frame").AddComponent<Image>());
+            Set(slot, "icon", Child(go, "Icon").AddComponent<Image>());
+            Set(slot, "positiveBG", Child(go, "PositiveBG"));
+            Set(slot, "negativeBG", Child(go, "NegativeBG"));
             go.SetActive(false);
             return slot;
         }

@@ -93,6 +93,20 @@ namespace Rendania.Host
             var preview = Ui<CapitalUpgradePreviewSlot>(content, "UpgradeSlot");
             Set(preview, "icon", Ui<Image>(preview.gameObject, "Icon"));
             Set(cycleEnd, "slots", new List<CapitalUpgradePreviewSlot> { preview });
+            // the seal contracts that the next map is generated with: a toggle a seal, locked until the world config's seal is won
+            var contracts = Ui<SealContractsPanel>(content, "SealContractsPanel");
+            var locked = Ui<RectTransform>(contracts.gameObject, "Locked").gameObject;
+            Set(contracts, "lockedContent", locked);
+            Set(contracts, "trigger", locked.AddComponent<SimpleTooltipRemoteTrigger>());
+            var contract = Ui<SealContractSlot>(contracts.gameObject, "SealContractSlot");
+            var toggle = Ui<ToggleButton>(contract.gameObject, "ContractToggle");
+            Set(toggle, "button", toggle.gameObject.AddComponent<Button>());
+            Set(toggle, "checkmark", Child(toggle.gameObject, "Checkmark"));
+            Set(contract, "toggle", toggle);
+            Set(contract, "icon", Ui<Image>(contract.gameObject, "Icon"));
+            Set(contract, "label", Text(contract.gameObject, "Label"));
+            Set(contract, "trigger", contract.gameObject.AddComponent<SimpleTooltipRemoteTrigger>());
+            Set(contracts, "slots", new List<SealContractSlot> { contract });
             var director = Child(hud, "CycleEndDirector");
             Set(director.AddComponent<CycleEndDirector>(), "playable", director.AddComponent<PlayableDirector>());
             var overlay = Child(hud, "OverlayCamera");

@@ -1,5 +1,6 @@
-// The start (host/): scene 3's second decision of a world event; scene 1's seal game: the seal's plagues, its panel (the
-// picked seal's kit: a slot a part, with its order's objectives and complete button) and its closing once completed.
+// The start (host/): scene 3's second and third decisions of a world event; scene 1's seal game: the seal's plagues, its
+// panel (the picked seal's kit: a slot a part, with its order's objectives and complete button) and its closing once
+// completed.
 using System.Collections.Generic;
 using Rendania.Buildings.UI.Seals;
 using Rendania.Controller.Buildings;
@@ -15,16 +16,21 @@ namespace Rendania.Host
 {
     public static partial class Program
     {
-        // ---- scene 3: the world event popup's second decision button, as many as the shipped event has options ----
+        // ---- scene 3: the world event popup's second and third decision buttons, as many as the shipped event has options ----
         static void WorldGamesMap(GameObject hud)
         {
             var popup = hud.GetComponentInChildren<WorldEventPopup>(true);
             var content = popup.transform.Find("Content");
-            var decision = Child(content.gameObject, "GameDecision").AddComponent<WorldEventDecisionButton>();
-            Set(decision, "button", UIButton(decision.gameObject, null));
-            Set(decision, "text", Text(decision.gameObject, "Text"));
-            Set(decision, "trigger", Child(decision.gameObject, "Tooltip").AddComponent<SimpleTooltipRemoteTrigger>());
-            Set(popup, "buttons", new List<WorldEventDecisionButton> { content.Find("Decision").GetComponent<WorldEventDecisionButton>(), decision });
+            var buttons = new List<WorldEventDecisionButton> { content.Find("Decision").GetComponent<WorldEventDecisionButton>() };
+            foreach (var name in new[] { "GameDecision", "GoalDecision" })
+            {
+                var decision = Child(content.gameObject, name).AddComponent<WorldEventDecisionButton>();
+                Set(decision, "button", UIButton(decision.gameObject, null));
+                Set(decision, "text", Text(decision.gameObject, "Text"));
+                Set(decision, "trigger", Child(decision.gameObject, "Tooltip").AddComponent<SimpleTooltipRemoteTrigger>());
+                buttons.Add(decision);
+            }
+            Set(popup, "buttons", buttons);
         }
 
         // ---- scene 1: the seal game ----

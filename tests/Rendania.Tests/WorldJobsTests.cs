@@ -1,14 +1,17 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using System.Reflection;
 using Cysharp.Threading.Tasks;
 using Rendania.Controller;
 using Rendania.Model;
 using Rendania.Services;
 using Rendania.Tools.Runtime;
 using Rendania.Tutorial.Model;
+using Rendania.View.HUD;
 using Rendania.WorldMap;
 using Rendania.WorldMap.Controllers;
+using Rendania.WorldMap.UI.FieldPanel;
 using UniRx;
 using UnityEngine;
 using Xunit;
@@ -87,7 +90,7 @@ namespace Rendania.Tests
         }
 
         [Fact]
-        public void SealedFieldIsPickedForItsGameOnlyWithTheSealsFragments()
+        public void SealedFieldIsPickedForItsGameOnlyWithTheSealsFragmentsAndItsPanelTellsTheSealsBonusYear()
         {
             var seal = World.State.seals.Values.First();
             var field = Constants.CubicDirections.Select(d => seal.field + d).First(f => World.Map.InBounds(f) && World.Map.IsPlayable(f));
@@ -100,6 +103,14 @@ namespace Rendania.Tests
             Cycle.sealFragments = 2;
             blackboard.OnFieldClicked.OnNext(field);
             Assert.Equal(field, Assert.Single(picked).CubicPos);
+            // the field panel's seal tooltip tells the seal's bonus year a cycle, which no seal won yet gives
+            Assert.Equal("Seal1", seal.model);
+            Play("wait 0.5");
+            const BindingFlags flags = BindingFlags.Instance | BindingFlags.NonPublic;
+            var trigger = typeof(SummaryPanel).GetField("sealTooltipTrigger", flags).GetValue(UnityEngine.Object.FindObjectOfType<SummaryPanel>());
+            var desc = (Func<string>)typeof(SimpleTooltipRemoteTrigger).GetField("descSource", flags).GetValue(trigger);
+            Assert.EndsWith(" +1 years in every cycle.", desc());
+            Play("click CancelButton", "wait 1");
         }
 
         [Fact]

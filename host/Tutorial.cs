@@ -93,7 +93,8 @@ namespace Rendania.Host
             var preview = Ui<CapitalUpgradePreviewSlot>(content, "UpgradeSlot");
             Set(preview, "icon", Ui<Image>(preview.gameObject, "Icon"));
             Set(cycleEnd, "slots", new List<CapitalUpgradePreviewSlot> { preview });
-            // the seal contracts that the next map is generated with: a toggle a seal, locked until the world config's seal is won
+            // the seal contracts that the next map is generated with: a toggle a seal, locked until the world config's
+            // seal is won
             var contracts = Ui<SealContractsPanel>(content, "SealContractsPanel");
             var locked = Ui<RectTransform>(contracts.gameObject, "Locked").gameObject;
             Set(contracts, "lockedContent", locked);

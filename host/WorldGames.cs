@@ -16,7 +16,7 @@ namespace Rendania.Host
 {
     public static partial class Program
     {
-        // ---- scene 3: the world event popup's second and third decision buttons, as many as the shipped event has options ----
+        // ---- scene 3: the world event popup's second and third decision buttons, as many as the event has options ----
         static void WorldGamesMap(GameObject hud)
         {
             var popup = hud.GetComponentInChildren<WorldEventPopup>(true);

@@ -32,7 +32,7 @@ namespace Rendania.Host
             Set(daily, "racesSlots", new List<DailyPopupRaceSlot> { race });
             Set(daily, "seasonsSlots", new List<LockedSeasonEffectSlot>());
             Set(daily, "embarkGoodsSlots", new List<GoodSlot> { EmbarkGoodSlot(content) });
-            Set(daily, "embarkBonusesSlots", new List<EffectSlot>());
+            Set(daily, "embarkBonusesSlots", new List<EffectSlot> { EmbarkEffectSlot(content, "EmbarkBonusSlot") });
             Set(daily, "modifiersSlots", new List<EffectSlot>());
             Set(daily, "metaCurrenciesSlots", new List<MetaCurrencySlot>());
 
@@ -131,7 +131,16 @@ namespace Rendania.Host
             Set(custom, "goodsPanel", goods);
             var bonuses = Child(content, "EmbarkEffects").AddComponent<CustomGameEmbarkEffectsPanel>();
             Set(bonuses, "layout", bonuses.gameObject.AddComponent<Rendania.View.GridLayout>());
-            Set(bonuses, "slots", new List<CustomGameEmbarkEffectSlot>());
+            var bonusObject = Child(bonuses.gameObject, "CustomEmbarkEffectSlot");
+            bonusObject.AddComponent<RectTransform>();
+            var bonus = bonusObject.AddComponent<CustomGameEmbarkEffectSlot>();
+            Set(bonus, "button", bonus.gameObject.AddComponent<Button>());
+            Set(bonus, "slot", EmbarkEffectSlot(bonus.gameObject, "Effect"));
+            var highlight = Child(bonus.gameObject, "Highlight").AddComponent<UIHighlight>();
+            Set(highlight, "image", highlight.gameObject.AddComponent<Image>());
+            Set(bonus, "highlight", highlight);
+            bonus.gameObject.SetActive(false);
+            Set(bonuses, "slots", new List<CustomGameEmbarkEffectSlot> { bonus });
             Set(custom, "effectsPanel", bonuses);
         }
 

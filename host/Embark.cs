@@ -76,8 +76,29 @@ namespace Rendania.Host
             Set(pickScreen, "basePointsCounter", Text(content, "PointsLeft"));
             Set(pickScreen, "bonusPointsCounter", Text(content, "BonusPointsLeft"));
             Set(pickScreen, "basePointsTooltipTrigger", Trigger<TooltipTrigger>(content, "PointsTooltip"));
-            foreach (var list in new[] { "rewardOfferSlots", "rewardPickedSlots" }) Set(pickScreen, list, new List<Rendania.View.Menu.Pick.RewardPickSlot>());
-            foreach (var list in new[] { "goodsOfferSlots", "goodsPickedSlots" }) Set(pickScreen, list, new List<GoodPickSlot>());
+            // each list a template, hidden until a pick shows it: an effect's icon, cost and amount, a good's slot and cost
+            var places = new Dictionary<string, GameObject> { ["Offer"] = Ui(content, "Offer"), ["Picked"] = Ui(content, "Picked") };
+            foreach (var (list, place, name) in new[] { ("rewardOfferSlots", "Offer", "RewardOfferSlot"), ("rewardPickedSlots", "Picked", "RewardPickedSlot") })
+            {
+                var slot = Ui(places[place], name).AddComponent<Rendania.View.Menu.Pick.RewardPickSlot>();
+                Set(slot, "button", slot.gameObject.AddComponent<ButtonAdv>());
+                Set(slot, "icon", Ui(slot.gameObject, "Icon").AddComponent<Image>());
+                Set(slot, "costText", Text(Ui(slot.gameObject, "CostBadge"), "Text"));
+                var counter = Ui(slot.gameObject, "Counter");
+                Set(slot, "textParent", counter.GetComponent<RectTransform>());
+                Set(slot, "amountText", Text(counter, "Text"));
+                slot.gameObject.SetActive(false);
+                Set(pickScreen, list, new List<Rendania.View.Menu.Pick.RewardPickSlot> { slot });
+            }
+            foreach (var (list, place, name) in new[] { ("goodsOfferSlots", "Offer", "GoodOfferSlot"), ("goodsPickedSlots", "Picked", "GoodPickedSlot") })
+            {
+                var slot = Ui(places[place], name).AddComponent<GoodPickSlot>();
+                Set(slot, "button", slot.gameObject.AddComponent<ButtonAdv>());
+                Set(slot, "goodSlot", EmbarkGoodSlot(slot.gameObject));
+                Set(slot, "costText", Text(Ui(slot.gameObject, "CostBadge"), "Text"));
+                slot.gameObject.SetActive(false);
+                Set(pickScreen, list, new List<GoodPickSlot> { slot });
+            }
 
             // the field panel: the summary of the field and the caravans to pick from
             var fieldPanelObject = Panel(root, "WorldFieldPanel");
@@ -191,6 +212,24 @@ namespace Rendania.Host
             Set(screen, "biomePanel", biomePanel);
             Set(screen, "toShow", shown.ToArray());
             root.SetActive(true);
+        }
+
+        // an effect with its icon, frame and amount, as the embark views list a bonus, hidden until one is shown
+        static EffectSlot EmbarkEffectSlot(GameObject parent, string name)
+        {
+            var go = Child(parent, name);
+            go.AddComponent<RectTransform>();
+            var slot = go.AddComponent<EffectSlot>();
+            Set(slot, "icon", Child(go, "Icon").AddComponent<Image>());
+            Set(slot, "frame", Child(go, "Frame").AddComponent<Image>());
+            var plate = Child(go, "Amount").AddComponent<TextPlate>();
+            var text = Child(plate.gameObject, "Text");
+            text.AddComponent<RectTransform>();
+            Set(plate, "textMesh", text.AddComponent<TextMeshProUGUI>());
+            Set(plate, "toResize", plate.gameObject.AddComponent<RectTransform>());
+            Set(slot, "amountText", plate);
+            go.SetActive(false);
+            return slot;
         }
 
         // a good with its amount, as the embark views list a caravan's goods

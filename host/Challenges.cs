@@ -1,4 +1,5 @@
-// The start (host/): the daily challenge and custom game objects of scene 3, the world map.
+// The start (host/): the daily challenge and custom game objects of scene 3, the world map (the custom game with its
+// layouts and seasonal effects popups).
 using System.Collections.Generic;
 using Rendania.View;
 using Rendania.View.HUD;
@@ -100,8 +101,50 @@ namespace Rendania.Host
             Set(effects, "lowerText", Child(effects.gameObject, "Label").AddComponent<TextMeshProUGUI>());
             Set(effects, "randomContent", Child(effects.gameObject, "Random"));
             Set(effects, "manualContent", Child(effects.gameObject, "Manual"));
-            Set(effects, "slots", new List<CustomGameSeasonalEffectsSlot>());
+            var picked = Child(effects.gameObject, "CustomSeasonalEffectSlot").AddComponent<CustomGameSeasonalEffectsSlot>();
+            Set(picked, "button", picked.gameObject.AddComponent<Button>());
+            Set(picked, "slot", SeasonalEffectSlot(picked.gameObject));
+            picked.gameObject.SetActive(false);
+            Set(effects, "slots", new List<CustomGameSeasonalEffectsSlot> { picked });
             Set(custom, "seasonalEffectsPanel", effects);
+
+            // the seasonal effects to pick from: the search bar, the picks counter, a slot each (its name and effect)
+            var pick = Popup<SeasonalEffectsPickPopup>(hud, out var pickContent);
+            Set(pick, "hideButton", Child(pickContent, "SeasonalEffectsHideButton").AddComponent<Button>());
+            Set(pick, "confirmButton", Child(pickContent, "SeasonalEffectsConfirm").AddComponent<Button>());
+            var effectsSearch = Child(pickContent, "SearchBar").AddComponent<SeasonalEffectsSearchBar>();
+            Set(effectsSearch, "inputField", Child(effectsSearch.gameObject, "SeasonalEffectsQuery").AddComponent<TMP_InputField>());
+            Set(effectsSearch, "clearButton", Child(effectsSearch.gameObject, "SeasonalEffectsClear").AddComponent<Button>());
+            Set(pick, "searchBar", effectsSearch);
+            Set(pick, "picksText", Child(pickContent, "PicksText").AddComponent<TextMeshProUGUI>());
+            Set(pick, "layout", Child(pickContent, "Slots").AddComponent<Rendania.View.GridLayout>());
+            var option = Child(pickContent, "SeasonalEffectPickSlot");
+            option.AddComponent<RectTransform>();
+            var optionSlot = option.AddComponent<SeasonalEffectsPickSlot>();
+            Set(optionSlot, "nameText", Child(option, "Name").AddComponent<TextMeshProUGUI>());
+            Set(optionSlot, "button", option.AddComponent<Button>());
+            var optionHighlight = Child(option, "Highlight").AddComponent<UIHighlight>();
+            Set(optionHighlight, "image", optionHighlight.gameObject.AddComponent<Image>());
+            Set(optionSlot, "highlight", optionHighlight);
+            Set(optionSlot, "slot", SeasonalEffectSlot(option));
+            option.SetActive(false);
+            Set(pick, "slots", new List<SeasonalEffectsPickSlot> { optionSlot });
+            Set(custom, "seasonalEffectsPickPopup", pick);
+
+            // the saved layouts, a slot each: its name, date and the button that saves or loads it
+            var layouts = Popup<CustomGameLayoutsPopup>(hud, out var layoutsContent);
+            Set(layouts, "closeButton", Child(layoutsContent, "LayoutsCloseButton").AddComponent<Button>());
+            Set(layouts, "header", Child(layoutsContent, "Header").AddComponent<TextMeshProUGUI>());
+            var layout = Child(layoutsContent, "CustomLayoutSlot").AddComponent<CustomGameLayoutSlot>();
+            var layoutButton = Child(layout.gameObject, "LayoutButton");
+            Set(layout, "button", layoutButton.AddComponent<Button>());
+            Set(layout, "buttonText", Child(layoutButton, "Text").AddComponent<TextMeshProUGUI>());
+            Set(layout, "dateText", Child(layout.gameObject, "Date").AddComponent<TextMeshProUGUI>());
+            var layoutName = Child(layout.gameObject, "LayoutName");
+            Set(layout, "nameInput", layoutName.AddComponent<TMP_InputField>());
+            Set(layout, "inputPlaceholder", Child(layoutName, "Placeholder").AddComponent<TextMeshProUGUI>());
+            Set(layouts, "slots", new List<CustomGameLayoutSlot> { layout });
+            Set(custom, "layoutsPopup", layouts);
 
             var blight = Child(content, "Blight");
             blight.AddComponent<RectTransform>();
@@ -127,7 +170,16 @@ namespace Rendania.Host
 
             var goods = Child(content, "EmbarkGoods").AddComponent<CustomGameEmbarkGoodsPanel>();
             Set(goods, "layout", goods.gameObject.AddComponent<Rendania.View.GridLayout>());
-            Set(goods, "slots", new List<CustomGameEmbarkGoodSlot>());
+            var goodObject = Child(goods.gameObject, "CustomEmbarkGoodSlot");
+            goodObject.AddComponent<RectTransform>();
+            var good = goodObject.AddComponent<CustomGameEmbarkGoodSlot>();
+            Set(good, "input", Child(goodObject, "EmbarkGoodAmount").AddComponent<TMP_InputField>());
+            Set(good, "plusButton", Child(goodObject, "EmbarkGoodPlusButton").AddComponent<Button>());
+            Set(good, "minusButton", Child(goodObject, "EmbarkGoodMinusButton").AddComponent<Button>());
+            Set(good, "tooltipTrigger", goodObject.AddComponent<TooltipTrigger>());
+            Set(good, "icon", Child(goodObject, "Icon").AddComponent<Image>());
+            goodObject.SetActive(false);
+            Set(goods, "slots", new List<CustomGameEmbarkGoodSlot> { good });
             Set(custom, "goodsPanel", goods);
             var bonuses = Child(content, "EmbarkEffects").AddComponent<CustomGameEmbarkEffectsPanel>();
             Set(bonuses, "layout", bonuses.gameObject.AddComponent<Rendania.View.GridLayout>());
@@ -142,6 +194,16 @@ namespace Rendania.Host
             bonus.gameObject.SetActive(false);
             Set(bonuses, "slots", new List<CustomGameEmbarkEffectSlot> { bonus });
             Set(custom, "effectsPanel", bonuses);
+        }
+
+        // a seasonal effect's icon and frame, with its tooltip trigger
+        static StaticSeasonalEffectsSlot SeasonalEffectSlot(GameObject parent)
+        {
+            var slot = Child(parent, "SeasonalEffect").AddComponent<StaticSeasonalEffectsSlot>();
+            Set(slot, "icon", Child(slot.gameObject, "Icon").AddComponent<Image>());
+            Set(slot, "frame", Child(slot.gameObject, "Frame").AddComponent<Image>());
+            Set(slot, "tooltipTrigger", slot.gameObject.AddComponent<TooltipTrigger>());
+            return slot;
         }
 
         // a slider over a config's options, with its label and the marker that each option gets

@@ -155,7 +155,7 @@ namespace Rendania.Host
             Set(race, "highlight", Highlight(Ui(race.gameObject, "Highlight")));
             Set(caravan, "raceSlots", new List<RaceSlot> { race });
             Set(caravan, "goodsSlots", new List<GoodSlot> { EmbarkGoodSlot(caravan.gameObject) });
-            Set(caravan, "effectsSlots", new List<EffectSlot>());
+            Set(caravan, "effectsSlots", new List<EffectSlot> { EmbarkEffectSlot(caravan.gameObject, "CaravanEffectSlot") });
             Set(caravans, "slots", new List<CaravanPickSlot> { caravan });
             var locked = Ui(caravansObject, "CaravanLockedSlot").AddComponent<CaravanLockedSlot>();
             Set(locked, "button", locked.gameObject.AddComponent<Button>());
@@ -222,12 +222,7 @@ namespace Rendania.Host
             var slot = go.AddComponent<EffectSlot>();
             Set(slot, "icon", Child(go, "Icon").AddComponent<Image>());
             Set(slot, "frame", Child(go, "Frame").AddComponent<Image>());
-            var plate = Child(go, "Amount").AddComponent<TextPlate>();
-            var text = Child(plate.gameObject, "Text");
-            text.AddComponent<RectTransform>();
-            Set(plate, "textMesh", text.AddComponent<TextMeshProUGUI>());
-            Set(plate, "toResize", plate.gameObject.AddComponent<RectTransform>());
-            Set(slot, "amountText", plate);
+            Set(slot, "amountText", Plate(go, "Amount"));
             go.SetActive(false);
             return slot;
         }

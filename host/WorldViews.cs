@@ -1,4 +1,4 @@
-// The start (host/): the world map's views for its events, seals, capital and home (scene 3), and the capital refund's
+// The start (host/): the world map's views for its events, seals, capital, home and modifier rewards (scene 3), and the capital refund's
 // notice (scene 0).
 using System.Collections.Generic;
 using Rendania.View;
@@ -49,6 +49,28 @@ namespace Rendania.Host
 
             CapitalUpgrades(hud);
             Home(hud);
+            ModifierRewards(hud);
+        }
+
+        // the rewards of games won beside a negative modifier: the HUD button while one waits, and the popup that offers
+        // the world config's rewards, one slot each (its effect, name and pick button)
+        static void ModifierRewards(GameObject hud)
+        {
+            var buttonObject = Child(hud, "ModifiersRewards");
+            buttonObject.AddComponent<RectTransform>();
+            Set(buttonObject.AddComponent<ModifiersRewardsPopupButton>(), "button", UIButton(buttonObject, "ModifiersRewardsPopupButton"));
+            var pick = Popup<CycleEffectsPickPopup>(hud, out var content);
+            Set(pick, "closeButton", UIButton(content, "ModifierRewardsHideButton"));
+            var slot = Child(content, "ModifierRewardSlot").AddComponent<CycleEffectsPickSlot>();
+            var effect = Child(slot.gameObject, "Effect").AddComponent<CycleEffectSlot>();
+            Set(effect, "icon", Child(effect.gameObject, "Icon").AddComponent<Image>());
+            Set(effect, "amountText", Plate(effect.gameObject, "Amount"));
+            Set(slot, "effectSlot", effect);
+            Set(slot, "button", UIButton(slot.gameObject, "ModifierRewardButton"));
+            Set(slot, "nameText", Text(slot.gameObject, "Name"));
+            Set(slot, "particle", Child(slot.gameObject, "Particle").AddComponent<ParticleSystem>());
+            Set(pick, "slots", new List<CycleEffectsPickSlot> { slot });
+            Set(Child(hud, "ModifiersRewardsPopup").AddComponent<ModifiersRewardsPopup>(), "popup", pick);
         }
 
         // the capital's upgrades: the HUD button, the popup with a structure's column of upgrade slots and the preview

@@ -1,5 +1,6 @@
 using System;
 using System.IO;
+using System.Linq;
 using Newtonsoft.Json.Linq;
 using Rendania.Controller;
 using Rendania.WorldMap.UI;
@@ -13,7 +14,9 @@ namespace Rendania.Tests
     /// A returning player (the tutorial games behind, as GameFixture leaves them) embarks on the daily challenge, then on a
     /// custom game, from the world map. Embarking loads the game (scene 1), which saves the conditions it starts with; a
     /// daily game that can't start (on a day of the Sealed biome: no seal on its map yet) shows the error popup, whose menu
-    /// button leads to the menu, where quitting saves them. The custom game then starts from the world map, not that game.
+    /// button leads to the menu, where quitting saves them. The custom game then starts from the world map, not that game,
+    /// with a seasonal effect, an embark good raised and an embark effect picked, saved as the first layout, the effect
+    /// then unpicked and the layout loaded back.
     /// </summary>
     public class ChallengeRuns : IDisposable
     {
@@ -33,7 +36,10 @@ namespace Rendania.Tests
             DailyConditions = state["gameConditions"];
             state["gameplay"]["hasActiveGame"] = false;
             File.WriteAllText(meta, state.ToString());
-            Custom = HostRun.Start(Folder, "click LoadGameButton", "click CustomGamePopupButton", "click RaceToggle", "click CustomEmbarkButton");
+            Custom = HostRun.Start(Folder, "click LoadGameButton", "click CustomGamePopupButton", "click RaceToggle", "click EmbarkGoodPlusButton",
+                "click CustomEmbarkEffectSlot", "click RandomEffectsToggle", "click PickEffectsButton", "click SeasonalEffectPickSlot",
+                "click SeasonalEffectsConfirm", "click CustomSaveButton", "click LayoutButton", "click CustomEmbarkEffectSlot", "click CustomLoadButton",
+                "click LayoutButton", "click CustomEmbarkButton");
             CustomConditions = JObject.Parse(File.ReadAllText(meta))["gameConditions"];
         }
 
@@ -61,6 +67,20 @@ namespace Rendania.Tests
             Assert.True((bool)runs.CustomConditions["isCustomGame"], runs.Custom.output);
             Assert.Equal("Human", (string)runs.CustomConditions["races"][0]);
             Assert.Equal(20, (int)runs.CustomConditions["reputationToWin"]);
+        }
+
+        [Fact]
+        public void ACustomGamesPicksAreSavedInALayoutLoadedBackAndEmbarkedWith()
+        {
+            Assert.Contains("Show SeasonalEffectsPickPopup", runs.Custom.output);
+            var layout = JObject.Parse(File.ReadAllText(Path.Combine(runs.Folder, "CustomGamesLayout.save")))["layouts"][0];
+            Assert.Equal("0", (string)layout["name"]);
+            foreach (var picks in new[] { layout, runs.CustomConditions })
+            {
+                Assert.Equal(new[] { "DrizzleRoadSpeed" }, picks["seasonalEffects"].Select(e => (string)e["name"]));
+                Assert.Equal(new[] { ("Wood", 21) }, picks["embarkGoods"].Select(g => ((string)g["name"], (int)g["amount"])));
+                Assert.Equal(new[] { "Speed" }, picks["embarkEffects"].Values<string>());
+            }
         }
     }
 

@@ -18,7 +18,7 @@ namespace Rendania.Tests
         protected RegularGameRun(string[] options, params string[] lines)
         {
             Run = HostRun.Start(Folder, options.Concat(new[] { "click SkipTutorial", "click ConfirmButton", "click OptionsClose",
-                "click NewGameButton", "click 1.86 0 0", "click ConfirmButton", "key Space" }).Concat(lines).Append("game.save").ToArray());
+                "click NewGameButton", "click 1.86 0 0", "click ConfirmButton", "click ConfirmButton", "key Space" }).Concat(lines).Append("game.save").ToArray());
             Saved = JObject.Parse(File.ReadAllText(Path.Combine(Folder, "Save.save")));
             var backup = Path.Combine(Folder, "Save_Backup.save");
             Backup = File.Exists(backup) ? JObject.Parse(File.ReadAllText(backup)) : null;

@@ -21,7 +21,7 @@ namespace Rendania.Tests
             File.WriteAllText(Path.Combine(Folder, "Save.save"), "{}");
             Damaged = HostRun.Start(Folder, "key NumpadEnter", "click LoadGameButton", "click MenuButton", "wait 1",
                 "click OptionsButton", "click SkipTutorial", "click ConfirmButton", "click OptionsClose", "click NewGameButton", "click ConfirmButton",
-                "click 1.86 0 0", "click ConfirmButton", "key 4", "debug.modes.io-exception true", "wait 101", "click NewGameButton", "click MenuButton").output;
+                "click 1.86 0 0", "click ConfirmButton", "click ConfirmButton", "key 4", "debug.modes.io-exception true", "wait 101", "click NewGameButton", "click MenuButton").output;
         }
 
         public void Dispose() => Directory.Delete(Folder, true);

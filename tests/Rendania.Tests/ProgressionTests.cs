@@ -18,9 +18,9 @@ namespace Rendania.Tests
         {
             var folder = Directory.CreateTempSubdirectory("rendania-progression-").FullName;
             var (code, output) = HostRun.Start(folder, "click OptionsButton", "click SkipTutorial", "click ConfirmButton", "click OptionsClose",
-                "click NewGameButton", "click 1.86 0 0", "click ConfirmButton", "key Space", "wait 1", "game.win", "click MenuButton",
+                "click NewGameButton", "click 1.86 0 0", "click ConfirmButton", "click ConfirmButton", "key Space", "wait 1", "game.win", "click MenuButton",
                 "click CapitalUpgradesPopupButton", "click CapitalUpgradeSlot", "click UnlockButton", "click CloseButton",
-                "click 1.86 1.074 0", "click ConfirmButton", "key Space", "click BuildingCategorySlot 3", "click BuildingSlot 2",
+                "click 1.86 1.074 0", "click ConfirmButton", "click ConfirmButton", "key Space", "click BuildingCategorySlot 3", "click BuildingSlot 2",
                 "click 8.5 0 13.5", "key Escape", "wait 40", "effects.AddEffect Reputation", "wait 86", "click AltarIndicator",
                 "click VillagersCheckbox", "click AltarPickButton", "wait 60", "goods.add CoinsGood 7", "game.loose", "click MenuButton",
                 "click QuitWorldButton");

@@ -41,7 +41,7 @@ namespace Rendania.Tests
             var dir = Path.Combine(folder, copy);
             Directory.CreateDirectory(dir);
             foreach (var file in Directory.GetFiles(folder)) File.Copy(file, Path.Combine(dir, Path.GetFileName(file)));
-            var run = HostRun.Start(dir, new[] { "click LoadGameButton", "click 1.86 0 0", "click ConfirmButton", "key Space", "wait 1" }.Concat(lines).ToArray());
+            var run = HostRun.Start(dir, new[] { "click LoadGameButton", "click 1.86 0 0", "click ConfirmButton", "click ConfirmButton", "key Space", "wait 1" }.Concat(lines).ToArray());
             return (run, JObject.Parse(File.ReadAllText(Path.Combine(dir, save))));
         }
 
@@ -127,7 +127,7 @@ namespace Rendania.Tests
             meta = JSON.ToJson(Meta.MetaStateService.State);
             var picked = World.Map.FieldsMap.Values.First(f => f.Biome == World.Settings.defaultBiome && World.Map.CanBePicked(f));
             picked.name = "PickedField";
-            Play("click PickedField", "click ConfirmButton", "key Space");
+            Play("click PickedField", "click ConfirmButton", "click ConfirmButton", "key Space");
         }
 
         public void Dispose()

@@ -96,7 +96,7 @@ namespace Rendania.Tests
                 var map = World.Map;
                 var field = map.FieldsMap.Values.First(f => f.Biome == World.Settings.defaultBiome && map.CanBePicked(f));
                 field.name = "PickedField";
-                Play("click PickedField", "click ConfirmButton");
+                Play("click PickedField", "click ConfirmButton", "click ConfirmButton");
                 var services = GameController.Instance.GameServices;
                 Assert.True(services.Loaded);
                 Assert.Equal((field.CubicPos, "Default", false), (services.StateService.Conditions.worldMapField, services.BiomeService.CurrentBiome.Name, services.StateService.Conditions.isTutorial));

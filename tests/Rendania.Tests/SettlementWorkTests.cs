@@ -20,7 +20,7 @@ namespace Rendania.Tests
         public SettlementWorkRun()
         {
             Run = HostRun.Start(Folder, "click OptionsButton", "click SkipTutorial", "click ConfirmButton", "click OptionsClose",
-                "click NewGameButton", "click 1.86 0 0", "click ConfirmButton", "key 4", "key Minus", "key Equals",
+                "click NewGameButton", "click 1.86 0 0", "click ConfirmButton", "click ConfirmButton", "key 4", "key Minus", "key Equals",
                 "click BuildingCategorySlot 1", "click BuildingSlot 2", "click 8.5 0 13.5", "wait 20",
                 "goods.removeAllGoods", "goods.add Berries 20",
                 "click 9 0 14", "click BuildingWorkerSlot", "click RacesMenuSlot", "wait 20",

@@ -48,7 +48,7 @@ namespace Rendania.Tests
             // the poll's result asked for; it arrives while the host waits
             ann.Hear("Join the town", 2);
             Thread.Sleep(1000);
-            foreach (var line in new[] { "wait 1", "click ConfirmButton", "key Space", "wait 1", "twitch.chatmsg ann !town", "wait 1",
+            foreach (var line in new[] { "wait 1", "click ConfirmButton", "click ConfirmButton", "key Space", "wait 1", "twitch.chatmsg ann !town", "wait 1",
                          "twitch.chatmsg ann !rest", "game.save", "twitch.chatmsg ann !leave", "wait 1" })
                 yield return line;
             ann.Hear("no longer act for the town", 1);

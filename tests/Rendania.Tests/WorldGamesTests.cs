@@ -21,14 +21,14 @@ namespace Rendania.Tests
 
         public WorldGamesRuns()
         {
-            Seal = HostRun.Start(folders[0], Returning.Concat(new[] { "click WorldEvent(Clone)", "click Decision", "click 0 -3.22 0", "click ConfirmButton",
+            Seal = HostRun.Start(folders[0], Returning.Concat(new[] { "click WorldEvent(Clone)", "click Decision", "click 0 -3.22 0", "click ConfirmButton", "click ConfirmButton",
                 "game.win", "debug.modes.natural-resources true", "click 17.5 0 11.5", "click 19.5 0 11.5", "click CompleteButton", "wait 5",
                 "click MenuButton" }).ToArray());
             Event = HostRun.Start(folders[1], Returning.Concat(new[] { "click WorldEvent(Clone)", "click GameDecision", "click CancelButton", "wait 1",
-                "click WorldEvent(Clone)", "click GameDecision", "click ConfirmButton", "game.win", "click MenuButton", "wait 1.1", "click CancelButton",
+                "click WorldEvent(Clone)", "click GameDecision", "click ConfirmButton", "click ConfirmButton", "game.win", "click MenuButton", "wait 1.1", "click CancelButton",
                 "click QuitWorldButton" }).ToArray());
             File.WriteAllText(Path.Combine(folders[2], "Profiles.save"), "[{}, {\"id\": \"iron\", \"name\": \"#1\", \"lastPickTime\": 1, \"isIronman\": true, \"isIronmanActive\": true, \"ironmanWorldSeed\": 5}]");
-            Ironman = HostRun.Start(folders[2], "click NewGameButton", "click AcceptContractButton", "wait 3", "click 1.86 1.074 0", "click ConfirmButton",
+            Ironman = HostRun.Start(folders[2], "click NewGameButton", "click AcceptContractButton", "wait 3", "click 1.86 1.074 0", "click ConfirmButton", "click ConfirmButton",
                 "click GameMenuButton", "click Abandon", "click ConfirmButton", "click MenuButton", "click ResultMenuButton", "click QuitAppButton");
         }
 

@@ -1,6 +1,7 @@
 // The start (host/): the objects of scene 3 that a returning player's embark goes through: the pointer that clicks
-// world fields, and the embark screen (its buildings pick screen with the confirm button, the field panel with the
-// caravans and the summary, the difficulty picker, the town name, the cancel button).
+// world fields, and the embark screen (its buildings pick screen with the embark bonuses offered and picked and the
+// confirm button, the field panel with the caravans and the summary, the difficulty picker, the town name, the cancel
+// button).
 using System.Collections.Generic;
 using Rendania.View;
 using Rendania.View.HUD;

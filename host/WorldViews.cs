@@ -1,5 +1,5 @@
-// The start (host/): the world map's views for its events, seals, capital, home and modifier rewards (scene 3), and the capital refund's
-// notice (scene 0).
+// The start (host/): the world map's views for its events, seals, capital, home and modifier rewards (scene 3), and the
+// capital refund's notice (scene 0).
 using System.Collections.Generic;
 using Rendania.View;
 using Rendania.View.HUD;

@@ -74,9 +74,10 @@ namespace Rendania.Tests
             var effects = conditions["embarkEffects"].Values<string>().ToList();
             Assert.Equal("Speed", effects[0]);
             Assert.Single(effects.Skip(1), e => e == "RoadSpeed" || e == "HubEffect");
-            var goods = conditions["embarkGoods"].Select(g => (string)g["name"]).ToList();
-            Assert.Single(goods, g => g == "Grain" || g == "Herbs");
-            Assert.DoesNotContain("Planks", goods);
+            // the caravan's goods (its bonus: herbs or planks, from its table), without the good that was put back
+            var goods = conditions["embarkGoods"].Select(g => ((string)g["name"], (int)g["amount"])).ToList();
+            Assert.Equal(3, goods.Count);
+            Assert.Single(goods.Except(new[] { ("Wood", 20), ("Berries", 20) }), g => g == ("Herbs", 10) || g == ("Planks", 5));
             var game = runs.Read("Save.save")["effects"];
             Assert.Contains("Speed", game["perks"].Select(p => ((JProperty)p).Name));
             Assert.Equal(1.1, (double)game["globalSpeedFactor"], 3);

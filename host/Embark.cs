@@ -1,6 +1,7 @@
 // The start (host/): the objects of scene 3 that a returning player's embark goes through: the pointer that clicks
-// world fields, and the embark screen (its buildings pick screen with the confirm button, the field panel with the
-// caravans and the summary, the difficulty picker, the town name, the cancel button).
+// world fields, and the embark screen (its buildings pick screen with the embark bonuses offered and picked and the
+// confirm button, the field panel with the caravans and the summary, the difficulty picker, the town name, the cancel
+// button).
 using System.Collections.Generic;
 using Rendania.View;
 using Rendania.View.HUD;
@@ -76,8 +77,29 @@ namespace Rendania.Host
             Set(pickScreen, "basePointsCounter", Text(content, "PointsLeft"));
             Set(pickScreen, "bonusPointsCounter", Text(content, "BonusPointsLeft"));
             Set(pickScreen, "basePointsTooltipTrigger", Trigger<TooltipTrigger>(content, "PointsTooltip"));
-            foreach (var list in new[] { "rewardOfferSlots", "rewardPickedSlots" }) Set(pickScreen, list, new List<Rendania.View.Menu.Pick.RewardPickSlot>());
-            foreach (var list in new[] { "goodsOfferSlots", "goodsPickedSlots" }) Set(pickScreen, list, new List<GoodPickSlot>());
+            // each list a template, hidden until a pick shows it: an effect's icon, cost and amount, a good's slot and cost
+            var places = new Dictionary<string, GameObject> { ["Offer"] = Ui(content, "Offer"), ["Picked"] = Ui(content, "Picked") };
+            foreach (var (list, place, name) in new[] { ("rewardOfferSlots", "Offer", "RewardOfferSlot"), ("rewardPickedSlots", "Picked", "RewardPickedSlot") })
+            {
+                var slot = Ui(places[place], name).AddComponent<Rendania.View.Menu.Pick.RewardPickSlot>();
+                Set(slot, "button", slot.gameObject.AddComponent<ButtonAdv>());
+                Set(slot, "icon", Ui(slot.gameObject, "Icon").AddComponent<Image>());
+                Set(slot, "costText", Text(Ui(slot.gameObject, "CostBadge"), "Text"));
+                var counter = Ui(slot.gameObject, "Counter");
+                Set(slot, "textParent", counter.GetComponent<RectTransform>());
+                Set(slot, "amountText", Text(counter, "Text"));
+                slot.gameObject.SetActive(false);
+                Set(pickScreen, list, new List<Rendania.View.Menu.Pick.RewardPickSlot> { slot });
+            }
+            foreach (var (list, place, name) in new[] { ("goodsOfferSlots", "Offer", "GoodOfferSlot"), ("goodsPickedSlots", "Picked", "GoodPickedSlot") })
+            {
+                var slot = Ui(places[place], name).AddComponent<GoodPickSlot>();
+                Set(slot, "button", slot.gameObject.AddComponent<ButtonAdv>());
+                Set(slot, "goodSlot", EmbarkGoodSlot(slot.gameObject));
+                Set(slot, "costText", Text(Ui(slot.gameObject, "CostBadge"), "Text"));
+                slot.gameObject.SetActive(false);
+                Set(pickScreen, list, new List<GoodPickSlot> { slot });
+            }
 
             // the field panel: the summary of the field and the caravans to pick from
             var fieldPanelObject = Panel(root, "WorldFieldPanel");
@@ -134,7 +156,7 @@ namespace Rendania.Host
             Set(race, "highlight", Highlight(Ui(race.gameObject, "Highlight")));
             Set(caravan, "raceSlots", new List<RaceSlot> { race });
             Set(caravan, "goodsSlots", new List<GoodSlot> { EmbarkGoodSlot(caravan.gameObject) });
-            Set(caravan, "effectsSlots", new List<EffectSlot>());
+            Set(caravan, "effectsSlots", new List<EffectSlot> { EmbarkEffectSlot(caravan.gameObject, "CaravanEffectSlot") });
             Set(caravans, "slots", new List<CaravanPickSlot> { caravan });
             var locked = Ui(caravansObject, "CaravanLockedSlot").AddComponent<CaravanLockedSlot>();
             Set(locked, "button", locked.gameObject.AddComponent<Button>());
@@ -200,6 +222,19 @@ namespace Rendania.Host
             Set(screen, "biomePanel", biomePanel);
             Set(screen, "toShow", shown.ToArray());
             root.SetActive(true);
+        }
+
+        // an effect with its icon, frame and amount, as the embark views list a bonus, hidden until one is shown
+        static EffectSlot EmbarkEffectSlot(GameObject parent, string name)
+        {
+            var go = Child(parent, name);
+            go.AddComponent<RectTransform>();
+            var slot = go.AddComponent<EffectSlot>();
+            Set(slot, "icon", Child(go, "Icon").AddComponent<Image>());
+            Set(slot, "frame", Child(go, "Frame").AddComponent<Image>());
+            Set(slot, "amountText", Plate(go, "Amount"));
+            go.SetActive(false);
+            return slot;
         }
 
         // a good with its amount, as the embark views list a caravan's goods

@@ -32,17 +32,17 @@ namespace Rendania.Tests
 
         public WorldGamesRuns()
         {
-            Seal = HostRun.Start(folders[0], Returning.Concat(new[] { "click 0 -2.148 0", "click ConfirmButton", "game.win", "click MenuButton",
-                "click 0 -3.22 0", "click ConfirmButton", "game.win", "debug.modes.natural-resources true", "click 17.5 0 11.5", "click 19.5 0 11.5",
+            Seal = HostRun.Start(folders[0], Returning.Concat(new[] { "click 0 -2.148 0", "click ConfirmButton", "click ConfirmButton", "game.win", "click MenuButton",
+                "click 0 -3.22 0", "click ConfirmButton", "click ConfirmButton", "game.win", "debug.modes.natural-resources true", "click 17.5 0 11.5", "click 19.5 0 11.5",
                 "click CompleteButton", "wait 5", "click MenuButton" }).ToArray());
             foreach (var file in Directory.GetFiles(folders[0])) File.Copy(file, Path.Combine(folders[3], Path.GetFileName(file)));
             Contracts = HostRun.Start(folders[3], "click LoadGameButton", "click FinishButton", "click ContractToggle", "click CycleEndConfirm", "wait 12",
                 "click QuitWorldButton");
             Event = HostRun.Start(folders[1], Returning.Concat(new[] { "click WorldEvent(Clone)", "click GameDecision", "click CancelButton", "wait 1",
-                "click WorldEvent(Clone)", "click GameDecision", "click ConfirmButton", "game.win", "click MenuButton", "wait 1.1", "click CancelButton",
+                "click WorldEvent(Clone)", "click GameDecision", "click ConfirmButton", "click ConfirmButton", "game.win", "click MenuButton", "wait 1.1", "click CancelButton",
                 "click QuitWorldButton" }).ToArray());
             File.WriteAllText(Path.Combine(folders[2], "Profiles.save"), "[{}, {\"id\": \"iron\", \"name\": \"#1\", \"lastPickTime\": 1, \"isIronman\": true, \"isIronmanActive\": true, \"ironmanWorldSeed\": 5}]");
-            Ironman = HostRun.Start(folders[2], "click NewGameButton", "click AcceptContractButton", "wait 3", "click 1.86 1.074 0", "click ConfirmButton",
+            Ironman = HostRun.Start(folders[2], "click NewGameButton", "click AcceptContractButton", "wait 3", "click 1.86 1.074 0", "click ConfirmButton", "click ConfirmButton",
                 "click GameMenuButton", "click Abandon", "click ConfirmButton", "click MenuButton", "click ResultMenuButton", "click QuitAppButton");
         }
 
@@ -210,7 +210,7 @@ namespace Rendania.Tests
             Play("click PickedField");
             var slots = Object.FindObjectsOfType<LockedSeasonEffectSlot>().Where(s => s.gameObject.activeSelf).ToList();
             Assert.Equal(new[] { true, false }, slots.Select(s => s.transform.Find("PositiveBG").gameObject.activeSelf));
-            Play("click ConfirmButton", "key Space", "wait 6");
+            Play("click ConfirmButton", "click ConfirmButton", "key Space", "wait 6");
             var drawn = Game.StateService.Conditions.seasonalEffects.Select(e => World.Settings.GetSimpleSeasonalEffect(e.name)).ToList();
             Assert.Equal(new[] { "DrizzleCalm", "StormUnrest", "StormHostility" }, drawn.Select(e => e.Name));
             var effects = Game.StateService.SeasonalEffects.effects;
@@ -230,7 +230,7 @@ namespace Rendania.Tests
             var cycle = World.State.cycle;
             Play("click WorldEvent(Clone)", "click GoalDecision");
             Assert.True(Object.FindObjectOfType<StaticGoalSlot>()?.gameObject.activeSelf);
-            Play("click ConfirmButton", "key Space", "wait 2");
+            Play("click ConfirmButton", "click ConfirmButton", "key Space", "wait 2");
             var hud = Object.FindObjectOfType<EventGoalsHUD>();
             Assert.True(hud.transform.Find("Content").gameObject.activeSelf);
             Assert.Equal(("Forgotten Ruin", "Win the settlement at the ruin. (0/1)"), (Text(hud, "Content/HeaderText"), Text(hud, "Content/GoalSlot/NameText")));

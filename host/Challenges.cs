@@ -32,9 +32,9 @@ namespace Rendania.Host
             Set(daily, "racesSlots", new List<DailyPopupRaceSlot> { race });
             Set(daily, "seasonsSlots", new List<LockedSeasonEffectSlot>());
             Set(daily, "embarkGoodsSlots", new List<GoodSlot> { EmbarkGoodSlot(content) });
-            Set(daily, "embarkBonusesSlots", new List<EffectSlot>());
-            Set(daily, "modifiersSlots", new List<EffectSlot>());
-            Set(daily, "metaCurrenciesSlots", new List<MetaCurrencySlot>());
+            Set(daily, "embarkBonusesSlots", new List<EffectSlot> { DailyEffectSlot(content, "EmbarkBonusSlot") });
+            Set(daily, "modifiersSlots", new List<EffectSlot> { DailyEffectSlot(content, "ModifierEffectSlot") });
+            Set(daily, "metaCurrenciesSlots", new List<MetaCurrencySlot> { CurrencySlot(content) });
 
             var customButton = MenuButton<CustomGamePopupButton>(hud);
             Set(customButton, "tooltipTrigger", customButton.gameObject.AddComponent<SimpleTooltipRemoteTrigger>());
@@ -133,6 +133,18 @@ namespace Rendania.Host
             Set(bonuses, "layout", bonuses.gameObject.AddComponent<Rendania.View.GridLayout>());
             Set(bonuses, "slots", new List<CustomGameEmbarkEffectSlot>());
             Set(custom, "effectsPanel", bonuses);
+        }
+
+        // a daily popup's effect slot (a modifier, an embark bonus): its icon, frame and amount
+        static EffectSlot DailyEffectSlot(GameObject parent, string name)
+        {
+            var slot = Child(parent, name).AddComponent<EffectSlot>();
+            slot.gameObject.AddComponent<RectTransform>();
+            Set(slot, "icon", Child(slot.gameObject, "Icon").AddComponent<Image>());
+            Set(slot, "frame", Child(slot.gameObject, "Frame").AddComponent<Image>());
+            Set(slot, "amountText", Plate(slot.gameObject, "Amount"));
+            slot.gameObject.SetActive(false);
+            return slot;
         }
 
         // a slider over a config's options, with its label and the marker that each option gets

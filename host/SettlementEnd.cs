@@ -1,5 +1,5 @@
-// The start (host/): the objects of scene 1 that end a game (the result popup with its progression panel and the level-up
-// popup) and the blight controller that corrupts the hearth in a storm.
+// The start (host/): the objects of scene 1 that end a game (the result popup with its progression and score panels and the
+// level-up popup) and the blight controller that corrupts the hearth in a storm.
 using System.Collections.Generic;
 using Rendania.Controller.Buildings;
 using Rendania.View.HUD;
@@ -43,6 +43,16 @@ namespace Rendania.Host
             Set(panel, "goalsSlots", new List<GoalProgressionSlot> { Slot<GoalProgressionSlot>(go, "GoalSlot") });
             Set(panel, "metaCurrenciesSlots", new List<MetaCurrencySlot> { CurrencySlot(go) });
             Set(result, "progressionPanel", panel);
+
+            // the score panel beside it (hidden in a tutorial): the total, the difficulty's multiplier, a row a score source
+            var score = Child(content, "ScorePanel").AddComponent<GameScorePanel>();
+            Set(score, "scoreCounter", Text(score.gameObject, "RewardsHeader"));
+            Set(score, "multiplierText", Text(score.gameObject, "Multiplier"));
+            var row = Child(score.gameObject, "ScoreSlot").AddComponent<ScoreSlot>();
+            Set(row, "label", Text(row.gameObject, "Label"));
+            Set(row, "score", Text(row.gameObject, "Score"));
+            Set(row, "tooltipTrigger", row.transform.Find("Label").gameObject.AddComponent<SimpleTooltipRemoteTrigger>());
+            Set(score, "scoreSlots", new List<ScoreSlot> { row });
 
             // the level-up popup that the progression panel asks for: the new level, the upgrades slot, the level's rewards
             var levelUp = Popup<MetaLevelUpPopup>(hud, out content);

@@ -1,8 +1,16 @@
 using System;
 using System.IO;
+using System.Linq;
+using Cysharp.Threading.Tasks;
 using Newtonsoft.Json.Linq;
 using Rendania.Controller;
+using Rendania.Model.State;
+using Rendania.Services;
+using Rendania.Tutorial.Model;
+using Rendania.WorldMap;
 using Rendania.WorldMap.UI;
+using TMPro;
+using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
 using Object = UnityEngine.Object;
@@ -13,13 +21,14 @@ namespace Rendania.Tests
     /// A returning player (the tutorial games behind, as GameFixture leaves them) embarks on the daily challenge, then on a
     /// custom game, from the world map. Embarking loads the game (scene 1), which saves the conditions it starts with; a
     /// daily game that can't start (on a day of the Sealed biome: no seal on its map yet) shows the error popup, whose menu
-    /// button leads to the menu, where quitting saves them. The custom game then starts from the world map, not that game.
+    /// button leads to the menu, where quitting saves them. The custom game then starts from the world map, not that game,
+    /// with the first daily modifier picked (the world map's category closed, so its modifier's toggle is hidden).
     /// </summary>
     public class ChallengeRuns : IDisposable
     {
         public readonly string Folder = Directory.CreateTempSubdirectory("rendania-challenge-").FullName;
         public readonly (int code, string output) Daily, Custom;
-        public readonly JToken DailyConditions, CustomConditions;
+        public readonly JToken DailyConditions, CustomConditions, CustomGame;
 
         public ChallengeRuns()
         {
@@ -33,8 +42,9 @@ namespace Rendania.Tests
             DailyConditions = state["gameConditions"];
             state["gameplay"]["hasActiveGame"] = false;
             File.WriteAllText(meta, state.ToString());
-            Custom = HostRun.Start(Folder, "click LoadGameButton", "click CustomGamePopupButton", "click RaceToggle", "click CustomEmbarkButton");
+            Custom = HostRun.Start(Folder, "click LoadGameButton", "click CustomGamePopupButton", "click Category", "click ModifierToggle", "click RaceToggle", "click CustomEmbarkButton");
             CustomConditions = JObject.Parse(File.ReadAllText(meta))["gameConditions"];
+            CustomGame = JObject.Parse(File.ReadAllText(Path.Combine(Folder, "Save.save")));
         }
 
         public void Dispose() => Directory.Delete(Folder, true);
@@ -61,6 +71,8 @@ namespace Rendania.Tests
             Assert.True((bool)runs.CustomConditions["isCustomGame"], runs.Custom.output);
             Assert.Equal("Human", (string)runs.CustomConditions["races"][0]);
             Assert.Equal(20, (int)runs.CustomConditions["reputationToWin"]);
+            Assert.Equal("ChallengeSwiftFeet", (string)runs.CustomConditions["earlyEffects"].Single());
+            Assert.Equal(1, (int)runs.CustomGame["effects"]["perks"]["ChallengeSwiftFeet"]["stacks"]);
         }
     }
 
@@ -93,6 +105,67 @@ namespace Rendania.Tests
                 perks.dailyChallengeEnabled = perks.customGameEnabled = true;
                 refresh.OnNext(UniRx.Unit.Default);
             }
+        }
+    }
+
+    /// <summary>
+    /// The day's challenge, embarked in process on 2 January 2026 (a day that draws the default biome, which reputation
+    /// wins); the world's and the meta's states are put back after.
+    /// </summary>
+    [Collection("Game")]
+    public class DailyChallengeRuleTests : IDisposable
+    {
+        readonly TutorialPhase phase;
+        readonly string world, meta;
+        readonly IDisposable day;
+
+        static IMetaServices Meta => MetaController.Instance.MetaServices;
+        static IGameServices Game => GameController.Instance.GameServices;
+
+        public DailyChallengeRuleTests(GameFixture game)
+        {
+            TheWorldMap.Ensure();
+            phase = Meta.TutorialService.Phase.Value;
+            Meta.TutorialService.ResetTo(TutorialPhase.WorldEnd);
+            world = JSON.ToJson(World.State);
+            meta = JSON.ToJson(Meta.MetaStateService.State);
+            day = World.Swap(MainController.Instance.Build, "debugDailyTime", 1767355200000L);
+        }
+
+        public void Dispose()
+        {
+            day.Dispose();
+            World.Set(World.StateService, "state", JSON.FromJson<WorldState>(world));
+            World.Set(Meta.MetaStateService, "state", JSON.FromJson<MetaState>(meta));
+            Meta.TutorialService.ResetTo(phase);
+            MainController.Instance.LoadWorldMap().Forget();
+            Host.Program.Settle();
+        }
+
+        static void Play(params string[] lines)
+        {
+            foreach (var line in lines) Host.Program.Play(line);
+        }
+
+        // the popup shows the day's modifiers (the positive one first), its embark bonus and its coins; the embarked game
+        // holds them, applies the early modifier and the bonus, and once won pays the coins into the meta save
+        [Fact]
+        public void TheDailyPopupShowsTheDaysModifiersBonusAndCoinsAndTheGameAppliesAndPaysThem()
+        {
+            Play("click DailyChallengePopupButton");
+            var content = UnityEngine.Object.FindObjectOfType<DailyChallengePopup>().transform.Find("Content");
+            string[] Shown(string slot, string text) => content.Cast<Transform>().Where(t => t.gameObject.activeSelf && t.name.StartsWith(slot))
+                .Select(t => t.Find(text).GetComponent<TMP_Text>().text).ToArray();
+            Assert.Equal(new[] { "+10%", "\u201310%" }, Shown("ModifierEffectSlot", "Amount/Text"));
+            Assert.Equal(new[] { "10" }, Shown("Currency", "Counter/Text"));
+            var coins = Meta.MetaEconomyService.GetAmount("Coins");
+            Play("click DailyEmbarkButton", "key Space", "wait 1");
+            var conditions = Game.StateService.Conditions;
+            Assert.Equal(("ChallengeSwiftFeet", "ChallengeHeavySteps"), (conditions.earlyEffects.Single(), conditions.lateEffects.Single()));
+            Assert.Equal(10, conditions.rewards.Single(c => c.name == "Coins").amount);
+            Assert.Equal(1, Game.StateService.Effects.perks["ChallengeSwiftFeet"].stacks);
+            Play("game.win", "wait 0.1");
+            Assert.Equal(coins + 10, Meta.MetaEconomyService.GetAmount("Coins"));
         }
     }
 }

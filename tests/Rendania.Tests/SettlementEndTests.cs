@@ -188,6 +188,24 @@ namespace Rendania.Tests
             Assert.Equal("24/200", UnityEngine.Object.FindObjectOfType<View.HUD.Result.GameProgressionPanel>().transform.Find("ExpText").GetComponent<TMPro.TMP_Text>().text);
         }
 
+        // a won game's result shows a row a score source it earned, each the source's points times the difficulty's score
+        // multiplier (2), and their total, which the new city on the world map keeps
+        [Fact]
+        public void AWonGamesResultShowsItsScoreRowsTimesTheMultiplierAndTheNewCityKeepsTheTotal()
+        {
+            var field = Game.StateService.Conditions.worldMapField;
+            Play("game.win", "wait 0.1");
+            var panel = UnityEngine.Object.FindObjectOfType<View.HUD.Result.GameScorePanel>().transform;
+            string Text(UnityEngine.Transform t, string name) => t.Find(name).GetComponent<TMPro.TMP_Text>().text;
+            var rows = panel.Cast<UnityEngine.Transform>().Where(t => t.gameObject.activeSelf && t.GetComponent<View.HUD.Result.ScoreSlot>() != null)
+                .Select(t => (Text(t, "Label"), Text(t, "Score"))).ToArray();
+            Assert.Equal(new[] { ("Victory", "20"), ("Reputation (12)", "24"), ("Impatience left (12)", "24"), ("No villager died", "10"),
+                ("No villager left", "10"), ("Low impatience", "30"), ("Quick settlement", "40") }, rows);
+            Assert.Equal(("Score: 158", "Difficulty multiplier: x2.0"), (Text(panel, "RewardsHeader"), Text(panel, "Multiplier")));
+            Play("click MenuButton", "wait 1");
+            Assert.Equal(158, World.State.cities[field].score);
+        }
+
         [Fact]
         public void TheListenersVolumeFollowsTheMasterVolume()
         {

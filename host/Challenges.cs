@@ -32,8 +32,8 @@ namespace Rendania.Host
             Set(daily, "racesSlots", new List<DailyPopupRaceSlot> { race });
             Set(daily, "seasonsSlots", new List<LockedSeasonEffectSlot>());
             Set(daily, "embarkGoodsSlots", new List<GoodSlot> { EmbarkGoodSlot(content) });
-            Set(daily, "embarkBonusesSlots", new List<EffectSlot> { DailyEffectSlot(content, "EmbarkBonusSlot") });
-            Set(daily, "modifiersSlots", new List<EffectSlot> { DailyEffectSlot(content, "ModifierEffectSlot") });
+            Set(daily, "embarkBonusesSlots", new List<EffectSlot> { EmbarkEffectSlot(content, "EmbarkBonusSlot") });
+            Set(daily, "modifiersSlots", new List<EffectSlot> { EmbarkEffectSlot(content, "ModifierEffectSlot") });
             Set(daily, "metaCurrenciesSlots", new List<MetaCurrencySlot> { CurrencySlot(content) });
 
             var customButton = MenuButton<CustomGamePopupButton>(hud);
@@ -131,20 +131,17 @@ namespace Rendania.Host
             Set(custom, "goodsPanel", goods);
             var bonuses = Child(content, "EmbarkEffects").AddComponent<CustomGameEmbarkEffectsPanel>();
             Set(bonuses, "layout", bonuses.gameObject.AddComponent<Rendania.View.GridLayout>());
-            Set(bonuses, "slots", new List<CustomGameEmbarkEffectSlot>());
+            var bonusObject = Child(bonuses.gameObject, "CustomEmbarkEffectSlot");
+            bonusObject.AddComponent<RectTransform>();
+            var bonus = bonusObject.AddComponent<CustomGameEmbarkEffectSlot>();
+            Set(bonus, "button", bonus.gameObject.AddComponent<Button>());
+            Set(bonus, "slot", EmbarkEffectSlot(bonus.gameObject, "Effect"));
+            var highlight = Child(bonus.gameObject, "Highlight").AddComponent<UIHighlight>();
+            Set(highlight, "image", highlight.gameObject.AddComponent<Image>());
+            Set(bonus, "highlight", highlight);
+            bonus.gameObject.SetActive(false);
+            Set(bonuses, "slots", new List<CustomGameEmbarkEffectSlot> { bonus });
             Set(custom, "effectsPanel", bonuses);
-        }
-
-        // a daily popup's effect slot (a modifier, an embark bonus): its icon, frame and amount
-        static EffectSlot DailyEffectSlot(GameObject parent, string name)
-        {
-            var slot = Child(parent, name).AddComponent<EffectSlot>();
-            slot.gameObject.AddComponent<RectTransform>();
-            Set(slot, "icon", Child(slot.gameObject, "Icon").AddComponent<Image>());
-            Set(slot, "frame", Child(slot.gameObject, "Frame").AddComponent<Image>());
-            Set(slot, "amountText", Plate(slot.gameObject, "Amount"));
-            slot.gameObject.SetActive(false);
-            return slot;
         }
 
         // a slider over a config's options, with its label and the marker that each option gets

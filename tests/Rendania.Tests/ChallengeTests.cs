@@ -157,13 +157,15 @@ namespace Rendania.Tests
             string[] Shown(string slot, string text) => content.Cast<Transform>().Where(t => t.gameObject.activeSelf && t.name.StartsWith(slot))
                 .Select(t => t.Find(text).GetComponent<TMP_Text>().text).ToArray();
             Assert.Equal(new[] { "+10%", "\u201310%" }, Shown("ModifierEffectSlot", "Amount/Text"));
+            Assert.Equal(new[] { "+10%" }, Shown("EmbarkBonusSlot", "Amount/Text"));
             Assert.Equal(new[] { "10" }, Shown("Currency", "Counter/Text"));
             var coins = Meta.MetaEconomyService.GetAmount("Coins");
             Play("click DailyEmbarkButton", "key Space", "wait 1");
             var conditions = Game.StateService.Conditions;
             Assert.Equal(("ChallengeSwiftFeet", "ChallengeHeavySteps"), (conditions.earlyEffects.Single(), conditions.lateEffects.Single()));
             Assert.Equal(10, conditions.rewards.Single(c => c.name == "Coins").amount);
-            Assert.Equal(1, Game.StateService.Effects.perks["ChallengeSwiftFeet"].stacks);
+            Assert.Equal("Speed", Meta.MetaStateService.GameConditions.embarkEffects.Single());
+            Assert.Equal((1, 1), (Game.StateService.Effects.perks["ChallengeSwiftFeet"].stacks, Game.StateService.Effects.perks["Speed"].stacks));
             Play("game.win", "wait 0.1");
             Assert.Equal(coins + 10, Meta.MetaEconomyService.GetAmount("Coins"));
         }

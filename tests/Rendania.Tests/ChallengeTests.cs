@@ -22,7 +22,9 @@ namespace Rendania.Tests
     /// custom game, from the world map. Embarking loads the game (scene 1), which saves the conditions it starts with; a
     /// daily game that can't start (on a day of the Sealed biome: no seal on its map yet) shows the error popup, whose menu
     /// button leads to the menu, where quitting saves them. The custom game then starts from the world map, not that game,
-    /// with the first daily modifier picked (the world map's category closed, so its modifier's toggle is hidden).
+    /// with a seasonal effect, an embark good raised, an embark effect and the first daily modifier picked (the world map's
+    /// modifiers' category closed first, which hides its modifier's toggle), saved as the first layout, the effect then
+    /// unpicked and the layout loaded back.
     /// </summary>
     public class ChallengeRuns : IDisposable
     {
@@ -42,7 +44,10 @@ namespace Rendania.Tests
             DailyConditions = state["gameConditions"];
             state["gameplay"]["hasActiveGame"] = false;
             File.WriteAllText(meta, state.ToString());
-            Custom = HostRun.Start(Folder, "click LoadGameButton", "click CustomGamePopupButton", "click Category", "click ModifierToggle", "click RaceToggle", "click CustomEmbarkButton");
+            Custom = HostRun.Start(Folder, "click LoadGameButton", "click CustomGamePopupButton", "click RaceToggle", "click Category", "click ModifierToggle",
+                "click EmbarkGoodPlusButton", "click CustomEmbarkEffectSlot", "click RandomEffectsToggle", "click PickEffectsButton", "click SeasonalEffectPickSlot",
+                "click SeasonalEffectsConfirm", "click CustomSaveButton", "click LayoutButton", "click CustomEmbarkEffectSlot", "click CustomLoadButton",
+                "click LayoutButton", "click CustomEmbarkButton");
             CustomConditions = JObject.Parse(File.ReadAllText(meta))["gameConditions"];
             CustomGame = JObject.Parse(File.ReadAllText(Path.Combine(Folder, "Save.save")));
         }
@@ -73,6 +78,20 @@ namespace Rendania.Tests
             Assert.Equal(20, (int)runs.CustomConditions["reputationToWin"]);
             Assert.Equal("ChallengeSwiftFeet", (string)runs.CustomConditions["earlyEffects"].Single());
             Assert.Equal(1, (int)runs.CustomGame["effects"]["perks"]["ChallengeSwiftFeet"]["stacks"]);
+        }
+
+        [Fact]
+        public void ACustomGamesPicksAreSavedInALayoutLoadedBackAndEmbarkedWith()
+        {
+            Assert.Contains("Show SeasonalEffectsPickPopup", runs.Custom.output);
+            var layout = JObject.Parse(File.ReadAllText(Path.Combine(runs.Folder, "CustomGamesLayout.save")))["layouts"][0];
+            Assert.Equal("0", (string)layout["name"]);
+            foreach (var picks in new[] { layout, runs.CustomConditions })
+            {
+                Assert.Equal(new[] { "DrizzleRoadSpeed" }, picks["seasonalEffects"].Select(e => (string)e["name"]));
+                Assert.Equal(new[] { ("Wood", 21) }, picks["embarkGoods"].Select(g => ((string)g["name"], (int)g["amount"])));
+                Assert.Equal(new[] { "Speed" }, picks["embarkEffects"].Values<string>());
+            }
         }
     }
 
@@ -157,14 +176,14 @@ namespace Rendania.Tests
             string[] Shown(string slot, string text) => content.Cast<Transform>().Where(t => t.gameObject.activeSelf && t.name.StartsWith(slot))
                 .Select(t => t.Find(text).GetComponent<TMP_Text>().text).ToArray();
             Assert.Equal(new[] { "+10%", "\u201310%" }, Shown("ModifierEffectSlot", "Amount/Text"));
-            Assert.Equal(new[] { "+10%" }, Shown("EmbarkBonusSlot", "Amount/Text"));
+            Assert.Equal("+10%", Shown("EmbarkBonusSlot", "Amount/Text")[0]); // the drawn bonus before the caravan's effects
             Assert.Equal(new[] { "10" }, Shown("Currency", "Counter/Text"));
             var coins = Meta.MetaEconomyService.GetAmount("Coins");
             Play("click DailyEmbarkButton", "key Space", "wait 1");
             var conditions = Game.StateService.Conditions;
             Assert.Equal(("ChallengeSwiftFeet", "ChallengeHeavySteps"), (conditions.earlyEffects.Single(), conditions.lateEffects.Single()));
             Assert.Equal(10, conditions.rewards.Single(c => c.name == "Coins").amount);
-            Assert.Equal("Speed", Meta.MetaStateService.GameConditions.embarkEffects.Single());
+            Assert.Equal("Speed", Meta.MetaStateService.GameConditions.embarkEffects[0]);
             Assert.Equal((1, 1), (Game.StateService.Effects.perks["ChallengeSwiftFeet"].stacks, Game.StateService.Effects.perks["Speed"].stacks));
             Play("game.win", "wait 0.1");
             Assert.Equal(coins + 10, Meta.MetaEconomyService.GetAmount("Coins"));

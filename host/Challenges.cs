@@ -34,8 +34,8 @@ namespace Rendania.Host
             Set(daily, "seasonsSlots", new List<LockedSeasonEffectSlot> { SeasonEffectSlot(content) });
             Set(daily, "embarkGoodsSlots", new List<GoodSlot> { EmbarkGoodSlot(content) });
             Set(daily, "embarkBonusesSlots", new List<EffectSlot> { EmbarkEffectSlot(content, "EmbarkBonusSlot") });
-            Set(daily, "modifiersSlots", new List<EffectSlot>());
-            Set(daily, "metaCurrenciesSlots", new List<MetaCurrencySlot>());
+            Set(daily, "modifiersSlots", new List<EffectSlot> { EmbarkEffectSlot(content, "ModifierEffectSlot") });
+            Set(daily, "metaCurrenciesSlots", new List<MetaCurrencySlot> { CurrencySlot(content) });
 
             var customButton = MenuButton<CustomGamePopupButton>(hud);
             Set(customButton, "tooltipTrigger", customButton.gameObject.AddComponent<SimpleTooltipRemoteTrigger>());

@@ -66,6 +66,15 @@ namespace Rendania.Host
             Set(calendarDisplay, "icon", Child(calendar, "Icon").AddComponent<Image>());
             Set(calendarDisplay, "progressBar", Child(calendar, "ProgressBar").AddComponent<Image>());
             Set(calendarDisplay, "yearCounter", Child(calendar, "YearCounter").AddComponent<TextMeshProUGUI>());
+            // the tooltip that the calendar shows while the pointer is over it: the season's text and the time to the next
+            var tooltip = Ui<TimeTooltip>(calendar, "Tooltip");
+            Set(tooltip, "rect", tooltip.GetComponent<RectTransform>());
+            Set(tooltip, "settingsOverride", tooltip.gameObject.AddComponent<TooltipSettingsOverride>());
+            tooltip.GetComponent<TooltipSettingsOverride>().settings = new TooltipSettings { noAnimation = true };
+            Set(tooltip, "headerText", Text(tooltip.gameObject, "Header"));
+            Set(tooltip, "timeText", Text(tooltip.gameObject, "Time"));
+            tooltip.gameObject.SetActive(false);
+            Set(calendarDisplay, "tooltip", tooltip);
             var blend = Child(hud, "SavingBlend");
             Set(blend.AddComponent<SavingBlend>(), "canvas", blend.AddComponent<Canvas>());
             MenuButton<GameMenuButton>(hud);

@@ -164,7 +164,10 @@ namespace UnityEngine.EventSystems
         public static EventFunction<IPointerUpHandler> pointerUpHandler { get; } = (h, d) => h.OnPointerUp((PointerEventData)d);
         public static EventFunction<IPointerClickHandler> pointerClickHandler { get; } = (h, d) => h.OnPointerClick((PointerEventData)d);
 
-        /// <summary>Calls the functor on every enabled component of the target that handles T; false if none does.</summary>
+        /// <summary>
+        /// Calls the functor on every enabled component of the target that handles T; false if none does. A handler's
+        /// exception is logged and the next handler still runs, as in the engine.
+        /// </summary>
         public static bool Execute<T>(GameObject target, BaseEventData eventData, EventFunction<T> functor) where T : IEventSystemHandler
         {
             if (target == null)
@@ -177,7 +180,8 @@ namespace UnityEngine.EventSystems
                     continue;
                 if (component is Behaviour behaviour && !behaviour.isActiveAndEnabled)
                     continue;
-                functor(handler, eventData);
+                try { functor(handler, eventData); }
+                catch (System.Exception e) { Debug.LogException(e); }
                 handled = true;
             }
             return handled;

@@ -47,7 +47,13 @@ namespace Rendania.Host
             Set(goods, "goodsSlots", new List<GoodsHUDSlot> { goodSlot });
             grid.gameObject.SetActive(false);
             Fill(goods);
-            Fill(Ui<RacesHUD>(hud, "RacesHUD"));
+            var races = Fill(Ui<RacesHUD>(hud, "RacesHUD"));
+            // the race panel holds a slot for each need a race has (two)
+            foreach (var panel in races.GetComponentsInChildren<RacePanel>(true))
+            {
+                var first = panel.GetComponentInChildren<RaceNeedSlot>(true);
+                Set(panel, "needsSlots", new[] { first, Fill(Ui<RaceNeedSlot>(first.transform.parent.gameObject, "RaceNeedSlot"), null, typeof(RacesHUD), typeof(RacesHUDSlot), typeof(RacePanel)) });
+            }
             Fill(Ui<RecipesPopupButton>(hud, "RecipesPopupButton"));
             Pop<RecipesPopup>(hud);
             Fill(Ui<TrendsPopupButton>(hud, "TrendsPopupButton"));

@@ -10,7 +10,8 @@ namespace Rendania.Tests
     /// <summary>
     /// Starts of host/ that play the world map's games, each on a folder of its own and back to the world map through the
     /// result popup: a returning player takes the event's seal fragments and plays the seal (seed 0: a sealed field at
-    /// 0 -3.22 0; the sealed game's seal glade at fields 18-20 x 10-12, a tree beside it at 17 11); a returning player
+    /// 0 -3.22 0; the sealed game's seal glade at fields 18-20 x 10-12, a tree beside it at 17 11), its order tracked on
+    /// the HUD, then untracked; a returning player
     /// plays the event's game and takes its rewards; an ironman profile (seed 5: a field at 1.86 1.074 0) loses a game.
     /// </summary>
     public class WorldGamesRuns : IDisposable
@@ -22,7 +23,7 @@ namespace Rendania.Tests
         public WorldGamesRuns()
         {
             Seal = HostRun.Start(folders[0], Returning.Concat(new[] { "click WorldEvent(Clone)", "click Decision", "click 0 -3.22 0", "click ConfirmButton",
-                "game.win", "debug.modes.natural-resources true", "click 17.5 0 11.5", "click 19.5 0 11.5", "click CompleteButton", "wait 5",
+                "game.win", "debug.modes.natural-resources true", "click 17.5 0 11.5", "click 19.5 0 11.5", "click SealOrderSlot", "click TrackToggle", "click SealOrderSlot", "click CompleteButton", "wait 5",
                 "click MenuButton" }).ToArray());
             Event = HostRun.Start(folders[1], Returning.Concat(new[] { "click WorldEvent(Clone)", "click GameDecision", "click CancelButton", "wait 1",
                 "click WorldEvent(Clone)", "click GameDecision", "click ConfirmButton", "game.win", "click MenuButton", "wait 1.1", "click CancelButton",
@@ -44,6 +45,17 @@ namespace Rendania.Tests
     {
         readonly WorldGamesRuns runs;
         public WorldGamesTests(WorldGamesRuns runs) => this.runs = runs;
+
+        [Fact]
+        public void TheSealsTrackedOrderShowsOnTheHUDUntilItsToggleUntracksIt()
+        {
+            var output = runs.Seal.output;
+            var tracked = output.IndexOf("> click SealOrderSlot");
+            var untracked = output.IndexOf("> click TrackToggle");
+            Assert.True(tracked > 0 && untracked > tracked, output);
+            Assert.DoesNotContain("Nothing named SealOrderSlot", output[tracked..untracked]);
+            Assert.Contains("Nothing named SealOrderSlot is active.", output[untracked..output.IndexOf("> click CompleteButton")]);
+        }
 
         [Fact]
         public void TheSealFoundInItsGladeAndCompletedWinsTheSealedGameAndEndsTheCycle()

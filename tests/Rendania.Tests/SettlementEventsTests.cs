@@ -7,7 +7,7 @@ namespace Rendania.Tests
 {
     /// <summary>
     /// A regular game in which each of the settlement's events is played from its view: orders, newcomers, a blueprint
-    /// and the trading post it unlocks, a glade and its relic, a plain glade, the payment that the relic gives, cornerstones,
+    /// (the picks that the order's reputation brings hidden) and the trading post it unlocks, a glade and its relic, a plain glade, the payment that the relic gives, cornerstones,
     /// the trader, a trade route; then game time runs until the timed order fails.
     /// </summary>
     public class SettlementEventsRun : RegularGameRun
@@ -15,8 +15,8 @@ namespace Rendania.Tests
         public SettlementEventsRun() : base(new[] { "meta.grantReward TradeRoutesUnlock", "click OptionsButton" }, "wait 3",
             "key O", "click PickButton", "click OptionButton", "click CompleteButton", "goods.add Wood 60", "click HideButton", "click DeliverButton",
             "newcomers.forceTraderArrival", "wait 1", "click NewcomersPopupButton", "click GroupButton",
-            "click ReputationRewardButton", "click BlueprintButton", "click BuildingCategorySlot 3", "click BuildingSlot 2", "click 13.5 0 9.5", "key Escape",
-            "debug.modes.natural-resources true", "click 6.5 0 1.5", "click 11.5 0 6.5", "debug.modes.natural-resources false",
+            "click ReputationRewardButton", "click BlueprintButton", "click BlueprintsHideButton", "click BuildingCategorySlot 3", "click BuildingSlot 2",
+            "click 13.5 0 9.5", "key Escape", "debug.modes.natural-resources true", "click 6.5 0 1.5", "click 11.5 0 6.5", "debug.modes.natural-resources false",
             "click 2.5 0 2.5", "click WorkerSlot", "click RaceButton", "click StartInvestigationButton", "key Escape",
             "wait 20",
             "click SeasonRewardsButton", "click RerollButton", "click RewardButton", "effects.cornerstone.pack", "click SeasonRewardsButton 1", "click SkipButton",

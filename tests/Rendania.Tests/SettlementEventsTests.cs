@@ -24,7 +24,8 @@ namespace Rendania.Tests
             "click 13.5 0 9.5", "click TraderStorageSlots", "click TraderAmountButtons", "click TraderConfirmAmount",
             "click VillageStorageSlots", "click VillageAutoButton", "click VillageConfirmAmount", "click TradeButton",
             "click TraderBuyButton", "goods.add Amber 10", "click TraderBuyButton 1", "click AssaultButton", "click AssaultConfirmButton",
-            "goods.add Berries 200", "goods.add Wood 1000", "click TradeRoutesPopupButton", "click AcceptOfferButton", "click RoutesHideButton",
+            "goods.add Berries 200", "goods.add Wood 1000", "goods.add Grain 200", "goods.add Herbs 200", "goods.add Clay 200",
+            "click TradeRoutesPopupButton", "click AcceptOfferButton", "click RoutesHideButton",
             "wait 60") { }
     }
 

@@ -21,7 +21,8 @@ namespace Rendania.Tests
     /// Starts of host/ that play the world map's games, each on a folder of its own and back to the world map through the
     /// result popup: a returning player wins a game next to the seal for its fragments and plays the seal (seed 0: a field
     /// at 0 -2.148 0, a sealed field beside it at 0 -3.22 0; the sealed game's seal glade at fields 18-20 x 10-12, a tree
-    /// beside it at 17 11), then, continued, ends the cycle with the first seal taken off the contracts; a returning player
+    /// beside it at 17 11), its order tracked on the HUD, then untracked,
+    /// then, continued, ends the cycle with the first seal taken off the contracts; a returning player
     /// plays the event's game and takes its rewards; an ironman profile (seed 5: a field at 1.86 1.074 0) loses a game.
     /// </summary>
     public class WorldGamesRuns : IDisposable
@@ -34,7 +35,7 @@ namespace Rendania.Tests
         {
             Seal = HostRun.Start(folders[0], Returning.Concat(new[] { "click 0 -2.148 0", "click ConfirmButton", "click ConfirmButton", "game.win", "click MenuButton",
                 "click 0 -3.22 0", "click ConfirmButton", "click ConfirmButton", "game.win", "debug.modes.natural-resources true", "click 17.5 0 11.5", "click 19.5 0 11.5",
-                "click CompleteButton", "wait 5", "click MenuButton" }).ToArray());
+                "click SealOrderSlot", "click TrackToggle", "click SealOrderSlot", "click CompleteButton", "wait 5", "click MenuButton" }).ToArray());
             foreach (var file in Directory.GetFiles(folders[0])) File.Copy(file, Path.Combine(folders[3], Path.GetFileName(file)));
             Contracts = HostRun.Start(folders[3], "click LoadGameButton", "click FinishButton", "click ContractToggle", "click CycleEndConfirm", "wait 12",
                 "click QuitWorldButton");
@@ -58,6 +59,17 @@ namespace Rendania.Tests
     {
         readonly WorldGamesRuns runs;
         public WorldGamesTests(WorldGamesRuns runs) => this.runs = runs;
+
+        [Fact]
+        public void TheSealsTrackedOrderShowsOnTheHUDUntilItsToggleUntracksIt()
+        {
+            var output = runs.Seal.output;
+            var tracked = output.IndexOf("> click SealOrderSlot");
+            var untracked = output.IndexOf("> click TrackToggle");
+            Assert.True(tracked > 0 && untracked > tracked, output);
+            Assert.DoesNotContain("Nothing named SealOrderSlot", output[tracked..untracked]);
+            Assert.Contains("Nothing named SealOrderSlot is active.", output[untracked..output.IndexOf("> click CompleteButton")]);
+        }
 
         [Fact]
         public void TheSealFoundInItsGladeAndCompletedWinsTheSealedGameAndEndsTheCycle()

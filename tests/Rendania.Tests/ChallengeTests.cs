@@ -1,12 +1,9 @@
 using System;
 using System.IO;
 using System.Linq;
-using Cysharp.Threading.Tasks;
 using Newtonsoft.Json.Linq;
 using Rendania.Controller;
-using Rendania.Model.State;
 using Rendania.Services;
-using Rendania.Tutorial.Model;
 using Rendania.WorldMap;
 using Rendania.WorldMap.UI;
 using TMPro;
@@ -134,9 +131,7 @@ namespace Rendania.Tests
     [Collection("Game")]
     public class DailyChallengeRuleTests : IDisposable
     {
-        readonly TutorialPhase phase;
-        readonly string world, meta;
-        readonly IDisposable day;
+        readonly IDisposable kept, day;
 
         static IMetaServices Meta => MetaController.Instance.MetaServices;
         static IGameServices Game => GameController.Instance.GameServices;
@@ -144,21 +139,14 @@ namespace Rendania.Tests
         public DailyChallengeRuleTests(GameFixture game)
         {
             TheWorldMap.Ensure();
-            phase = Meta.TutorialService.Phase.Value;
-            Meta.TutorialService.ResetTo(TutorialPhase.WorldEnd);
-            world = JSON.ToJson(World.State);
-            meta = JSON.ToJson(Meta.MetaStateService.State);
+            kept = World.KeptStates();
             day = World.Swap(MainController.Instance.Build, "debugDailyTime", 1767355200000L);
         }
 
         public void Dispose()
         {
             day.Dispose();
-            World.Set(World.StateService, "state", JSON.FromJson<WorldState>(world));
-            World.Set(Meta.MetaStateService, "state", JSON.FromJson<MetaState>(meta));
-            Meta.TutorialService.ResetTo(phase);
-            MainController.Instance.LoadWorldMap().Forget();
-            Host.Program.Settle();
+            kept.Dispose();
         }
 
         static void Play(params string[] lines)

@@ -111,8 +111,7 @@ namespace Rendania.Tests
     public class SettlementEndRuleTests : IDisposable
     {
         readonly GameFixture game;
-        readonly TutorialPhase phase;
-        readonly string world, meta;
+        readonly IDisposable kept;
 
         static IMetaServices Meta => MetaController.Instance.MetaServices;
         static IGameServices Game => GameController.Instance.GameServices;
@@ -121,10 +120,7 @@ namespace Rendania.Tests
         {
             this.game = game;
             TheWorldMap.Ensure();
-            phase = Meta.TutorialService.Phase.Value;
-            Meta.TutorialService.ResetTo(TutorialPhase.WorldEnd);
-            world = JSON.ToJson(World.State);
-            meta = JSON.ToJson(Meta.MetaStateService.State);
+            kept = World.KeptStates();
             var picked = World.Map.FieldsMap.Values.First(f => f.Biome == World.Settings.defaultBiome && World.Map.CanBePicked(f));
             picked.name = "PickedField";
             Play("click PickedField", "click ConfirmButton", "click ConfirmButton", "key Space");
@@ -133,10 +129,7 @@ namespace Rendania.Tests
         public void Dispose()
         {
             if (GameController.Instance != null) ToTheWorldMap();
-            World.Set(World.StateService, "state", JSON.FromJson<WorldState>(world));
-            World.Set(Meta.MetaStateService, "state", JSON.FromJson<MetaState>(meta));
-            Meta.TutorialService.ResetTo(phase);
-            ToTheWorldMap();
+            kept.Dispose();
         }
 
         static void ToTheWorldMap()

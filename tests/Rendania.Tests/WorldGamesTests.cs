@@ -1,12 +1,10 @@
 using System;
 using System.IO;
 using System.Linq;
-using Cysharp.Threading.Tasks;
 using Newtonsoft.Json.Linq;
 using Rendania.Controller;
 using Rendania.Model;
 using Rendania.Services;
-using Rendania.Tutorial.Model;
 using Rendania.View.HUD.Goals;
 using Rendania.WorldMap;
 using Rendania.WorldMap.UI;
@@ -182,29 +180,17 @@ namespace Rendania.Tests
     [Collection("Game")]
     public class WorldConditionsTests : IDisposable
     {
-        readonly TutorialPhase phase;
-        readonly string world, meta;
+        readonly IDisposable kept;
 
-        static IMetaServices Meta => MetaController.Instance.MetaServices;
         static IGameServices Game => GameController.Instance.GameServices;
 
         public WorldConditionsTests(GameFixture game)
         {
             TheWorldMap.Ensure();
-            phase = Meta.TutorialService.Phase.Value;
-            Meta.TutorialService.ResetTo(TutorialPhase.WorldEnd);
-            world = JSON.ToJson(World.State);
-            meta = JSON.ToJson(Meta.MetaStateService.State);
+            kept = World.KeptStates();
         }
 
-        public void Dispose()
-        {
-            World.Set(World.StateService, "state", JSON.FromJson<WorldState>(world));
-            World.Set(Meta.MetaStateService, "state", JSON.FromJson<Model.State.MetaState>(meta));
-            Meta.TutorialService.ResetTo(phase);
-            MainController.Instance.LoadWorldMap().Forget();
-            Host.Program.Settle();
-        }
+        public void Dispose() => kept.Dispose();
 
         static void Play(params string[] lines)
         {

@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Reflection;
+using Cysharp.Threading.Tasks;
 using Rendania.Controller;
 using Rendania.Model;
 using Rendania.Services;
@@ -66,6 +67,26 @@ namespace Rendania.Tests
 
         /// <summary>The sealed biome as one that no generated field has (the data's sealed biome is the default one).</summary>
         public static IDisposable OwnSealedBiome() => Swap(Settings.worldConfig, "sealedBiome", Model<BiomeModel>("Sealed"));
+
+        /// <summary>
+        /// The tutorial phase set to the world's end; the world's and the meta's states, and the phase, put back and the
+        /// world map loaded again when disposed.
+        /// </summary>
+        public static IDisposable KeptStates()
+        {
+            var meta = MetaController.Instance.MetaServices;
+            var phase = meta.TutorialService.Phase.Value;
+            meta.TutorialService.ResetTo(Rendania.Tutorial.Model.TutorialPhase.WorldEnd);
+            var (world, state) = (JSON.ToJson(State), JSON.ToJson(meta.MetaStateService.State));
+            return new Undo(() =>
+            {
+                Set(StateService, "state", JSON.FromJson<WorldState>(world));
+                Set(meta.MetaStateService, "state", JSON.FromJson<Model.State.MetaState>(state));
+                meta.TutorialService.ResetTo(phase);
+                MainController.Instance.LoadWorldMap().Forget();
+                Host.Program.Settle();
+            });
+        }
 
         sealed class Undo : IDisposable
         {

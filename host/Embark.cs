@@ -78,10 +78,10 @@ namespace Rendania.Host
             Set(pickScreen, "bonusPointsCounter", Text(content, "BonusPointsLeft"));
             Set(pickScreen, "basePointsTooltipTrigger", Trigger<TooltipTrigger>(content, "PointsTooltip"));
             // each list a template, hidden until a pick shows it: an effect's icon, cost and amount, a good's slot and cost
-            var places = new Dictionary<string, GameObject> { ["Offer"] = Ui(content, "Offer"), ["Picked"] = Ui(content, "Picked") };
-            foreach (var (list, place, name) in new[] { ("rewardOfferSlots", "Offer", "RewardOfferSlot"), ("rewardPickedSlots", "Picked", "RewardPickedSlot") })
+            var (offer, picked) = (Ui(content, "Offer"), Ui(content, "Picked"));
+            foreach (var (list, place, name) in new[] { ("rewardOfferSlots", offer, "RewardOfferSlot"), ("rewardPickedSlots", picked, "RewardPickedSlot") })
             {
-                var slot = Ui(places[place], name).AddComponent<Rendania.View.Menu.Pick.RewardPickSlot>();
+                var slot = Ui(place, name).AddComponent<Rendania.View.Menu.Pick.RewardPickSlot>();
                 Set(slot, "button", slot.gameObject.AddComponent<ButtonAdv>());
                 Set(slot, "icon", Ui(slot.gameObject, "Icon").AddComponent<Image>());
                 Set(slot, "costText", Text(Ui(slot.gameObject, "CostBadge"), "Text"));
@@ -91,9 +91,9 @@ namespace Rendania.Host
                 slot.gameObject.SetActive(false);
                 Set(pickScreen, list, new List<Rendania.View.Menu.Pick.RewardPickSlot> { slot });
             }
-            foreach (var (list, place, name) in new[] { ("goodsOfferSlots", "Offer", "GoodOfferSlot"), ("goodsPickedSlots", "Picked", "GoodPickedSlot") })
+            foreach (var (list, place, name) in new[] { ("goodsOfferSlots", offer, "GoodOfferSlot"), ("goodsPickedSlots", picked, "GoodPickedSlot") })
             {
-                var slot = Ui(places[place], name).AddComponent<GoodPickSlot>();
+                var slot = Ui(place, name).AddComponent<GoodPickSlot>();
                 Set(slot, "button", slot.gameObject.AddComponent<ButtonAdv>());
                 Set(slot, "goodSlot", EmbarkGoodSlot(slot.gameObject));
                 Set(slot, "costText", Text(Ui(slot.gameObject, "CostBadge"), "Text"));

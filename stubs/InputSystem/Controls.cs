@@ -1,8 +1,9 @@
 // Stand-in for the engine's Input System package (UnityEngine.InputSystem): controls and devices
 // (keyboard, mouse, gamepad). A control holds its own value; InputState.Change sets it (as a host
 // or a test pressing a key), which stamps the press or release with the input update it belongs to
-// and tells the enabled actions bound to the control. Keyboard and Mouse exist from the start; a
-// Gamepad is added by InputSystem.AddDevice.
+// and tells the enabled actions bound to the control; the keyboard's OnTextInput hands a typed character
+// to its text listeners (a focused text field). Keyboard and Mouse exist from the start; a Gamepad is
+// added by InputSystem.AddDevice.
 using System;
 using System.Collections.Generic;
 using UnityEngine.InputSystem.Controls;
@@ -192,6 +193,11 @@ namespace UnityEngine.InputSystem
         public AnyKeyControl anyKey { get; private set; }
         public ReadOnlyArray<KeyControl> allKeys => new ReadOnlyArray<KeyControl>(new List<KeyControl>(m_Keys.Values).ToArray());
         public KeyControl this[Key key] => m_Keys.TryGetValue(key, out var k) ? k : throw new ArgumentOutOfRangeException(nameof(key));
+
+        /// <summary>The characters that the keyboard types, one a call, as its text input hands them on.</summary>
+        public event Action<char> onTextInput;
+
+        public void OnTextInput(char character) => onTextInput?.Invoke(character);
 
         /// <summary>One key control per Key: "a" shown as "A", "digit1" as "1", "leftShift" as "Left Shift".</summary>
         internal override void FinishSetup()

@@ -1,10 +1,12 @@
-// Stand-in for TextMesh Pro's controls and assets (TMPro): TMP_InputField (its text and edit events),
+// Stand-in for TextMesh Pro's controls and assets (TMPro): TMP_InputField (its text, typed from the
+// keyboard while it is focused, and its edit events),
 // TMP_Dropdown (options, value, events; a click opens its option list, a toggle an item) and the font and
 // sprite assets, kept as plain holders.
 using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.Events;
 using UnityEngine.EventSystems;
+using UnityEngine.InputSystem;
 using UnityEngine.UI;
 
 namespace TMPro
@@ -18,8 +20,11 @@ namespace TMPro
 
     public class TMP_SpriteAsset : TMP_Asset { }
 
-    /// <summary>A text field: keeps its text, shows it in its text component and raises its edit events.</summary>
-    public class TMP_InputField : Selectable, IPointerClickHandler, ISubmitHandler
+    /// <summary>
+    /// A text field: keeps its text, shows it in its text component and raises its edit events. Focused (selected), it
+    /// takes the keyboard's typed characters and Backspace; focusing selects the whole text, which the first key replaces.
+    /// </summary>
+    public class TMP_InputField : Selectable, IPointerClickHandler, ISubmitHandler, IUpdateSelectedHandler
     {
         [System.Serializable] public class SubmitEvent : UnityEvent<string> { }
         [System.Serializable] public class OnChangeEvent : UnityEvent<string> { }
@@ -33,6 +38,8 @@ namespace TMPro
         public SelectionEvent onSelect = new SelectionEvent();
         public SelectionEvent onDeselect = new SelectionEvent();
         public OnChangeEvent onValueChanged = new OnChangeEvent();
+
+        private bool m_AllSelected;
 
         public TMP_Text textComponent { get => m_TextComponent; set { m_TextComponent = value; Show(); } }
         public bool isFocused { get; private set; }
@@ -65,15 +72,44 @@ namespace TMPro
             Show();
         }
 
-        /// <summary>Enters edit mode (the field takes the keyboard).</summary>
-        public void ActivateInputField() => isFocused = true;
+        protected override void OnDisable()
+        {
+            DeactivateInputField();
+            base.OnDisable();
+        }
+
+        /// <summary>Enters edit mode: the field takes the keyboard, its whole text selected.</summary>
+        public void ActivateInputField()
+        {
+            if (isFocused) return;
+            isFocused = true;
+            m_AllSelected = true;
+            Keyboard.current.onTextInput += Type;
+        }
 
         /// <summary>Leaves edit mode; onEndEdit tells of the text it ends with.</summary>
         public void DeactivateInputField(bool clearSelection = false)
         {
             if (!isFocused) return;
             isFocused = false;
+            Keyboard.current.onTextInput -= Type;
             onEndEdit.Invoke(m_Text);
+        }
+
+        // a typed character replaces the selection or goes after the text; control characters type nothing
+        private void Type(char character)
+        {
+            if (char.IsControl(character)) return;
+            text = (m_AllSelected ? "" : m_Text) + character;
+            m_AllSelected = false;
+        }
+
+        /// <summary>Backspace, pressed this frame, takes away the selection or the last character.</summary>
+        public virtual void OnUpdateSelected(BaseEventData eventData)
+        {
+            if (!isFocused || !Keyboard.current[Key.Backspace].wasPressedThisFrame) return;
+            text = m_AllSelected || m_Text.Length == 0 ? "" : m_Text.Substring(0, m_Text.Length - 1);
+            m_AllSelected = false;
         }
 
         public override void OnSelect(BaseEventData eventData)

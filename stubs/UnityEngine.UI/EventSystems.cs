@@ -1,9 +1,11 @@
 // Stand-in for the engine's UI event system (UnityEngine.EventSystems): the handler interfaces,
-// the event data, UIBehaviour, EventSystem (current, the selected object, the hovered object, the UI
-// under the pointer), RaycastResult, Physics2DRaycaster and ExecuteEvents, through which a host or a
-// test sends pointer and selection events to objects.
+// the event data, UIBehaviour, EventSystem (current, the selected object, which it updates each
+// frame and submits on Enter, the hovered object, the UI under the pointer), RaycastResult,
+// Physics2DRaycaster and ExecuteEvents, through which a host or a test sends pointer and selection
+// events to objects.
 using System.Collections.Generic;
 using System.Linq;
+using UnityEngine.InputSystem;
 using UnityEngine.UI;
 
 namespace UnityEngine.EventSystems
@@ -104,6 +106,18 @@ namespace UnityEngine.EventSystems
 
         public void SetSelectedGameObject(GameObject selected) => SetSelectedGameObject(selected, new BaseEventData(this));
 
+        /// <summary>
+        /// Each frame, as the input module does: the selected object gets its update, and the keyboard's Enter, pressed
+        /// this frame, submits it.
+        /// </summary>
+        protected virtual void Update()
+        {
+            if (m_CurrentSelected == null || !m_CurrentSelected.activeInHierarchy) return;
+            ExecuteEvents.Execute(m_CurrentSelected, new BaseEventData(this), ExecuteEvents.updateSelectedHandler);
+            if (Keyboard.current[Key.Enter].wasPressedThisFrame)
+                ExecuteEvents.Execute(m_CurrentSelected, new BaseEventData(this), ExecuteEvents.submitHandler);
+        }
+
         /// <summary>Deselects the old object and selects the new one, sending them their events.</summary>
         public void SetSelectedGameObject(GameObject selected, BaseEventData pointer)
         {
@@ -158,6 +172,8 @@ namespace UnityEngine.EventSystems
 
         public static EventFunction<ISelectHandler> selectHandler { get; } = (h, d) => h.OnSelect(d);
         public static EventFunction<IDeselectHandler> deselectHandler { get; } = (h, d) => h.OnDeselect(d);
+        public static EventFunction<IUpdateSelectedHandler> updateSelectedHandler { get; } = (h, d) => h.OnUpdateSelected(d);
+        public static EventFunction<ISubmitHandler> submitHandler { get; } = (h, d) => h.OnSubmit(d);
         public static EventFunction<IPointerEnterHandler> pointerEnterHandler { get; } = (h, d) => h.OnPointerEnter((PointerEventData)d);
         public static EventFunction<IPointerExitHandler> pointerExitHandler { get; } = (h, d) => h.OnPointerExit((PointerEventData)d);
         public static EventFunction<IPointerDownHandler> pointerDownHandler { get; } = (h, d) => h.OnPointerDown((PointerEventData)d);

@@ -1,9 +1,9 @@
 // Stand-in for the engine's Input System package (UnityEngine.InputSystem): controls and devices
 // (keyboard, mouse, gamepad). A control holds its own value; InputState.Change sets it (as a host
 // or a test pressing a key), which stamps the press or release with the input update it belongs to
-// and tells the enabled actions bound to the control; the keyboard's OnTextInput hands a typed character
-// to its text listeners (a focused text field). Keyboard and Mouse exist from the start; a Gamepad is
-// added by InputSystem.AddDevice.
+// and tells the enabled actions bound to the control; the keyboard's OnTextInput hands a typed
+// character to its text listeners (a focused text field). Keyboard and Mouse exist from the start; a
+// Gamepad is added by InputSystem.AddDevice.
 using System;
 using System.Collections.Generic;
 using UnityEngine.InputSystem.Controls;

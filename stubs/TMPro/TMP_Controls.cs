@@ -1,7 +1,6 @@
 // Stand-in for TextMesh Pro's controls and assets (TMPro): TMP_InputField (its text, typed from the
-// keyboard while it is focused, and its edit events),
-// TMP_Dropdown (options, value, events; a click opens its option list, a toggle an item) and the font and
-// sprite assets, kept as plain holders.
+// keyboard while it is focused, and its edit events), TMP_Dropdown (options, value, events; a click
+// opens its option list, a toggle an item) and the font and sprite assets, kept as plain holders.
 using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.Events;

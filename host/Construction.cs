@@ -59,6 +59,7 @@ namespace Rendania.Host
 
             // the tooltips that the HUD registers: the list of the buildings of the category picked
             var tooltips = Ui<TooltipsRegister>(hud, "Tooltips").gameObject;
+            SharedTooltips(tooltips);
             var list = Ui<BuildingsSmallListTooltip>(tooltips, "BuildingsSmallListTooltip");
             var grid = Ui<GridLayout>(list.gameObject, "Content");
             Set(list, "layout", grid);

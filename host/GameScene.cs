@@ -84,6 +84,7 @@ namespace Rendania.Host
             BuildConstruction(hud);
             SettlementHUD(hud);
             SettlementEvents(hud);
+            SettlementTooltips(hud);
             SettlementEnd(hud);
             TutorialGame(hud);
             TwitchFactionViews(game);

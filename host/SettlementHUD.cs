@@ -43,11 +43,14 @@ namespace Rendania.Host
             Set(goods, "goodsParent", grid.gameObject);
             Set(goods, "goodsLayout", grid);
             var goodSlot = Fill(Ui<GoodsHUDSlot>(grid.gameObject, "GoodsHUDSlot"));
+            Set(goodSlot, "trigger", goodSlot.gameObject.AddComponent<Rendania.View.UI.TooltipTrigger>()); // the pointer over the slot
             goodSlot.gameObject.SetActive(false);
             Set(goods, "goodsSlots", new List<GoodsHUDSlot> { goodSlot });
             grid.gameObject.SetActive(false);
             Fill(goods);
             var races = Fill(Ui<RacesHUD>(hud, "RacesHUD"));
+            // a race slot's tooltip, hidden until the pointer is over the slot
+            foreach (var tooltip in races.GetComponentsInChildren<RaceSlotTooltip>(true)) tooltip.gameObject.SetActive(false);
             // the race panel holds a slot for each need a race has (two)
             foreach (var panel in races.GetComponentsInChildren<RacePanel>(true))
             {

@@ -4,8 +4,18 @@
 // Their settings override holds the inspector's defaults (animated, the delays of Settings' tooltipsConfig).
 using System;
 using System.Collections.Generic;
+using Rendania.Characters.UI;
+using Rendania.Glades.View;
+using Rendania.MapObjects.Tooltips;
 using Rendania.View;
 using Rendania.View.HUD;
+using Rendania.View.HUD.Conditions;
+using Rendania.View.HUD.Construction;
+using Rendania.View.HUD.Orders;
+using Rendania.View.HUD.Perks;
+using Rendania.View.HUD.TradeRoutes;
+using Rendania.View.Utils;
+using Rendania.WorldMap.UI;
 using UnityEngine;
 
 namespace Rendania.Host
@@ -21,6 +31,45 @@ namespace Rendania.Host
             [typeof(GoodTooltip)] = "nameText:Name descText:Desc labelText:Label storageParent:StorageCounter storageCoutner:StorageCounter/Counter footnoteParent:Footnote footnoteText:Footnote/Text icon:IconParent/Icon",
             [typeof(SimpleTooltip)] = "bothContent header:BothContent/Header desc:BothContent/Desc footnote:Footnote/Text descOnlyContent descOnly:DescOnlyContent/Desc",
             [typeof(GoodsListTooltip)] = "resizer:Slots slots:Slots/GoodSlot",
+            // the settlement's HUD and buildings' panels
+            [typeof(BuildButtonTooltip)] = "nameText:Name descText:Desc amountText:Amount selectKeyParent:Footnote/SelectText selectKeyText:Footnote/SelectText previewKeyParent:Footnote/PreviewText footnoteParent:Footnote icon:Image moveableIcon:MoveableIcon rt:. recipesPanel:Recipes slots:Slots/RangeGoodSlot layoutGroups*0",
+            [typeof(RangeGoodSlot)] = "icon counter:Counter/Text",
+            [typeof(BuildButtonTooltipRecipesPanel)] = "slots:Slot",
+            [typeof(BuildButtonTooltipRecipesPanelSlot)] = "icon iconGradeOwned:Icon/Grade newMarker:New upgradeMarker:Upgrade downgradeMarker:Downgrade",
+            [typeof(PerkTooltip)] = "nameText:Name descText:Desc labelText:Label icon:IconParent/Icon storageParent:StorageCounter storageCoutner:StorageCounter/Counter descSizer:Desc",
+            [typeof(PerkTooltipStatePanel)] = "slots:Slot layout:.",
+            [typeof(SimpleTextSlot)] = "text:.",
+            [typeof(VerticalLayout)] = "parent:.",
+            [typeof(EffectsListTooltip)] = "headerText:Header resizer:Slots slots:Slots/EffectSlot",
+            [typeof(OrderObjectiveTooltip)] = "nameText:Name descText:Desc descResizer:Desc icon:IconParent/Icon storageParent:StorageCounter storageCoutner:StorageCounter/Counter",
+            [typeof(IngredientsListTooltip)] = "resizer:Slots slots:Slots/GoodSlot",
+            [typeof(IngredientsMenu)] = "backgroundButton:InputBG slots:Slots/IngredientsMenuSlot",
+            [typeof(IngredientsMenuSlot)] = "highlight button:. slot:. prioCounter:Prio/Text",
+            [typeof(UIHighlight)] = "image:.",
+            [typeof(SegmentsTooltip)] = "layout:List segments:List/TooltipSegment",
+            [typeof(TooltipSegment)] = "header desc",
+            [typeof(ResourcesConditionsTooltip)] = "soilText:Soil/Text depositsSlots:Deposits/Slot treesSlots:Trees/Slot",
+            [typeof(WorldFieldResourceSlot)] = "icon",
+            [typeof(RaceNeedTooltip)] = "icon:IconParent/Icon nameText:Name labelText:Label descText:Desc affectedText:StatusTexts/Affected unaffectedText:StatusTexts/Unaffected availableCounter:StatusTexts/Available/Counter affectedCounter:StatusTexts/Affected/Counter unaffectedCountr:StatusTexts/Unaffected/Counter averageResolveCounter:ResolveTexts/Average/Counter maxResolveCounter:ResolveTexts/Max/Counter",
+            [typeof(RaceResolveBarTooltip)] = "headerText:LabelBG/Header descText:StatusTexts/Desc resolve:StatusTexts/CurrentResolve/Status targetText:StatusTexts/TargetResolve/Status gainedReputation:StatusTexts/ReputationGained/Status reputationTreshold:StatusTexts/ReputationTreshold/Status",
+            [typeof(RaceResolveEffectTooltip)] = "icon:IconParent/Icon nameText:Name labelText:Label descText:Desc affectedText:StatusTexts/Affected affectedCounter:StatusTexts/Affected/Counter averageResolveCounter:ResolveTexts/Average/Counter maxResolveCounter:ResolveTexts/Max/Counter resolveTexts:ResolveTexts/Average/Counter",
+            [typeof(TradeTownSlotTooltip)] = "nameText:Name typeText:Type/Value standingText:Standing/Value progressText:Progress/Value factionText:Faction/Value distanceText:Distance/Value",
+            [typeof(ActiveRouteSlotTooltip)] = "nameText:Name good:Slots/Good fuel:Slots/Fuel price:Slots/Price",
+            // the settlement's map objects, under the pointer
+            [typeof(WorldTooltip)] = "settingsOverride:. rect:.",
+            [typeof(BuildingTooltip)] = "nameText:Content/Name descText:Content/Desc labelText:Content/Label icon:Content/IconParent/Icon",
+            [typeof(BuildingConstructionTooltip)] = "requirementsSlots:Content/RangeGoodSlot",
+            [typeof(BuildingRemovalTooltip)] = "nameText:Content/Name labelText:Content/Label icon:Content/IconParent/Icon removalPossibleParent:Content/RemovePossiblePanel removalInpossibleParent:Content/RemoveNotPossiblePanel slots:Content/RemovePossiblePanel/GoodSlot",
+            [typeof(FieldTooltip)] = "nameText:Content/Name descText:Content/Desc",
+            [typeof(NaturalResourceTooltip)] = "nameText:Content/Name descText:Content/Desc chargesText:Content/Charges/Counter sourcesText:Content/Sources chargesBar:Content/Charges/ProgressBar mainProduct:Content/Slots/GoodSlot extraProducts:Content/Slots/GoodSlotChance",
+            [typeof(OreTooltip)] = "nameText:Content/Name descText:Content/Desc chargesText:Content/Charges/Counter sourcesText:Content/Sources chargesBar:Content/Charges/ProgressBar mainProduct:Content/Slots/GoodSlot extraProducts:Content/Slots/GoodSlotChance",
+            [typeof(ResourceDepositTooltip)] = "nameText:Content/Name descText:Content/Desc chargesText:Content/Charges/Counter sourcesText:Content/Sources chargesBar:Content/Charges/ProgressBar mainProduct:Content/Slots/GoodSlot extraProducts:Content/Slots/GoodSlotChance",
+            [typeof(GoodSlotChance)] = "slot:. chance",
+            [typeof(GladeIndicatorTooltip)] = "view:.",
+            [typeof(GladeIndicatorWorldTooltip)] = "view:.",
+            [typeof(GladeIndicatorTooltipView)] = "slots:Slot",
+            [typeof(GladeIndicatorSlot)] = "bg:BG image:Icon textMesh:Text counterText:StacksBadge/Counter counterParent:StacksBadge",
+            [typeof(SimpleWorldTooltip)] = "header desc",
         };
 
         // ---- the tooltips that both the settlement's HUD and the world map register ----
@@ -28,6 +77,29 @@ namespace Rendania.Host
         {
             foreach (var type in new[] { typeof(ModelTooltip), typeof(EffectTooltip), typeof(GoodTooltip), typeof(SimpleTooltip), typeof(GoodsListTooltip) })
                 TooltipView(register, type);
+        }
+
+        // ---- scene 1: the settlement's own tooltips, beside the shared ones under the HUD's register; the controller that
+        // shows the tooltip of the map object under the pointer, and the HUD as the canvas that world tooltips are put on ----
+        static void SettlementTooltips(GameObject hud)
+        {
+            var register = hud.transform.Find("Tooltips").gameObject;
+            foreach (var type in new[] { typeof(BuildButtonTooltip), typeof(EffectsListTooltip), typeof(OrderObjectiveTooltip),
+                typeof(IngredientsListTooltip), typeof(IngredientsMenu), typeof(SegmentsTooltip), typeof(ResourcesConditionsTooltip), typeof(RaceNeedTooltip),
+                typeof(RaceResolveBarTooltip), typeof(RaceResolveEffectTooltip), typeof(TradeTownSlotTooltip), typeof(ActiveRouteSlotTooltip),
+                typeof(BuildingTooltip), typeof(BuildingConstructionTooltip), typeof(BuildingRemovalTooltip), typeof(FieldTooltip),
+                typeof(NaturalResourceTooltip), typeof(OreTooltip), typeof(ResourceDepositTooltip), typeof(GladeIndicatorTooltip),
+                typeof(GladeIndicatorWorldTooltip), typeof(SimpleWorldTooltip) })
+                TooltipView(register, type);
+            // the perk's two lists of its hooks' states, each its own kind
+            var perk = TooltipView(register, typeof(PerkTooltip));
+            Set(perk, "applyStatePanel", EventView(perk.gameObject, "ApplyStates", typeof(ApplyStatePanel)));
+            Set(perk, "removeStatePanel", EventView(perk.gameObject, "RemovalStates", typeof(RemovalStatePanel)));
+
+            Set(hud.AddComponent<CanvasRegister>(), "canvas", hud.GetComponent<Canvas>());
+            var controller = Inactive("MapObjectsTooltipsController");
+            controller.AddComponent<MapObjectsTooltipsController>();
+            controller.SetActive(true);
         }
 
         // a tooltip under the register, hidden until a slot shows it

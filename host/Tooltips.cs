@@ -96,9 +96,10 @@ namespace Rendania.Host
             Set(perk, "applyStatePanel", EventView(perk.gameObject, "ApplyStates", typeof(ApplyStatePanel)));
             Set(perk, "removeStatePanel", EventView(perk.gameObject, "RemovalStates", typeof(RemovalStatePanel)));
 
-            Set(hud.AddComponent<CanvasRegister>(), "canvas", hud.GetComponent<Canvas>());
             var controller = Inactive("MapObjectsTooltipsController");
             controller.AddComponent<MapObjectsTooltipsController>();
+            // registered from outside the canvas, which the UI's lock hides (a sealed game's end)
+            Set(controller.AddComponent<CanvasRegister>(), "canvas", hud.GetComponent<Canvas>());
             controller.SetActive(true);
         }
 

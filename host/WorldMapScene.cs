@@ -49,6 +49,7 @@ namespace Rendania.Host
             WorldAppViews(world);
             TutorialWorld(hud);
             WorldGamesMap(hud);
+            WorldTooltips(hud);
 
             world.SetActive(true);
             cameraObject.SetActive(true);

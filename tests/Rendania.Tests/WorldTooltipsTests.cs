@@ -84,7 +84,7 @@ namespace Rendania.Tests
             Play("click CancelButton", "click CapitalUpgradesPopupButton", "click CapitalUpgradeSlot", "click UnlockButton", "click CloseButton",
                 "click FinishButton", "hover UpgradeSlot");
             var upgrade = World.Settings.GetCapitalUpgrade("HomeUpgrade");
-            Assert.Equal((upgrade.displayName.Text, "Level: 1"), Shown<CapitalUpgradeTooltip>("nameText", "labelText"));
+            Assert.Equal((upgrade.displayName.Text, "Level 1"), Shown<CapitalUpgradeTooltip>("nameText", "labelText"));
             Assert.Equal(upgrade.rewards[0].DisplayName, Field<TMP_Text>(Object.FindObjectOfType<CapitalUpgradeTooltipSlot>(), "nameText").text);
             Play("click CycleEndClose");
             Assert.Empty(game.Errors.GetRange(errors, game.Errors.Count - errors));

@@ -203,6 +203,7 @@ namespace Rendania.Host
             Set(slot, "icon", Child(slot.gameObject, "Icon").AddComponent<Image>());
             Set(slot, "frame", Child(slot.gameObject, "Frame").AddComponent<Image>());
             Set(slot, "tooltipTrigger", slot.gameObject.AddComponent<TooltipTrigger>());
+            Set(slot, "tooltipSettings", slot.gameObject.AddComponent<TooltipSettingsOverride>());
             return slot;
         }
 

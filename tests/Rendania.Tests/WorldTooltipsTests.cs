@@ -48,12 +48,15 @@ namespace Rendania.Tests
                     return (T)f.GetValue(view);
         }
 
-        // the name and description that the shown tooltip of that kind holds
+        // the name and description that the shown tooltip of that kind holds, both found in the texts
         static (string, string) Shown<T>(string name = "nameText", string desc = "descText") where T : Component
         {
             var tooltip = Object.FindObjectOfType<T>();
             Assert.True(tooltip != null && tooltip.gameObject.activeInHierarchy, typeof(T).Name + " is not shown");
-            return (Field<TMP_Text>(tooltip, name).text, Field<TMP_Text>(tooltip, desc).text);
+            var texts = (Field<TMP_Text>(tooltip, name).text, Field<TMP_Text>(tooltip, desc).text);
+            // a text that the data lacks shows as ">key<"
+            Assert.All(new[] { texts.Item1, texts.Item2 }, text => Assert.Matches("^[^>]", text));
+            return texts;
         }
 
         static EffectModel Effect(string slot) => Field<EffectModel>(Object.FindObjectsOfType<EffectSlot>().First(s => s.name == slot), "model");
@@ -74,14 +77,13 @@ namespace Rendania.Tests
             Play("hover CaravanEffectSlot");
             effect = Effect("CaravanEffectSlot");
             Assert.Equal((effect.DisplayName, effect.Description), Shown<EffectTooltip>());
-            Assert.NotEqual("", effect.Description);
 
-            Play("click CancelButton", "click WorldEvent(Clone)", "click GoalDecision", "hover GoalSlot");
+            Play("click CancelButton", "wait 1", "click WorldEvent(Clone)", "click GoalDecision", "hover GoalSlot");
             var goal = Field<Model.Goals.GoalModel>(Object.FindObjectOfType<StaticGoalSlot>(), "goal");
             Assert.Equal((goal.displayName.Text, goal.Description), Shown<ModelTooltip>());
 
             MetaController.Instance.MetaServices.MetaStateService.Economy.metaCurrencies["Coins"] = 5;
-            Play("click CancelButton", "click CapitalUpgradesPopupButton", "click CapitalUpgradeSlot", "click UnlockButton", "click CloseButton",
+            Play("click CancelButton", "wait 1", "click CapitalUpgradesPopupButton", "click CapitalUpgradeSlot", "click UnlockButton", "click CloseButton",
                 "click FinishButton", "hover UpgradeSlot");
             var upgrade = World.Settings.GetCapitalUpgrade("HomeUpgrade");
             Assert.Equal((upgrade.displayName.Text, "Level 1"), Shown<CapitalUpgradeTooltip>("nameText", "labelText"));

@@ -16,9 +16,9 @@ using Object = UnityEngine.Object;
 namespace Rendania.Tests
 {
     /// <summary>
-    /// The world map's tooltips, brought up by the pointer left over a thing (hover): a field to embark from, its panel's
-    /// effect, a caravan's effect, the cycle goal that the world event's GoalDecision sets, and an upgrade bought this
-    /// cycle, in the cycle end's popup; the world's and the meta's states are put back after.
+    /// The world map's tooltips, brought up by the pointer left over a thing (hover): a field to embark from, an upgrade
+    /// bought this cycle, in the cycle end's popup, and on the panel of the field that the world event's GoalDecision
+    /// opens: its cycle goal, its effect and a caravan's effect; the world's and the meta's states are put back after.
     /// </summary>
     [Collection("Game")]
     public class WorldTooltipsTests : IDisposable
@@ -62,7 +62,7 @@ namespace Rendania.Tests
         static EffectModel Effect(string slot) => Field<EffectModel>(Object.FindObjectsOfType<EffectSlot>().First(s => s.name == slot), "model");
 
         [Fact]
-        public void APointerOverAFieldItsEffectAGoalACaravanAndAnUpgradeFillsItsTooltip()
+        public void APointerOverAFieldAnUpgradeAGoalAnEffectAndACaravanFillsItsTooltip()
         {
             var errors = game.Errors.Count;
             var field = WorldController.Instance.WorldServices.WorldMapService.GetField(WorldMapUtils.WorldToCubic(new Vector2(1.86f, 0)));
@@ -71,24 +71,22 @@ namespace Rendania.Tests
             Assert.Equal(field.Biome.displayName.Text, biome);
             Assert.Contains(World.Map.GetMinDifficultyFor(field).GetDisplayName(), difficulty);
 
-            Play("click 1.86 0 0", "hover EffectSlot");
+            MetaController.Instance.MetaServices.MetaStateService.Economy.metaCurrencies["Coins"] = 5;
+            Play("click CapitalUpgradesPopupButton", "click CapitalUpgradeSlot", "click UnlockButton", "click CloseButton",
+                "click FinishButton", "hover UpgradeSlot");
+            var upgrade = World.Settings.GetCapitalUpgrade("HomeUpgrade");
+            Assert.Equal((upgrade.displayName.Text, "Level 1"), Shown<CapitalUpgradeTooltip>("nameText", "labelText"));
+            Assert.Equal(upgrade.rewards[0].DisplayName, Field<TMP_Text>(Object.FindObjectOfType<CapitalUpgradeTooltipSlot>(), "nameText").text);
+
+            Play("click CycleEndClose", "click WorldEvent(Clone)", "click GoalDecision", "hover GoalSlot");
+            var goal = Field<Model.Goals.GoalModel>(Object.FindObjectOfType<StaticGoalSlot>(), "goal");
+            Assert.Equal((goal.displayName.Text, goal.Description), Shown<ModelTooltip>());
+            Play("hover EffectSlot");
             var effect = Effect("EffectSlot");
             Assert.Equal((effect.DisplayName, effect.Description), Shown<EffectTooltip>());
             Play("hover CaravanEffectSlot");
             effect = Effect("CaravanEffectSlot");
             Assert.Equal((effect.DisplayName, effect.Description), Shown<EffectTooltip>());
-
-            Play("click CancelButton", "wait 1", "click WorldEvent(Clone)", "click GoalDecision", "hover GoalSlot");
-            var goal = Field<Model.Goals.GoalModel>(Object.FindObjectOfType<StaticGoalSlot>(), "goal");
-            Assert.Equal((goal.displayName.Text, goal.Description), Shown<ModelTooltip>());
-
-            MetaController.Instance.MetaServices.MetaStateService.Economy.metaCurrencies["Coins"] = 5;
-            Play("click CancelButton", "wait 1", "click CapitalUpgradesPopupButton", "click CapitalUpgradeSlot", "click UnlockButton", "click CloseButton",
-                "click FinishButton", "hover UpgradeSlot");
-            var upgrade = World.Settings.GetCapitalUpgrade("HomeUpgrade");
-            Assert.Equal((upgrade.displayName.Text, "Level 1"), Shown<CapitalUpgradeTooltip>("nameText", "labelText"));
-            Assert.Equal(upgrade.rewards[0].DisplayName, Field<TMP_Text>(Object.FindObjectOfType<CapitalUpgradeTooltipSlot>(), "nameText").text);
-            Play("click CycleEndClose");
             Assert.Empty(game.Errors.GetRange(errors, game.Errors.Count - errors));
         }
     }

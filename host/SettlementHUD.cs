@@ -89,8 +89,6 @@ namespace Rendania.Host
                     Set(panel, parent, under);
                     Set(panel, field, new List<BaseStorageGoodSlot> { Fill((BaseStorageGoodSlot)Ui(under, slot.Name, slot)) });
                 }
-                // a grid slot's right click: the good's tooltip, under the HUD's register
-                StorageGoodTooltip(hud);
             });
         }
 

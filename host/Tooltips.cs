@@ -16,6 +16,7 @@ using Rendania.View.HUD.Perks;
 using Rendania.View.HUD.TradeRoutes;
 using Rendania.View.Utils;
 using Rendania.WorldMap.UI;
+using Rendania.WorldMap.UI.CustomGames;
 using UnityEngine;
 
 namespace Rendania.Host
@@ -55,6 +56,8 @@ namespace Rendania.Host
             [typeof(RaceResolveEffectTooltip)] = "icon:IconParent/Icon nameText:Name labelText:Label descText:Desc affectedText:StatusTexts/Affected affectedCounter:StatusTexts/Affected/Counter averageResolveCounter:ResolveTexts/Average/Counter maxResolveCounter:ResolveTexts/Max/Counter resolveTexts:ResolveTexts/Average/Counter",
             [typeof(TradeTownSlotTooltip)] = "nameText:Name typeText:Type/Value standingText:Standing/Value progressText:Progress/Value factionText:Faction/Value distanceText:Distance/Value",
             [typeof(ActiveRouteSlotTooltip)] = "nameText:Name good:Slots/Good fuel:Slots/Fuel price:Slots/Price",
+            // the storage's good (a grid slot's right click): its texts, icon, the toggles that track and limit it, the limit
+            [typeof(SimpleStorageGoodSlotTooltip)] = "backgroundButton:BG cancelButton:Cancel trackedToggle:Good/Track/Toggle limitToggle:Good/Limit/Toggle inputField:Good/Limit/InputField nameText:Good/Name descText:Good/Desc labelText:Good/Label icon:Good/IconParent/Icon",
             // the settlement's map objects, under the pointer
             [typeof(WorldTooltip)] = "settingsOverride:. rect:.",
             [typeof(BuildingTooltip)] = "nameText:Content/Name descText:Content/Desc labelText:Content/Label icon:Content/IconParent/Icon",
@@ -89,7 +92,7 @@ namespace Rendania.Host
                 typeof(RaceResolveBarTooltip), typeof(RaceResolveEffectTooltip), typeof(TradeTownSlotTooltip), typeof(ActiveRouteSlotTooltip),
                 typeof(BuildingTooltip), typeof(BuildingConstructionTooltip), typeof(BuildingRemovalTooltip), typeof(FieldTooltip),
                 typeof(NaturalResourceTooltip), typeof(OreTooltip), typeof(ResourceDepositTooltip), typeof(GladeIndicatorTooltip),
-                typeof(GladeIndicatorWorldTooltip), typeof(SimpleWorldTooltip) })
+                typeof(GladeIndicatorWorldTooltip), typeof(SimpleWorldTooltip), typeof(SimpleStorageGoodSlotTooltip) })
                 TooltipView(register, type);
             // the perk's two lists of its hooks' states, each its own kind
             var perk = TooltipView(register, typeof(PerkTooltip));

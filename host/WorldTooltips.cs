@@ -1,7 +1,6 @@
 // The start (host/): the world map's tooltips (scene 3): the register under the world HUD that holds the shared views
 // and the world map's own, each described as host/Tooltips.cs describes a tooltip (an object for every field that its
-// Show reads, at the path after a colon), and the controller that shows the tooltip of the field under the pointer;
-// and the storage's good tooltip, which the settlement's storage grid asks for.
+// Show reads, at the path after a colon), and the controller that shows the tooltip of the field under the pointer.
 using System;
 using System.Collections.Generic;
 using Rendania.Controller;
@@ -42,14 +41,11 @@ namespace Rendania.Host
             [typeof(SeasonSimpleEffectTooltip)] = "icon:Content/Icon frame:Content/Icon/Frame nameText:Content/Name descText:Content/Desc labelText:Content/Label footnoteParent:Content/Footnote seasonText:Content/Condition/SeasonText hostilityText:Content/Condition/HostilityText seasonIcon:Content/Condition/SeasonIcon",
             [typeof(BaseSeasonConditionalEffectTooltip)] = "icon:Content/Header/Icon frame:Content/Header/Icon/Frame nameText:Content/Header/Name descText:Content/Header/Desc labelText:Content/Header/Label seasonText:Content/Condition/SeasonText hostilityText:Content/Condition/HostilityText seasonIcon:Content/Condition/SeasonIcon perkSlot:Content/Effect statusText:Content/Needs/StatusText",
             [typeof(NeedPerkSlot)] = "icon nameText descText affectedText",
-            // the storage's good (a grid slot's right click): its texts, icon, the toggles that track and limit it, the limit
-            [typeof(SimpleStorageGoodSlotTooltip)] = "backgroundButton:BG cancelButton:Cancel trackedToggle:Good/Track/Toggle limitToggle:Good/Limit/Toggle inputField:Good/Limit/InputField nameText:Good/Name descText:Good/Desc labelText:Good/Label icon:Good/IconParent/Icon",
         };
 
         // ---- scene 3: the world HUD's register, and the controller of the field under the pointer, at its anchor ----
         static void WorldTooltips(GameObject hud)
         {
-            foreach (var (type, fields) in WorldTooltipFields) TooltipFields[type] = fields;
             var register = Ui<TooltipsRegister>(hud, "Tooltips").gameObject;
             SharedTooltips(register);
             foreach (var type in new[] { typeof(WorldFieldTooltip), typeof(WorldFieldTextTooltip), typeof(WorldFieldCityTooltip), typeof(WorldFieldSealTooltip),
@@ -65,13 +61,6 @@ namespace Rendania.Host
             // a tooltip is put beside it
             foreach (var part in hud.GetComponentsInChildren<UnityEngine.EventSystems.IPointerEnterHandler>(true))
                 if (part is Component c && c.GetComponent<RectTransform>() == null) c.gameObject.AddComponent<RectTransform>();
-        }
-
-        // ---- scene 1: the storage's good tooltip under the settlement HUD's register ----
-        static void StorageGoodTooltip(GameObject hud)
-        {
-            foreach (var (type, fields) in WorldTooltipFields) TooltipFields[type] = fields;
-            TooltipView(hud.transform.Find("Tooltips").gameObject, typeof(SimpleStorageGoodSlotTooltip));
         }
     }
 }

@@ -86,6 +86,9 @@ namespace UnityEngine
         {
             Start();
             if (HasQuit) return;
+            // the thread that runs the frames is the main thread, and keeps its context: a test runner that runs them from
+            // a thread of its own, under its own context, would send the awaited continuations to other threads
+            if (SynchronizationContext.Current != MainThreadContext.Instance) SynchronizationContext.SetSynchronizationContext(MainThreadContext.Instance);
             WaitForThreadPool();
             LowLevel.PlayerLoop.Run();
         }

@@ -5,7 +5,7 @@ namespace Rendania.Tests
 {
     /// <summary>
     /// A regular game, the pointer left over a cornerstone's effect, a good in the HUD, a need in the race panel, a
-    /// building slot and the hearth on the map.
+    /// building slot and the hearth on the map; then what the good's slot shows.
     /// </summary>
     public class TooltipsRun : RegularGameRun
     {
@@ -13,7 +13,7 @@ namespace Rendania.Tests
 
         public TooltipsRun() : base(new[] { "click OptionsButton" },
             "effects.cornerstone.pack", "click SeasonRewardsButton", Hovers[0], "click HideButton", Hovers[1],
-            "click RacesHUDSlot", "click PanelButton", Hovers[2], "key Escape", "click BuildingCategorySlot", Hovers[3], "key Escape", Hovers[4]) { }
+            "click RacesHUDSlot", "click PanelButton", Hovers[2], "key Escape", "click BuildingCategorySlot", Hovers[3], "key Escape", Hovers[4], "show GoodsHUDSlot", "show Nothing") { }
     }
 
     public class TooltipsTests : IClassFixture<TooltipsRun>
@@ -31,6 +31,13 @@ namespace Rendania.Tests
             Assert.Contains("Tooltip BuildButtonTooltip: Woodcutters' Camp | Woodcutters cut trees in the forest nearby.", run.After(TooltipsRun.Hovers[3]));
             Assert.Contains("Tooltip BuildingTooltip: Ancient Hearth | The heart of the settlement. Keep its fire burning.", run.After(TooltipsRun.Hovers[4]));
             Assert.All(TooltipsRun.Hovers, line => Assert.DoesNotContain("Exception", run.After(line)));
+        }
+
+        [Fact]
+        public void ShowPrintsTheTextsThatAnObjectShows()
+        {
+            Assert.Matches(@"(?m)^Shown GoodsHUDSlot: \d+\r?$", run.After("show GoodsHUDSlot"));
+            Assert.Contains("Nothing named Nothing is active.", run.After("show Nothing"));
         }
     }
 }

@@ -48,6 +48,7 @@ namespace Rendania.Host
             WorldViews(map, hud);
             WorldAppViews(world);
             TutorialWorld(hud);
+            WorldHoldings(map, hud);
             WorldGamesMap(hud);
             WorldTooltips(hud);
 

@@ -7,6 +7,7 @@ using Rendania.Controller;
 using Rendania.View;
 using Rendania.View.HUD;
 using Rendania.View.HUD.SeasonConditions;
+using Rendania.View.Menu.Pick;
 using Rendania.WorldMap.UI;
 using Rendania.WorldMap.UI.CustomGames;
 using Rendania.WorldMap.UI.FieldPanel;
@@ -41,6 +42,11 @@ namespace Rendania.Host
             [typeof(SeasonSimpleEffectTooltip)] = "icon:Content/Icon frame:Content/Icon/Frame nameText:Content/Name descText:Content/Desc labelText:Content/Label footnoteParent:Content/Footnote seasonText:Content/Condition/SeasonText hostilityText:Content/Condition/HostilityText seasonIcon:Content/Condition/SeasonIcon",
             [typeof(BaseSeasonConditionalEffectTooltip)] = "icon:Content/Header/Icon frame:Content/Header/Icon/Frame nameText:Content/Header/Name descText:Content/Header/Desc labelText:Content/Header/Label seasonText:Content/Condition/SeasonText hostilityText:Content/Condition/HostilityText seasonIcon:Content/Condition/SeasonIcon perkSlot:Content/Effect statusText:Content/Needs/StatusText",
             [typeof(NeedPerkSlot)] = "icon nameText descText affectedText",
+            // a difficulty (the field panel's icon, the pickers): its seasonal effects, hostility and ascension modifiers;
+            // the pick screen's preparation points
+            [typeof(DifficultyTooltip)] = "nameText:Name descText:Desc negativeEffects:StatusTexts/NegativeEffects/Status positiveEffects:StatusTexts/PositiveEffects/Status effectsRange:StatusTexts/EffectsRange/Status hostilityMultiplayer:StatusTexts/HostilityMultiplayer/Status maxHostility:StatusTexts/MaxHostility/Status resizer:. ascensionSlots:AscensionSlot",
+            [typeof(DifficultyTooltipAscensionSlot)] = "label desc:Desc",
+            [typeof(PreparationPointsTooltip)] = "sum:Content/Sum/Value basePoints:Content/Base/Value upgradesPonts:Content/Upgrades/Value distancePoints:Content/Distance/Value",
         };
 
         // ---- scene 3: the world HUD's register, and the controller of the field under the pointer, at its anchor ----
@@ -50,7 +56,8 @@ namespace Rendania.Host
             SharedTooltips(register);
             foreach (var type in new[] { typeof(WorldFieldTooltip), typeof(WorldFieldTextTooltip), typeof(WorldFieldCityTooltip), typeof(WorldFieldSealTooltip),
                 typeof(WorldFieldIronmanSealTooltip), typeof(WorldFieldModifierTooltip), typeof(CapitalStructureTooltip), typeof(CapitalUpgradeTooltip),
-                typeof(CyclePerkTooltip), typeof(StaticSeasonSimpleEffectTooltip), typeof(StaticSeasonConditionalEffectTooltip) })
+                typeof(CyclePerkTooltip), typeof(StaticSeasonSimpleEffectTooltip), typeof(StaticSeasonConditionalEffectTooltip),
+                typeof(DifficultyTooltip), typeof(PreparationPointsTooltip) })
                 TooltipView(register, type);
             var controller = Ui<WorldMapTooltipsController>(hud, "WorldMapTooltipsController");
             Set(controller, "anchor", Ui<RectTransform>(controller.gameObject, "TooltipsAnchor"));

@@ -61,7 +61,7 @@ namespace Rendania.Tests
             Assert.Contains("Shown CyclePerksHUD: 10\n", output);
             Assert.Contains("Tooltip CyclePerkTooltip: Clay for the caravans | The caravans of this cycle bring 10 Clay more. | Cycle perk", output);
             Assert.Contains("Shown SealPanel: Seal of Roots\n", output);
-            Assert.Contains("Tooltip SimpleTooltip: Seal of Roots | The highest seal won adds 1 years to each cycle.", output);
+            Assert.Contains("Tooltip SimpleTooltip: Seal of Roots | The highest seal won. Years added to each cycle: 1", output);
             Assert.Contains("Tooltip DifficultyTooltip: Settler 1 | The forest lets a new settlement take root. | 1 | 1 | Mild - Mild | x1 | 3", output);
             Assert.Contains("Tooltip PreparationPointsTooltip: 3 | +3 | +0 | 0", output);
         }

@@ -50,6 +50,7 @@ namespace Rendania.Host
             TutorialWorld(hud);
             WorldGamesMap(hud);
             WorldTooltips(hud);
+            WorldRecords(hud);
 
             world.SetActive(true);
             cameraObject.SetActive(true);

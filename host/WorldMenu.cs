@@ -32,7 +32,7 @@ namespace Rendania.Host
         {
             var basic = Ui<WikiBasicPanel>(content, "WikiBasicPanel");
             Set(basic, "activeMarker", wiki.gameObject);
-            Set(wiki, "panels", new WikiCategoryPanel[] { Fill(basic), Fill(Ui<WikiRacesPanel>(content, "WikiRacesPanel")), Fill(Ui<WikiBuildingsPanel>(content, "WikiBuildingsPanel")) });
+            Set(wiki, "panels", WikiTabs(content, Fill(basic), Fill(Ui<WikiRacesPanel>(content, "WikiRacesPanel")), Fill(Ui<WikiBuildingsPanel>(content, "WikiBuildingsPanel"))));
         });
     }
 }

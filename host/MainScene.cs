@@ -56,6 +56,7 @@ namespace Rendania.Host
 
             var meta = Inactive("MetaController");
             meta.AddComponent<MetaController>();
+            meta.AddComponent<Rendania.Controller.Meta.MetaTimeController>();
             var menu = Inactive("Menu");
             menu.AddComponent<Canvas>();
             menu.AddComponent<GraphicRaycaster>();

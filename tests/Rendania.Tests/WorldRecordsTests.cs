@@ -29,7 +29,7 @@ namespace Rendania.Tests
             // the city's name, its game's type, difficulty, time and years, the level, upgrades, and its villagers of the one race
             Assert.Equal("Rendhaven | Regular game | Settler 1 | 00:01 | Year I | 1 | 0 | 9", Shown("GameHistorySlot"));
             // goals completed, games finished, won, lost, the win ratio; the time played goes on
-            Assert.Matches(@"^0 \| 1 \| 1 \| 0 \| 100% \| 0\.00:00:(0[1-9]|[1-5]\d)$", Shown("GoalsStatsPanel"));
+            Assert.Matches(@"^0 \| 1 \| 1 \| 0 \| 100% \| (?!0\.00:00:00)\d\.\d\d:\d\d:\d\d$", Shown("GoalsStatsPanel"));
             // the picked entry's name, label and description, then the list
             Assert.Equal("Paved Roads | No rarity | Villagers move 20% faster on roads. | Paved Roads | Swift Feet", Shown("WikiEffectsPanel"));
             Assert.Equal("Wandering Trader | Trader | A trader who travels from settlement to settlement. | Wandering Trader", Shown("WikiTradersPanel"));

@@ -51,6 +51,7 @@ namespace Rendania.Host
             WorldHoldings(map, hud);
             WorldGamesMap(hud);
             WorldTooltips(hud);
+            WorldRecords(hud);
 
             world.SetActive(true);
             cameraObject.SetActive(true);

@@ -72,6 +72,7 @@ namespace Rendania.Host
             AppViews(main, popups, menu);
             TwitchErrorQuestion(popups);
             var console = DeveloperConsole();
+            AppControls(main, meta, menu);
             main.SetActive(true);
             meta.SetActive(true);
             menu.SetActive(true);

@@ -56,6 +56,7 @@ namespace Rendania.Host
             map.SetActive(true);
             hud.SetActive(true);
             EmbarkViews(map);
+            KeysBlockers();
         }
     }
 }

@@ -1,5 +1,6 @@
 // Stand-in for the engine (UnityEngine): the player loop, a tree of systems that Engine.Frame runs in order.
-// The engine's own systems (time, scripts' Update/LateUpdate/FixedUpdate, coroutines, loads, destroys) are
+// The engine's own systems (time, scripts' Start (early in the frame, and again before Update for scripts enabled since)
+// and Update/LateUpdate/FixedUpdate, coroutines, loads, destroys) are
 // entries of the default loop, so that UniTask and UniRx can insert theirs around them.
 using System;
 
@@ -60,7 +61,8 @@ namespace UnityEngine.LowLevel
                     Sys(typeof(UnityEngine.PlayerLoop.TimeUpdate.WaitForLastPresentationAndUpdateTime), Time.Advance)),
                 Phase(typeof(UnityEngine.PlayerLoop.Initialization)),
                 Phase(typeof(UnityEngine.PlayerLoop.EarlyUpdate),
-                    Sys(typeof(UnityEngine.PlayerLoop.EarlyUpdate.UpdatePreloading), AsyncOperation.RunPending)),
+                    Sys(typeof(UnityEngine.PlayerLoop.EarlyUpdate.UpdatePreloading), AsyncOperation.RunPending),
+                    Sys(typeof(UnityEngine.PlayerLoop.EarlyUpdate.ScriptRunDelayedStartupFrame), Lifecycle.RunStarts)),
                 Phase(typeof(UnityEngine.PlayerLoop.FixedUpdate),
                     Sys(typeof(UnityEngine.PlayerLoop.FixedUpdate.ScriptRunBehaviourFixedUpdate), Engine.RunFixedSteps)),
                 Phase(typeof(UnityEngine.PlayerLoop.PreUpdate)),
@@ -82,7 +84,11 @@ namespace UnityEngine.PlayerLoop
 {
     public struct TimeUpdate { public struct WaitForLastPresentationAndUpdateTime { } }
     public struct Initialization { }
-    public struct EarlyUpdate { public struct UpdatePreloading { } }
+    public struct EarlyUpdate
+    {
+        public struct UpdatePreloading { }
+        public struct ScriptRunDelayedStartupFrame { }
+    }
     public struct FixedUpdate { public struct ScriptRunBehaviourFixedUpdate { } }
     public struct PreUpdate { }
     public struct Update

@@ -56,7 +56,6 @@ namespace Rendania.Host
 
             var meta = Inactive("MetaController");
             meta.AddComponent<MetaController>();
-            meta.AddComponent<Rendania.Controller.Meta.MetaTimeController>();
             var menu = Inactive("Menu");
             menu.AddComponent<Canvas>();
             menu.AddComponent<GraphicRaycaster>();
@@ -73,6 +72,7 @@ namespace Rendania.Host
             AppViews(main, popups, menu);
             TwitchErrorQuestion(popups);
             var console = DeveloperConsole();
+            AppControls(main, meta, menu);
             main.SetActive(true);
             meta.SetActive(true);
             menu.SetActive(true);

@@ -58,6 +58,7 @@ namespace Rendania.Host
             map.SetActive(true);
             hud.SetActive(true);
             EmbarkViews(map);
+            KeysBlockers();
         }
     }
 }

@@ -53,6 +53,7 @@ namespace Rendania.Host
             refs.errorPopup = errorPopup;
             main.AddComponent<MainController>();
             Child(main, "EventSystem").AddComponent<EventSystem>();
+            AppTools(main);
 
             var meta = Inactive("MetaController");
             meta.AddComponent<MetaController>();

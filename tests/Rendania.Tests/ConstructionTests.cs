@@ -32,12 +32,21 @@ namespace Rendania.Tests
         public void Dispose() => Directory.Delete(Folder, true);
     }
 
-    /// <summary>The camp put on F1 in the options; a house placed, built and removed.</summary>
+    /// <summary>
+    /// The camp put on F1 in the options; a house placed, built and removed; a workshop built, then the woodcutters'
+    /// button and the overlays (OverlaysTests).
+    /// </summary>
     public class ConstructionRun : RegularGameRun
     {
         public ConstructionRun() : base(new[] { "click OptionsButton", "click KeyBindingsButton", "click BuildingDropdown", "click Item 1: Woodcutters' Camp" },
             "key F1", "click 9.5 0 9.5", "click 10.5 0 13.5", "click BuildingCategorySlot 2", "click BuildingSlot", "click 8.5 0 13.5", "wait 40",
-            "key Delete", "click 9.5 0 14.5", "click ConfirmButton") { }
+            "key Delete", "click 9.5 0 14.5", "click ConfirmButton",
+            "click BuildingCategorySlot 1", "click BuildingSlot 2", "click 14.5 0 13.5", "key Escape", "wait 30",
+            "click WoodcuttersHUD right", "wait 1", "click WoodcuttersHUD middle", "click WoodcuttersHUD right", "wait 1", "click WoodcuttersHUD",
+            "key H down", "show RecipesOverlaysManager", "key H up", "show WorkshopRecipesOverlay",
+            "key Tab down", "show DepositIndicator", "key Tab up", "show DepositIndicator",
+            "click RacesHUDSlot", "show WorkersOverlaysManager", "key Escape",
+            "show YearCounter", "key F12", "show CalendarDisplay") { }
     }
 
     public class ConstructionTests : IClassFixture<ConstructionRun>

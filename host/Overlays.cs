@@ -3,6 +3,7 @@
 // markers of deposits, ore and springs (Tab, and those in reach while a hut, mine or extractor is placed), and the
 // ranges drawn while a camp, hearth, gatherer hut or workshop is placed or inspected; in scene 0, the app's
 // screenshot maker, whose F12 hides and shows the HUD.
+using System.Linq;
 using Rendania.Buildings.UI;
 using Rendania.Controller.Buildings;
 using Rendania.MapObjects.UI;
@@ -28,7 +29,9 @@ namespace Rendania.Host
             // the overlays, each list a hidden template that is copied for each building
             Fill(Ui<RecipesOverlaysManager>(hud, "RecipesOverlaysManager"));
             Fill(Ui<BlightOverlaysManager>(hud, "BlightOverlaysManager")).GetComponentInChildren<BlightHearthOverlay>(true).gameObject.SetActive(false);
-            Fill(Ui<RainpunkOverlaysManager>(hud, "RainpunkOverlaysManager"));
+            // an engine's slot lies in the slots' parent, which the overlay shows once the engines are unlocked
+            var rainpunk = Fill(Ui<RainpunkOverlaysManager>(hud, "RainpunkOverlaysManager")).GetComponentInChildren<BuildingRainpunkOverlay>(true);
+            rainpunk.GetComponentInChildren<Rendania.Buildings.UI.Rainpunk.EnginePanel>(true).transform.SetParent(rainpunk.GetComponentsInChildren<Transform>(true).First(t => t.name == "SlotsParent"), false);
             var workers = Ui<WorkersOverlaysManager>(hud, "WorkersOverlaysManager");
             var overlay = Fill(Ui<BuildingWorkersOverlay>(workers.gameObject, "BuildingWorkersOverlay"));
             overlay.gameObject.SetActive(false);

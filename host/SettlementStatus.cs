@@ -53,18 +53,15 @@ namespace Rendania.Host
             EventFields[typeof(GracePeriodTimer)] = "counter:Timer/Counter";
             EventView(bar.gameObject, "GracePeriodTimer", typeof(GracePeriodTimer));
 
-            // the seasonal effects: reached ones in the HUD's row, those to come in its Future group; each slot's tooltip
+            // the seasonal effects: reached ones in the HUD's row, those to come in its Future group; each slot's tooltip (their
+            // parts as the world map's, host/WorldTooltips.cs)
             EventFields[typeof(SeasonSimpleEffectSlot)] = "icon frame seasonIcon:SeasonIcon/Icon progressBar:Icon/Progress button:. levelText:LevelIcon/Text yearIconParent:YearIcon seasonIconParent:SeasonIcon tooltipTrigger:.";
             EventFields[typeof(SeasonConditionalEffectSlot)] = EventFields[typeof(SeasonSimpleEffectSlot)];
             EventFields[typeof(HorizontalLayout)] = "parent:.";
             EventFields[typeof(SeasonEffectsHUD)] = "presentLayout:Slots futureContainer:Slots/Future futureLayout:Slots/Future simpleSlots:Slots/SeasonSimpleEffectSlot conditionalSlots:Slots/SeasonConditionalEffectSlot simpleFutureSlots:Slots/Future/SeasonSimpleEffectSlot conditionalFutureSlots:Slots/Future/SeasonConditionalEffectSlot";
-            TooltipFields[typeof(SeasonSimpleEffectTooltip)] = "icon:Content/Icon frame:Content/Icon/Frame nameText:Content/Name descText:Content/Desc labelText:Content/Label footnoteParent:Content/Footnote seasonText:Content/Condition/SeasonText hostilityText:Content/Condition/HostilityText seasonIcon:Content/Condition/SeasonIcon";
-            TooltipFields[typeof(BaseSeasonConditionalEffectTooltip)] = "icon:Content/Header/Icon frame:Content/Header/Icon/Frame nameText:Content/Header/Name descText:Content/Header/Desc labelText:Content/Header/Label seasonText:Content/Condition/SeasonText hostilityText:Content/Condition/HostilityText seasonIcon:Content/Condition/SeasonIcon perkSlot:Content/Effect statusText:Content/Needs/StatusText";
             TooltipFields[typeof(SeasonConditionalEffectTooltip)] = "resizer:Content/Needs categoriesSlots:Content/Needs/NeedCategoryConditionSlot";
-            TooltipFields[typeof(NeedPerkSlot)] = "icon nameText:Name descText:Desc affectedText:Affected";
             TooltipFields[typeof(NeedCategoryConditionSlot)] = "label bars:NeedEffectSlotBar";
             TooltipFields[typeof(NeedEffectSlotBar)] = "bar counter:Bar/Counter";
-            EventFields[typeof(SimpleVerticalResizer)] = "targetRect:.";
             foreach (var type in new[] { typeof(SeasonSimpleEffectSlot), typeof(SeasonConditionalEffectSlot), typeof(NeedCategoryConditionSlot), typeof(NeedEffectSlotBar) })
                 HiddenViews.Add(type);
             SeasonTooltips(EventView<SeasonEffectsHUD>(hud));

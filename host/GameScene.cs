@@ -91,6 +91,7 @@ namespace Rendania.Host
             WorldGames(game, hud);
             Blight(hud);
             AltarViews(hud);
+            SettlementMarkers(hud);
 
             game.SetActive(true);
             rig.SetActive(true);

@@ -5,14 +5,14 @@ namespace Rendania.Tests
 {
     /// <summary>
     /// The altar unlocked before embarking, built in a regular game; a reputation point charges it, and in the storm its marker
-    /// opens its panel, whose pick is refused while villagers may not pay, then bought with a villager.
+    /// opens its panel, whose pick is refused while villagers may not pay, then bought with a villager, whose loss the alerts show.
     /// </summary>
     public class AltarRun : RegularGameRun
     {
         public AltarRun() : base(new[] { "meta.grantReward AltarUnlock", "click OptionsButton" },
             "click BuildingCategorySlot 3", "click BuildingSlot 2", "click 8.5 0 13.5", "key Escape", "wait 40",
             "effects.AddEffect Reputation", "wait 86", "click AltarIndicator",
-            "click VillagersCheckbox", "click AltarPickButton 1", "click VillagersCheckbox", "click AltarPickButton") { }
+            "click VillagersCheckbox", "click AltarPickButton 1", "click VillagersCheckbox", "click AltarPickButton", "wait 1", "show MonitorsHUDNewsSlot") { }
     }
 
     public class AltarTests : IClassFixture<AltarRun>
@@ -30,6 +30,9 @@ namespace Rendania.Tests
             Assert.Equal("AltarBlessingEffect", (string)run.Saved["stats"]["altarCornerstonesPicked"].Single());
             Assert.Equal(1, (int)run.Saved["altar"]["lastPickedCharge"]);
         }
+
+        [Fact]
+        public void TheSacrificedVillagerShowsInTheAlerts() => Assert.Matches(@"Shown MonitorsHUDNewsSlot: Human \(\w+\) died", run.After("show MonitorsHUDNewsSlot"));
 
         // with villagers kept back their price is asked in meta currency, which a new profile lacks
         [Fact]

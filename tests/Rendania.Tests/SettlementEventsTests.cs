@@ -8,7 +8,7 @@ namespace Rendania.Tests
     /// <summary>
     /// A regular game in which each of the settlement's events is played from its view: orders, newcomers, a blueprint
     /// (the picks that the order's reputation brings hidden) and the trading post it unlocks, a glade and its relic, a plain glade, the payment that the relic gives, cornerstones,
-    /// the trader, a trade route; then game time runs until the timed order fails.
+    /// the trader, a trade route; the trader's marker, the dangerous glade's and the opened plain glade's; then game time runs until the timed order fails.
     /// </summary>
     public class SettlementEventsRun : RegularGameRun
     {
@@ -16,12 +16,13 @@ namespace Rendania.Tests
             "key O", "click PickButton", "click OptionButton", "click CompleteButton", "goods.add Wood 60", "click HideButton", "click DeliverButton",
             "newcomers.forceTraderArrival", "wait 1", "click NewcomersPopupButton", "click GroupButton",
             "click ReputationRewardButton", "click BlueprintButton", "click BlueprintsHideButton", "click BuildingCategorySlot 3", "click BuildingSlot 2",
-            "click 13.5 0 9.5", "key Escape", "debug.modes.natural-resources true", "click 6.5 0 1.5", "click 11.5 0 6.5", "debug.modes.natural-resources false",
+            "click 13.5 0 9.5", "key Escape", "hover GladeMarker", "debug.modes.natural-resources true", "click 6.5 0 1.5", "click 11.5 0 6.5", "hover GladeIndicator 2",
+            "debug.modes.natural-resources false",
             "click 2.5 0 2.5", "click WorkerSlot", "click RaceButton", "click StartInvestigationButton", "key Escape",
             "wait 20",
             "click SeasonRewardsButton", "click RerollButton", "click RewardButton", "effects.cornerstone.pack", "click SeasonRewardsButton 1", "click SkipButton",
             "wait 12", "click PaymentsPopupButton", "click PayButton", "click PaymentsHideButton",
-            "click 13.5 0 9.5", "click TraderStorageSlots", "click TraderAmountButtons", "click TraderConfirmAmount",
+            "show TraderIndicator", "click TraderIndicator", "click CancelButton", "click 13.5 0 9.5", "click TraderStorageSlots", "click TraderAmountButtons", "click TraderConfirmAmount",
             "click VillageStorageSlots", "click VillageAutoButton", "click VillageConfirmAmount", "click TradeButton",
             "click TraderBuyButton", "goods.add Amber 10", "click TraderBuyButton 1", "click AssaultButton", "click AssaultConfirmButton",
             "goods.add Berries 200", "goods.add Wood 1000", "goods.add Grain 200", "goods.add Herbs 200", "goods.add Clay 200",
@@ -92,6 +93,15 @@ namespace Rendania.Tests
             Assert.Contains("Store [Berries:10]", run.After("click 11.5 0 6.5"));
             Assert.Equal((1, 10), ((int)Hostility(20)["sourceAmount"], (int)Hostility(20)["points"]));
             Assert.Equal(1, (int)Hostility(30)["sourceAmount"]);
+        }
+
+        [Fact]
+        public void TheTradersVisitAndTheGladesShowTheirMarkers()
+        {
+            Assert.Contains("Shown TraderIndicator: ", run.After("show TraderIndicator"));
+            Assert.Contains("[POP] Show TraderPanel", run.After("click TraderIndicator"));
+            Assert.Contains("Tooltip SimpleWorldTooltip: Dangerous glade | ", run.After("hover GladeMarker"));
+            Assert.Contains("Tooltip GladeIndicatorTooltip: Grass | x4 | ", run.After("hover GladeIndicator 2"));
         }
 
         [Fact]

@@ -91,6 +91,7 @@ namespace Rendania.Host
             WorldGames(game, hud);
             Blight(hud);
             AltarViews(hud);
+            SettlementMarkers(hud);
             SettlementStatus(hud);
             SettlementOverlays(hud);
             SettlementControls(game);

@@ -3,6 +3,7 @@
 using System.Collections.Generic;
 using Rendania.View;
 using Rendania.View.HUD;
+using Rendania.View.HUD.Goals;
 using Rendania.View.SaveSupport;
 using Rendania.View.World.HUD;
 using Rendania.Narration.UI;
@@ -115,13 +116,21 @@ namespace Rendania.Host
             Set(perks, "slots", new List<LabelValueSlot> { row });
         }
 
-        // the capital's goals: the HUD button, the goals popup, whose slots claim the rewards of the goals met, and the
-        // rewards popup that grants them (the level's bar, the rewards, RewardsCloseButton)
+        // the capital's goals: the HUD button, the goals popup, whose slots claim the rewards of the goals met, the tracked
+        // goals' list, and the rewards popup that grants them (the level's bar, the rewards, RewardsCloseButton)
         static void CapitalGoals(GameObject hud)
         {
             var button = MenuButton<CapitalGoalsButton>(hud);
             Set(button, "tooltipTrigger", button.gameObject.AddComponent<SimpleTooltipRemoteTrigger>());
             Pop<Rendania.WorldMap.UI.Goals.GoalsPopup>(hud);
+            // the tracked goals' list, in a panel that hides while a field's embark screen is open
+            var tracked = Ui<WorldGoalsHUD>(hud, "WorldGoalsHUD");
+            var panel = Ui<AnimatedPanel>(tracked.gameObject, "Panel");
+            Set(panel, "positionTarget", panel.GetComponent<RectTransform>());
+            Set(panel, "scaleTarget", panel.GetComponent<RectTransform>());
+            Set(panel, "animatePosition", true);
+            Set(tracked, "panel", panel);
+            Set(tracked, "hud", Fill(Ui<GoalsHUD>(panel.gameObject, "GoalsHUD")));
 
             var rewards = Popup<MetaRewardsPopup>(hud, out var content);
             Set(rewards, "expBar", Child(content, "ExpBar").AddComponent<Slider>());

@@ -34,15 +34,6 @@ namespace Rendania.Buildings {
 			return false;
 		}
 
-		/// <summary>
-		/// Checks only whether some resource can be gathered; it ignores mode and distance, unlike
-		/// HasResourcesNearby.
-		/// </summary>
-		bool IsResourceAvailableFor(CampRecipeModel recip) {
-			return ResourcesService.AvailableResources.ContainsKey(recip.refGood.Name)
-				&& ResourcesService.AvailableResources[recip.refGood.Name].Any(r => r.CanBeGathered());
-		}
-
 		public CampRecipeModel GetRandomPossibleRecipe() {
 			// Starts at a random recipe and wraps around. Example: with 3 recipes and i = 2, it
 			// checks indices 2, 0, 1. With zero recipes, RNG.Int gets the range 0..0 and the code
@@ -50,7 +41,7 @@ namespace Rendania.Buildings {
 			int i = RNG.Int(0, Recepies.Count);
 			for (int k = 0; k < Recepies.Count; k++) {
 				CampRecipeModel recipe = camp.GetRecipeModel(Recepies[(k + i) % Recepies.Count]);
-				if (IsResourceAvailableFor(recipe)) {
+				if (HasResourcesNearby(recipe.refGood.Name)) {
 					return recipe;
 				}
 			}

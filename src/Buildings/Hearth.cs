@@ -684,7 +684,7 @@ namespace Rendania.Buildings
 
         private void OnSeasonChanged(Season season)
         {
-            if (season != Season.Storm)
+            if (season != Season.Drizzle)
                 return;
             if (state.stopSacrificeAfterStorm)
                 DisableAllSacrificing();

@@ -126,7 +126,8 @@ namespace Rendania.Buildings
         #region Public
 
         /// <summary>
-        /// Free needs are always servable. A consuming need also needs its picked good in storage.
+        /// Free needs are always servable. A consuming need also needs an active recipe and its
+        /// picked good in storage.
         /// </summary>
         public bool CanServe(NeedModel need)
         {
@@ -135,7 +136,7 @@ namespace Rendania.Buildings
                 return true;
             }
 
-            return HasRecipeFor(need) && HasGoodsToStart(need);
+            return HasRecipeFor(need) && needsCache[need].isActive && HasGoodsToStart(need);
         }
 
         public void Serve(Villager villager, NeedModel need)

@@ -814,6 +814,9 @@ namespace Rendania.Buildings
 
         public EffectModel[] GetCurrentDynamicEffects()
         {
+            if (state.currentDynamicEffect < 0)
+                return new EffectModel[0];
+
             var currentStep = model.effectsTiers[state.currentDynamicEffect];
             return currentStep.effect;
         }

@@ -210,10 +210,10 @@ namespace Rendania.Buildings
 
             // Every difficulty, the first included, is overwritten with copies of the first
             // difficulty's decisions.
+            var sourceDecisions = difficulties.First().decisions;
             foreach (var diff in difficulties)
             {
-                diff.decisions = difficulties
-                    .First().decisions
+                diff.decisions = sourceDecisions
                     .Select(d => d.Copy(GetScaledTime(d, diff)))
                     .ToArray();
             }

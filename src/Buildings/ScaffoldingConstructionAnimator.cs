@@ -83,7 +83,7 @@ public class ScaffoldingConstructionAnimator : ConstructionAnimator {
             UpdateScaffoldingDropping(buildingProgress);
         }
 
-        if (isActive && buildingProgress >= dustRange.x) {
+        if (isActive && buildingProgress >= dustRange.x && buildingProgress < dustRange.y) {
             StartDust();
         }
         if (!isActive || buildingProgress >= dustRange.y) {

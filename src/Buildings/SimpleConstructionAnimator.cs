@@ -60,7 +60,7 @@ public class SimpleConstructionAnimator : ConstructionAnimator {
             UpdateScaffoldingDropping(buildingProgress);
         }
 
-        if (isActive && buildingProgress >= dustRange.x) {
+        if (isActive && buildingProgress >= dustRange.x && buildingProgress < dustRange.y) {
             SpawnDust();
         }
         if (!isActive || buildingProgress >= dustRange.y) {

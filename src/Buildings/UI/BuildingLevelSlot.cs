@@ -83,7 +83,7 @@ namespace Rendania.Buildings.UI
             => building.GetCurrentLevel() == level - 1;
 
         bool ShouldSlotBeDimmed(int perkIndex)
-            => ShouldSlotBeInteractable() || ShouldSlotBeCompleted(perkIndex);
+            => !ShouldSlotBeInteractable() && !ShouldSlotBeCompleted(perkIndex);
 
         bool ShouldSlotBeCompleted(int perkIndex)
             => building.IsUpgraded(level, perkIndex);

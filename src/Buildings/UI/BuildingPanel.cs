@@ -90,6 +90,7 @@ namespace Rendania.Buildings.UI
         /// </summary>
         private void WatchForBuildingRemoval()
         {
+            buildingRemovedRoutine?.Dispose();
             buildingRemovedRoutine = currentBuilding.IsRemoved
                 .SkipLatestValueOnSubscribe()
                 .Subscribe(Hide);

@@ -143,7 +143,7 @@ namespace Rendania.Buildings.UI
         void UpdateContent()
         {
             var shouldShowUpgrade = building.BuildingState.finished && !building.IsMaxLevelReached();
-            var refreshParent = shouldShowUpgrade == upgradeParent.activeSelf;
+            var refreshParent = shouldShowUpgrade != upgradeParent.activeSelf;
 
             upgradeParent.SetActive(shouldShowUpgrade);
             // With the upgrade section hidden, the levels list takes its space. The bottom goes to
@@ -211,6 +211,7 @@ namespace Rendania.Buildings.UI
             goodsIndexesCache[setIndex] = goodIndex;
             // something changed, update costs
             SetUpGoods();
+            Update();
         }
 
         Good GetGoodPickedAt(int setIndex)

@@ -62,6 +62,8 @@ namespace Rendania.Buildings.UI {
                     ShowOngoingProduction(mine.GetProductionFor(worker.Id));
                     break;
                 case Miner.MiningPhase.ReturningToStorage:
+                    ShowTransportingGood(worker.CarriedGood, GetStoringDesc);
+                    break;
                 default:
                     throw new NotImplementedException(worker.Mining.ToString());
             }

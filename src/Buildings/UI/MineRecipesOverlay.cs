@@ -29,7 +29,12 @@ namespace Rendania.Buildings.UI {
         }
 
         void OnToggleClicked(int index) {
-            mine.SwitchProductionOf(mine.state.recipes[index]);
+            foreach(var recipe in mine.state.recipes) {
+                if(mine.CanGather(recipe) && index-- == 0) {
+                    mine.SwitchProductionOf(recipe);
+                    return;
+                }
+            }
         }
 
     }

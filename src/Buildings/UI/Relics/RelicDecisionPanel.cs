@@ -38,26 +38,31 @@ namespace Rendania.Buildings.UI.Relics
 
         /// <summary>
         /// Once the investigation is finished only the chosen decision is shown, and it takes slot
-        /// 0 because index counts only the shown slots.
+        /// 0 because shown counts only the shown slots.
         /// </summary>
         void SetUpSlots()
         {
             int index = 0;
+            int shown = 0;
             foreach (RelicDecision item in relic.Difficulty.decisions)
             {
                 if (!ShouldShowDecision(index))
+                {
+                    index++;
                     continue;
+                }
 
-                GetOrCreate(slots, index).SetUp(relic, item, index, onDecisionChanged);
+                GetOrCreate(slots, shown).SetUp(relic, item, index, onDecisionChanged);
+                shown++;
                 index++;
             }
 
-            HideRest(slots, index);
+            HideRest(slots, shown);
         }
 
         /// <summary>
-        /// Compares the decision index with the count of slots shown so far; these match while the
-        /// investigation is running because every decision is shown then.
+        /// Compares the given decision index with the chosen one; every decision is shown while the
+        /// investigation is running.
         /// </summary>
         bool ShouldShowDecision(int index) => !relic.IsInvestigationFinished() || relic.state.decisionIndex == index;
 

@@ -96,7 +96,7 @@ namespace Rendania.Buildings.UI
 
         public void SetDimmed(bool dimmed)
         {
-            icon.material = dimmed ? null : Prefabs.UIGreyscaleMaterial;
+            icon.material = dimmed ? Prefabs.UIGreyscaleMaterial : null;
         }
 
         public void SetCompleted(bool isCompleted)

@@ -197,6 +197,7 @@ namespace Rendania.Buildings {
 		}
 
 		protected override void OnRemoved() {
+			base.OnRemoved();
 			ClearWorkers();
 			ClearCarts();
 			DisposeStorage();

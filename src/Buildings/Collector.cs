@@ -238,6 +238,7 @@ namespace Rendania.Buildings
         /// </summary>
         protected override void OnRemoved()
         {
+            base.OnRemoved();
             ClearWorkers();
             ClearCarts();
             DisposeStorage();

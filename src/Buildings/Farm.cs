@@ -232,7 +232,7 @@ namespace Rendania.Buildings
 
         protected override void OnRemoved()
         {
-            // No base.OnRemoved call here, unlike the extractor.
+            base.OnRemoved();
             ClearWorkers();
             ClearCarts();
             DisposeStorage();

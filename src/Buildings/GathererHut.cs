@@ -208,6 +208,7 @@ namespace Rendania.Buildings
 
         protected override void OnRemoved()
         {
+            base.OnRemoved();
             // Carts and workers are cleared before the storage is disposed.
             ClearCarts();
             ClearWorkers();

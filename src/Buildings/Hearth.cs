@@ -196,6 +196,7 @@ namespace Rendania.Buildings
 
         protected override void OnRemoved()
         {
+            base.OnRemoved();
             ClearWorkers();
             ClearCarts();
             if (state.finished)

@@ -188,6 +188,7 @@ namespace Rendania.Buildings
 
         protected override void OnRemoved()
         {
+            base.OnRemoved();
             // Goes backwards because Leave removes the entry from residents during the loop.
             for (int i = state.residents.Count - 1; i >= 0; i--)
             {

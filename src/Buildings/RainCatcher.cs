@@ -207,6 +207,7 @@ namespace Rendania.Buildings
 
         protected override void OnRemoved()
         {
+            base.OnRemoved();
             ClearWorkers();
             ClearCarts();
 

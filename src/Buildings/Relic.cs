@@ -119,6 +119,7 @@ namespace Rendania.Buildings
         /// </summary>
         protected override void OnRemoved()
         {
+            base.OnRemoved();
             if (state.placed)
                 GameMB.StateService.Unregister(state);
 

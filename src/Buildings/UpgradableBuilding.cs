@@ -151,7 +151,9 @@ namespace Rendania.Buildings {
             PreviewEndAllUpgradesPerks();
         }
 
-        protected override void OnRemoved() { }
+        protected override void OnRemoved() {
+            RemoveAllUpgradesPerks();
+        }
         
         private void ShowUpgradesLevel() {
             BuildingView.ShowUpgradesLevel(

@@ -274,6 +274,7 @@ public class Workshop : ProductionBuilding {
     protected override void Unregister() => GameMB.BuildingsService.Unregister(this);
 
     protected override void OnRemoved() {
+        base.OnRemoved();
         ClearWorkers();
         ClearCarts();
         // Must run before DisposeStorage so the ingredient amounts can still be read.

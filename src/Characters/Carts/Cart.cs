@@ -182,9 +182,8 @@ namespace Rendania.Characters.Carts {
       if ( !state.isAlive )
         return;
 
-      // The duration is not passed on: 0 is always given, so the game object is destroyed right
-      // after the yield.
-      DieAsync( showDying, 0, extraSound ).Forget();
+      // The duration is passed on, so the game object is destroyed that long after the yield.
+      DieAsync( showDying, duration, extraSound ).Forget();
     }
 
     public async UniTask DieAsync( bool showDying = true, float duration = 25, SoundModel extraSound = null ) {

@@ -204,6 +204,7 @@ namespace Rendania.Characters.Carts {
         await GoForGoods( served );
         await StoreCollectedGood( served );
         Storing = StoringPhase.None;
+        StopWatchingForBuildingRemoval();
       } catch ( OperationCanceledException ) {
         StopWatchingForBuildingRemoval();
         throw;

@@ -48,7 +48,8 @@ public class RaceTargetResolveCounter : GameMB, IPointerEnterHandler, IPointerEx
 	void OnDisable()
 	{
 		// The tooltip is set only in SetUp. If it is disabled before SetUp, tooltip is null.
-		tooltip.ForceHide();
+		if (tooltip != null)
+			tooltip.ForceHide();
 	}
 
 	void EditorSetUp()

@@ -294,7 +294,8 @@ public class VillagerPanel : PreviewPanel
 	{
 		if (!IsActive()) return;
 
-		UpdateButtons();
+		if (current != null)
+			UpdateButtons();
 		// Hides when input is cancelled, and also when current became null while the panel stays
 		// active.
 		if (MB.InputService.WasCanceled() || current == null)

@@ -391,6 +391,7 @@ namespace Rendania.Characters.Villagers
 
         public override void OnActionCancelled()
         {
+            StopWatchingForBuildingRemoval();
             state.building = 0;
             Delivery = DeliveryPhase.None;
             Construction = ConstructionPhase.None;

@@ -268,6 +268,7 @@ namespace Rendania.Characters.Villagers
                 // FinishTask is not called here, so the served building id stays set until the
                 // next job overwrites it.
                 Storing = StoringPhase.None;
+                StopWatchingForBuildingRemoval();
             }
             catch (OperationCanceledException)
             {

@@ -109,7 +109,7 @@ namespace Rendania.Controller.Events
             old.Remove(false);
             buildingCreator.CreateCompletedBuilding(old.BuildingModel.ruin, field, old.BuildingState.rotation);
         }
-        void Remove(Building building) => building.Remove(building);
+        void Remove(Building building) => building.Remove(false);
 
         IBroadcaster CreateBroadcaster(Vector2Int field) => new RemoteBroadcaster(() => GameBlackboardService.OnFocusRequested.OnNext(field));
 

@@ -30,6 +30,7 @@ namespace Rendania.Controller.Events
             if (villager == null)
             {
                 Log.Warning($"Skipping death missile, villager [{state.villagerId}] is already dead");
+                Destroy();
                 return;
             }
 

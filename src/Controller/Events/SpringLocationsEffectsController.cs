@@ -64,8 +64,8 @@ public class SpringLocationsEffectsController : GameMB {
             Vector2Int newPos = FindBestPosition();
             if ( newPos == Constants.Vector2IntNone ) {
                 // When no spring is left, the unmet remainder stays in ToShowAmount and
-                // SetUpIndicators is skipped for this call.
-                return;
+                // the markers are still set up for the locations found so far.
+                break;
             }
 
             Locations.Add(newPos);

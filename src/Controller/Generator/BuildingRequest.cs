@@ -41,13 +41,14 @@ namespace Rendania.Controller.Generator
             this.currentBuilding = building;
             await building.StartPlacing();
             building.ManualPlacingFinished();
+            this.currentBuilding = null;
             onFinished();
         }
 
         public void Update() { }
 
         /// <summary>
-        /// Removes whatever building is tracked, which includes one that has already been placed.
+        /// Removes whatever building is tracked, which excludes one that has already been placed.
         /// Calling this twice is harmless.
         /// </summary>
         public void Dispose()

@@ -62,7 +62,7 @@ namespace Rendania.Controller.Generator
 
             // Shuffled so sockets of one level get unique relics in random order.
             foreach (List<RelicModel> relics in uniqueRelics.Values)
-                relics.Shuffle(null);
+                relics.Shuffle(rng);
         }
 
         private void Generate()

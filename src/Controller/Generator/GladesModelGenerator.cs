@@ -31,7 +31,8 @@ namespace Rendania.Controller.Generator
         private readonly HashSet<Vector2Int> placedCores = new();
         /// <summary>
         /// Placed glade rectangles grouped by level; index 0 holds only the initial glade, and a
-        /// level list exists only once something at that level was placed with children allowed.
+        /// level list is created once something at that level is placed with children allowed, or
+        /// empty when that level is first read.
         /// </summary>
         private readonly List<List<RectInt>> placedGlades = new();
 
@@ -185,15 +186,20 @@ namespace Rendania.Controller.Generator
                 PlaceGladesAround(placedGlades[0][0], rule, 1, true);
             for (int i = 0; i < generationModel.levels.Length; i++)
             {
-                // placedGlades[i] must exist here; if a level places nothing, the list for the
-                // next index is never created.
-                foreach (RectInt parentGlade in placedGlades[i])
+                // A level that places nothing leaves the next index empty; it is created on read.
+                foreach (RectInt parentGlade in GetPlacedAt(i))
                     PlaceGladesAround(parentGlade, generationModel.levels[i], i + 1, true);
             }
 
             foreach (GladeIteration iteration in generationModel.extraIterations)
-                foreach (RectInt parentGlade in placedGlades[iteration.parentLevel])
+                foreach (RectInt parentGlade in GetPlacedAt(iteration.parentLevel))
                     PlaceGladesAround(parentGlade, iteration.iteration, iteration.parentLevel + 1, false);
+        }
+
+        private List<RectInt> GetPlacedAt(int level)
+        {
+            while (placedGlades.Count <= level) placedGlades.Add(new());
+            return placedGlades[level];
         }
 
         /// <summary>
@@ -209,7 +215,9 @@ namespace Rendania.Controller.Generator
             {
                 angle += rule.angleRange.Random(rng);
                 Vector2 dir = DegreeToVector2(angle).normalized;
-                GladeModel glade = GetGlade(GetRandomPossibleGlade(rule));
+                TextAsset asset = GetRandomPossibleGlade(rule);
+                if (asset == null) break;
+                GladeModel glade = GetGlade(asset);
                 Vector2Int position = calculator.GetPosition(glade, parent, dir, GetOffset(dir, rule));
                 TryPlacingGladeAroundInRing(levelIndex, shouldHaveChildren, glade, position);
                 amount--;

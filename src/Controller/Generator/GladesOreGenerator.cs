@@ -38,8 +38,8 @@ namespace Rendania.Controller.Generator
         }
 
         /// <summary>
-        /// Builds a round-robin list with amountSum entries, cycling through chances. For amounts 2
-        /// and 1 over ore A and B, the list is A, B, A.
+        /// Builds a round-robin list with amountSum entries, cycling through the chances that still
+        /// have some of their amount left. For amounts 1 and 2 over ore A and B, the list is A, B, B.
         /// </summary>
         private List<OreModel> CreateOreFor(OreChance[] chances)
         {
@@ -47,7 +47,14 @@ namespace Rendania.Controller.Generator
 
             List<OreModel> ore = new List<OreModel>(amountSum);
 
-            for (int i = 0; i < amountSum; i++) ore.Add(chances[i % chances.Length].ore);
+            int[] left = chances.Select(c => c.amount).ToArray();
+            for (int i = 0; ore.Count < amountSum; i++)
+            {
+                int k = i % chances.Length;
+                if (left[k] <= 0) continue;
+                ore.Add(chances[k].ore);
+                left[k]--;
+            }
 
             return ore;
         }

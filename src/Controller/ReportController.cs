@@ -184,7 +184,7 @@ namespace Rendania.Controller
 
         void EditorSetUp()
         {
-            EnsureComponent(content, out content, "Content/Blend");
+            EnsureComponent(content, out content, "Content");
             this.EnsureComponent(blend, out blend, "Content/Blend");
             this.EnsureComponent(userReportPopup, out userReportPopup, "Content/UserReporting");
             EditorHide();

@@ -59,7 +59,7 @@ public static class FloatExtensions
 
     public static int RoundToNearest(this float value, int roundTo)
     {
-        return Mathf.RoundToInt(value * roundTo) / roundTo;
+        return Mathf.RoundToInt(value / roundTo) * roundTo;
     }
 
     public static bool Approximately(this float value, float other)

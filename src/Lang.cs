@@ -266,15 +266,15 @@ namespace Rendania {
         }
 
         /// <summary>
-        /// Puts the locked amount back through Add, which is virtual. In LimitedGoodsCollection
-        /// that also uses up reserved space.
+        /// Puts the locked amount back into the free counts directly, not through the virtual Add,
+        /// so in LimitedGoodsCollection it does not use up reserved space.
         /// </summary>
         public void Release(int owner) {
             if (DebugModes.Assertions) {
                 Assert.IsTrue(locks.ContainsKey(owner), $"No good locked for {owner}");
             }
 
-            Add(locks[owner]);
+            goods[locks[owner].name] = GetAmount(locks[owner].name) + locks[owner].amount;
             locks.Remove(owner);
         }
 
@@ -437,7 +437,7 @@ namespace Rendania {
         }
 
         /// <summary>
-        /// Names added only through UpdateLimits have no reservedSpace entry, so this throws
+        /// Names with no limit have no reservedSpace entry, so this throws
         /// KeyNotFoundException for them.
         /// </summary>
         public void ReserveSpace(string goodName, int amount) {
@@ -502,11 +502,11 @@ namespace Rendania {
         }
 
         /// <summary>
-        /// A new name gets a limit but no reservedSpace entry, so reserving or adding it later
-        /// throws.
+        /// A new name gets a limit and a reservedSpace entry starting at zero.
         /// </summary>
         public void UpdateLimits(string goodName, int limit) {
             limits[goodName] = limit;
+            if (!reservedSpace.ContainsKey(goodName)) reservedSpace.Add(goodName, 0);
         }
         #endregion
     }

@@ -143,7 +143,7 @@ public class NaturalResource : GameMB, IMapObject
         if (DebugModes.Assertions)
             Assert.IsTrue(Model.canRegenerate);
 
-        // Charges are not refilled here, so chargesLeft stays at whatever it was when depleted.
+        State.chargesLeft = Model.charges;
         State.isActive = true;
         View.Show();
     }

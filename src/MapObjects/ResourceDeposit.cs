@@ -103,8 +103,7 @@ namespace Rendania.MapObjects
         void SetUpRegeneration()
         {
             // The view is hidden after the animation, and regeneration reactivates it after
-            // regenerationTime; AddTo ends both timers if the object is destroyed. Charges are not
-            // refilled here.
+            // regenerationTime; AddTo ends both timers if the object is destroyed.
             MB.RXService.Timer(depletionAnimLength).Subscribe(view.Hide).AddTo(this);
             MB.RXService.Timer(Model.regenerationTime).Subscribe(Regenerate).AddTo(this);
         }
@@ -113,6 +112,7 @@ namespace Rendania.MapObjects
         {
             if (DebugModes.Assertions) Assert.IsTrue(Model.canRegenerate);
 
+            State.chargesLeft = State.maxCharges;
             State.isActive = true;
             view.Show();
         }

@@ -38,7 +38,7 @@ namespace Rendania.Model {
       buildings = buildings.OrderBy(r => r.Weight).ToArray();
     }
 
-    [NonSerialized]
+    [NonSerialized, ShowInInspector]
     [Space(20), HorizontalGroup("Add Buildings")]
     [HideLabel, InlineButton("Add", Label = "Add All")]
     [InlineButton("AddActive", Label = "Add All Active")]

@@ -1,6 +1,7 @@
 using System;
 using System.Linq;
 using QFSW.QC.Utilities;
+using Sirenix.OdinInspector;
 using UnityEngine;
 
 namespace Rendania.Model.Configs
@@ -30,7 +31,7 @@ namespace Rendania.Model.Configs
 
     //NOTE: editor helpers below
 
-    [NonSerialized, Space( 20 ), Header( "Inspector Helpers" )]
+    [NonSerialized, ShowInInspector, Space( 20 ), Header( "Inspector Helpers" )]
     Buildings.BuildingModel[] toAdd;
 
     /// <summary>

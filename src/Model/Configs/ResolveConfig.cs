@@ -36,15 +36,15 @@ namespace Rendania.Model.Configs
         public ResolveEffectModel burningFireEffect;
 
         /// <summary>
-        /// Scans tiers from highest to lowest and returns the first tier whose threshold exceeds
-        /// resolve. With tiers at 0, 5 and 10 and resolve 7, the 10 tier's ratio is returned.
-        /// Resolve at or above every threshold falls back to the first tier.
+        /// Scans tiers from highest to lowest and returns the first tier whose threshold resolve
+        /// reaches. With tiers at 0, 5 and 10 and resolve 7, the 5 tier's ratio is returned.
+        /// Resolve below every threshold falls back to the first tier.
         /// </summary>
         public float GetLeavingRatio(float resolve)
         {
             for (int i = leavingTiers.Length - 1; i >= 0; i--)
             {
-                if (resolve < leavingTiers[i].resolve)
+                if (resolve >= leavingTiers[i].resolve)
                     return leavingTiers[i].leavingTimeRatio;
             }
 

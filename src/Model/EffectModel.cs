@@ -294,7 +294,7 @@ namespace Rendania.Model
                 return isPositive ? 1 : -1;
 
             if (other.frameColorByPositive != frameColorByPositive)
-                return isPositive ? 1 : -1;
+                return frameColorByPositive ? 1 : -1;
 
             return DisplayName.CompareTo (other.DisplayName);
         }

@@ -14,7 +14,7 @@ namespace Rendania.Model.Goals
     {
       return GetText(
           description.key,
-          category.displayName,
+          category?.displayName,
           GetDifficultyName()
       );
     }
@@ -54,8 +54,7 @@ namespace Rendania.Model.Goals
       if (!IsSufficientDifficulty())
         return;
 
-      // The maximum counts needs of every race, including absent ones, while fulfilled skips
-      // absent races, so with absent races this cannot pass.
+      // Both the maximum and the fulfilled count skip races with no villagers.
       if (CountFulfilledNeeds() < CountMaxNeeds())
         return;
 
@@ -92,9 +91,15 @@ namespace Rendania.Model.Goals
       var count = 0;
 
       foreach (var race in SO.RacesService.Races)
+      {
+        // Races with no villagers are skipped.
+        if (SO.VillagersService.GetRaceAmount(race.Name) == 0)
+          continue;
+
         foreach (var need in race.needs)
           if (CategoryMatch(need))
             count++;
+      }
 
       return count;
     }

@@ -35,7 +35,7 @@ namespace Rendania.Model.Goals
       if (!IsSufficientDifficulty())
         return GetNAText();
       // Shows the win count this game would reach, e.g. 2 stored wins plus 1 gives 3/amount.
-      return $"{state.amount + GetGameplayAmount()}/{amount}";
+      return $"{state.amount + (HasEnoughBuildings() ? 1 : 0)}/{amount}";
     }
 
     public override bool IsCompleted(GoalState state) => state.amount >= amount;

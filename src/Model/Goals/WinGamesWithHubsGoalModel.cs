@@ -22,10 +22,10 @@ namespace Rendania.Model.Goals
       GetText(description.key, amount, tier.displayName, GetDifficultyName(), maxYear);
 
     public override float GetMetaProgress(GoalState state) =>
-      (float)state.amount / amount;
+      state.amount / 1f;
 
     public override string GetMetaProgressText(GoalState state) =>
-      $"{state.amount}/{amount}";
+      $"{state.amount}/1";
 
     public override string GetGameProgressText(GoalState state)
     {

@@ -57,6 +57,7 @@ namespace Rendania.Model.Goals
             }
 
             state.amount++;
+            state.inGameFloatProgress = 0;
             state.completed = IsCompleted(state);
         }
 

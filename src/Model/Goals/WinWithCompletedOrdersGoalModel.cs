@@ -44,6 +44,9 @@ namespace Rendania.Model.Goals
 
         public override void GameFinished(GoalState state, bool hasWon)
         {
+            if (state.completed)
+                return;
+
             if (!hasWon)
                 state.amount = 0;
 

@@ -30,9 +30,9 @@ namespace Rendania.Model.Meta
     private bool HasEnoughVillagersToRemove()
     {
       // A loss is allowed only if some caravan keeps at least SO.Settings.gameplayRaces villagers
-      // afterwards, e.g. 5 villagers, amount -2, needs 7 >= limit as written since amount is
-      // subtracted.
-      return SO.MetaStateService.EmbarkBonuses.caravans.Any(c => c.villagers.Count - amount >= SO.Settings.gameplayRaces);
+      // afterwards, e.g. 5 villagers, amount -2, needs 3 >= limit since the negative amount is
+      // added.
+      return SO.MetaStateService.EmbarkBonuses.caravans.Any(c => c.villagers.Count + amount >= SO.Settings.gameplayRaces);
     }
 
     public override string GetDrawLockReason()

@@ -72,6 +72,11 @@ namespace Rendania.Model.Orders
 
         private bool ShouldCount(RelicResolvedState state, RelicModel model)
         {
+            if (state.decisionIndex < 0)
+            {
+                return false;
+            }
+
             // The decision is looked up for the current difficulty, so history is judged by
             // today's difficulty, not the one in force when it was resolved.
             var decision = model.GetDecisionFor(BiomeService.DifficultyIndex, state.decisionIndex);

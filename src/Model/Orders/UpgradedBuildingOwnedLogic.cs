@@ -49,8 +49,8 @@ namespace Rendania.Model.Orders
     public override void Complete() { }
 
     /// <summary>
-    /// Adds one per qualifying upgrade event; one building upgraded past minLevel more than once
-    /// would add each time.
+    /// Adds one when a building's upgrade brings it to minLevel; later upgrades of the same
+    /// building add nothing.
     /// </summary>
     public void OnBuildingUpgraded(ObjectiveState state, Buildings.UpgradableBuilding building)
     {
@@ -58,6 +58,9 @@ namespace Rendania.Model.Orders
         return;
 
       if (building.UpgradableState.level < minLevel)
+        return;
+
+      if (building.UpgradableState.level > minLevel)
         return;
 
       state.amount++;

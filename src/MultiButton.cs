@@ -9,7 +9,7 @@ namespace Rendania
 	/// fires once the button stays down longer than holdTime, measured in unscaled time so pause
 	/// does not stall it.
 	/// </summary>
-	public class MultiButton : Selectable, IPointerClickHandler
+	public class MultiButton : Selectable, IPointerClickHandler, ISubmitHandler
 	{
 		private const float holdTime = 0.25f;
 		private Button.ButtonClickedEvent onClick { get; set; } = new Button.ButtonClickedEvent();

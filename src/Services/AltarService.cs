@@ -185,6 +185,20 @@ namespace Rendania.Services
                 Serviceable.MetaEconomyService.Remove(new MetaCurrency(m, partToPay));
                 toPay -= partToPay * currency.metaValueRate;
             }
+
+            // Any rest smaller than a whole unit is covered by rounding up on a currency with units left.
+            foreach (var m in State.allowedCurrency)
+            {
+                if (toPay <= 0)
+                {
+                    break;
+                }
+
+                var currency = Serviceable.Settings.GetMetaCurrency(m);
+                int partToPay = Mathf.Min((toPay + currency.metaValueRate - 1) / currency.metaValueRate, Serviceable.MetaEconomyService.GetAmount(m));
+                Serviceable.MetaEconomyService.Remove(new MetaCurrency(m, partToPay));
+                toPay -= partToPay * currency.metaValueRate;
+            }
         }
 
         private void PayVillagers(int amount)

@@ -21,7 +21,7 @@ namespace Rendania.Services
         {
             state = await PrepareState();
             // Fix repairs the state in place; it returns a fresh state if the repair fails.
-            FixState();
+            state = FixState();
             EnsureSave();
         }
 

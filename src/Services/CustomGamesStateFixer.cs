@@ -37,7 +37,7 @@ namespace Rendania.Services
             {
                 Log.Exception(e);
                 Log.Error("Failed to fix custom games state!");
-                return new CustomGamesState();
+                return new CustomGamesStateFixer(new CustomGamesState()).Fix();
             }
 
             return state;

@@ -8,6 +8,8 @@ namespace Rendania.Services {
 
         List<DecorationState> State => Serviceable.StateService.Buildings.decorations;
 
+        readonly Dictionary<string, Decoration> nonStackingHolders = new Dictionary<string, Decoration>();
+
         /// <summary>
         /// Effects apply only when they stack or no other decoration of the same model exists in
         /// state, so a non-stacking model is applied once.
@@ -22,10 +24,13 @@ namespace Rendania.Services {
             }
 
             ApplyEffects(decoration);
+            if (!CanStack(decoration)) {
+                nonStackingHolders[decoration.model.Name] = decoration;
+            }
         }
 
         /// <summary>
-        /// Uses the same checks as Register so effects are removed only where they were applied.
+        /// Uses the same checks as Register; non-stacking effects are removed from the decoration they were applied to.
         /// </summary>
         public void Unregister(Decoration decoration) {
             if (HasNoEffects(decoration)) {
@@ -33,6 +38,12 @@ namespace Rendania.Services {
             }
 
             if (!CanStack(decoration) && !IsUnique(decoration)) {
+                return;
+            }
+
+            if (!CanStack(decoration) && nonStackingHolders.TryGetValue(decoration.model.Name, out var holder)) {
+                nonStackingHolders.Remove(decoration.model.Name);
+                RemoveEffects(holder);
                 return;
             }
 

@@ -442,14 +442,14 @@ namespace Rendania.Services
     }
 
     /// <summary>
-    /// With no recipe this returns 1, not 0. The raw rate then starts at 2 plus the other bonuses
-    /// before clamping, so passing null gives a higher rate than a recipe without tags.
+    /// With no recipe this returns 0, so passing null gives the same rate as a recipe without
+    /// tags.
     /// </summary>
     private float GetRecipeProductionRateBonus(RecipeModel recipe)
     {
       if (recipe == null)
       {
-        return 1f;
+        return 0f;
       }
 
       // Bonuses from every tag on the recipe add up. A recipe tagged with two tags at +0.1 and

@@ -395,14 +395,14 @@ namespace Rendania.Services
 		}
 
 		/// <summary>
-		/// Throws if no callback has been added, since loadingCallback is null then.
+		/// Does nothing beyond setting Loaded if no callback has been added.
 		/// </summary>
 		public void LoadingCompleted()
 		{
 			Log.Info("[Loading] Game Services loading completed!");
 			// Set before the callbacks run, so callbacks added during them run at once.
 			Loaded = true;
-			loadingCallback();
+			loadingCallback?.Invoke();
 		}
 
 		/// <summary>

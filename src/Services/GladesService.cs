@@ -58,15 +58,13 @@ namespace Rendania.Services {
 
         /// <summary>
         /// Each orthogonal neighbour is either announced as accessible or, if it lies in a hidden
-        /// glade, reveals that glade. The loop stops after the first glade because RevealGlade
-        /// recurses into this method, which rewrites the shared directionsCache being iterated
-        /// here.
+        /// glade, reveals that glade. The neighbours are copied before iterating because
+        /// RevealGlade recurses into this method, which rewrites the shared directionsCache.
         /// </summary>
         void ReavelAdjacentFields(Vector2Int pos) {
-            foreach (var p in GetAdjacentFields(pos)) {
+            foreach (var p in GetAdjacentFields(pos).ToArray()) {
                 if (IsGlade(p)) {
                     RevealGlade(GetGladeContaining(p));
-                    break;
                 }
                 else {
                     fieldMadeAccessibleSubject.OnNext(p);

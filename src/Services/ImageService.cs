@@ -58,13 +58,18 @@ namespace Rendania.Services
 		{
 			MarkAsInProgress(url);
 
-			string urlCopy = url;
-			Sprite sprite = await GetTextureFromWeb(url);
-			AddToRuntimeCache(urlCopy, sprite);
-
-			// If the download throws, this line is never reached. The URL stays in progress with
-			// no cache entry, so later callers for it wait until the controller token cancels.
-			MarkAsFinished(url);
+			try
+			{
+				string urlCopy = url;
+				Sprite sprite = await GetTextureFromWeb(url);
+				AddToRuntimeCache(urlCopy, sprite);
+			}
+			finally
+			{
+				// Runs even if the download throws, so a later request for the URL starts a new
+				// download.
+				MarkAsFinished(url);
+			}
 
 			return GetFromRuntimeCache(url);
 		}
@@ -79,9 +84,9 @@ namespace Rendania.Services
 
 		async UniTask<Sprite> GetFromCacheWhenReady(string url)
 		{
-			// Polls once per Update until the sprite is cached. Cancellation comes only from the
-			// controller token.
-			await UniTask.WaitUntil(() => IsCachedInRuntime(url), PlayerLoopTiming.Update, Controller.GetToken());
+			// Polls once per Update until the sprite is cached or the download ends. Cancellation
+			// comes only from the controller token.
+			await UniTask.WaitUntil(() => IsCachedInRuntime(url) || !IsInProgress(url), PlayerLoopTiming.Update, Controller.GetToken());
 			return GetFromRuntimeCache(url);
 		}
 

@@ -114,7 +114,7 @@ namespace Rendania.Services
             // For example, with optionsAmount 3 and one unseen upgrade, the first two upgrades
             // seen once are appended.
             int i = 0;
-            while (upgrades.Count < Config.optionsAmount)
+            while (upgrades.Count < Config.optionsAmount && i < upgradesSeenOnce.Count)
             {
                 upgrades.Add(upgradesSeenOnce[i]);
                 i++;

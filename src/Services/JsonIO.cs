@@ -50,7 +50,8 @@ namespace Rendania.Services
             // File.Move throws if the target already exists, so the old backup is deleted before
             // the main file is moved onto its name. Moving main away also frees its path for the
             // temp rename.
-            RemovePrevBackup(backupPath);
+            if (File.Exists(path))
+                RemovePrevBackup(backupPath);
             RemoveLegacyFiles(legacyTemp, legacyBackup);
             RenamePrevToBackup(path, backupPath);
             RenameTempToMain(tempPath, path);

@@ -50,9 +50,9 @@ namespace Rendania.Services
             for (var x = 0; x < Fields.width; x++)
             for (var y = 0; y < Fields.height; y++)
             {
-                // Every cell starts at tag 0, distinct from the default tag 1 used after an object
+                // Every cell starts at the default tag, the same one used after an object
                 // is removed.
-                AstarPath.active.GetNearest(new Vector3(x, 0, y) + filedCenterOffset).node.Tag = 0;
+                AstarPath.active.GetNearest(new Vector3(x, 0, y) + filedCenterOffset).node.Tag = defaultTag;
             }
         }
 

@@ -173,9 +173,9 @@ namespace Rendania.Services
 
         private void CheckForInitialEmbarkBonuses()
         {
-            // Embark bonuses are generated only when game conditions are still null; otherwise the
+            // Embark bonuses are generated only when they are still null; otherwise the
             // stored bonuses are kept.
-            if (state.gameConditions != null)
+            if (state.embarkBonuses != null)
                 return;
 
             state.embarkBonuses = CreateEmbarkBonuses();

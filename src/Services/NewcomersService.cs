@@ -138,10 +138,10 @@ namespace Rendania.Services {
             foreach (var good in goods)
                 group.goods.Add(new Good(good.name, 0));
 
-            for (int i = 0; i < loops; i++) {
-                // Indexing uses amount, which matches the goods count only when the config offers
-                // at least that many goods.
-                group.goods[i % amount] += goods[i % amount].amount;
+            for (int i = 0; goods.Count > 0 && i < loops; i++) {
+                // Indexing uses the drawn goods count, which can be lower than amount when the
+                // config offers fewer goods.
+                group.goods[i % goods.Count] += goods[i % goods.Count].amount;
             }
 
             for (int i = 0; i < group.goods.Count; i++)

@@ -61,9 +61,9 @@ namespace Rendania.Services {
         }
 
         private OrderPickState GenerateNewPick(bool failable) {
-            // This shuffle does not use the seeded rng, so the pick order is not reproducible from
+            // This shuffle uses the seeded rng, so the pick order is reproducible from
             // the seed.
-            possibleOrders.Shuffle();
+            possibleOrders.Shuffle(rng);
 
             for (int i = 0; i < possibleOrders.Count; i++) {
                 var order = possibleOrders[i];
@@ -153,7 +153,7 @@ namespace Rendania.Services {
         public OrderModel CreateRandomOrderFor(OrderTierModel tier) {
             // Any order already present in the orders list, picked or not, is excluded.
             possibleOrders = Serviceable.Settings.orders
-                .Where(o => o.tiers.Contains(tier)
+                .Where(o => o.isActive && o.tiers.Contains(tier)
                     && !Serviceable.OrdersService.Orders.Any(s => s.model == o.Name))
                 .ToList();
 

@@ -232,6 +232,9 @@ namespace Rendania.Services
       if (state.completed)
         return;
 
+      if (!state.started)
+        return;
+
       // Clamped at zero so timeLeft never goes negative. FailOrder fires on the frame it reaches
       // zero. Completed orders stop here, so the failure is reported only once.
       state.timeLeft = Mathf.Max(0, state.timeLeft - Serviceable.GameTimeService.DeltaTime);

@@ -27,7 +27,7 @@ namespace Rendania.Tests
             "click TraderBuyButton", "goods.add Amber 10", "click TraderBuyButton 1", "click AssaultButton", "click AssaultConfirmButton",
             "goods.add Berries 200", "goods.add Wood 1000", "goods.add Grain 200", "goods.add Herbs 200", "goods.add Clay 200",
             "click TradeRoutesPopupButton", "click AcceptOfferButton", "click RoutesHideButton",
-            "wait 60") { }
+            "wait 60", "wait 10") { }
     }
 
     public class SettlementEventsTests : IClassFixture<SettlementEventsRun>

@@ -23,7 +23,9 @@ namespace Rendania.Services
             // null; nothing is added to the pool until Return is called.
             if (!goPools.ContainsKey(prefab) || goPools[prefab].Count == 0)
             {
-                return Object.Instantiate(prefab, parent);
+                var created = Object.Instantiate(prefab, parent);
+                created.SetActive(enable);
+                return created;
             }
 
             var go = goPools[prefab].Dequeue();
@@ -47,7 +49,9 @@ namespace Rendania.Services
         {
             if (!componentsPools.ContainsKey(prefab) || componentsPools[prefab].Count == 0)
             {
-                return Object.Instantiate(prefab, parent);
+                T created = Object.Instantiate(prefab, parent);
+                created.gameObject.SetActive(enable);
+                return created;
             }
 
             T component = (T) componentsPools[prefab].Dequeue();

@@ -24,11 +24,10 @@ namespace Rendania.Services
         {
             var sorted = GetSortedRelics(request);
 
-            // Negative indexes are used directly, so they must be valid for the list or indexing
-            // throws.
+            // Negative indexes match no relic, so they yield null.
             if (request.distanceIndex < 0)
             {
-                return sorted[request.distanceIndex];
+                return null;
             }
 
             // An index beyond the list yields null instead of throwing; 0 means the nearest relic.

@@ -446,11 +446,11 @@ namespace Rendania.Services
     #region Accessors
 
     /// <summary>
-    /// Averages over all races, including those with no members, while any villager exists.
+    /// Averages over races that have members, while any villager exists.
     /// </summary>
     public float GetResolve() => VillagersService.Villagers.Count == 0
       ? 0
-      : Resolve.Values.Average();
+      : Resolve.Where(r => !HasNoMembers(r.Key)).Select(r => r.Value).DefaultIfEmpty(0).Average();
 
     public float GetResolveFor(string race) => HasNoMembers(race)
       ? 0

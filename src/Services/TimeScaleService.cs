@@ -186,10 +186,8 @@ namespace Rendania.Services
                 return;
             }
 
-            // IndexOf needs the current scale to be one of Speeds; a scale from elsewhere, such as
-            // a restored value off the list, gives -1, and speeding up then goes to Speeds[0],
-            // which is a pause.
-            Change(Speeds[System.Array.IndexOf(Speeds, Scale.Value) + 1], userBased: true);
+            // Takes the nearest step above the current scale, which also covers a scale off the list.
+            Change(Speeds.First(s => s > Scale.Value), userBased: true);
         }
 
         private void SlowDown()
@@ -200,8 +198,8 @@ namespace Rendania.Services
                 return;
             }
 
-            // With a scale off the list, IndexOf gives -1 and this reads index -2, which throws.
-            Change(Speeds[System.Array.IndexOf(Speeds, Scale.Value) - 1], userBased: true);
+            // Takes the nearest step below the current scale, which also covers a scale off the list.
+            Change(Speeds.Last(s => s < Scale.Value), userBased: true);
         }
 
         private void SwitchPause()

@@ -68,7 +68,7 @@ namespace Rendania.Services
             RecalculateFactorsCache(GetRandomTotalBudget());
 
             // Goods already offered by this town are excluded so one town never offers the same
-            // good twice; when every wanted good is taken, the option list is empty.
+            // good twice; the offers never outnumber the wanted goods, so an option is left.
             var goodModel = GetRandomGoodFor(GetWantedGoodsFor(town), town.offers);
             int goodAmount = GetGoodAmountFor(goodModel, town);
             float goodTradeValue = goodModel.tradingSellValue * goodAmount;
@@ -157,6 +157,6 @@ namespace Rendania.Services
             return Settings.GetBiome(town.biome).wantedGoods;
         }
 
-        int GetOffersAmount(TradeTownState town) => Config.initialOffers + town.bonusRoutes;
+        int GetOffersAmount(TradeTownState town) => Mathf.Min(Config.initialOffers + town.bonusRoutes, GetWantedGoodsFor(town).Length);
     }
 }

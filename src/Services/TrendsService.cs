@@ -248,9 +248,9 @@ namespace Rendania.Services
             float num2 = 0f;
             for (int i = 0; i < num; i++)
             {
-                // Reads backwards from indexPointer. Note that indexPointer is the slot that will
-                // be written next, not the last one written.
-                num2 += (float)sample[Mod(State.indexPointer - i, sample.Length)];
+                // Reads backwards from the slot before indexPointer. Note that indexPointer is the
+                // slot that will be written next, not the last one written.
+                num2 += (float)sample[Mod(State.indexPointer - 1 - i, sample.Length)];
             }
 
             return Mathf.RoundToInt(num2 / (float)num);

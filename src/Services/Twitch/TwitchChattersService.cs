@@ -103,12 +103,18 @@ namespace Rendania.Services.Twitch
 
             isUpdating = true;
 
-            // If the fetch throws, isUpdating stays true and no further refresh ever starts.
-            var chatters = await GetAllChatters();
-            allChatters = chatters;
-            lastUsersCheck = TimeService.Time;
-
-            isUpdating = false;
+            // If the fetch throws, isUpdating is still cleared so the next refresh starts after the
+            // usual interval.
+            try
+            {
+                var chatters = await GetAllChatters();
+                allChatters = chatters;
+            }
+            finally
+            {
+                lastUsersCheck = TimeService.Time;
+                isUpdating = false;
+            }
             ValidateTeams();
         }
 

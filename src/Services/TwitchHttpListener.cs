@@ -94,6 +94,7 @@ namespace Rendania.Services
             }
             catch (Exception e)
             {
+                Dispose();
                 task.TrySetException(e);
             }
         }
@@ -106,11 +107,16 @@ namespace Rendania.Services
 
             LogHttpContent(httpContext);
 
-            SetResultFromRequest(httpRequest);
-
-            SendResponseToUser(
-                httpContext.Response,
-                GetResponseToSend());
+            try
+            {
+                SetResultFromRequest(httpRequest);
+            }
+            finally
+            {
+                SendResponseToUser(
+                    httpContext.Response,
+                    GetResponseToSend());
+            }
 
             DisposeListener();
         }

@@ -83,7 +83,7 @@ namespace Rendania.Services.World
                 return;
             }
 
-            var state = GetState(model);
+            var state = Perks.Find(p => p.model == model.Name && IsExpired(p)) ?? GetState(model);
             // Stacks are removed one at a time; the state is dropped only when its last stack
             // goes.
             if (state.stacks > 1)

@@ -99,7 +99,7 @@ namespace Rendania.Services.World
             // Moving the year to the end makes the storm check true at once.
             Cycle.year = Cycle.yearsInCycle;
 
-            if (!dispatchEvent)
+            if (dispatchEvent)
             {
                 OnCycleEndForced.OnNext();
             }

@@ -35,7 +35,7 @@ public class SoundsManager : MB, ISoundsManager {
     /// Cancelled in OnDisable so pending Disable tasks stop instead of touching sources after this
     /// object is disabled.
     /// </summary>
-    private readonly CancellationTokenSource cancellationToken 
+    private CancellationTokenSource cancellationToken 
         = new CancellationTokenSource();
     
     /// <summary>
@@ -340,6 +340,12 @@ public class SoundsManager : MB, ISoundsManager {
         // Fades by 1 per second of real time; from full volume a sound stops after about 0.9 s,
         // unless its clip ends first.
         return !source.isPlaying || source.volume <= 0.1f;
+    }
+
+    private void OnEnable() {
+        if (cancellationToken.IsCancellationRequested) {
+            cancellationToken = new CancellationTokenSource();
+        }
     }
 
     private void OnDisable() {

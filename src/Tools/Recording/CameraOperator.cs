@@ -22,6 +22,7 @@ namespace Rendania.Tools.Recording
         private Transform target;
         private Action onCompleted;
         private bool isShooting;
+        private int shotId;
 
         private Randomizer<AnimationClip> animsRandomizer = new();
 
@@ -44,6 +45,7 @@ namespace Rendania.Tools.Recording
             this.target = target;
             this.onCompleted = onCompleted;
             isShooting = true;
+            shotId++;
             SetTarget(target);
             PrepareCamera();
             OnShoot();
@@ -99,7 +101,11 @@ namespace Rendania.Tools.Recording
             animator.Play($"Base Layer.{anim.name}");
             // The 10% margin lets the clip finish before the shot is cut; the destroy token stops
             // the wait when the operator is destroyed.
+            var shot = shotId;
             await Tasks.DelaySec(anim.length * 1.1f, GetDestroyToken(), true);
+            if (shot != shotId) {
+                return;
+            }
             if (DebugModes.DeepLogs) {
                 Log.Info($"[Rec] {GetType().Name} CUT {anim.name}");
             }

@@ -171,8 +171,8 @@ namespace Rendania.Tools.Recording
                 Assert.IsNull(currentOperator);
             }
 
-            // This checks all operators, but the pick below does not check the chosen operator's
-            // CanShoot.
+            // This checks all operators; if the random pick below cannot shoot, one that can is
+            // used instead.
             if (!AnyOperatorCanShoot()) {
                 Log.Warning("[REC] No operator can shoot!");
                 StopDirecting();
@@ -180,6 +180,9 @@ namespace Rendania.Tools.Recording
             }
 
             currentOperator = GetNextOperator();
+            if (!currentOperator.CanShoot()) {
+                currentOperator = operators.Where(o => o.CanShoot()).OrderByDescending(o => o.isActive).First();
+            }
 
             currentOperator.Shoot(target, OnShotFinished);
         }

@@ -99,7 +99,11 @@ namespace Rendania.Tools.Recording
         void StartDirecting()
         {
             // RestoreInitialPose reads orbiter, which is only assigned by SwitchVirtualCameras, so
-            // StartOrbiting or StartZooming must have run before the toggle key is used.
+            // the cameras are configured here when no scripted call has done it yet.
+            if (orbiter == null)
+            {
+                SwitchVirtualCameras();
+            }
             RestoreInitialPose();
             recordingRoutine = MB.RXService.EveryUpdate().Subscribe(_ => UpdateCamera()).AddTo(this);
             isDirecting = true;

@@ -36,7 +36,8 @@ namespace Rendania.Tools.Runtime
 		public static void SetSeason(string season) {
 			// Parsing is case-sensitive. With assertions off, a bad name sets the enum's zero
 			// value.
-			Assert.IsTrue(Enum.TryParse(season, out Season s), $"{season} does not exist!");
+			bool parsed = Enum.TryParse(season, out Season s);
+			Assert.IsTrue(parsed, $"{season} does not exist!");
 			CalendarService.SetNewSeason(s);
 		}
 
@@ -48,7 +49,8 @@ namespace Rendania.Tools.Runtime
 		public static string GetSeasonQuarter() => CalendarService.Quarter.ToString();
 
 		public static void SetSeasonQuarter(string quarter) {
-			Assert.IsTrue(Enum.TryParse(quarter, out SeasonQuarter q), $"{quarter} does not exist!");
+			bool parsed = Enum.TryParse(quarter, out SeasonQuarter q);
+			Assert.IsTrue(parsed, $"{quarter} does not exist!");
 			CalendarService.SetNewQuarter(q);
 		}
 

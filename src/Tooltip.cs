@@ -38,7 +38,10 @@ namespace Rendania
 		private void AnimateShow()
 		{
 			if (settings.noAnimation)
+			{
+				OnShow();
 				return;
+			}
 
 			// Scale starts at zero and the tween grows it to one after the delay; when noAnimation
 			// is set the current scale is kept.

@@ -116,7 +116,7 @@ namespace Rendania.Trade.Controller
 		async UniTaskVoid RestoreIndicatorNextFrameAsync()
 		{
 			await Tasks.Yield(GetDestroyToken());
-			if (TradeService.IsMainTraderInTheVillage())
+			if (TradeService.IsMainTraderInTheVillage() || StateService.Trade.extraVisits.Count > 0)
 			{
 				Rebuild();
 			}

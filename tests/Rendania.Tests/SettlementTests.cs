@@ -15,7 +15,7 @@ namespace Rendania.Tests
 
         public SettlementRuns()
         {
-            NewProfile = HostRun.Start(Folder, "click NewGameButton", "key Escape", "wait 4", "click TutorialContinue", "wait 3", "click TutorialContinue",
+            NewProfile = HostRun.Start(Folder, "click NewGameButton", "key Escape", "wait 6", "click TutorialContinue", "wait 5", "click TutorialContinue",
                 "wait 2", "click ReputationRewardButton", "click BlueprintButton", "wait 20", "game.save");
             Saved = Game();
             Continued = HostRun.Start(Folder, "click LoadGameButton", "game.save");

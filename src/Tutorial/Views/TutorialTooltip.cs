@@ -1,5 +1,6 @@
 using System;
 using System.Linq;
+using System.Threading;
 using Cysharp.Threading.Tasks;
 using DG.Tweening;
 using Rendania.View;
@@ -40,6 +41,7 @@ namespace Rendania.Tutorial.Views
     bool isShown;
     bool hasMoreText;
     TutorialTextTrigger trigger;
+    CancellationTokenSource typingCts;
 
     void Start()
     {
@@ -86,10 +88,13 @@ namespace Rendania.Tutorial.Views
       HideButton();
       isShown = false;
 
-      // Without a hide anim the bubble stays active at its current alpha; only the fade's
-      // completion disables it.
+      // Without a hide anim the bubble is disabled at once; otherwise the fade's completion
+      // disables it.
       if ( !trigger.hideAnim )
+      {
+        SetActive( false );
         return;
+      }
       canvasGroup.DOFade( 0f, hideDuration )
         .SetEase( hideEase )
         .OnComplete( TryToDisable );
@@ -104,8 +109,18 @@ namespace Rendania.Tutorial.Views
       SetActive( false );
     }
 
+    CancellationToken RestartTyping()
+    {
+      typingCts?.Cancel();
+      typingCts?.Dispose();
+      hasMoreText = false;
+      typingCts = CancellationTokenSource.CreateLinkedTokenSource( GetDestroyToken() );
+      return typingCts.Token;
+    }
+
     async UniTask TypeAllTexts( string[] texts, float firstDelay )
     {
+      var token = RestartTyping();
       // Skipping animation shows only the first text; later keys are ignored.
       if ( trigger.skipAnimation )
       {
@@ -120,8 +135,9 @@ namespace Rendania.Tutorial.Views
         HideButton();
         await textTyper.TypeText( text,
           text == texts.First() ? firstDelay : 0f,
-          GetDestroyToken()
+          token
         );
+        token.ThrowIfCancellationRequested();
         // Texts are compared by value, so a duplicate of the last text ends the sequence without
         // waiting for input.
         if ( text != texts.Last() )
@@ -138,7 +154,7 @@ namespace Rendania.Tutorial.Views
       hasMoreText = true;
       // Resumes when a click clears the flag through Continue, or never if the object is destroyed
       // first.
-      await Tasks.WaitUntil( () => !hasMoreText, GetDestroyToken() );
+      await Tasks.WaitUntil( () => !hasMoreText, typingCts.Token );
     }
 
     void HideButton() => button.SetActive( false );

@@ -108,6 +108,9 @@ namespace DG.Tweening
 
         // Pauses every tween of this target; returns how many it paused.
         public static int DOPause(this Component target) => TweenRunner.PauseFor(target);
+
+        // Kills every tween of this target where it stands; returns how many it killed.
+        public static int DOKill(this Component target) => TweenRunner.KillFor(target);
     }
 
     public static class DOTweenModuleAudio

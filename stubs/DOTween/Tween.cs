@@ -187,6 +187,13 @@ namespace DG.Tweening.Core
 
         internal static void Remove(Tween tween) => tweens.Remove(tween);
 
+        internal static int KillFor(object target)
+        {
+            var killed = tweens.FindAll(tween => Equals(tween.target, target));
+            foreach (var tween in killed) tween.Kill();
+            return killed.Count;
+        }
+
         internal static int PauseFor(object target)
         {
             int count = 0;

@@ -78,6 +78,7 @@ namespace Rendania.Tutorial.Views
     void Hide()
     {
       // Hiding also blocks raycasts so an invisible panel cannot take clicks.
+      canvasGroup.DOKill();
       canvasGroup.alpha = 0;
       canvasGroup.blocksRaycasts = false;
     }

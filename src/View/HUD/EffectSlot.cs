@@ -199,7 +199,7 @@ namespace Rendania.View.HUD {
 
         void HideTooltip() {
             tooltipHelper.HideTooltip(RectTransform);
-            model.PreviewEnd(contextType, contextId);
+            (shownOnTooltip ?? model).PreviewEnd(contextType, contextId);
             shownOnTooltip = null;
         }
 

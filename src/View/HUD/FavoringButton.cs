@@ -37,7 +37,7 @@ namespace Rendania.View.HUD
             // Drops favouring at once when a blocking event arrives while this race is the
             // favoured one.
             GameBlackboardService.OnFavoringBlocked
-                .Where(IsFavored)
+                .Where(blocked => blocked && IsFavored())
                 .Subscribe(_ => StopFavoring())
                 .AddTo(this);
         }

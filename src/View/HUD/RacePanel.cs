@@ -20,10 +20,10 @@ public class RacePanel : GameMB
     [SerializeField] private float bgHiddenWidth = 135;
     [SerializeField] private float bgShownWidth = 396.5f;
     /// <summary>
-    /// Tween duration is 1 / animSpeed, so with the default -8 it is negative; a positive speed of
+    /// Tween duration is 1 / animSpeed, so with the default 8 it is 0.125 seconds; a speed of
     /// 4 gives 0.25 seconds.
     /// </summary>
-    [SerializeField] private float animSpeed = -8;
+    [SerializeField] private float animSpeed = 8;
     [SerializeField] private Ease showEase = Ease.Linear;
     [SerializeField] private Ease hideEase = Ease.Linear;
 

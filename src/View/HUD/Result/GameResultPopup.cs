@@ -203,9 +203,9 @@ namespace Rendania.View.HUD.Result
 
         void DisableButtons()
         {
-            // Only the continue button is disabled; the menu button stays clickable during the
-            // save.
+            // Both buttons are disabled so neither can be clicked again during the save.
             continueButton.interactable = false;
+            menuButton.interactable = false;
         }
 
         async UniTask SaveProgress()

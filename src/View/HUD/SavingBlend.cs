@@ -19,7 +19,7 @@ namespace Rendania.View.HUD
                 .Subscribe(SwitchBlend)
                 .AddTo(this);
             RXService.Interval(Settings.autoSaveInterval)
-                .Subscribe(_ => AutoSave())
+                .Subscribe(_ => AutoSave().Forget())
                 .AddTo(this);
             // Only new games get an initial save; loaded games are skipped. The subscription ends
             // when this object is destroyed.
@@ -34,14 +34,14 @@ namespace Rendania.View.HUD
             canvas.enabled = isOn;
         }
 
-        private void AutoSave()
+        private async UniTaskVoid AutoSave()
         {
             // No autosave runs during a tutorial.
             if (TutorialService.IsActive()) { return; }
 
             try
             {
-                StateService.SaveState();
+                await StateService.SaveState();
                 WorldStateService.SaveState();
                 MetaStateService.SaveState();
             }

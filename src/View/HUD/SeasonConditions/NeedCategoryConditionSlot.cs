@@ -36,9 +36,10 @@ namespace Rendania.View.HUD.SeasonConditions
 
     private float GetProgressFor(RaceModel[] races, NeedCategoryCondition model, int amount)
     {
-      // Share of all villagers of the given races. When those races have no villagers, the float
-      // division gives NaN rather than throwing.
-      return (float)CountVillagersWithFulfilled(races, model.category, amount) / CountVillagersWithNeed(races);
+      // Share of all villagers of the given races. When those races have no villagers, the
+      // progress is zero.
+      int total = CountVillagersWithNeed(races);
+      return total == 0 ? 0f : (float)CountVillagersWithFulfilled(races, model.category, amount) / total;
     }
 
     private int CountVillagersWithFulfilled(RaceModel[] races, NeedCategoryModel category, int amount)

@@ -47,7 +47,7 @@ namespace Rendania.View.HUD
             CornerstonesService.OnPicksChanged.Subscribe(_ => Show()).AddTo(this);
             // Hides the button only when no pick is left after picking. Otherwise it stays for the
             // next pick.
-            CornerstonesService.OnRewardsPicked.Where(HasNoPick).Subscribe(_ => Hide()).AddTo(this);
+            CornerstonesService.OnRewardsPicked.Where(_ => HasNoPick()).Subscribe(_ => Hide()).AddTo(this);
         }
 
         void CheckForOngoingPick()

@@ -183,7 +183,9 @@ public class WoodcuttersHUD : GameMB {
 	private Camp FindBestCamp() {
 		// Camps with no entries make MinBy and MaxBy fail or return null, depending on the
 		// implementation.
-		return GameMB.BuildingsService.Camps.Values.MinBy(c => c.CountWorkers());
+		return GameMB.BuildingsService.Camps.Values
+			.Where(c => GetFreeWorkplace(c) >= 0)
+			.MinBy(c => c.CountWorkers());
 	}
 
 	private Camp FindBestCampToRemove() {

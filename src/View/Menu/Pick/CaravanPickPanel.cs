@@ -188,9 +188,9 @@ namespace Rendania.View.Menu.Pick
 
         void PickFirstUnlocked()
         {
-            // Keeps an existing pick rather than replacing it every frame while the poll stays
-            // Done.
-            if(current != null)
+            // Keeps an existing allowed pick rather than replacing it every frame while the poll
+            // stays Done.
+            if(current != null && WorldPollsService.CanPickCaravan(slots.IndexOf(current)))
                 return;
             
             for(int i = 0; i < slots.Count; i++)

@@ -107,8 +107,8 @@ namespace Rendania.View.Popups.Consumption
     {
       int usedSlots = 0;
 
-      // Unlike the other pools, leftover race slots are never hidden, so a race that stops being
-      // revealed keeps its old slot visible.
+      // Like the other pools, leftover race slots are hidden, so a race that stops being
+      // revealed does not keep its old slot visible.
       foreach (RaceModel race in GameMB.RacesService.Races)
       {
         if (GameMB.RacesService.IsRevealed(race))
@@ -117,6 +117,8 @@ namespace Rendania.View.Popups.Consumption
           slot.SetUp(race, GetCategoriesToShow());
         }
       }
+
+      this.HideRest(racesSlots, usedSlots);
     }
 
     void SetUpMasterToggle ()

@@ -42,10 +42,10 @@ namespace Rendania.View.Popups.GameMenu
 
     void OnInputChanged(string text)
     {
-      // Empty text stores 0 without clamping, so 0 can be saved even when min is above it.
+      // Empty text stores 0, clamped to min..max.
       if (text.IsNone())
       {
-        SetCurrentValue(0);
+        SetCurrentValue(Mathf.Clamp(0, min, max));
         return;
       }
 

@@ -178,7 +178,7 @@ namespace Rendania.Buildings.UI
 
 		/// ----
 
-		private void OnPlusClicked() => OnValueChanged(Mathf.Max(0, Limit + GetModifiedAmount()), true);
+		private void OnPlusClicked() => OnValueChanged(Mathf.Min(Limit + GetModifiedAmount(), MB.Settings.maxProductionLimit), true);
 
 		/// <summary>
 		/// The limit can't go below 0. With a step of 10, a limit of 4 goes to 0.

@@ -92,15 +92,15 @@ namespace Rendania.View.Popups.Recipes
     }
     void RefreshButtons()
     {
-      // Buttons only disable at the bounds; typed or stepped values are not clamped, e.g. 3 minus
-      // 5 gives -2.
+      // Buttons only disable at the bounds; typed values are not clamped, stepped values are
+      // clamped to 0 and the maximum.
       minusButton.interactable = current > 0;
       plusButton.interactable = current < MB.Settings.maxProductionLimit;
     }
     void OnPlusClicked()
-      => OnValueChanged(current + GetModifiedAmount());
+      => OnValueChanged(Mathf.Min(current + GetModifiedAmount(), MB.Settings.maxProductionLimit));
     void OnMinusClicked()
-      => OnValueChanged(current - GetModifiedAmount());
+      => OnValueChanged(Mathf.Max(current - GetModifiedAmount(), 0));
     int GetModifiedAmount()
     {
       // The step is 10 with the "more" modifier, 5 with control, otherwise 1; "more" wins when

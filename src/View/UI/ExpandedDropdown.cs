@@ -15,7 +15,7 @@ namespace Rendania.View.UI
             base.OnPointerClick(eventData);
 
             // Skips clicks on a scrollbar inside the control, and inactive or disabled dropdowns.
-            if (eventData.selectedObject.GetComponentInChildren<Scrollbar>() != null || !IsActive() || !IsInteractable())
+            if (!IsActive() || !IsInteractable() || (eventData.selectedObject != null && eventData.selectedObject.GetComponentInChildren<Scrollbar>() != null))
                 return;
 
             var scrollbar = gameObject.GetComponentInChildren<ScrollRect>()?.verticalScrollbar;

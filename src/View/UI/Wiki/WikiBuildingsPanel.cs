@@ -55,7 +55,13 @@ namespace Rendania.View.UI.Wiki
 
         protected override void OnShow()
         {
+            var shown = currentSlot?.Building;
+            currentSlot?.Unhilight();
+            currentSlot = null;
             SetUpSlots();
+            var sameSlot = shown == null ? null : slots.FirstOrDefault(s => s.Building == shown);
+            if (sameSlot != null)
+                Pick(sameSlot);
             EnsureAnyPick();
         }
 
@@ -129,7 +135,7 @@ namespace Rendania.View.UI.Wiki
 
             // Hides the previous preview before the new one is activated, so only one is visible
             // at a time.
-            currentPreview?.SetActive(false);
+            (currentPreview ?? simplePreview).SetActive(false);
             currentPreview = preview;
             currentPreview.SetActive(true);
         }

@@ -86,10 +86,16 @@ namespace Rendania.View.UI.Wiki
             HideRest(slots, i);
         }
 
+        /// <summary>
+        /// Picks the first slot on the first show; later shows keep the earlier effect, whose slot
+        /// may have moved since an unlock.
+        /// </summary>
         private void EnsureAnyPick()
         {
-            if (current == null)
-                Pick(slots.First());
+            var effect = current?.Effect;
+            current?.Unhilight();
+            current = null;
+            Pick(slots.FirstOrDefault(s => effect != null && s.Effect == effect) ?? slots.First());
         }
         
         private void Pick(WikiEffectSlot slot)

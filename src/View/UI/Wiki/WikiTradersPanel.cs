@@ -43,11 +43,16 @@ namespace Rendania.View.UI.Wiki {
         .ThenBy(b => b.displayName.Text);
 
     /// <summary>
-    /// Picks the first slot only on the first show; later shows keep the earlier choice.
+    /// Picks the first slot on the first show; later shows keep the earlier trader when still listed.
     /// </summary>
     void EnsureAnyPick() {
-      if (current == null)
-        Pick(slots.First());
+      var trader = current != null ? current.Trader : null;
+      var slot = slots.FirstOrDefault(s => s.gameObject.activeSelf && trader != null && s.Trader == trader)
+          ?? slots.First();
+      if (current != null)
+        current.Unhilight();
+      current = null;
+      Pick(slot);
     }
 
     void Pick(WikiTraderSlot slot) {

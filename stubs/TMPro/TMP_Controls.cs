@@ -159,6 +159,7 @@ namespace TMPro
         [SerializeField] private int m_Value;
         [SerializeField] private List<OptionData> m_Options = new List<OptionData>();
         [SerializeField] private DropdownEvent m_OnValueChanged = new DropdownEvent();
+        [SerializeField] private TMP_Text m_CaptionText;
 
         public List<OptionData> options { get => m_Options; set => m_Options = value; }
         public DropdownEvent onValueChanged { get => m_OnValueChanged; set => m_OnValueChanged = value; }
@@ -170,6 +171,12 @@ namespace TMPro
         }
 
         public void SetValueWithoutNotify(int input) => Set(input, false);
+
+        /// <summary>Writes the chosen option's text to the caption, where there is one.</summary>
+        public void RefreshShownValue()
+        {
+            if (m_CaptionText != null && m_Options.Count > 0) m_CaptionText.text = m_Options[m_Value].text;
+        }
 
         /// <summary>Clamps the index to the options; listeners hear of a change only.</summary>
         private void Set(int input, bool sendCallback)

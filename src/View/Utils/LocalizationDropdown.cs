@@ -42,6 +42,7 @@ namespace Rendania.View.Utils
             {
                 dropdown.options[i].text = GetText(keys[i]);
             }
+            dropdown.RefreshShownValue();
         }
 
         void Reset()

@@ -17,10 +17,11 @@ namespace Rendania.View.Utils
 		}
 
 		/// <summary>
-		/// Overrides without calling the base, so only the counter is set up here.
+		/// Runs the base setup, then sets up the counter.
 		/// </summary>
 		protected override void EditorSetUp()
 		{
+			base.EditorSetUp();
 			EnsureComponent(counter, out counter, "Counter");
 		}
 	}

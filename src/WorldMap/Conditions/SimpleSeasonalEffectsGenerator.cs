@@ -89,7 +89,7 @@ namespace Rendania.WorldMap.Conditions
             if (config.simpleStaticEffects.Length > 0)
                 effects.Add(
                     new SeasonalEffect(
-                        config.simpleStaticEffects.RandomElement().Name,
+                        config.simpleStaticEffects.RandomElement(rng).Name,
                         SeasonEffectType.SimplePerk
                     )
                 );

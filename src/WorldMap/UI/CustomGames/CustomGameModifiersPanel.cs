@@ -149,7 +149,7 @@ namespace Rendania.WorldMap.UI.CustomGames
 
             foreach (ModifierSlot s in slots)
             {
-                s.SetActive(GetCategoryFor(s.GetModifier().type).IsOn() && modifiers.Contains(s.GetModifier()));
+                s.SetActive(s.GetModifier() is { } && GetCategoryFor(s.GetModifier().type).IsOn() && modifiers.Contains(s.GetModifier()));
             }
         }
 
@@ -161,7 +161,7 @@ namespace Rendania.WorldMap.UI.CustomGames
         {
             foreach (ModifierSlot s in slots)
             {
-                if (s.GetModifier().type != categorySlot.GetModifierType() || !currentModifiers.Contains(s.GetModifier()))
+                if (s.GetModifier() is null || s.GetModifier().type != categorySlot.GetModifierType() || !currentModifiers.Contains(s.GetModifier()))
                 {
                     continue;
                 }

@@ -27,12 +27,17 @@ namespace Rendania.WorldMap.UI.CustomGames
         }
 
         /// <summary>
-        /// int.Parse throws on empty or non-numeric text, so the field must hold digits whenever
-        /// this is called.
+        /// Empty or non-numeric text is replaced with a fresh random seed, which is shown in the
+        /// field and returned.
         /// </summary>
         public int GetSeed()
         {
-            return int.Parse(input.text);
+            if (!int.TryParse(input.text, out int seed))
+            {
+                seed = RNG.Int();
+                SetLayout(seed);
+            }
+            return seed;
         }
 
         /// <summary>

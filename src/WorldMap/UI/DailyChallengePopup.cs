@@ -148,6 +148,7 @@ namespace Rendania.WorldMap.UI
             // Late modifiers continue the slot index after the early ones so the two lists never
             // share a slot.
             SetUpModifiers(challange.lateModifiers, challange.earlyModifiers.Count);
+            this.HideRest(modifiersSlots, challange.earlyModifiers.Count + challange.lateModifiers.Count);
         }
 
         private void SetUpModifiers(List<string> modifiers, int index)

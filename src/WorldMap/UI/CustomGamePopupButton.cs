@@ -77,7 +77,7 @@ namespace Rendania.WorldMap.UI
 
         private bool CanBeClicked()
         {
-            return IsUnlocked();
+            return !MB.IsIronman && IsUnlocked();
         }
 
         private bool IsUnlocked()

@@ -76,7 +76,7 @@ namespace Rendania.WorldMap.UI
 
         private bool CanBeClicked()
         {
-            return IsUnlocked();
+            return !MB.IsIronman && IsUnlocked();
         }
 
         private bool IsUnlocked()

@@ -153,9 +153,8 @@ public abstract class DifficultyPicker : WorldMB {
         if (!CanPickDifficulty(picked)) {
             PlayFailedClickSound();
             // Restores the previous selection without raising onValueChanged again. It passes the
-            // model index, which equals the dropdown position only when the listed difficulties
-            // start at index 0 with no gaps.
-            dropdown.SetValueWithoutNotify(GetPickedDifficulty().index);
+            // position of the pick within the listed difficulties.
+            dropdown.SetValueWithoutNotify(GetDifficulties().IndexOf(GetPickedDifficulty()));
             return;
         }
         SetDifficulty(picked);

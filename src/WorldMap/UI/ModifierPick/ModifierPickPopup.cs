@@ -167,12 +167,11 @@ namespace Rendania.WorldMap.UI.ModifierPick
         }
 
         /// <summary>
-        /// Hiding with a pick still set clears it before finishing the task, so the awaiting code
-        /// gets null.
+        /// Hiding clears any pick before finishing the task, so the awaiting code gets null.
         /// </summary>
         public override void Hide()
         {
-            if (currentModel != null)
+            if (request != null)
             {
                 ClearPick();
                 FinishTask();

@@ -30,7 +30,10 @@ namespace Rendania
 		private void AnimateShow()
 		{
 			if (settings.noAnimation)
+			{
+				OnShow();
 				return;
+			}
 
 			transform.localScale = Vector3.zero;
 

@@ -98,7 +98,7 @@ namespace Rendania.Tests
             .Concat(Kinds.SelectMany(k => new[] { "click BuildingCategorySlot " + k.category, "click BuildingSlot " + k.slot }.Concat(k.fields.Select(Field)).Append("key Escape")))
             .Concat(new[] { "click MarkTreesSlot", "click 16.5 0 12.5", "key Escape", "wait 90", "game.save" })
             .Concat(new[] { "8 15", "8 8", "14 13", "12 11", "14 11", "12 8", "8 13" }.SelectMany(f => new[] { Field(f), "click BuildingWorkerSlot", "click RacesMenuSlot" }))
-            .Concat(new[] { "click RainpunkTab", "click UnlockButton", "click PressureButton", "wait 60" }).ToArray();
+            .Concat(new[] { "click RainpunkTab", "click UnlockButton", "click PressureButton", "wait 60", Field("8 15"), "show ExtractorPanel" }).ToArray();
     }
 
     public class BuildingKindsTests : IClassFixture<BuildingKindsRun>
@@ -119,6 +119,8 @@ namespace Rendania.Tests
             Assert.True((int)run.Saved["world"]["resourcesDeposits"][0]["Value"]["chargesLeft"] < 6);
             Assert.Contains("InstitutionEffect", run.Saved["buildingsEffects"]["activeInstitutionsEffects"].Values<string>());
             Assert.All(new[] { "Extractor", "RainCatcher" }, b => Assert.Matches(@"left " + b + @" .*\nStore \[ClearWater:", run.Run.output));
+            // the spring pump, which has no recipe, takes its model's 10 seconds a charge, as fast as a recipe without tags
+            Assert.Contains("| 00:10 |", run.After("show ExtractorPanel"));
             var workshop = run.Buildings("workshops").Single();
             Assert.Equal((true, 1, 1), ((bool)workshop["rainpunkUnlocked"], (int)workshop["engines"][0]["level"], workshop["carts"].Count()));
             Assert.Contains(run.Saved["world"]["naturalResources"], r => (int)r["Key"]["x"] == 16 && (int)r["Key"]["y"] == 12 && (bool)r["Value"]["isMarked"]);

@@ -112,6 +112,9 @@ namespace Rendania.Tests
         }
 
         [Fact]
+        public void TheTimedOrderRunsOutItsTimeFromItsStart() => Assert.Contains("orders_finished [order, Timed]", run.After("wait 10"));
+
+        [Fact]
         public void AnOrderWithoutItsGoodsIsNotDelivered() => Assert.DoesNotContain("orders_finished", run.After("click CompleteButton"));
 
         [Fact]

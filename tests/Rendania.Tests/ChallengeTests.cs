@@ -122,6 +122,17 @@ namespace Rendania.Tests
                 refresh.OnNext(UniRx.Unit.Default);
             }
         }
+
+        // a custom game's seed field emptied by the player gets a seed drawn anew when the game reads it
+        [Fact]
+        public void AnEmptiedSeedFieldGivesTheCustomGameANewSeed()
+        {
+            var panel = Object.FindObjectOfType<Rendania.WorldMap.UI.CustomGames.CustomGameSeedPanel>(true);
+            var input = panel.GetComponentInChildren<TMP_InputField>(true);
+            input.text = "";
+            var seed = panel.GetSeed();
+            Assert.Equal(seed.ToString(), input.text);
+        }
     }
 
     /// <summary>

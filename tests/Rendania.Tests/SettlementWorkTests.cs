@@ -170,6 +170,32 @@ namespace Rendania.Tests
     }
 
     /// <summary>
+    /// A regular game whose hearth burns herbs with its toggle to stop the sacrifice after the storm on; saved in the
+    /// storm and again once the drizzle has come.
+    /// </summary>
+    public class SacrificeRun : RegularGameRun
+    {
+        public SacrificeRun() : base(new[] { "click OptionsButton" }, "goods.add Herbs 50", "click 12.5 0 13.5", "click PositiveButton",
+            "click StopAfterStormToggle", "key Escape", "wait 130", "game.save", "wait 30") { }
+    }
+
+    public class SacrificeTests : IClassFixture<SacrificeRun>
+    {
+        readonly SacrificeRun run;
+        public SacrificeTests(SacrificeRun run) => this.run = run;
+
+        [Fact]
+        public void ASacrificeSetToStopAfterTheStormBurnsThroughItAndStopsOnceItEnds()
+        {
+            Assert.True(run.Run.code == 0, run.Run.output);
+            Assert.Equal(2, (int)run.Backup["gameplay"]["season"]);
+            Assert.True(run.Backup["buildings"]["hearths"][0]["activeSacrificeRecipes"][0].HasValues, run.Run.output);
+            Assert.Equal(0, (int)run.Saved["gameplay"]["season"]);
+            Assert.False(run.Saved["buildings"]["hearths"][0]["activeSacrificeRecipes"][0].HasValues);
+        }
+    }
+
+    /// <summary>
     /// A regular game whose picked order is completed from its slot in the orders popup; the goods row's picked category
     /// clicked shut and open again once the popup is hidden; the main storage's panel opened, a good tracked from it, and closed.
     /// </summary>

@@ -196,6 +196,7 @@ namespace Rendania.Buildings
 
         protected override void OnRemoved()
         {
+            base.OnRemoved();
             ClearWorkers();
             ClearCarts();
             if (state.finished)
@@ -684,7 +685,7 @@ namespace Rendania.Buildings
 
         private void OnSeasonChanged(Season season)
         {
-            if (season != Season.Storm)
+            if (season != Season.Drizzle)
                 return;
             if (state.stopSacrificeAfterStorm)
                 DisableAllSacrificing();

@@ -119,6 +119,7 @@ namespace Rendania.Buildings
         /// </summary>
         protected override void OnRemoved()
         {
+            base.OnRemoved();
             if (state.placed)
                 GameMB.StateService.Unregister(state);
 
@@ -814,6 +815,9 @@ namespace Rendania.Buildings
 
         public EffectModel[] GetCurrentDynamicEffects()
         {
+            if (state.currentDynamicEffect < 0)
+                return new EffectModel[0];
+
             var currentStep = model.effectsTiers[state.currentDynamicEffect];
             return currentStep.effect;
         }

@@ -27,7 +27,7 @@ namespace Rendania.Tests
             "click TraderBuyButton", "goods.add Amber 10", "click TraderBuyButton 1", "click AssaultButton", "click AssaultConfirmButton",
             "goods.add Berries 200", "goods.add Wood 1000", "goods.add Grain 200", "goods.add Herbs 200", "goods.add Clay 200",
             "click TradeRoutesPopupButton", "click AcceptOfferButton", "click RoutesHideButton",
-            "wait 60") { }
+            "wait 60", "wait 10") { }
     }
 
     public class SettlementEventsTests : IClassFixture<SettlementEventsRun>
@@ -110,6 +110,9 @@ namespace Rendania.Tests
             Assert.Contains("was  paid on time", run.After("click PayButton"));
             Assert.Contains("[TR] Collect route to", run.After("wait 60"));
         }
+
+        [Fact]
+        public void TheTimedOrderRunsOutItsTimeFromItsStart() => Assert.Contains("orders_finished [order, Timed]", run.After("wait 10"));
 
         [Fact]
         public void AnOrderWithoutItsGoodsIsNotDelivered() => Assert.DoesNotContain("orders_finished", run.After("click CompleteButton"));

@@ -1,15 +1,15 @@
-using Cysharp.Threading.Tasks;
+using Rendania.Model.Configs;
+using Rendania.Model.Orders;
+using Rendania.Services;
 
-namespace Rendania.Model.SaveSupport {
-
-  public class SaveCorruptionTask {
-
-    public string filePath;
-    public bool backupExist;
-    public System.DateTime backupDate;
-    public string fileDisplayNameKey;
-    public UniTaskCompletionSource completionSource;
-    public SaveCorruptionDecision decision;
-
-  }
+namespace Rendania.Model.SaveSupport
+{
+	/// <summary>
+	/// Backup is 0, the default decision.
+	/// </summary>
+	public enum SaveCorruptionDecision
+	{
+		Backup,
+		Delete
+	}
 }

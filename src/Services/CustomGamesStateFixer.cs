@@ -48,10 +48,10 @@ namespace Rendania.Services
         /// </summary>
         private void FixLayoutsAmount()
         {
-            for (int i = 0; i < 6; i++)
-                if (state.layouts.Count < 6)
+            for (int i = 0; i < CustomGamesState.LayoutsAmount; i++)
+                if (state.layouts.Count < CustomGamesState.LayoutsAmount)
                     state.layouts.Add(new CustomGameLayout());
-            for (int i = state.layouts.Count; i > 6; i--)
+            for (int i = state.layouts.Count; i > CustomGamesState.LayoutsAmount; i--)
                 state.layouts.RemoveAt(i - 1);
         }
 

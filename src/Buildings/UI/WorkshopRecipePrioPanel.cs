@@ -59,7 +59,7 @@ namespace Rendania.Buildings.UI
         {
             minusButton.interactable = Prio > 0;
             // Top of the range is 3, so priorities take the values 0, 1, 2 and 3.
-            plusButton.interactable = Prio < 3;
+            plusButton.interactable = Prio < Workshop.MaxPrio;
         }
 
         private void RefreshCounter()

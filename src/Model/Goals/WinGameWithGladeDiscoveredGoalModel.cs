@@ -22,7 +22,7 @@ namespace Rendania.Model.Goals
             );
 
         public override float GetMetaProgress(GoalState state)
-            => state.amount / (float)1;
+            => state.amount / 1f;
 
         public override string GetMetaProgressText(GoalState state)
             => $"{state.amount}/1";

@@ -65,7 +65,7 @@ namespace Rendania.Services
             {
                 // Created only when the saved state has none, so a loaded save keeps its tracked
                 // history.
-                State.trackedGoodsTrend = new int[100];
+                State.trackedGoodsTrend = new int[history];
             }
         }
 
@@ -115,7 +115,7 @@ namespace Rendania.Services
         {
             // Compares against game time rather than frame count, so the sampling rate follows
             // game speed and pauses.
-            if (Serviceable.GameTime > State.lastUpdate + 10f)
+            if (Serviceable.GameTime > State.lastUpdate + updateInterval)
             {
                 UpdateTrends();
             }
@@ -141,7 +141,7 @@ namespace Rendania.Services
             State.totalTicks++;
             State.indexPointer++;
             // Wraps the write slot: after slot 99 the next sample overwrites slot 0.
-            State.indexPointer %= 100;
+            State.indexPointer %= history;
             State.lastUpdate = Serviceable.GameTime;
         }
 
@@ -153,7 +153,7 @@ namespace Rendania.Services
         private void TrackGood(string goodName)
         {
             // Throws on a duplicate name; callers check IsGoodNotTracked first.
-            State.goodsTrends.Add(goodName, new int[100]);
+            State.goodsTrends.Add(goodName, new int[history]);
             MapGoodByCategory(goodName);
         }
 
@@ -187,7 +187,7 @@ namespace Rendania.Services
 
         private void TrackGoodsCategory(string categoryName)
         {
-            State.goodsCategoriesTrends.Add(categoryName, new int[100]);
+            State.goodsCategoriesTrends.Add(categoryName, new int[history]);
         }
 
         public int[] GetGoodsCategoryTrend(string categoryName)
@@ -239,7 +239,7 @@ namespace Rendania.Services
             }
 
             // Periods under 5 seconds round to 0 samples and return 0.
-            int num = Mathf.Min(State.totalTicks, Mathf.RoundToInt(secPeriod / 10f));
+            int num = Mathf.Min(State.totalTicks, Mathf.RoundToInt(secPeriod / updateInterval));
             if (num <= 0)
             {
                 return 0;
@@ -269,8 +269,8 @@ namespace Rendania.Services
             if (!IsGoodNotTracked(goodName))
             {
                 int[] array = State.goodsTrends[goodName];
-                // Fixed at 100, so this relies on every trend array having exactly history slots.
-                for (int i = 0; i < 100; i++)
+                // Runs to history, so this relies on every trend array having exactly history slots.
+                for (int i = 0; i < history; i++)
                 {
                     State.trackedGoodsTrend[i] += array[i];
                 }
@@ -282,7 +282,7 @@ namespace Rendania.Services
             if (!IsGoodNotTracked(goodName))
             {
                 int[] array = State.goodsTrends[goodName];
-                for (int i = 0; i < 100; i++)
+                for (int i = 0; i < history; i++)
                 {
                     State.trackedGoodsTrend[i] -= array[i];
                 }

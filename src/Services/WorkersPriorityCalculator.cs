@@ -35,12 +35,12 @@ namespace Rendania.Services
                 return 3;
             }
 
-            if ((double)num > 0.5)
+            if (num > 0.5f)
             {
                 return 2;
             }
 
-            if ((double)num > 0.25)
+            if (num > 0.25f)
             {
                 return 1;
             }
@@ -59,17 +59,17 @@ namespace Rendania.Services
         private int GetDistanceFactor(float distance)
         {
             // Buckets of 10 units from the entrance. Example: 25 units gives 2.
-            if ((double)distance > 30.0)
+            if (distance > 30f)
             {
                 return 3;
             }
 
-            if ((double)distance > 20.0)
+            if (distance > 20f)
             {
                 return 2;
             }
 
-            if ((double)distance > 10.0)
+            if (distance > 10f)
             {
                 return 1;
             }

@@ -51,7 +51,7 @@ namespace Rendania.Services.Monitors
 
     private bool ShouldShow()
     {
-      return (double) this.timeWithNewOrders >= (double) this.Config.newOrdersShowDelay && Serviceable.OrdersService.IsAnyOrderUnseen();
+      return this.timeWithNewOrders >= this.Config.newOrdersShowDelay && Serviceable.OrdersService.IsAnyOrderUnseen();
     }
 
     private void ShowAlert(MonitorAlert alert)

@@ -58,7 +58,7 @@ namespace Rendania.Services.Monitors
 
     private bool ShouldShow()
     {
-      return this.IsEnabled() && (double) this.timeWithNewcomers >= (double) this.Config.newcomersShowDelay && this.AreNewcomersWaiting();
+      return this.IsEnabled() && this.timeWithNewcomers >= this.Config.newcomersShowDelay && this.AreNewcomersWaiting();
     }
 
     private void ShowAlert(MonitorAlert alert)

@@ -62,7 +62,7 @@ namespace Rendania.Services.Monitors
 
     private bool ShouldShow()
     {
-      return this.IsEnabled() && (double) this.timeWithoutBuilders > (double) this.Config.noBuildersShowDelay && Serviceable.VillagersService.GetDefaultProfessionAmount() == 0 && Serviceable.BuildingsService.Constructions.Count > 0;
+      return this.IsEnabled() && this.timeWithoutBuilders > this.Config.noBuildersShowDelay && Serviceable.VillagersService.GetDefaultProfessionAmount() == 0 && Serviceable.BuildingsService.Constructions.Count > 0;
     }
 
     private void ShowAlert(MonitorAlert alert)

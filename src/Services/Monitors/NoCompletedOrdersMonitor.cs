@@ -50,7 +50,7 @@ namespace Rendania.Services.Monitors
 
     private bool ShouldShow()
     {
-      return (double) this.GetTimeSinceLastCompletedOrder() > (double) this.Config.noCompletedOrdersShowDelay;
+      return this.GetTimeSinceLastCompletedOrder() > this.Config.noCompletedOrdersShowDelay;
     }
 
     private void ShowAlert(MonitorAlert alert)
@@ -99,7 +99,7 @@ namespace Rendania.Services.Monitors
       float num = 0.0f;
       foreach (OrderState order in Serviceable.OrdersService.Orders)
       {
-        if ((double) order.completedTime > (double) num)
+        if (order.completedTime > num)
           num = order.completedTime;
       }
       return Serviceable.GameTime - num;

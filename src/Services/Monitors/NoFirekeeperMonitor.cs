@@ -84,7 +84,7 @@ namespace Rendania.Services.Monitors
 
     private bool ShouldShow()
     {
-      return this.IsEnabled() && (double) this.timeWithoutFirekeeper > (double) this.Config.noFirekeeperShowDelay && NoFirekeeperMonitor.HasNoFirekeeper();
+      return this.IsEnabled() && this.timeWithoutFirekeeper > this.Config.noFirekeeperShowDelay && NoFirekeeperMonitor.HasNoFirekeeper();
     }
 
     private static bool HasNoFirekeeper()

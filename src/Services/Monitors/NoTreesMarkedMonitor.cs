@@ -58,7 +58,7 @@ namespace Rendania.Services.Monitors
     {
       // Until one order is completed the alert never shows, though the timer keeps running, so it
       // can show right after that order.
-      return this.IsEnabled() && this.IsFirstOrderFinished() && (double) this.timeWithoutTreesMarked > (double) this.Config.noTreesMarkedShowDelay;
+      return this.IsEnabled() && this.IsFirstOrderFinished() && this.timeWithoutTreesMarked > this.Config.noTreesMarkedShowDelay;
     }
 
     private bool IsFirstOrderFinished()

@@ -11,18 +11,18 @@ public static class SOContainerExtensions
     }
 
     /// <summary>
-    /// Joins the items that pass conditionMethod (all of them when it is null) with ", ". num
+    /// Joins the items that pass conditionMethod (all of them when it is null) with ", ". included
     /// counts only the included items. Example: a,b,c with b excluded gives "a, c.".
     /// </summary>
     public static string ToCommaSeparatedList<T>(this IList<T> list, bool endWithPeriod, 
         System.Func<T, string> stringifyMethod, System.Func<T, bool> conditionMethod = null)
     {
         var sb = new StringBuilder();
-        for (int i = 0, num = 0; i < list.Count; i++)
+        for (int i = 0, included = 0; i < list.Count; i++)
         {
             if (conditionMethod == null || conditionMethod.Invoke(list[i]))
             {
-                if (++num > 1)
+                if (++included > 1)
                     sb.Append(", ");
 
                 sb.Append(stringifyMethod.Invoke(list[i]));

@@ -130,9 +130,9 @@ namespace Rendania.Services
                 item.Value[State.indexPointer] = GetGoodAmount(item.Key);
             }
 
-            foreach (KeyValuePair<string, int[]> item2 in State.goodsCategoriesTrends)
+            foreach (KeyValuePair<string, int[]> categoryTrend in State.goodsCategoriesTrends)
             {
-                item2.Value[State.indexPointer] = GetCategoryAmount(item2.Key);
+                categoryTrend.Value[State.indexPointer] = GetCategoryAmount(categoryTrend.Key);
             }
 
             State.trackedGoodsTrend[State.indexPointer] = GetTrackedAmount();
@@ -268,11 +268,11 @@ namespace Rendania.Services
         {
             if (!IsGoodNotTracked(goodName))
             {
-                int[] array = State.goodsTrends[goodName];
+                int[] goodTrend = State.goodsTrends[goodName];
                 // Runs to history, so this relies on every trend array having exactly history slots.
                 for (int i = 0; i < history; i++)
                 {
-                    State.trackedGoodsTrend[i] += array[i];
+                    State.trackedGoodsTrend[i] += goodTrend[i];
                 }
             }
         }
@@ -281,10 +281,10 @@ namespace Rendania.Services
         {
             if (!IsGoodNotTracked(goodName))
             {
-                int[] array = State.goodsTrends[goodName];
+                int[] goodTrend = State.goodsTrends[goodName];
                 for (int i = 0; i < history; i++)
                 {
-                    State.trackedGoodsTrend[i] -= array[i];
+                    State.trackedGoodsTrend[i] -= goodTrend[i];
                 }
             }
         }

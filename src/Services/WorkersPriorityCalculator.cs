@@ -17,7 +17,7 @@ namespace Rendania.Services
 
         private int GetBreakFactor(Villager v)
         {
-            float num = TimeToBreakProgress(v);
+            float breakProgress = TimeToBreakProgress(v);
             // A villager already heading to a need provider scores worst, ahead of any break
             // progress.
             if (v.state.needPhase == VillagerNeedsBrain.NeedPhase.GoingToProvider)
@@ -25,7 +25,7 @@ namespace Rendania.Services
                 return 5;
             }
 
-            if (num > 0.8f)
+            if (breakProgress > 0.8f)
             {
                 return 4;
             }
@@ -35,12 +35,12 @@ namespace Rendania.Services
                 return 3;
             }
 
-            if (num > 0.5f)
+            if (breakProgress > 0.5f)
             {
                 return 2;
             }
 
-            if (num > 0.25f)
+            if (breakProgress > 0.25f)
             {
                 return 1;
             }
@@ -50,10 +50,10 @@ namespace Rendania.Services
 
         private float TimeToBreakProgress(Villager v)
         {
-            float num = v.state.lastNeedsFulfillment + Serviceable.EffectsService.GetVillagerBreakTime(v);
+            float dueTime = v.state.lastNeedsFulfillment + Serviceable.EffectsService.GetVillagerBreakTime(v);
             // The divisor simplifies to the break time, so this is (now − due time) / break time:
             // 0 when the break is exactly due, 1 one full break time later.
-            return (Serviceable.GameTime - num) / (num + Serviceable.EffectsService.GetVillagerBreakTime(v) - num);
+            return (Serviceable.GameTime - dueTime) / (dueTime + Serviceable.EffectsService.GetVillagerBreakTime(v) - dueTime);
         }
 
         private int GetDistanceFactor(float distance)

@@ -149,10 +149,10 @@ namespace Rendania.Services
                 Serviceable.Settings.GetVillagerPerk(item).Remove(villager);
             }
 
-            foreach (string item2 in villager.Perks.workplaceGlobalPerks)
+            foreach (string globalPerk in villager.Perks.workplaceGlobalPerks)
             {
                 // Global effects are removed with the same context they were applied with.
-                Serviceable.Settings.GetEffect(item2).Remove(EffectContextType.None, 0);
+                Serviceable.Settings.GetEffect(globalPerk).Remove(EffectContextType.None, 0);
             }
 
             RemoveBuildingsPerks(villager, building);
@@ -190,9 +190,9 @@ namespace Rendania.Services
                 ApplyVillagerPerk(villager, Serviceable.Settings.GetVillagerPerk(perk));
             }
 
-            foreach (string perk2 in GetPerksFor(building.Id))
+            foreach (string perk in GetPerksFor(building.Id))
             {
-                ApplyVillagerPerk(villager, Serviceable.Settings.GetVillagerPerk(perk2));
+                ApplyVillagerPerk(villager, Serviceable.Settings.GetVillagerPerk(perk));
             }
         }
 

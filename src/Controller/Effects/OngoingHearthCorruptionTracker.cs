@@ -54,10 +54,10 @@ namespace Rendania.Controller.Effects
     {
       // Reads only the first hearth; this throws if there are no hearths.
       float corruption = BuildingsService.Hearths.Values.First().state.corruption;
-      int num = BlightService.GetGlobalActiveCysts();
+      int activeCysts = BlightService.GetGlobalActiveCysts();
       // Both conditions must hold: the hearth must have some corruption and at least one cyst must
       // be active.
-      return corruption > 0.0 && num > 0;
+      return corruption > 0.0 && activeCysts > 0;
     }
   }
 }

@@ -147,8 +147,8 @@ namespace Rendania.MapObjects.UI
             {
                 // A placed hut keeps scale 1; an unplaced hut starts at targetScale (1.5 by
                 // default).
-                float num = (hut.state.placed ? 1 : targetScale);
-                transform.localScale = new Vector3(num, num, num);
+                float scale = (hut.state.placed ? 1 : targetScale);
+                transform.localScale = new Vector3(scale, scale, scale);
                 highlight.color = inColor;
                 inRange = true;
             }

@@ -117,20 +117,20 @@ namespace Rendania.MapObjects.UI
         }
         /// <summary>
         /// Indicators are reused by index; only available deposits take a slot, and every slot from
-        /// num on is hidden. With 5 deposits of which 3 are available, slots 0-2 are set up and
+        /// slotIndex on is hidden. With 5 deposits of which 3 are available, slots 0-2 are set up and
         /// slots 3 and above are hidden.
         /// </summary>
         private void Highlight(List<ResourceDeposit> deposits, GathererHut hut = null)
         {
-            int num = 0;
+            int slotIndex = 0;
             foreach (ResourceDeposit item in deposits)
             {
                 if (item.State.isAvailable)
                 {
-                    this.GetOrCreate<DepositIndicator>(indicators, num++).SetUp(item, hut);
+                    this.GetOrCreate<DepositIndicator>(indicators, slotIndex++).SetUp(item, hut);
                 }
             }
-            this.HideRest<DepositIndicator>(indicators, num);
+            this.HideRest<DepositIndicator>(indicators, slotIndex);
         }
         /// <summary>
         /// A deposit can be added once per matching recipe, so with two recipes on the same good it
@@ -146,11 +146,11 @@ namespace Rendania.MapObjects.UI
                 // of indexed directly.
                 if (GameMB.DepositsService.AvailableDeposits.ContainsKey(gathererHutRecipe.refGood.Name))
                 {
-                    foreach (ResourceDeposit item2 in GameMB.DepositsService.AvailableDeposits[gathererHutRecipe.refGood.Name])
+                    foreach (ResourceDeposit deposit in GameMB.DepositsService.AvailableDeposits[gathererHutRecipe.refGood.Name])
                     {
-                        if (item2.IsRecipeGoodEnough(gathererHutRecipe))
+                        if (deposit.IsRecipeGoodEnough(gathererHutRecipe))
                         {
-                            toShowCache.Add(item2);
+                            toShowCache.Add(deposit);
                         }
                     }
                 }

@@ -132,8 +132,8 @@ namespace Rendania.MapObjects.UI
             else
             {
                 // An unplaced mine starts enlarged at targetScale; a placed one stays at 1.
-                float num = (mine.state.placed ? 1 : targetScale);
-                transform.localScale = new Vector3(num, num, num);
+                float scale = (mine.state.placed ? 1 : targetScale);
+                transform.localScale = new Vector3(scale, scale, scale);
                 highlight.color = inColor;
                 inRange = true;
             }

@@ -85,15 +85,15 @@ namespace Rendania.MapObjects.UI
         /// </summary>
         private void Highlight(Mine mine = null)
         {
-            int num = 0;
+            int slotIndex = 0;
             foreach (Ore value in GameMB.OreService.Ore.Values)
             {
                 if (ShouldShow(value))
                 {
-                    this.GetOrCreate<OreIndicator>(indicators, num++).SetUp(value, mine);
+                    this.GetOrCreate<OreIndicator>(indicators, slotIndex++).SetUp(value, mine);
                 }
             }
-            this.HideRest<OreIndicator>(indicators, num);
+            this.HideRest<OreIndicator>(indicators, slotIndex);
         }
         /// <summary>
         /// Ore is listed only when its field is empty and is not a glade.

@@ -135,12 +135,12 @@ namespace Rendania.MapObjects.UI
 
         private void SetUpExtraProducts()
         {
-            int num = 0;
+            int slotIndex = 0;
             foreach (GoodRefChance displayExtraProduct in Model.displayExtraProducts)
             {
-                this.GetOrCreate<GoodSlotChance>(extraProducts, num++).SetUp(displayExtraProduct);
+                this.GetOrCreate<GoodSlotChance>(extraProducts, slotIndex++).SetUp(displayExtraProduct);
             }
-            this.HideRest<GoodSlotChance>(extraProducts, num);
+            this.HideRest<GoodSlotChance>(extraProducts, slotIndex);
         }
 
         private void SetUpHuts()

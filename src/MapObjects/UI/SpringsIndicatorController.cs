@@ -78,15 +78,15 @@ namespace Rendania.MapObjects.UI
         }
         private void Highlight(Extractor extractor = null)
         {
-            int num = 0;
+            int slotIndex = 0;
             foreach (Spring value in GameMB.SpringsService.Springs.Values)
             {
                 if (ShouldShow(value))
                 {
-                    this.GetOrCreate<SpringIndicator>(indicators, num++).SetUp(value, extractor);
+                    this.GetOrCreate<SpringIndicator>(indicators, slotIndex++).SetUp(value, extractor);
                 }
             }
-            this.HideRest<SpringIndicator>(indicators, num);
+            this.HideRest<SpringIndicator>(indicators, slotIndex);
         }
         /// <summary>
         /// Springs that already have an extractor are left out.

@@ -96,13 +96,13 @@ namespace Rendania.Services.Monitors
     {
       // Starts at 0, so with no completed orders the gap is the whole game time; example: last
       // completion at 200, time 500, gap 300.
-      float num = 0.0f;
+      float lastCompletedTime = 0.0f;
       foreach (OrderState order in Serviceable.OrdersService.Orders)
       {
-        if (order.completedTime > num)
-          num = order.completedTime;
+        if (order.completedTime > lastCompletedTime)
+          lastCompletedTime = order.completedTime;
       }
-      return Serviceable.GameTime - num;
+      return Serviceable.GameTime - lastCompletedTime;
     }
   }
 }

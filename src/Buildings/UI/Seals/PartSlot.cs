@@ -118,15 +118,15 @@ namespace Rendania.Buildings.UI.Seals
 
 		private void SetUpObjectives()
 		{
-			int num = 0;
+			int slotIndex = 0;
 			foreach (OrderLogic logic in GetOrderModel().GetLogics(order))
 			{
 				// Objective states in order.objectives are matched to the order's logics by
 				// position.
-				GetOrCreate(objectivesSlots, num).SetUp(logic, order.objectives[num++]);
+				GetOrCreate(objectivesSlots, slotIndex).SetUp(logic, order.objectives[slotIndex++]);
 			}
-			HideRest(objectivesSlots, num);
-			layout.Rebuild(objectivesSlots, num);
+			HideRest(objectivesSlots, slotIndex);
+			layout.Rebuild(objectivesSlots, slotIndex);
 		}
 
 		private void SetUpButton()

@@ -56,14 +56,14 @@ namespace Rendania.Buildings.UI.Shrines
 
 		private void SetUpSlots()
 		{
-			int num = 0;
+			int slotIndex = 0;
 			foreach (EffectModel effect in model.effects)
 			{
-				// num is read for the slot then incremented, so each slot gets its own zero-based
+				// slotIndex is read for the slot then incremented, so each slot gets its own zero-based
 				// index.
-				GetOrCreate(slots, num).SetUp(effect, num++, OnEffectClicked);
+				GetOrCreate(slots, slotIndex).SetUp(effect, slotIndex++, OnEffectClicked);
 			}
-			HideRest(slots, num);
+			HideRest(slots, slotIndex);
 			layout.Rebuild(slots);
 		}
 

@@ -47,14 +47,14 @@ namespace Rendania.Buildings.UI.Shrines
 
 		private void SetUpSlots()
 		{
-			int num = 0;
+			int slotIndex = 0;
 			foreach (ShrineEffectsModel effect in shrine.model.effects)
 			{
 				// Assumes state.effects has at least as many entries as model.effects, matched by
 				// position.
-				GetOrCreate(slots, num).SetUp(shrine, shrine.state.effects[num++], effect);
+				GetOrCreate(slots, slotIndex).SetUp(shrine, shrine.state.effects[slotIndex++], effect);
 			}
-			HideRest(slots, num);
+			HideRest(slots, slotIndex);
 			layout.Rebuild(slots);
 		}
 

@@ -77,43 +77,43 @@ namespace Rendania.Buildings.UI.Trade
 
 		private void UpdateStorageSlots()
 		{
-			int num = 0;
+			int slotIndex = 0;
 			// A good appears in both lists when its amount is split, e.g. Sum 10 with 4 offered
 			// shows 6 in storage and 4 in the offer.
 			foreach (TradingGood value in Offer.goods.Values)
 			{
 				if (value.storageAmount > 0)
 				{
-					// Slots are reused by index; HideRest then hides every slot from num onward so
+					// Slots are reused by index; HideRest then hides every slot from slotIndex onward so
 					// stale entries from a larger earlier offer vanish.
-					GetOrCreate(storageSlots, num++).SetUp(value.ToStored(), OnSlotClicked, OnStorageSlotRightClicked, OnSlotMiddleClicked);
+					GetOrCreate(storageSlots, slotIndex++).SetUp(value.ToStored(), OnSlotClicked, OnStorageSlotRightClicked, OnSlotMiddleClicked);
 				}
 			}
-			HideRest(storageSlots, num);
+			HideRest(storageSlots, slotIndex);
 		}
 
 		private void UpdateOfferSlots()
 		{
-			int num = 0;
+			int slotIndex = 0;
 			foreach (TradingGood value in Offer.goods.Values)
 			{
 				if (value.offeredAmount > 0)
 				{
-					GetOrCreate(offerSlots, num++).SetUp(value.ToOffered(), OnSlotClicked, OnOfferSlotRightClicked, OnSlotMiddleClicked);
+					GetOrCreate(offerSlots, slotIndex++).SetUp(value.ToOffered(), OnSlotClicked, OnOfferSlotRightClicked, OnSlotMiddleClicked);
 				}
 			}
-			HideRest(offerSlots, num);
+			HideRest(offerSlots, slotIndex);
 		}
 
 		private void UpdateEffects()
 		{
-			int num = 0;
+			int slotIndex = 0;
 			foreach (KeyValuePair<string, bool> effect in effects)
 			{
 				// The bool is passed to the slot as its sold flag, which disables its button.
-				GetOrCreate(effectsSlots, num++).SetUp(MB.Settings.GetEffect(effect.Key), effect.Value, OnEffectClicked);
+				GetOrCreate(effectsSlots, slotIndex++).SetUp(MB.Settings.GetEffect(effect.Key), effect.Value, OnEffectClicked);
 			}
-			HideRest(effectsSlots, num);
+			HideRest(effectsSlots, slotIndex);
 		}
 
 		private void OnStorageSlotRightClicked(TradingGoodSlot slot)

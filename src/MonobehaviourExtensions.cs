@@ -115,7 +115,7 @@ public static class MonobehaviourExtensions
     public static void EnsureArray<T>(this MonoBehaviour owner, out T[] result, string path = null)
         where T : Component
     {
-        EnsureArray(owner, (T[])null, out result, path);
+        EnsureArray(owner, null, out result, path);
     }
 
     public static void EnsureArray<T>(this MonoBehaviour owner, out List<T> result, string path = null)

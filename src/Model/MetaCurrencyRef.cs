@@ -26,7 +26,7 @@ namespace Rendania.Model {
 			if (currency == null) {
 				return MetaCurrency.None;
 			}
-			return new MetaCurrency(currency.Name, Mathf.Abs((int)amount));
+			return new MetaCurrency(currency.Name, Mathf.Abs(amount));
 		}
 
 		public override string ToString() => ToCurrency().ToString();

@@ -509,7 +509,7 @@ public class ReputationRewardsService : GameService,
         var result = new StringBuilder();
 
         foreach (var r in map.OrderBy(m => m.Value))
-            result.AppendLine($"{r.Key} : {(float) r.Value / (float) total:P4}");
+            result.AppendLine($"{r.Key} : {(float) r.Value / total:P4}");
 
         return result.ToString();
     }

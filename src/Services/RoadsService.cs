@@ -65,7 +65,7 @@ namespace Rendania.Services
         /// </summary>
         void SetRoad(int x, int y, Road road)
         {
-            GetNode(x, y).Tag = (uint)(road != null ? road.model.pathTag : defaultTag);
+            GetNode(x, y).Tag = road != null ? road.model.pathTag : defaultTag;
             roads[x, y] = road;
         }
 

@@ -108,7 +108,7 @@ namespace Rendania.MapObjects.UI
         /// </summary>
         private Vector3 GetCenterFor(GladeObjectState relic, RelicModel model)
         {
-            return relic.field.ToWorld() + new Vector3((float)model.size.x / 2f, 0f, (float)model.size.y / 2f);
+            return relic.field.ToWorld() + new Vector3(model.size.x / 2f, 0f, model.size.y / 2f);
         }
     }
 }

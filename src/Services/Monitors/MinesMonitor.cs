@@ -26,7 +26,7 @@ namespace Rendania.Services.Monitors
     {
       // A removed mine is no longer listed in Mines, so the slow update would never reach it
       // again; its alert has to be dropped here.
-      Serviceable.GameBlackboardService.FinishedBuildingRemoved.Where((System.Func<Building, bool>) (building => building is Mine)).Subscribe<Building>(new System.Action<Building>(this.MineRemoved)).AddTo((ICollection<System.IDisposable>) this.disposables);
+      Serviceable.GameBlackboardService.FinishedBuildingRemoved.Where(building => building is Mine).Subscribe<Building>(new System.Action<Building>(this.MineRemoved)).AddTo(this.disposables);
     }
 
     private void MineRemoved(Building building)
@@ -105,10 +105,10 @@ namespace Rendania.Services.Monitors
       {
         severity = this.Config.noOreSeverity,
         icon = this.Config.noOreIcon,
-        text = this.GetText(this.GetAlertKey(mine), (object) mine.BuildingModel.displayName),
+        text = this.GetText(this.GetAlertKey(mine), mine.BuildingModel.displayName),
         description = this.Config.noOreDescription.Text,
         showTime = this.GetShowTime(),
-        clickCallback = (System.Action<MonitorAlert>) (alert => this.OnAlertClicked(alert))
+        clickCallback = alert => this.OnAlertClicked(alert)
       };
     }
 
@@ -121,12 +121,12 @@ namespace Rendania.Services.Monitors
     {
       // Looks up the mine by the clicked alert instance; First throws if the alert was already
       // removed from current.
-      this.Focus(this.current.First<KeyValuePair<Mine, MonitorAlert>>((System.Func<KeyValuePair<Mine, MonitorAlert>, bool>) (a => a.Value == alert)).Key);
+      this.Focus(this.current.First<KeyValuePair<Mine, MonitorAlert>>(a => a.Value == alert).Key);
     }
 
     private void Focus(Mine mine)
     {
-      Serviceable.GameInputService.Focus((Building) mine, true);
+      Serviceable.GameInputService.Focus(mine, true);
     }
 
     private bool IsShowing(Mine mine) => this.current.ContainsKey(mine);
@@ -137,7 +137,7 @@ namespace Rendania.Services.Monitors
     /// </summary>
     private bool HasNoOres(Mine mine)
     {
-      return mine.IsIdle && mine.CountWorkers() > 0 && mine.GetOreUnderMine().All<Ore>((System.Func<Ore, bool>) (o => o.GetAvailableChargesFor(mine) <= 0));
+      return mine.IsIdle && mine.CountWorkers() > 0 && mine.GetOreUnderMine().All<Ore>(o => o.GetAvailableChargesFor(mine) <= 0);
     }
 
     private bool IsQueued(Mine mine) => this.queue.ContainsKey(mine);

@@ -70,7 +70,7 @@ namespace Rendania.Services.Monitors
     private void HideAlert()
     {
       this.RemoveAlert(this.current);
-      this.current = (MonitorAlert) null;
+      this.current = null;
     }
 
     private MonitorAlert CreateAlert()
@@ -83,7 +83,7 @@ namespace Rendania.Services.Monitors
         description = this.Config.newcomersDescription.Text,
         canBeDismissed = true,
         showTime = this.GetShowTime(),
-        clickCallback = (System.Action<MonitorAlert>) (alert => this.OnAlertClicked(alert))
+        clickCallback = alert => this.OnAlertClicked(alert)
       };
     }
 

@@ -74,7 +74,7 @@ namespace Rendania.Services.Monitors
     private void HideAlert()
     {
       this.RemoveAlert(this.current);
-      this.current = (MonitorAlert) null;
+      this.current = null;
     }
 
     private MonitorAlert CreateAlert()
@@ -84,9 +84,9 @@ namespace Rendania.Services.Monitors
         icon = this.Config.noBuildersIcon,
         severity = this.Config.noBuildersSeverity,
         text = this.Config.noBuildersAlert.Text,
-        description = this.GetText(this.Config.noBuildersDescription.key, (object) Serviceable.InputService.GetRMBText()),
+        description = this.GetText(this.Config.noBuildersDescription.key, Serviceable.InputService.GetRMBText()),
         showTime = this.GetShowTime(),
-        clickCallback = (Action<MonitorAlert>) (alert => this.OnAlertClicked(alert))
+        clickCallback = alert => this.OnAlertClicked(alert)
       };
     }
 
@@ -94,7 +94,7 @@ namespace Rendania.Services.Monitors
     {
       // Focuses a random construction each click; hiding when Constructions is empty keeps this
       // array non-empty while the alert shows.
-      Building building = ArrayShuffler.RandomElement<Building>(Serviceable.BuildingsService.Constructions.Values.ToArray<Building>(), (Random) null);
+      Building building = ArrayShuffler.RandomElement<Building>(Serviceable.BuildingsService.Constructions.Values.ToArray<Building>(), null);
       Serviceable.GameInputService.Focus(building, true);
     }
 

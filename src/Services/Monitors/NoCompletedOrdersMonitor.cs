@@ -62,7 +62,7 @@ namespace Rendania.Services.Monitors
     private void HideAlert()
     {
       this.RemoveAlert(this.current);
-      this.current = (MonitorAlert) null;
+      this.current = null;
     }
 
     private MonitorAlert CreateAlert()
@@ -74,7 +74,7 @@ namespace Rendania.Services.Monitors
         text = this.Config.noCompletedOrdersAlert.Text,
         description = this.Config.noCompletedOrdersDescription.Text,
         showTime = this.GetShowTime(),
-        clickCallback = (System.Action<MonitorAlert>) (alert => this.OnAlertClicked(alert))
+        clickCallback = alert => this.OnAlertClicked(alert)
       };
     }
 

@@ -55,7 +55,7 @@ namespace Rendania.Services.Monitors
     private void HideAlert()
     {
       this.RemoveAlert(this.current);
-      this.current = (MonitorAlert) null;
+      this.current = null;
     }
 
     private MonitorAlert CreateAlert()
@@ -67,7 +67,7 @@ namespace Rendania.Services.Monitors
         text = this.Config.noFirekeeperAlert.Text,
         description = this.Config.noFirekeeperDescription.Text,
         showTime = this.GetShowTime(),
-        clickCallback = (System.Action<MonitorAlert>) (a => this.OnAlertClicked(a))
+        clickCallback = a => this.OnAlertClicked(a)
       };
     }
 
@@ -78,7 +78,7 @@ namespace Rendania.Services.Monitors
       this.Focus(Serviceable.BuildingsService.Hearths.First<System.Collections.Generic.KeyValuePair<int, Hearth>>().Value);
     }
 
-    private void Focus(Hearth hearth) => Serviceable.GameInputService.Focus((Building) hearth, true);
+    private void Focus(Hearth hearth) => Serviceable.GameInputService.Focus(hearth, true);
 
     private bool IsShowing() => this.current != null;
 

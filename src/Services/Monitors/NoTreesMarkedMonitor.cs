@@ -75,7 +75,7 @@ namespace Rendania.Services.Monitors
     private void HideAlert()
     {
       this.RemoveAlert(this.current);
-      this.current = (MonitorAlert) null;
+      this.current = null;
     }
 
     private MonitorAlert CreateAlert()
@@ -87,7 +87,7 @@ namespace Rendania.Services.Monitors
         text = this.Config.noTreesMarkedAlert.Text,
         description = this.Config.noTreesMarkedDescription.Text,
         showTime = this.GetShowTime(),
-        clickCallback = (System.Action<MonitorAlert>) (alert => this.OnAlertClicked(alert))
+        clickCallback = alert => this.OnAlertClicked(alert)
       };
     }
 
@@ -101,7 +101,7 @@ namespace Rendania.Services.Monitors
     private bool AnyTreeMarked()
     {
       // Looks only at the first list of available resources; marks in other lists are not counted.
-      return Serviceable.ResourcesService.AvailableResources.Values.First<System.Collections.Generic.List<NaturalResource>>().Count<NaturalResource>((System.Func<NaturalResource, bool>) (r => r.IsMarked())) > 0;
+      return Serviceable.ResourcesService.AvailableResources.Values.First<System.Collections.Generic.List<NaturalResource>>().Count<NaturalResource>(r => r.IsMarked()) > 0;
     }
 
     private bool HaveAnyCamps()

@@ -95,7 +95,7 @@ namespace Rendania.Services.Monitors
         text = config.alert.Text,
         description = config.description.Text,
         showTime = this.GetShowTime(),
-        clickCallback = (System.Action<MonitorAlert>) (alert => this.OnAlertClicked(alert))
+        clickCallback = alert => this.OnAlertClicked(alert)
       };
     }
 
@@ -103,14 +103,14 @@ namespace Rendania.Services.Monitors
     {
       // Looks up the config by the clicked alert instance; First throws if that alert is no longer
       // in current.
-      this.OpenBuildingPanel(this.current.First<KeyValuePair<ProfessionAmountMonitorConfig, MonitorAlert>>((System.Func<KeyValuePair<ProfessionAmountMonitorConfig, MonitorAlert>, bool>) (a => a.Value == alert)).Key);
+      this.OpenBuildingPanel(this.current.First<KeyValuePair<ProfessionAmountMonitorConfig, MonitorAlert>>(a => a.Value == alert).Key);
     }
 
     private void OpenBuildingPanel(ProfessionAmountMonitorConfig config)
     {
       // Picks the first building of the associated model; if none exists the click does nothing.
-      Building building = Serviceable.BuildingsService.Buildings.Values.FirstOrDefault<Building>((System.Func<Building, bool>) (b => (Object) b.BuildingModel == (Object) config.associatedBuilding));
-      if (!((Object) building != (Object) null))
+      Building building = Serviceable.BuildingsService.Buildings.Values.FirstOrDefault<Building>(b => b.BuildingModel == config.associatedBuilding);
+      if (!(building != null))
         return;
       Serviceable.GameInputService.Pick(building);
     }
@@ -158,7 +158,7 @@ namespace Rendania.Services.Monitors
     private bool ShouldShow(ProfessionAmountMonitorConfig config)
     {
       // Example: queued at 40 with showDelay 20, the alert shows once game time passes 60.
-      return (double) Serviceable.GameTime - (double) this.queue[config] > (double) config.showDelay;
+      return (double) Serviceable.GameTime - (double) this.queue[config] > config.showDelay;
     }
   }
 }

@@ -98,7 +98,7 @@ namespace Rendania.Services.World
             // example: 4 fragments at 10 over 2 currencies gives 20 each, and rate 4 gives 5.
             int meta = Serviceable.WorldStateService.Cycle.sealFragments
                        * Serviceable.Settings.worldConfig.metaValueForSeal;
-            float valueAdd = (float)meta / (float)Serviceable.Settings.metaCurrencies.Length;
+            float valueAdd = (float)meta / Serviceable.Settings.metaCurrencies.Length;
             return Serviceable.Settings.metaCurrencies
                 .Select(mc => new MetaCurrency(
                         mc.Name,

@@ -57,7 +57,7 @@ namespace Rendania.View.HUD
         {
             // Slots are spread evenly, clockwise from the top: sin for x and cos for y puts index
             // 0 straight up. With 4 slots they sit at 0, 90, 180 and 270 degrees.
-            var angle = (float)index * Mathf.PI * 2 / maxSlots;
+            var angle = index * Mathf.PI * 2 / maxSlots;
             return new Vector2(Mathf.Sin(angle), Mathf.Cos(angle)) * slotsRadius;
         }
 

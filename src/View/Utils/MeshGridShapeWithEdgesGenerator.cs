@@ -29,10 +29,10 @@ namespace Rendania.View.Utils
 				// The sheet is divided into sheetWidth by sheetHeight tiles; tile (1,2) on a 4x4
 				// sheet starts at UV (0.25, 0.5). uvOffset widens the sampled rect by that much on
 				// each side.
-				uvs[vertex] = new Vector2((float)data.x / sheetWidth - uvOffset, (float)data.y / sheetHeight - uvOffset);
-				uvs[vertex + 1] = new Vector2((float)(data.x + 1) / sheetWidth + uvOffset, (float)data.y / sheetHeight - uvOffset);
-				uvs[vertex + 2] = new Vector2((float)data.x / sheetWidth - uvOffset, (float)(data.y + 1) / sheetHeight + uvOffset);
-				uvs[vertex + 3] = new Vector2((float)(data.x + 1) / sheetWidth + uvOffset, (float)(data.y + 1) / sheetHeight + uvOffset);
+				uvs[vertex] = new Vector2(data.x / sheetWidth - uvOffset, data.y / sheetHeight - uvOffset);
+				uvs[vertex + 1] = new Vector2((data.x + 1) / sheetWidth + uvOffset, data.y / sheetHeight - uvOffset);
+				uvs[vertex + 2] = new Vector2(data.x / sheetWidth - uvOffset, (data.y + 1) / sheetHeight + uvOffset);
+				uvs[vertex + 3] = new Vector2((data.x + 1) / sheetWidth + uvOffset, (data.y + 1) / sheetHeight + uvOffset);
 
 				// Each pass moves every UV one corner round the quad, turning the texture by a
 				// quarter turn.

@@ -184,7 +184,7 @@ namespace Rendania.Buildings.UI.Seals
 			base.transform.localScale = Vector3.zero;
 			// Slots scale in one after another: with defaults the third slot (index 2) starts at
 			// 0.3 + 2 * 0.3 = 0.9 s, taking 1 / showSpeed seconds.
-			base.transform.DOScale(1f, 1f / showSpeed).SetDelay(initialDelay + (float)index * delay).SetEase(easing);
+			base.transform.DOScale(1f, 1f / showSpeed).SetDelay(initialDelay + index * delay).SetEase(easing);
 			ShowEffectAsync(index).Forget();
 		}
 
@@ -192,7 +192,7 @@ namespace Rendania.Buildings.UI.Seals
 		{
 			// The particle fires effectDelay after the slot's scale starts, e.g. 1.0 s for index
 			// 2; the delay is cancelled if the slot is destroyed.
-			await Tasks.DelaySec(initialDelay + (float)index * delay + effectDelay, GetDestroyToken(), DOTween.defaultTimeScaleIndependent);
+			await Tasks.DelaySec(initialDelay + index * delay + effectDelay, GetDestroyToken(), DOTween.defaultTimeScaleIndependent);
 			ShowEffect();
 		}
 

@@ -23,7 +23,7 @@ namespace Rendania.Buildings.UI.Seals
 			{
 				typer.SetRegularText(seal.model.finalDialogue.Text);
 			}
-			else if ((object)sealKitModel == lastSeen)
+			else if (sealKitModel == lastSeen)
 			{
 				typer.SetRegularText(sealKitModel.dialogue.Text);
 			}

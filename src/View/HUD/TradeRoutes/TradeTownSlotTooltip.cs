@@ -25,7 +25,7 @@ namespace Rendania.View.HUD.TradeRoutes
             this.state = state;
             SetUpTexts();
             // null settings are cast to TooltipSettings to pick that overload of AnimateShow.
-            AnimateShow(rect, (TooltipSettings)null);
+            AnimateShow(rect, null);
         }
 
         void SetUpTexts()

@@ -58,7 +58,7 @@ namespace Rendania.Services.Monitors
 
     private bool ShouldShow()
     {
-      return this.IsEnabled() && (double) this.timeWithNewcomers >= (double) this.Config.newcomersShowDelay && this.AreNewcomersWaiting();
+      return this.IsEnabled() && this.timeWithNewcomers >= this.Config.newcomersShowDelay && this.AreNewcomersWaiting();
     }
 
     private void ShowAlert(MonitorAlert alert)
@@ -70,7 +70,7 @@ namespace Rendania.Services.Monitors
     private void HideAlert()
     {
       this.RemoveAlert(this.current);
-      this.current = (MonitorAlert) null;
+      this.current = null;
     }
 
     private MonitorAlert CreateAlert()
@@ -83,7 +83,7 @@ namespace Rendania.Services.Monitors
         description = this.Config.newcomersDescription.Text,
         canBeDismissed = true,
         showTime = this.GetShowTime(),
-        clickCallback = (System.Action<MonitorAlert>) (alert => this.OnAlertClicked(alert))
+        clickCallback = alert => this.OnAlertClicked(alert)
       };
     }
 

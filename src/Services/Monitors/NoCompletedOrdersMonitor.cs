@@ -50,7 +50,7 @@ namespace Rendania.Services.Monitors
 
     private bool ShouldShow()
     {
-      return (double) this.GetTimeSinceLastCompletedOrder() > (double) this.Config.noCompletedOrdersShowDelay;
+      return this.GetTimeSinceLastCompletedOrder() > this.Config.noCompletedOrdersShowDelay;
     }
 
     private void ShowAlert(MonitorAlert alert)
@@ -62,7 +62,7 @@ namespace Rendania.Services.Monitors
     private void HideAlert()
     {
       this.RemoveAlert(this.current);
-      this.current = (MonitorAlert) null;
+      this.current = null;
     }
 
     private MonitorAlert CreateAlert()
@@ -74,7 +74,7 @@ namespace Rendania.Services.Monitors
         text = this.Config.noCompletedOrdersAlert.Text,
         description = this.Config.noCompletedOrdersDescription.Text,
         showTime = this.GetShowTime(),
-        clickCallback = (System.Action<MonitorAlert>) (alert => this.OnAlertClicked(alert))
+        clickCallback = alert => this.OnAlertClicked(alert)
       };
     }
 
@@ -96,13 +96,13 @@ namespace Rendania.Services.Monitors
     {
       // Starts at 0, so with no completed orders the gap is the whole game time; example: last
       // completion at 200, time 500, gap 300.
-      float num = 0.0f;
+      float lastCompletedTime = 0.0f;
       foreach (OrderState order in Serviceable.OrdersService.Orders)
       {
-        if ((double) order.completedTime > (double) num)
-          num = order.completedTime;
+        if (order.completedTime > lastCompletedTime)
+          lastCompletedTime = order.completedTime;
       }
-      return Serviceable.GameTime - num;
+      return Serviceable.GameTime - lastCompletedTime;
     }
   }
 }

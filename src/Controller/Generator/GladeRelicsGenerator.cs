@@ -51,7 +51,7 @@ namespace Rendania.Controller.Generator
 
                 // A unique relic rolls its chance once here; a failed roll keeps it out of this
                 // whole generation.
-                if (relicChance.forceUniqueness && !RNG.Roll(relicChance.chance))
+                if (relicChance.forceUniqueness && rng.NextDouble() >= relicChance.chance)
                     continue;
 
                 if (relicChance.forceUniqueness)

@@ -43,7 +43,7 @@ namespace Rendania.Controller.Generator
         private void CalculatePatchesToGenerate()
         {
             foreach (LandPatchTier tier in config.patchTiers)
-                AddModels(tier, EffectsService.GetGrassAmount(tier.amount.Random()));
+                AddModels(tier, EffectsService.GetGrassAmount(tier.amount.Random(rng)));
         }
 
         /// <summary>

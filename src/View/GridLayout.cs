@@ -112,11 +112,11 @@ public class GridLayout : MB
         centered ? Mathf.Min(perRow, activeElements - rowIndex) : perRow;
 
     /// <summary>
-    /// Centered spreads elements evenly over rows: 5 over 2 rows gives 3 per row; otherwise amount
-    /// is used as-is.
+    /// Centered, or Rows mode, spreads elements evenly over rows: 5 over 2 rows gives 3 per row;
+    /// otherwise amount is used as-is.
     /// </summary>
     int GetElementsPerRow(int activeElements, int actualRows) =>
-        centered ? Mathf.CeilToInt(activeElements / (float)actualRows) : amount;
+        centered || type == GridType.Rows ? Mathf.CeilToInt(activeElements / (float)actualRows) : amount;
 
     Vector2 GetSize(Vector2 size)
     {

@@ -10,8 +10,7 @@ namespace Rendania.View.Options
     {
         protected override void PrepareForEvents()
         {
-            // Only fog changes trigger an update; a graphics level change applies once the fog
-            // option changes too.
+            base.PrepareForEvents();
             ClientPrefsService.ScreenFog.Subscribe(_ => Adjust()).AddTo(this);
         }
 

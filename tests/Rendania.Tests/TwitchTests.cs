@@ -170,6 +170,27 @@ namespace Rendania.Tests
             Assert.True(world.CanPickCaravan(1));
         }
 
+        [Fact]
+        public void The_chat_logged_in_full_detail_keeps_the_token_out_of_the_log()
+        {
+            var config = MainController.Instance.Settings.twitchConfig;
+            var level = config.logLevel;
+            var logged = new List<string>();
+            void Catch(string text, string stack, LogType type) => logged.Add(text);
+            config.logLevel = RendaniaLogLevel.All;
+            Application.logMessageReceived += Catch;
+            try { LogIn(); }
+            finally
+            {
+                Application.logMessageReceived -= Catch;
+                config.logLevel = level;
+            }
+            var chat = logged.FindAll(l => l.Contains("[TW][CHAT] W: "));
+            Assert.Contains(chat, l => l.Contains("PASS oauth:"));
+            Assert.Contains(chat, l => l.Contains("NICK streamer"));
+            Assert.DoesNotContain(chat, l => l.Contains(Twitch.Token.token));
+        }
+
         /// <summary>A viewer in the broadcaster's chat, as an IRC client joins it.</summary>
         public sealed class Viewer : IDisposable
         {

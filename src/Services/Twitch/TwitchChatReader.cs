@@ -448,7 +448,7 @@ namespace Rendania.Services.Twitch
         {
             if (Config.ShouldLogDebug())
             {
-                Log.Info("[TW][CHAT] W: " + line);
+                Log.Info("[TW][CHAT] W: " + (line.StartsWith(PassKey) ? PassKey + "***" : line));
             }
 
             writer.WriteLine(line);

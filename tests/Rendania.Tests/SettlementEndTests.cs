@@ -103,6 +103,7 @@ namespace Rendania.Tests
             Assert.DoesNotContain(runs.LostWorld["cities"], c => JToken.DeepEquals(c["Key"], Field));
             Assert.Contains(runs.LostWorld["failedCities"], c => JToken.DeepEquals(c["field"], Field));
             Assert.Equal(1, (int)runs.LostWorld["cycle"]["gamesPlayedInCycle"]);
+            Assert.Equal(1, runs.Lost.output.Split("game_finished [result, abandoned]").Length - 1);
         }
     }
 

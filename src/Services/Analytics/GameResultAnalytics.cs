@@ -48,8 +48,7 @@ namespace Rendania.Services.Analytics
 
 
         /// <summary>
-        /// Abandoning sends game_finished twice: once with full stats and once with only the
-        /// result.
+        /// Abandoning sends game_finished once, with full stats and the result abandoned.
         /// </summary>
         public void GameAbandoned()
         {
@@ -66,8 +65,6 @@ namespace Rendania.Services.Analytics
                     { Glades, Serviceable.StatsService.CountDiscoveredGlades() },
                     { TradeValue, Stats.tradeValueInAmbers },
                 });
-
-            SendEvent(GameFinished, Result, Abandoned);
         }
 
 

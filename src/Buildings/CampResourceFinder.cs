@@ -27,7 +27,7 @@ namespace Rendania.Buildings {
 		/// </summary>
 		public bool AnyResourceAvailable() {
 			foreach (RecipeState recipe in Recepies) {
-				if (HasResourcesNearby(camp.GetRecipeModel(recipe).RefGood)) {
+				if (recipe.active && HasResourcesNearby(camp.GetRecipeModel(recipe).RefGood)) {
 					return true;
 				}
 			}
@@ -41,7 +41,7 @@ namespace Rendania.Buildings {
 			int i = RNG.Int(0, Recepies.Count);
 			for (int k = 0; k < Recepies.Count; k++) {
 				CampRecipeModel recipe = camp.GetRecipeModel(Recepies[(k + i) % Recepies.Count]);
-				if (HasResourcesNearby(recipe.refGood.Name)) {
+				if (Recepies[(k + i) % Recepies.Count].active && HasResourcesNearby(recipe.refGood.Name)) {
 					return recipe;
 				}
 			}

@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
+using System.Net;
 using System.Net.Sockets;
 using System.Threading;
 using Cysharp.Threading.Tasks;
@@ -189,6 +190,35 @@ namespace Rendania.Tests
             Assert.Contains(chat, l => l.Contains("PASS oauth:"));
             Assert.Contains(chat, l => l.Contains("NICK streamer"));
             Assert.DoesNotContain(chat, l => l.Contains(Twitch.Token.token));
+        }
+
+        [Fact]
+        public void A_chat_dropped_for_silence_gives_the_next_try_its_own_time_and_connects_again()
+        {
+            var config = MainController.Instance.Settings.twitchConfig;
+            var (timeout, port) = (config.secondsToTimeoutChat, config.chatPort);
+            // a chat server slow to answer, as one across the network is: it lets the game in and says nothing yet
+            var slow = new TcpListener(IPAddress.Loopback, 0);
+            slow.Start();
+            try
+            {
+                LogIn();
+                config.secondsToTimeoutChat = 2;
+                config.chatPort = ((IPEndPoint)slow.LocalEndpoint).Port;
+                Assert.True(Run(() => Twitch.GetChatStatus() == ChatConnectionStatus.Disconnected));
+                Assert.True(Run(() => Twitch.GetChatStatus() == ChatConnectionStatus.Connecting));
+                // the new try waits for the server's first line through its own 2 s (120 frames) of silence
+                Assert.False(Engine.RunUntil(() => Twitch.GetChatStatus() != ChatConnectionStatus.Connecting, 100));
+                config.chatPort = port;
+                Assert.True(Run(() => Twitch.GetChatStatus() == ChatConnectionStatus.Disconnected));
+                Assert.True(Run(() => Twitch.GetChatStatus() == ChatConnectionStatus.Connected));
+            }
+            finally
+            {
+                config.secondsToTimeoutChat = timeout;
+                config.chatPort = port;
+                slow.Stop();
+            }
         }
 
         /// <summary>A viewer in the broadcaster's chat, as an IRC client joins it.</summary>

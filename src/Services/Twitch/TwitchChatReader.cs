@@ -38,8 +38,8 @@ namespace Rendania.Services.Twitch
         private float msgSentIntervalLeft;
 
         /// <summary>
-        /// Seconds since the last line was read; any received line resets it, and reaching the
-        /// timeout drops the link.
+        /// Seconds since the last line was read; any received line or reconnect resets it, and
+        /// reaching the timeout drops the link.
         /// </summary>
         private float timeWithoutMessages;
 
@@ -109,6 +109,7 @@ namespace Rendania.Services.Twitch
             Log.Info($"[TW][CHAT] Reconnecting nr {reconnectTries}...");
 
             status = ChatConnectionStatus.Connecting;
+            timeWithoutMessages = 0;
 
             SaveConnectionTry();
             // CreateClient is not caught here; an exception reaches the catch in Update, which

@@ -252,6 +252,8 @@ namespace Rendania.Characters.Villagers
 
             var good = GetFuel();
             var hydrant = BuildingsFinderService.FindNearestHydrant(villager.Position);
+            // The target's watch is set aside for the trip and put back after it.
+            var targetRemovedEvent = buildingRemovedEvent;
             try
             {
                 // Fuel is locked only on a fresh start, because a restored run already holds the
@@ -263,6 +265,7 @@ namespace Rendania.Characters.Villagers
                 PrepareForBuildingRemoval(hydrant);
                 await GoTo(hydrant, Token);
                 ReleaseBuildingRemoval();
+                buildingRemovedEvent = targetRemovedEvent;
             }
             catch (OperationCanceledException)
             {
@@ -270,6 +273,7 @@ namespace Rendania.Characters.Villagers
                     this.Log($"{this} breaked going for fuel to {hydrant}");
 
                 ReleaseBuildingRemoval();
+                buildingRemovedEvent = targetRemovedEvent;
                 throw;
             }
         }
@@ -282,7 +286,8 @@ namespace Rendania.Characters.Villagers
         private void PrepareForBuildingRemoval(Building building)
         {
             // The subscription lives on the villager, and a new call overwrites the field, so each
-            // path must release the old one before preparing for another building.
+            // path must release the old one, or set it aside, before preparing for another
+            // building.
             buildingRemovedEvent = building.IsRemoved
                 .Where(v => v)
                 .Subscribe(_ => StopCurrentAction())

@@ -172,7 +172,7 @@ namespace Rendania.Tests
         }
 
         [Fact]
-        public void The_chat_logged_in_full_detail_keeps_the_token_out_of_the_log()
+        public void A_login_logged_in_full_detail_keeps_the_tokens_out_of_the_log()
         {
             var config = MainController.Instance.Settings.twitchConfig;
             var level = config.logLevel;
@@ -189,7 +189,7 @@ namespace Rendania.Tests
             var chat = logged.FindAll(l => l.Contains("[TW][CHAT] W: "));
             Assert.Contains(chat, l => l.Contains("PASS oauth:"));
             Assert.Contains(chat, l => l.Contains("NICK streamer"));
-            Assert.DoesNotContain(chat, l => l.Contains(Twitch.Token.token));
+            Assert.DoesNotContain(logged, l => l.Contains(Twitch.Token.token) || l.Contains(Twitch.Token.refreshToken));
         }
 
         [Fact]

@@ -19,14 +19,14 @@ namespace Rendania.Services.Twitch.Networking
     }
 
     protected override async UniTask ExecuteSend() {
-      Log.Info($"[TW] (R{retries}) POST: {url}");
+      Log.Info($"[TW] (R{retries}) POST: {url.Split('?')[0]}");
       using (UnityWebRequest uwr = UnityWebRequest.Post(url, "")) {
         ApplyHeaders(uwr);
 
         try {
           await uwr.SendWebRequest().ToUniTask(cancellationToken: token);
         } catch (Exception e) {
-          Log.Error($"[TW] (R{retries}) POST: {url} failed: {e.Message}");
+          Log.Error($"[TW] (R{retries}) POST: {url.Split('?')[0]} failed: {e.Message}");
           throw;
         }
 
@@ -42,7 +42,7 @@ namespace Rendania.Services.Twitch.Networking
 
     void ParseResponse(string text) {
       if (ShouldLogDebug) {
-        Log.Info("[TW] " + url + " response: " + text);
+        Log.Info("[TW] " + url.Split('?')[0] + " response: ***");
       }
       // TrySetResult leaves the first result in place if the task is already done.
       task.TrySetResult(JSON.FromJson<T>(text));
